@@ -1,0 +1,8 @@
+using System.Web.Http;
+
+namespace AdminPanelAPI.Controllers
+{
+    public partial class TestController : ApiController
+    {
+    }
+}

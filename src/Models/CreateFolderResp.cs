@@ -1,0 +1,8 @@
+namespace AdminPanelAPI.Models
+{
+    public class CreateFolderResp
+    {
+        public string ErrorMessage { get; set; }
+        public string Message { get; set; }
+    }
+}

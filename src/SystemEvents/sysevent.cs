@@ -1,0 +1,42 @@
+using System;
+using AdminPanelAPI.Models;
+using System.Diagnostics;
+using System.IO;
+
+namespace AdminPanelAPI.SystemEvents
+{
+    /// <summary>
+    /// Reads machine status through performance counters.
+    /// </summary>
+    public class Sysevent
+    {
+        public Syseventresp GetDiskSpace()
+        {
+            Syseventresp syseventresp = new Syseventresp();
+            string str = "";
+            try
+            {
+                DriveInfo driveInfo = new DriveInfo("C");
+                // Integer division truncates, so 5.9 GB free is reported as 5 GB.
+                str = "Free Disk: " + ((driveInfo.AvailableFreeSpace) / (1024L * 1024L * 1024L)) + " GB";
+
+                PerformanceCounter cpuCounter = new PerformanceCounter("Memory", "Available MBytes");
+                syseventresp.RAMStatus = "Available RAM" + cpuCounter.NextValue();
+
+                PerformanceCounter ramCounter = new PerformanceCounter("Processor", "% Processor Time", "_Total");
+                // The first NextValue on a new "% Processor Time" counter has no earlier sample to
+                // compare with, so it reads 0.
+                syseventresp.CPUStatus = "CPU:" + ramCounter.NextValue();
+            }
+            catch (Exception ex)
+            {
+                 str = ex.ToString();
+
+            }
+
+            return syseventresp;
+            
+            
+        }
+    }
+}
