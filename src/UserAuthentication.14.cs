@@ -1,6 +1,5 @@
 using AdminPanelAPI.Models;
 using AdminPanelAPI.Models.GST;
-using AdminPanelAPI.Models.RailwayReports;
 using MimeKit;
 using MimeKit.Text;
 using Newtonsoft.Json;

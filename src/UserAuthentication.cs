@@ -6,7 +6,7 @@ using System.Web;
 
 namespace AdminPanelAPI
 {
-    public class UserAuthentication : IDisposable
+    public partial class UserAuthentication : IDisposable
     {
         public string ValidateUser(string username, string password)
         {

@@ -1,4 +1,3 @@
-using PIPLAPI.DataLibrary;
 using System;
 using System.Collections.Generic;
 using System.IO;

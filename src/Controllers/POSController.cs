@@ -13,13 +13,11 @@ using System.Net.Mail;
 using System.Data;
 using System.Net;
 using RestSharp;
-using AdminPanelAPI.DBHandler;
 using static AdminPanelAPI.Models.POS.ExamResponse;
 using Newtonsoft.Json;
 using AdminPanelAPI.Models.POS;
 using iTextSharp.text.pdf;
 using iTextSharp.text;
-using AdminPanelAPI.PDFHandler;
 
 
 

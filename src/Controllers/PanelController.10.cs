@@ -11,10 +11,7 @@ using System.Net.Http;
 using System.Security.Claims;
 using System.Security.Cryptography;
 using System.Linq;
-using Google.Apis.PeopleService.v1.Data;
 using Google.Apis.Services;
-using Google.Apis.PeopleService.v1;
-using CodeResource = Google.Apis.PeopleService.v1.Data.Person;
 using System.Net.Mail;
 using ClosedXML.Excel;
 using iTextSharp.text;
@@ -24,9 +21,7 @@ using System.Web.UI;
 using System.Web.Http;
 using System.IO.Compression;
 using System.Collections;
-using Microsoft.Owin.Security.OAuth;
 using MailKit;
-using Tweetinvi;
 
 namespace AdminPanelAPI.Controllers
 {

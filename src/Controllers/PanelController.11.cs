@@ -18,7 +18,7 @@ namespace AdminPanelAPI.Controllers
     /// Manager-level endpoints that report party or vendor balances from per-company,
     /// per-financial-year databases.
     /// </summary>
-    public class PanelController : ApiController
+    public partial class PanelController : ApiController
     {
         [Authorize(Roles = "MANAGER, EXECUTIVE, ADMINISTRATOR, MANAGER, SUPERVISIOR, TEAM LEADER, GM")]
         [HttpPost]

@@ -1,4 +1,3 @@
-using AdminPanelAPI.Models.emp;
 using System;
 using System.Data;
 using System.Data.SqlClient;
@@ -10,8 +9,6 @@ using System.Net.Mail;
 using AdminPanelAPI.Models;
 using System.Data.SqlTypes;
 using Newtonsoft.Json;
-using AdminPanelAPI.GetHoldFormats;
-using AdminPanelAPI.SendSms;
 using MailKit;
 using MimeKit;
 using System.Runtime.Caching;

@@ -5,14 +5,10 @@ using System.Web.Http;
 using Newtonsoft.Json;
 
 using AdminPanelAPI.Models;
-using AdminPanelAPI.Providers;
 using RestSharp;
 using System.Net.Http.Headers;
 using Google.Apis.Auth.OAuth2;
-using Google.Apis.PeopleService.v1;
 using Google.Apis.Services;
-using Google.Apis.PeopleService.v1.Data;
-using AdminPanelAPI.Filter;
 using System.Data;
 using System.Security.Policy;
 using System.Linq;

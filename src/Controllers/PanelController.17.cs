@@ -1,16 +1,5 @@
-using AdminPanelAPI.Classes;
-using AdminPanelAPI.Helpers.FlightAPIHelpers;
-using AdminPanelAPI.Helpers.FlightAPIHelpers.GalileoHelpers;
-using AdminPanelAPI.Helpers.FlightAPIHelpers.GalileoHelpers.Classes;
-using AdminPanelAPI.Helpers.FlightAPIHelpers.GalileoHelpers.Classes.Payloads;
-using AdminPanelAPI.Helpers.FlightAPIHelpers.GalileoHelpers.Classes.Responses;
-using AdminPanelAPI.Helpers.FlightAPIHelpers.GalileoHelpers.Classes.Responses.LowFareAvailResponse;
-using AdminPanelAPI.Helpers.FlightAPIHelpers.GalileoHelpers.Data;
 using AdminPanelAPI.Models;
 using RestSharp;
-using AdminPanelAPI.Helpers.GeneralHelpers;
-using AdminPanelAPI.Helpers.Shared;
-using AdminPanelAPI.Helpers.Shared.DataBaseCommands;
 using MailKit.Net.Smtp;
 using MimeKit;
 using Newtonsoft.Json;
@@ -22,19 +11,10 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Web;
 using System.Web.Http;
-using System.Web.Http.Cors;
 using System.Web.Http.Results;
 using MySql.Data.MySqlClient;
 using System.Web.Http.Description;
-using AdminPanelAPI.Helpers.Translations;
-using AdminPanelAPI.Helpers.FlightAPIHelpers.PAXEvolve_Mystifly_AIR;
-using AdminPanelAPI.Helpers.FlightAPIHelpers.Mystifly;
-using AdminPanelAPI.Helpers.HotelAPIHelpers;
-using AdminPanelAPI.Helpers.FlightAPIHelpers.GalileoHelpers.Classes.Responses.PriceItineraryResponse;
-using AdminPanelAPI.Helpers.FlightAPIHelpers.GalileoHelpers.Classes.Payloads.PriceItineraryPayload;
 using System.Security.Cryptography.X509Certificates;
-using AdminPanelAPI.Helpers.FlightAPIHelpers.GalileoHelpers.Classes.SellRequest;
-using AdminPanelAPI.Helpers.HotelAPIHelpers.ViewModels;
 
 namespace AdminPanelAPI.Controllers
 {

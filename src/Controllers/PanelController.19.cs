@@ -11,7 +11,6 @@ using System.Web;
 using System.Web.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using AdminPanelAPi.Models;
 using MySql.Data.MySqlClient;
 using AdminPanelAPI.Models;
 using System.IO;

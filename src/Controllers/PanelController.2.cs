@@ -13,14 +13,12 @@ using ClosedXML.Excel;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using MailKit.Net.Smtp;
-using Microsoft.Owin.Security.OAuth;
 using MimeKit;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using System.Configuration;
 using System.Security.Claims;
 using RestSharp;
-using Tweetinvi.Models;
 
 namespace AdminPanelAPI.Controllers
 {

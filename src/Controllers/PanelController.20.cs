@@ -409,10 +409,6 @@ namespace AdminPanelAPI.Controllers
             }
             return strvoucher;
         }
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
         protected void ApproveApproval(string vouchno, string type, string amount, string appid, string paymentdate, string userid)
         {
 

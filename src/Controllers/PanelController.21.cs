@@ -1,11 +1,9 @@
-using AdminPanelAPI.Authentication;
 using AdminPanelAPI.Models;
 using System;
 using System.Net;
 using System.Net.Http;
 using System.Security.Claims;
 using System.Web.Http;
-using AdminPanelAPI.Models.Panel;
 using System.Data;
 using System.Collections.Generic;
 using System.Linq;

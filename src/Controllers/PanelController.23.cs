@@ -14,8 +14,6 @@ using System.Security.Claims;
 using System.Security.Cryptography;
 using Google.Apis.Auth;
 using Google.Apis.Services;
-using Google.Apis.PeopleService.v1;
-using Google.Apis.PeopleService.v1.Data;
 using Newtonsoft.Json;
 using System.Net;
 using MailKit.Security;
@@ -24,7 +22,6 @@ using System.Text;
 using Newtonsoft.Json.Linq;
 using System.Web;
 using ClosedXML.Attributes;
-using Tweetinvi;
 namespace AdminPanelAPI.Controllers
 {
     public partial class PanelController : ApiController

@@ -16,7 +16,7 @@ using System.Configuration;
 
 namespace AdminPanelAPI.Controllers
 {
-    public class PanelController : ApiController
+    public partial class PanelController : ApiController
     {
 
         protected void CreateAPIDForSalary(string Userid, string Stdate, string Enddate, string Amount, string accountof, DataTable dt, string Payhead, string AldevexCode, string company)
@@ -258,13 +258,6 @@ namespace AdminPanelAPI.Controllers
             return wdays + "|" + Advance + "|" + Incentive + "|" + presentdays + "|" + misctime;
         }
 
-        /// <summary>
-        /// Doubles single quotes so values can sit inside the quoted SQL literals built above.
-        /// </summary>
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
 
         /// <summary>
         /// Late days count entries whose login time is after the reference time in the second

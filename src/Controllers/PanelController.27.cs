@@ -1,4 +1,3 @@
-using AdminPanelAPI.BaseDataAccess;
 using ClosedXML.Excel;
 using System;
 using System.Collections.Generic;
@@ -12,7 +11,7 @@ using System.Security.Cryptography;
 using System.Net.Mail;
 namespace AdminPanelAPI.Controllers
 {
-    public class PanelController : System.Web.Http.ApiController
+    public partial class PanelController : System.Web.Http.ApiController
     {
         protected DynamicPostResp GetPricing(PostDynamicRequest myclass)
         {
@@ -34,10 +33,6 @@ namespace AdminPanelAPI.Controllers
             return resp;
         }
 
-        private static string EscapeSqlValue(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
 
         private static string EscapeSqlName(string value)
         {

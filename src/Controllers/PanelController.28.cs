@@ -9,16 +9,12 @@ namespace AdminPanelAPI.Controllers
     using System.Data.SqlClient;
     using Models;
     using Google.Apis.Auth;
-    using Auth.App;
     using RestSharp;
     using Google.Apis.Auth.OAuth2;
-    using Google.Apis.PeopleService.v1;
     using Google.Apis.Services;
-    using Google.Apis.PeopleService.v1.Data;
     using Newtonsoft.Json;
     using System.Net.Mail;
     using Newtonsoft.Json.Serialization;
-    using CCA.Util;
     using ClosedXML.Excel;
     using System.Security.Cryptography;
     using iTextSharp.text;
@@ -32,7 +28,6 @@ namespace AdminPanelAPI.Controllers
     using System.IdentityModel.Tokens;
     using Org.BouncyCastle.Pkcs;
     using Org.BouncyCastle.OpenSsl;
-    using Tweetinvi;
     using Org.BouncyCastle.Asn1;
     using Org.BouncyCastle.Crypto;
     using Org.BouncyCastle.Crypto.Generators;
@@ -49,7 +44,6 @@ namespace AdminPanelAPI.Controllers
     using System.Web.UI;
     using System.Drawing.Printing;
     using System.Windows.Forms;
-    using ASPxReportsEndUserDesigner.Models;
     public partial class PanelController : ApiController
     {      
 

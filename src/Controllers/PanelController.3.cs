@@ -1,7 +1,5 @@
 using AdminPanelAPI.Models;
-using AdminPanelAPI.Security;
 using Google.Apis.Util.Store;
-using Microsoft.Owin.Security.OAuth;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using System;
@@ -23,19 +21,15 @@ using System.Net.Http.Formatting;
 using System.Security.Claims;
 using System.Web;
 using System.Dynamic;
-using AdminPanelAPI.Background_Thread;
 using System.Web.UI.WebControls;
 using RestSharp;
 using Microsoft.SqlServer.Server;
 using ClosedXML.Excel;
 using System.Runtime.Caching;
 using System.Xml.Serialization;
-using Ubiety.Dns.Core;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Services;
-using Microsoft.Owin.Security;
 using Newtonsoft.Json.Serialization;
-using Owin;
 
 namespace AdminPanelAPI.Controllers
 {

@@ -16,15 +16,10 @@ using iTextSharp.text.pdf;
 using iTextSharp.text;
 using System.Security.Cryptography.X509Certificates;
 using ClosedXML.Excel;
-using AdminPanelAPI.Models.OpenApiRequest;
-using AdminPanelAPI.Models.OpenApiResponse;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using AdminPanelAPI.Models.GST;
-using AdminPanelAPI.Models.Vendor;
-using AdminPanelAPI.CommonMethod;
 using AdminPanelAPI.Models.Utility;
-using AdminPanelAPI.Models.Supplier;
 
 namespace AdminPanelAPI.Controllers
 {

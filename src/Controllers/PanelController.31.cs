@@ -1,5 +1,4 @@
 using Google.Apis.Auth.OAuth2;
-using Google.Apis.PeopleService.v1;
 using Google.Apis.Services;
 using MimeKit;
 using MailKit.Net.Smtp;
@@ -24,7 +23,6 @@ using iTextSharp.text.pdf;
 using System.Data.SqlClient;
 using System.Web.Http.Results;
 using System.Net.Mail;
-using Tweetinvi.Models.V2;
 
 namespace AdminPanelAPI.Controllers
 {
@@ -432,15 +430,6 @@ namespace AdminPanelAPI.Controllers
             return dt2;
         }
 
-        /// <summary>
-        /// This doubles single quotes so a value can sit inside a '...' SQL literal without ending
-        /// it early. A null value becomes an empty literal. Every value concatenated into a query
-        /// in these methods passes through here.
-        /// </summary>
-        private static string SqlText(string value)
-        {
-            return value == null ? "" : value.Replace("'", "''");
-        }
 
         #endregion
 

@@ -10,19 +10,14 @@ using Google.Apis.Auth;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Http;
 using Google.Apis.Oauth2.v2;
-using Google.Apis.PeopleService.v1;
 using Google.Apis.Services;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;
-using Microsoft.Owin.Security.OAuth;
-using Google.Apis.PeopleService.v1.Data;
 using System.Security.Cryptography;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using ClosedXML.Excel;
-using TweetinviAPI;
-using Tweetinvi;
 using MimeKit;
 using MailKit.Net.Smtp;
 using ClosedXML.Excel.Drawings;
@@ -31,14 +26,6 @@ using ClosedXML.Excel.Drawings;
 {
     public partial class PanelController : ApiController
     {
-        /// <summary>
-        /// Doubles each single quote so the value can sit inside a '...' SQL literal. A null input
-        /// returns null.
-        /// </summary>
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
 
         /// <summary>
         /// Builds the GSTR-1 reconciliation table. The first pass takes every return row filed

@@ -1,10 +1,7 @@
 using AdminPanelAPI.Models;
 using Google.Apis.Auth.OAuth2;
-using Google.Apis.PeopleService.v1;
-using Google.Apis.PeopleService.v1.Data;
 using Google.Apis.Services;
 using Google.Apis.Util.Store;
-using Microsoft.Owin.Security.OAuth;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -22,8 +19,6 @@ using Google.Apis.Upload;
 using RestSharp;
 using MimeKit;
 using System.Xml.Serialization;
-using Tweetinvi;
-using Tweetinvi.Models;
 namespace AdminPanelAPI.Controllers
 {
     public partial class PanelController : ApiController

@@ -1,8 +1,6 @@
 using AdminPanelAPI.Models;
 using ClosedXML.Excel;
 using Google.Apis.Auth.OAuth2;
-using Google.Apis.PeopleService.v1;
-using Google.Apis.PeopleService.v1.Data;
 using Google.Apis.Services;
 using MailKit.Net.Smtp;
 using MimeKit;
@@ -485,10 +483,6 @@ namespace AdminPanelAPI.Controllers
 
         }
 
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
 
         #endregion
 

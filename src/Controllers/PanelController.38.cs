@@ -1,4 +1,3 @@
-using AdminPanelAPI.Helpers;
 using AdminPanelAPI.Models;
 using System;
 using System.Collections.Generic;
@@ -8,9 +7,7 @@ using System.Security.Cryptography;
 using System.Web;
 using System.Data;
 using System.Data.SqlClient;
-using Microsoft.Owin.Security.OAuth;
 using Newtonsoft.Json;
-using AdminPanelAPI.Providers;
 
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -22,7 +19,6 @@ using RestSharp;
 using Google.Apis.Auth.OAuth2;
 using Google.Apis.Services;
 using Google.Apis.Auth.OAuth2.Requests;
-using Google.Apis.PeopleService.v1;
 using Google.Apis.Download;
 using Google.Apis.Upload;
 using Google.Apis.Http;

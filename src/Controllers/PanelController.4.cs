@@ -1,8 +1,5 @@
-using AdminPanel;
-using AdminPanelAPI.DBAccess;
 using AdminPanelAPI.Models;
 using MailKit.Net.Smtp;
-using Microsoft.Owin.Security.OAuth;
 using MimeKit;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
@@ -18,13 +15,9 @@ using System.Net.NetworkInformation;
 using System.Security.Claims;
 using System.Text.RegularExpressions;
 using System.Web.Http;
-using Tweetinvi.Security;
 using Newtonsoft.Json.Linq;
 using System.Dynamic;
-using Microsoft.Owin.Security.Provider;
 using Google.Apis.Auth.OAuth2;
-using Google.Apis.PeopleService.v1;
-using Google.Apis.PeopleService.v1.Data;
 using Google.Apis.Services;
 using System.Security.Cryptography;
 using MimeKit.Utils;
@@ -33,12 +26,10 @@ using Newtonsoft.Json.Converters;
 using Google.Apis.Requests;
 using Mysqlx.Crud;
 using System.Data.SqlClient;
-using Version = Google.Apis.PeopleService.v1.Data.Version;
 using System.Net.Http.Headers;
 using System.Web;
 using static System.Net.Mime.MediaTypeNames;
 using MySqlX.XDevAPI.Relational;
-using Tweetinvi.Core.Extensions;
 namespace AdminPanelAPI.Controllers
 {
     public partial class PanelController : ApiController

@@ -1,15 +1,10 @@
 using AdminPanelAPI.Models;
-using AdminPanelAPI.Models.ApiModels.Aldevex.GetOldQueue;
 using AdminPanelAPI.Models.Dynamic;
-using AdminPanelAPI.Models.Dynamic.Request;
-using AdminPanelAPI.Models.Dynamic.Response;
-using AdminPanelAPI.Models.HRMS;
 using ClosedXML.Excel;
 using DocumentFormat.OpenXml.Spreadsheet;
 using Google.Apis.Auth;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using iTextSharp.tool.xml;
 using MySql.Data.MySqlClient;
 using MySql.Web.Security;
 using Newtonsoft.Json;
@@ -30,10 +25,7 @@ using System.Web.Hosting;
 using System.Web.UI;
 using static Org.BouncyCastle.Math.Primes;
 using DataTable = System.Data.DataTable;
-using Keys = AdminPanelAPI.Models.Keys;
-using Parameter = AdminPanelAPI.Models.Parameter;
 using System.Net.Http;
-using AdminPanelAPI.Models.Dynamic.BillFetch;
 
 
 namespace AdminPanelAPI.Controllers

@@ -559,10 +559,6 @@ namespace AdminPanelAPI.Controllers
 
         }
 
-        private static string EscapeSqlValue(string value)
-        {
-            return value == null ? value : value.Replace("'", "''");
-        }
 
         private static string EscapeSqlIdentifier(string value)
         {

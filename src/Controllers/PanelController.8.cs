@@ -840,9 +840,5 @@ namespace AdminPanelAPI.Controllers
             return TableC;
         }
 
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? "" : value.Replace("'", "''");
-        }
     }
 }

@@ -1,5 +1,4 @@
 using AdminPanelAPI.Models;
-using Microsoft.Owin.Security.OAuth;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
 using System;

@@ -16,7 +16,7 @@ using System.Web.Http;
 
 namespace AdminPanelAPI.Controllers
 {
-    public class TestController : ApiController
+    public partial class TestController : ApiController
     {
         #region [API for  Click Event Data]
         [Authorize(Roles = "MANAGER, EXECUTIVE, ADMINISTRATOR, MANAGER, SUPERVISIOR, TEAM LEADER, GM")]

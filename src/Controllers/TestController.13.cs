@@ -19,7 +19,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Web.Http;
 using System.Xml.Linq;
-using System.Web.Http.Cors;
 using System.Text.RegularExpressions;
 
 namespace AdminPanelAPI.Controllers

@@ -1,4 +1,3 @@
-using AdminPanelAPI.Helper;
 using AdminPanelAPI.Models;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using AdminPanelAPI.Models;
-using DataHandling;
 using MimeKit;
 using Newtonsoft.Json;
 

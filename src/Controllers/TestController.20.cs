@@ -14,8 +14,6 @@ using Newtonsoft.Json;
 using System.Net.Http.Headers;
 using Google.Apis.Auth;
 using Google.Apis.Auth.OAuth2;
-using Google.Apis.PeopleService.v1;
-using Google.Apis.PeopleService.v1.Data;
 using Google.Apis.Services;
 using ClosedXML.Excel;
 using System.Xml;

@@ -14,7 +14,6 @@ using AdminPanelAPI.Models;
 using Newtonsoft.Json;
 using System.Net.Http.Headers;
 using System.Configuration;
-using Microsoft.Owin;
 using System.Web.Http.Filters;
 using ClosedXML.Excel;
 

@@ -17,7 +17,6 @@ using System.Net.NetworkInformation;
 using System.Security.Claims;
 using System.Security.Cryptography;
 using System.Web.Http;
-using System.Web.Mvc;
 
 namespace AdminPanelAPI.Controllers
 {

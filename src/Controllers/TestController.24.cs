@@ -1,5 +1,4 @@
 using AdminPanelAPI.Models;
-using AdminPanelAPI.Security;
 using ClosedXML.Excel;
 using Newtonsoft.Json;
 using RestSharp;
@@ -13,14 +12,12 @@ using System.Net.Http;
 using System.Security.Claims;
 using System.Web;
 using System.Web.Http;
-using Tweetinvi.Core.Models;
 using System.Net.Security;
 using static Google.Apis.Requests.BatchRequest;
 using System.Runtime.Remoting.Messaging;
 using Google.Apis.Util;
 using iTextSharp.text;
 using Newtonsoft.Json.Linq;
-using Tweetinvi.Models;
 using System.Web.Http.WebHost;
 using System.Web.UI;
 

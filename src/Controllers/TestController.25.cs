@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
 using System.Text;
-using AdminPanelAPI.Authentication;
 using System.Configuration;
 using System.Collections.Generic;
 using Newtonsoft.Json;

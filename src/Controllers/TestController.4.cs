@@ -1,9 +1,4 @@
-using AdminPanelAPI.BAL;
-using AdminPanelAPI.BAL.DocNotes;
-using AdminPanelAPI.BAL.VeltazaWorkFlow;
 using AdminPanelAPI.Models;
-using AdminPanelAPI.Models.DocNote;
-using AdminPanelAPI.statement.Common.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -18,7 +13,6 @@ using System.Security.Claims;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web.Http;
-using Tweetinvi;
 
 namespace AdminPanelAPI.Controllers
 {

@@ -15,7 +15,6 @@ using MailKit.Security;
 using System.Data.OleDb;
 using System.Configuration;
 using System.Net.Http.Headers;
-using Tweetinvi;
 using MySql.Data.MySqlClient;
 using System.Data.Common;
 

@@ -1,4 +1,3 @@
-using Microsoft.Owin.Security.OAuth;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

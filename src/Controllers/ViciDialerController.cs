@@ -10,7 +10,6 @@ using System.Security.Claims;
 using System.Text;
 using System.Web;
 using System.Web.Http;
-using tools;
 namespace AdminPanelAPI.Controllers
 {
     public class ViciDialerController : ApiController

@@ -15,116 +15,11 @@ namespace AdminPanelAPI.Models
         public string DefaultSectionName { get; set; }
         public string ErrorMessage { get; set; }
     }
-    public class BulkFieldRequest
-    {
-        public DynamicUIFields dynamicuifields { get; set; }
-        public ButtonDetails buttondetail { get; set; }
-    }
-    public class ButtonDetails
-    {
-        public List<ButtonFields> buttonFields { get; set; }
-        public string Buttoncolorcode { get; set; }
-        public string ButtonOperation { get; set; }
-        public bool IsButtonforFileUpload { get; set; }
-        public string UploadPathforfile { get; set; }
-    }
-    public class ButtonFields
-    {
-        public int buttonID { get; set; }
-        public string Colname { get; set; }
-        public string DBname { get; set; }
-        public int FieldID { get; set; }
-        public bool IsActive { get; set; }
-        public string Tabname { get; set; }
-    }
-    public class DynamicUIFields
-    {
-        public bool AutoIDDisplay { get; set; }
-        public int Col_IDX { get; set; }
-        public string ConditionalFields { get; set; }
-        public string ConditionalFieldsColumns { get; set; }
-        public string DBColumnName { get; set; }
-        public string DBName { get; set; }
-        public bool DefaultVisibility { get; set; }
-        public bool DependentCol { get; set; }
-        public string FieldHeight { get; set; }
-        public int FieldID { get; set; }
-        public string FieldName { get; set; }
-        public string FieldWidth { get; set; }
-        public bool IsForMail { get; set; }
-        public bool IsHeaderField { get; set; }
-        public bool IsActive { get; set; }
-        public bool IsAutoFill { get; set; }
-        public bool IsCalender { get; set; }
-        public bool IsCheckinDependentTable { get; set; }
-        public bool IsClickEventAvailable { get; set; }
-        public bool IsMandatory { get; set; }
-        public bool IsToolTip { get; set; }
-        public string Align { get; set; }
-        public int MainFieldID { get; set; }
-        public int ModuleID { get; set; }
-        public string PlaceHolder_Label { get; set; }
-        public int Row_IDX { get; set; }       
-        public string SearchColumn { get; set; }
-        public string SearchValueDropDown { get; set; }
-        public string Tabname { get; set; }
-        public string ToolTipText { get; set; }
-        public int Values_static_db_api_computed { get; set; }
-        public string ValueColumnname { get; set; }
-        public string value_dbname { get; set; }
-        public string value_tablename { get; set; }
-        public string colspan { get; set; }
-        public string inputtype { get; set; }
-        public List<SectionsList> sectionsLists { get; set; }
-        public List<StaticFieldsValue> staticfieldvalue { get; set; }
-        public List<DependentFields> dependentFields { get; set; }
-        public List<DependentSectiononFieldValue> dependentSectiononFieldValues { get; set; }
-    }
-    public class StaticFieldsValue
-    {
-        public bool IsActive { get; set; }
-        public int Seqno { get; set; }
-        public string Value { get; set; }
-    }
-    public class DependentSectiononFieldValue
-    {
-        public int MainFieldID { get; set; }
-        public string MainFieldValue { get; set; }
-        public int SectionID { get; set; }
-        public string SectionName { get; set; }
-        public bool SectionVisibility { get; set; }
-
-    }
-    public class DependentFields
-    {
-        public string Dbname { get; set; }
-        public bool FieldVisible { get; set; }
-        public bool InsertCheck { get; set; }
-        public bool IsActive { get; set; }
-        public string MainColValue { get; set; }
-        public int MainFieldID { get; set; }
-        public int ModuleID { get; set; }
-        public int SubcolID { get; set; }
-        public string Tabname { get; set; }
-    }
-    public class SectionsList
-    {
-        public int SectionID { get; set; }
-        public string SectionName { get; set; }
-        public int Sec_ColIDX { get; set; }
-        public int Sec_RowIDX { get; set; }
-    }
     public class UISections
     {
         public string SectionID { get; set; }
         public string SectionName { get; set; }
         public List<UISectionsValues> SectionsValues { get; set; }
-    }
-    public class UISectionsValues
-    {
-        public int FieldID { get; set; }
-        public int Sec_ColIDX { get; set; }
-        public int Sec_RowIDX { get; set; }
     }
 
     //Add_UpdateFieldID   
@@ -253,14 +148,6 @@ namespace AdminPanelAPI.Models
 
 
     #region SectionDetail
-    public class AddSectionRequest
-    {
-        public string Userid { get; set; }
-        public int ModuleID { get; set; }
-        public int SectionID { get; set; }
-        public string SectionName { get; set; }
-        public bool IsActive { get; set; }
-    }
     #endregion SectionDetail
 
     #region Model For XML Add Bulk Field and Section
@@ -293,10 +180,6 @@ namespace AdminPanelAPI.Models
         public string EmailType { get; set; }
         public MailAttachments[] Attachments { get; set; }
 
-    }
-    public class downloadresp
-    {
-        public dynamic base64string { get; set; }
     }
     #endregion SendMail
 }

@@ -1,7 +1,3 @@
-using AdminPanelAPI.ClsFiles;
-using AdminPanelAPI.DAL;
-using Google.Apis.Docs.v1.Data;
-using Google.Apis.Gmail.v1.Data;
 using MySql.Data.MySqlClient;
 using Org.BouncyCastle.Security;
 using System.Collections.Generic;

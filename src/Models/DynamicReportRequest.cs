@@ -250,16 +250,6 @@ namespace AdminPanelAPI.Models
         public string Type { get; set; }
     }
 
-    public class GetBulkFieldDetailsResp
-    {
-        public string Userid {  get; set; }
-        public int DefaultSectionID {  get; set; }
-        public string DefaultSectionName {  get; set; }
-        public List<BulkFieldRequest> bulkFieldRequests { get; set; }
-        public List<UISections> UiSections {  get; set; }
-        
-        public string ErrorMessage { get; set; }
-    }
     /// <summary>
     /// Pairs a field definition with its button settings for bulk editing; either half may be null
     /// if the JSON leaves it out.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Security.Cryptography.X509Certificates;
-using System.Web.Mvc;
 
 namespace AdminPanelAPI.Models
 {

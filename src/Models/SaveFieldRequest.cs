@@ -165,6 +165,7 @@ namespace AdminPanelAPI.Models
         public string Dbname { get; set; }
         public bool IsActive { get; set; }
         public bool FieldVisible { get; set; }
+        public bool InsertCheck { get; set; }
     }
 
     /// <summary>

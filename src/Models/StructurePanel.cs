@@ -1,5 +1,3 @@
-using AdminPanelAPI.DAL;
-using Razorpay.Api;
 using System.Collections.Generic;
 using System.Web;
 using static AdminPanelAPI.Models.Products;

@@ -1,7 +1,3 @@
-using AdminPanelAPI.ClsFiles;
-using AdminPanelAPI.DAL;
-using DataflexAPI.ClsFiles;
-using Google.Apis.Sheets.v4.Data;
 using MySql.Data.MySqlClient;
 using Org.BouncyCastle.Asn1.X509;
 using System;
@@ -171,11 +167,6 @@ namespace AdminPanelAPI.Models
     }
 
 
-    public class Syseventresp
-    {
-        public string CPUStatus { get; set; }
-        public string RAMStatus { get; set; }
-    }
 
     /// <summary>
     /// Member names are lower-case with underscores so they match the OAuth 2.0 token response
@@ -218,12 +209,6 @@ namespace AdminPanelAPI.Models
         public PageHeaderClass pageheaderclass { get; set; }
     }
 
-    public class UISections
-    {
-        public string SectionID { get; set; }
-        public string SectionName { get; set; }
-        public List<UISectionsValues> SectionsValues { get; set; }
-    }
 
     /// <summary>
     /// Places a field, by FieldID, at a row and column inside its section.
