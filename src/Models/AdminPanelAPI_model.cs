@@ -179,6 +179,14 @@ namespace AdminPanelAPI.Models
         public string pwd { get; set; }
         public string EmailType { get; set; }
         public MailAttachments[] Attachments { get; set; }
+        public string Userid { get; set; }
+        public string EmailID { get; set; }
+        public string To { get; set; }
+        public string CC { get; set; }
+        public string BCC { get; set; }
+        public string BodyText { get; set; }
+        public string Subject { get; set; }
+        public string Draftmsgnum { get; set; }
 
     }
     #endregion SendMail

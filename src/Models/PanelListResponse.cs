@@ -50,4 +50,15 @@ namespace AdminPanelAPI.Models
         public string ValuePathIconUrl { get; set; }
         public bool IsValueActive { get; set; }
     }
+
+    public class PanelHeaderList
+    {
+        public int ItemID { get; set; }
+        public string ItemName { get; set; }
+        public string ItemType { get; set; }
+        public string ItemIconPath { get; set; }
+        public int Seqno { get; set; }
+        public bool IsItemActive { get; set; }
+        public List<PanelHeaderItemValues> panelheaderitemvalue { get; set; }
+    }
 }

@@ -202,4 +202,68 @@ namespace AdminPanelAPI.Models
         public string FlatCom { get; set; }
 
     }
+
+    public class PersonalDetails
+    {
+        public dropdownitems Dropdownitems { get; set; }
+        public RadioItems radioItems { get; set; }
+        public Calender calender { get; set; }
+        public Checkboxitems checkboxitems { get; set; }
+        public boxitems Boxitems { get; set; }
+        public class boxitems
+        {
+            public string AadharNumber { get; set; }
+            public string ADDRESS1 { get; set; }
+            public string ADDRESS2 { get; set; }
+            public string Age { get; set; }
+            public string AlternateNumber { get; set; }
+            public string BankAccountNumber { get; set; }
+            public string BankName { get; set; }
+            public string BankVerified { get; set; }
+            public string BranchName { get; set; }
+            public string City { get; set; }
+            public string Company { get; set; }
+            public string CompanyType { get; set; }
+            public string COUNTRY { get; set; }
+            public string Email { get; set; }
+            public string Firstname { get; set; }
+            public string Gender { get; set; }
+            public string Gstname { get; set; }
+            public string GstNumber { get; set; }
+            public string GSTVerified { get; set; }
+            public string GuardianNumber { get; set; }
+            public string KycVerified { get; set; }
+            public string Lastname { get; set; }
+            public string LicenseNumber { get; set; }
+            public string Mobile { get; set; }
+            public string NameonBankAccount { get; set; }
+            public string NAME_ON_PAN { get; set; }
+            public string Panno { get; set; }
+            public string PanVerified { get; set; }
+            public string Pincode { get; set; }
+            public string RoleName { get; set; }
+            public string State { get; set; }
+            public string Title { get; set; }
+            public string TradeName { get; set; }
+            public string UserID { get; set; }
+            public string TrainingStdate { get; set; }
+            public string TrainingEnddate { get; set; }
+            public string ExamDate { get; set; }
+            public string ActivationDate { get; set; }
+            public string Status { get; set; }
+        }
+        public class Calender
+        {
+            public string DateofBirth { get; set; }
+        }
+        public class Checkboxitems
+        {
+        }
+        public class RadioItems
+        {
+        }
+        public class dropdownitems
+        {
+        }
+    }
 }

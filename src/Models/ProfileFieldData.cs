@@ -325,4 +325,14 @@ namespace AdminPanelAPI.Models
         public string TransactionType { get; set; }
         public string Amount { get; set; }
     }
+
+    public class Years
+    {
+        public string Year { get; set; }
+        public string Code { get; set; }
+        public string Name { get; set; }
+        public string Opening { get; set; }
+        public string Closing { get; set; }
+        public List<TransType> TransactionType { get; set; }
+    }
 }

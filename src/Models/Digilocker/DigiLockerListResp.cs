@@ -189,4 +189,7 @@ namespace AdminPanelAPI.Models.Digilocker
         public List<Item> items { get; set; }
     }
    
+    public class Item
+    {
+    }
 }

@@ -92,4 +92,28 @@ namespace AdminPanelAPI.Models.GST
         public string transaction_id { get; set; } = "";
         public Data111 data { get; set; }
     }
+
+    public class GSTData
+    {
+        public string sts { get; set; }
+        public TaxpayerData data { get; set; }
+    }
+
+    public class TaxpayerData
+    {
+        public string lgnm { get; set; }
+        public string tradeNam { get; set; }
+        public Pradr1 pradr { get; set; }
+    }
+
+    public class Addr1
+    {
+        public string bnm { get; set; }
+        public string bno { get; set; }
+        public string st { get; set; }
+        public string loc { get; set; }
+        public string dst { get; set; }
+        public string stcd { get; set; }
+        public string pncd { get; set; }
+    }
 }

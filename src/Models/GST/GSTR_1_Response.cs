@@ -77,6 +77,19 @@ namespace AdminPanelAPI.Models.GST
         /// are.
         /// </summary>
         public decimal num { get; set; }
-        public ItmDet5 itm_det { get; set; }
+        public ItmDet itm_det { get; set; }
+    }
+    public class Inv5
+    {
+        public List<Itm5> itms { get; set; }
+        public string chksum { get; set; }
+        public string inum { get; set; }
+        public string idt { get; set; }
+        public double val { get; set; }
+        public string pos { get; set; }
+        public string rchrg { get; set; }
+        public string inv_typ { get; set; }
+        public string oinum { get; set; }
+        public string oidt { get; set; }
     }
 }

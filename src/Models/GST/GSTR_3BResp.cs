@@ -196,4 +196,44 @@ namespace AdminPanelAPI.Models.GST
         public int trans_typ { get; set; }
     }
 
+    public class OsupZero4
+    {
+        public double txval { get; set; }
+        public double iamt { get; set; }
+        public double camt { get; set; }
+        public double samt { get; set; }
+        public double csamt { get; set; }
+    }
+    public class OsupNilExmp4
+    {
+        public double txval { get; set; }
+        public double iamt { get; set; }
+        public double camt { get; set; }
+        public double samt { get; set; }
+        public double csamt { get; set; }
+    }
+    public class OsupNongst4
+    {
+        public double txval { get; set; }
+        public double iamt { get; set; }
+        public double camt { get; set; }
+        public double samt { get; set; }
+        public double csamt { get; set; }
+    }
+    public class OsupDet4
+    {
+        public double txval { get; set; }
+        public double iamt { get; set; }
+        public double camt { get; set; }
+        public double samt { get; set; }
+        public double csamt { get; set; }
+    }
+    public class IsupRev4
+    {
+        public double txval { get; set; }
+        public double iamt { get; set; }
+        public double camt { get; set; }
+        public double samt { get; set; }
+        public double csamt { get; set; }
+    }
 }

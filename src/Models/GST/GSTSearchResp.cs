@@ -18,4 +18,17 @@ namespace AdminPanelAPI.Models.GST
         public Addr addr { get; set; }
         public string ntr { get; set; }
     }
+    public class DataGST
+    {
+        public string gstin { get; set; }
+        public string lgnm { get; set; }
+        public string tradeNam { get; set; }
+        public Pradr pradr { get; set; }
+    }
+    public class Addr
+    {
+        public string bno { get; set; }
+        public string loc { get; set; }
+        public string dst { get; set; }
+    }
 }

@@ -78,4 +78,20 @@ namespace AdminPanelAPI.Models.TDS
         public List<List<Object>> rows { get; set; }
     }
 
+    public class Item
+    {
+        public string name { get; set; }
+        public string designation { get; set; }
+        public string tan { get; set; }
+        public string pan { get; set; }
+        public string branch { get; set; }
+        public string gstin { get; set; }
+        public string street { get; set; }
+        public string area { get; set; }
+        public string city { get; set; }
+        public string state { get; set; }
+        public string postal_code { get; set; }
+        public string email { get; set; }
+        public string mobile { get; set; }
+    }
 }

@@ -55,4 +55,16 @@ namespace AdminPanelAPI.Models.Utility
         public object min_pay_amount { get; set; }
     }
 
+    public class utilityfetchreq
+    {
+        public string BillerID { get; set; }
+        public string firstname { get; set; }
+        public string lastname { get; set; }
+        public string email { get; set; }
+        public string mobile { get; set; }
+        public string IPAddress { get; set; }
+        public string MACAddress { get; set; }
+        public string PayDate { get; set; }
+        public System.Collections.Generic.List<ParametersList> parametersLists { get; set; }
+    }
 }

@@ -1,0 +1,76 @@
+#!/usr/bin/env bash
+# Builds, starts, stops and tests the site.
+#   ./run.sh start   build, start everything and print the site's address
+#   ./run.sh stop    stop what start started
+#   ./run.sh test    build, start, run the tests, print "N passed, N failed", stop
+set -uo pipefail
+ROOT=$(cd "$(dirname "$0")" && pwd)
+RUN="$ROOT/.run"
+SITE=http://127.0.0.1:18080
+export MONO_IOMAP=all
+export DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
+
+build() {
+    dotnet build "$ROOT/AdminPanelAPI.csproj" -nologo -v q -clp:ErrorsOnly || return 1
+}
+
+stop() {
+    for name in nginx mono; do
+        local f="$RUN/$name.pid"
+        [ -f "$f" ] && kill "$(cat "$f")" 2>/dev/null
+        rm -f "$f"
+    done
+    sleep 1
+}
+
+wait_for() { # url seconds
+    local i
+    for ((i = 0; i < $2; i++)); do
+        code=$(curl -s -o /dev/null -w '%{http_code}' -m 60 "$1")
+        case "$code" in 000|502|503|504) sleep 1 ;; *) return 0 ;; esac
+    done
+    return 1
+}
+
+start() {
+    build || { echo "build failed"; return 1; }
+    mkdir -p "$RUN"
+    stop
+    (cd "$ROOT" && exec fastcgi-mono-server4 /applications=/:"$ROOT" /socket=tcp:127.0.0.1:18081 >"$RUN/mono.log" 2>&1) &
+    echo $! >"$RUN/mono.pid"
+    (cd "$ROOT" && exec nginx -p "$ROOT/" -c conf/nginx.conf -g 'daemon off;' >"$RUN/nginx.log" 2>&1) &
+    echo $! >"$RUN/nginx.pid"
+    if ! wait_for "$SITE/" 180; then
+        echo "the site did not answer; see $RUN/mono.log"
+        return 1
+    fi
+    echo "Site: $SITE"
+}
+
+run_tests() {
+    start || { stop; echo "0 passed, 1 failed"; return 1; }
+    local log="$RUN/test.log"
+    dotnet test "$ROOT/tests/AdminPanelAPI.Tests/AdminPanelAPI.Tests.csproj" -nologo \
+        --logger "console;verbosity=normal" >"$log" 2>&1
+    local rc=$?
+    stop
+    grep -E "^\s*(Passed|Failed|Skipped) " "$log"
+    local summary passed failed
+    summary=$(grep -E "(Passed|Failed)!? +- +Failed: +[0-9]+, Passed: +[0-9]+" "$log" | tail -1)
+    failed=$(echo "$summary" | sed -E 's/.*Failed: +([0-9]+).*/\1/')
+    passed=$(echo "$summary" | sed -E 's/.*Passed: +([0-9]+).*/\1/')
+    if [ -z "$summary" ]; then
+        tail -40 "$log"
+        echo "0 passed, 1 failed"
+        return 1
+    fi
+    echo "$passed passed, $failed failed"
+    [ "$rc" -eq 0 ] && [ "$failed" -eq 0 ]
+}
+
+case "${1:-}" in
+    start) start ;;
+    stop) stop ;;
+    test) run_tests ;;
+    *) echo "usage: $0 start|stop|test"; exit 2 ;;
+esac
