@@ -55,15 +55,17 @@ run_tests() {
     local rc=$?
     stop
     grep -E "^\s*(Passed|Failed|Skipped) " "$log"
-    local summary passed failed
-    summary=$(grep -E "(Passed|Failed)!? +- +Failed: +[0-9]+, Passed: +[0-9]+" "$log" | tail -1)
-    failed=$(echo "$summary" | sed -E 's/.*Failed: +([0-9]+).*/\1/')
-    passed=$(echo "$summary" | sed -E 's/.*Passed: +([0-9]+).*/\1/')
-    if [ -z "$summary" ]; then
+    local total passed failed
+    total=$(grep -E "^Total tests: [0-9]+" "$log" | tail -1 | grep -oE "[0-9]+")
+    passed=$(grep -E "^ +Passed: +[0-9]+" "$log" | tail -1 | grep -oE "[0-9]+")
+    failed=$(grep -E "^ +Failed: +[0-9]+" "$log" | tail -1 | grep -oE "[0-9]+")
+    if [ -z "$total" ]; then
         tail -40 "$log"
         echo "0 passed, 1 failed"
         return 1
     fi
+    passed=${passed:-0}
+    failed=${failed:-$((total - passed))}
     echo "$passed passed, $failed failed"
     [ "$rc" -eq 0 ] && [ "$failed" -eq 0 ]
 }

@@ -830,8 +830,8 @@ namespace AdminPanelAPI.Controllers
                 myresp.popupdrawersettings.Pos_Trans = "CENTER";
                 if (Isapiencrypt.ToUpper() == "YES")
                 {
-                    string jsondata = Encryptapidata(JsonConvert.SerializeObject(myresp).ToString());
-                    return Request.CreateResponse(HttpStatusCode.Created, jsondata);
+                    string encjsondata = Encryptapidata(JsonConvert.SerializeObject(myresp).ToString());
+                    return Request.CreateResponse(HttpStatusCode.Created, encjsondata);
                 }
                 else
                     return Request.CreateResponse(HttpStatusCode.Created, myresp);

@@ -13,6 +13,8 @@ using Newtonsoft.Json;
 using System.Net;
 using System.Net.Http;
 using AdminPanelAPI.Models.Dynamic;
+using FieldData = AdminPanelAPI.Models.Dynamic.FieldData;
+using ColumnsList = AdminPanelAPI.Models.Dynamic.ColumnsList;
 using RestSharp;
 using System.Net.Http.Headers; 
 using Google.Apis.Auth;

@@ -48,7 +48,7 @@ namespace AdminPanelAPI.Controllers
                     Document document = new Document(PageSize.A4, 10f, 10f, 10f, 0.0F);
 
 
-                    iTextSharp.text.html.simpleparser.HTMLWorker hw = new iTextSharp.text.html.simpleparser.HTMLWorker(document);
+                    iTextSharp.text.html.simpleparser.HtmlWorker hw = new iTextSharp.text.html.simpleparser.HtmlWorker(document);
 
                     using (System.IO.MemoryStream memoryStream = new System.IO.MemoryStream())
                     {
@@ -223,7 +223,7 @@ namespace AdminPanelAPI.Controllers
                                     // CP1252 with embedding off uses the standard Times italic
                                     // metrics. That covers the Latin text of the watermark.
                                     BaseFont baseFont = BaseFont.CreateFont(BaseFont.TIMES_ITALIC, BaseFont.CP1252, false);
-                                    Font NormalFont = new Font(baseFont, 90.50f, Font.ITALIC, Color.LIGHT_GRAY);
+                                    Font NormalFont = new Font(baseFont, 90.50f, Font.ITALIC, BaseColor.LightGray);
 
                                     // The watermark is drawn straight onto the page content at a
                                     // fixed point near the page centre. This happens before the

@@ -412,7 +412,7 @@ namespace AdminPanelAPI.Controllers
         /// The result is the 32-bit hash of a new GUID string in upper-case hex, at most 8
         /// characters long. Distinct GUIDs can share a hash, so the value can repeat.
         /// </summary>
-        static string UsingGuid()
+        internal static string UsingGuid()
         {
             string guidResult = Guid.NewGuid().ToString().GetHashCode().ToString("x").ToUpper();
             return guidResult;
@@ -421,7 +421,7 @@ namespace AdminPanelAPI.Controllers
         /// <summary>
         /// Returns 5 characters drawn from a 36-character set of A–Z and 1–9 followed by 0.
         /// </summary>
-        private static string RNGCharacterMask()
+        internal static string RNGCharacterMask()
         {
             int maxSize = 5;
             char[] chars = new char[62];

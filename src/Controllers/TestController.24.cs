@@ -1,4 +1,5 @@
 using AdminPanelAPI.Models;
+using Approvals = AdminPanelAPI.Models.Approvals;
 using ClosedXML.Excel;
 using Newtonsoft.Json;
 using RestSharp;

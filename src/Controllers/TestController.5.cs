@@ -56,6 +56,7 @@ namespace AdminPanelAPI.Controllers
             // Each lambda writes back to its own captured local, so no two tasks share a variable.
             // The first argument is the status code and the last is the label that goes with it.
             // Codes and labels must stay paired as shown.
+            TestController apicontroller = this;
             var tasks = new[]
                {
          Task.Factory.StartNew(() => {
@@ -706,6 +707,45 @@ namespace AdminPanelAPI.Controllers
             // model members as they are spelled, including Decription.
             s = JsonConvert.SerializeObject(objDashboard, Formatting.Indented);
             return s;
+        }
+
+        // Dashboard counts for one status code, from the per-status methods in TestController.6-.8.
+        protected DataTable APIDashBoardMismatch(string code, string userlist, string role, string label)
+        {
+            switch (code)
+            {
+                case "01": return Callback(userlist, role);
+                case "02": return Infollowup(userlist, role);
+                case "03": return Inprocess(userlist, role);
+                case "04": return NoAnswer(userlist, role);
+                case "05": return NotInterest(userlist, role);
+                case "06": return NotMature(userlist, role);
+                case "07": return Rejected(userlist, role);
+                case "08": return CrossSelling(userlist, role);
+                case "09": return Dispute(userlist, role);
+                case "10": return Assigned(userlist, role);
+                case "11": return TodayDialed(userlist, role);
+                case "20": return POSVerification(userlist, role);
+                case "21": return POS_REGIST_PENDING(userlist, role);
+                case "22": return POS_UPDATE_MATURE(userlist, role);
+                case "30": return SUPPORT_AMC(userlist, role);
+                case "31": return Reminders(userlist, role);
+                case "32": return HoldPolicy(userlist, role);
+                case "40": return Approvals(userlist, role);
+                case "41": return GST_Approvals(userlist, role);
+                case "42": return VendorCom(userlist, role);
+                case "50": return Not_renew(userlist, role);
+                case "51": return LeadCreated(userlist, role);
+                case "61": return pendingtickets(userlist, role);
+                case "62": return pendingbanking(userlist, role);
+                case "63": return pendingagentpayment(userlist, role);
+                case "70": return MissingDates(userlist, role);
+                case "71": return MissingDatesBANK(userlist, role);
+                case "72": return refunds(userlist, role);
+                case "73": return MissingDatesBalanceBANK(userlist, role);
+                case "74": return MissingDatesBalanceVENDOR(userlist, role);
+                default: return new DataTable();
+            }
         }
 
         #endregion

@@ -485,7 +485,7 @@ namespace AdminPanelAPI.Controllers
                 UserAuthentication muser = new UserAuthentication();
                 string ActionEvent = "";
                 ActionEvent = "Menu API Called For Project Type:" + ProjectType;
-                muser.SaveIPLogs(Userid, "GetMenuItems", ipaddress, ActionEvent);
+                muser.SaveIPLogs(Userid, "GetMenuItems", ipaddress, ActionEvent, "", "");
                 SaveIPInformation(ipaddress, Userid);
                 DataView view = new DataView(dt);
                 DataTable distinctValues = view.ToTable(true, "MainMenuName", "MainMenuID", "MainMenuLogopath", "IconWidth", "IconHeight", "IconClassName", "HeadingID", "HeaderName");
