@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds, starts, stops and tests the site.
-#   ./run.sh start   build, start everything and print the site's address
+#   ./run.sh start   build, start MariaDB (fresh, db/*.sql loaded), the SQL Server stand-in and the
+#                    site, and print the site's address
 #   ./run.sh stop    stop what start started
 #   ./run.sh test    build, start, run the tests, print "N passed, N failed", stop
 set -uo pipefail
@@ -10,17 +11,45 @@ SITE=http://127.0.0.1:18080
 export MONO_IOMAP=all
 export DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
 
+MARIADB_PORT=13306
+TDS_PORT=11433
+MYSQL=(mariadb --no-defaults -uroot --socket="$RUN/mariadb.sock")
+
 build() {
     dotnet build "$ROOT/AdminPanelAPI.csproj" -nologo -v q -clp:ErrorsOnly || return 1
+    dotnet build "$ROOT/stubs/SqlServer/SqlServerStandIn.csproj" -nologo -v q -clp:ErrorsOnly || return 1
+}
+
+# A fresh MariaDB with one database per db/<Database>.sql.
+start_mariadb() {
+    rm -rf "$RUN/mariadb"
+    mariadb-install-db --no-defaults --datadir="$RUN/mariadb" --auth-root-authentication-method=normal \
+        --skip-test-db --user="$(id -un)" >"$RUN/mariadb-install.log" 2>&1 || return 1
+    (exec mariadbd --no-defaults --datadir="$RUN/mariadb" --socket="$RUN/mariadb.sock" --port=$MARIADB_PORT \
+        --bind-address=127.0.0.1 --lower-case-table-names=1 --user="$(id -un)" \
+        --pid-file="$RUN/mariadbd.pid" >"$RUN/mariadb.log" 2>&1) &
+    echo $! >"$RUN/mariadb.pid"
+    local i
+    for ((i = 0; i < 60; i++)); do
+        "${MYSQL[@]}" -e "select 1" >/dev/null 2>&1 && break
+        sleep 0.5
+    done
+    local file db
+    for file in "$ROOT"/db/*.sql; do
+        db=$(basename "$file" .sql)
+        "${MYSQL[@]}" -e "CREATE DATABASE \`$db\`" && "${MYSQL[@]}" "$db" <"$file" || { echo "loading $file failed"; return 1; }
+    done
 }
 
 stop() {
-    for name in nginx mono; do
-        local f="$RUN/$name.pid"
-        [ -f "$f" ] && kill "$(cat "$f")" 2>/dev/null
-        rm -f "$f"
+    local name pid i
+    for name in nginx mono tds mariadb; do
+        [ -f "$RUN/$name.pid" ] || continue
+        pid=$(cat "$RUN/$name.pid")
+        kill "$pid" 2>/dev/null
+        for ((i = 0; i < 100; i++)); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
+        rm -f "$RUN/$name.pid"
     done
-    sleep 1
 }
 
 wait_for() { # url seconds
@@ -36,6 +65,12 @@ start() {
     build || { echo "build failed"; return 1; }
     mkdir -p "$RUN"
     stop
+    start_mariadb || { echo "MariaDB did not start; see $RUN/mariadb.log"; return 1; }
+    (exec dotnet "$ROOT/stubs/SqlServer/bin/Debug/net10.0/SqlServerStandIn.dll" --port $TDS_PORT \
+        --mysql "Server=$RUN/mariadb.sock;Protocol=Unix;User ID=root;" >"$RUN/tds.log" 2>&1) &
+    echo $! >"$RUN/tds.pid"
+    local i
+    for ((i = 0; i < 60; i++)); do (echo >/dev/tcp/127.0.0.1/$TDS_PORT) 2>/dev/null && break; sleep 0.5; done
     (cd "$ROOT" && exec fastcgi-mono-server4 /applications=/:"$ROOT" /socket=tcp:127.0.0.1:18081 >"$RUN/mono.log" 2>&1) &
     echo $! >"$RUN/mono.pid"
     (cd "$ROOT" && exec nginx -p "$ROOT/" -c conf/nginx.conf -g 'daemon off;' >"$RUN/nginx.log" 2>&1) &

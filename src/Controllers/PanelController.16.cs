@@ -5,6 +5,7 @@ using System.Web.Http;
 using Newtonsoft.Json;
 
 using AdminPanelAPI.Models;
+using AdminPanelAPI.Providers;
 using RestSharp;
 using System.Net.Http.Headers;
 using Google.Apis.Auth.OAuth2;

@@ -9,6 +9,7 @@ using System.Data;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
 
+using AdminPanelAPI.Providers;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Linq;
