@@ -9,34 +9,7 @@ namespace AdminPanelAPI
     {
         public DataTable GetDalvitro(string Query)
         {
-            DataSet ds = new DataSet();
-
-            string CS = ConfigurationManager.ConnectionStrings["Dalvitro"].ConnectionString;
-
-            using (SqlConnection con = new SqlConnection(CS))
-            {
-                string cmdText = "";
-
-                cmdText = Query;
-                try
-                {
-                    using (SqlCommand cmd = new SqlCommand(cmdText))
-                    {
-                        cmd.Connection = con;
-                        cmd.CommandType = System.Data.CommandType.Text;
-                        cmd.CommandTimeout = 0;
-                        using (SqlDataAdapter da = new SqlDataAdapter(cmd))
-                        {
-                            da.Fill(ds);
-                        }
-                    }
-                }
-                catch (Exception ex)
-                {
-                }
-                con.Close();
-            }
-            return ds.Tables[0];
+            return GetDataFromQuery(Query, ConfigurationManager.ConnectionStrings["Dalvitro"].ConnectionString);
         }
 
         public string Leaddataupdate(string Title, string Name, string Gender, string Age, string City, string Pincode, string State, string DOB, string Mobile, string Email, string MCode, string Pan_No, string Aadhar, string Nominee, string NomineeRelation, string PID, string TID, string DID, string UID, string IpAddress, string Moduleid)
