@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Builds, starts, stops and tests the site.
-#   ./run.sh start   build, start MariaDB (fresh, db/*.sql loaded), the SQL Server stand-in and the
-#                    site, and print the site's address
+#   ./run.sh start   build, start MariaDB (fresh, db/*.sql loaded), the SQL Server stand-in, the
+#                    outside-services stand-in and the site, and print the site's address
 #   ./run.sh stop    stop what start started
 #   ./run.sh test    build, start, run the tests, print "N passed, N failed", stop
 set -uo pipefail
@@ -18,6 +18,20 @@ MYSQL=(mariadb --no-defaults -uroot --socket="$RUN/mariadb.sock")
 build() {
     dotnet build "$ROOT/AdminPanelAPI.csproj" -nologo -v q -clp:ErrorsOnly || return 1
     dotnet build "$ROOT/stubs/SqlServer/SqlServerStandIn.csproj" -nologo -v q -clp:ErrorsOnly || return 1
+    dotnet build "$ROOT/stubs/Services/ServicesStandIn.csproj" -nologo -v q -clp:ErrorsOnly || return 1
+}
+
+# The folders that the HostingPath, FenravelPath, CodesPath and TDSFilesPath settings name, with the
+# files shipped in files/ that jobs read and nothing writes.
+make_folders() {
+    local dir
+    for dir in Hosting/AdminPanelAPI/FILES Hosting/AdminPanelAPI/SandBox/EinvoiceRequest \
+        Hosting/AdminPanelAPI/SandBox/EinvoiceResponse Hosting/AdminPanelAPI/Req_Resp Hosting/AdminPanelAPI/ChatData \
+        Hosting/AdminPanel/LIVETDS Hosting/AdminPanel/Formats Hosting/Dravabex/assets Fenravel/Deepseek/Response \
+        CODES TDSFiles; do
+        mkdir -p "$RUN/$dir"
+    done
+    cp -r "$ROOT/files/." "$RUN/"
 }
 
 # A fresh MariaDB with one database per db/<Database>.sql.
@@ -43,7 +57,7 @@ start_mariadb() {
 
 stop() {
     local name pid i
-    for name in nginx mono tds mariadb; do
+    for name in nginx mono services tds mariadb; do
         [ -f "$RUN/$name.pid" ] || continue
         pid=$(cat "$RUN/$name.pid")
         kill "$pid" 2>/dev/null
@@ -71,6 +85,10 @@ start() {
     echo $! >"$RUN/tds.pid"
     local i
     for ((i = 0; i < 60; i++)); do (echo >/dev/tcp/127.0.0.1/$TDS_PORT) 2>/dev/null && break; sleep 0.5; done
+    make_folders
+    (exec dotnet "$ROOT/stubs/Services/bin/Debug/net10.0/ServicesStandIn.dll" --port 18090 >"$RUN/services.log" 2>&1) &
+    echo $! >"$RUN/services.pid"
+    for ((i = 0; i < 60; i++)); do (echo >/dev/tcp/127.0.0.1/18090) 2>/dev/null && break; sleep 0.5; done
     (cd "$ROOT" && exec fastcgi-mono-server4 /applications=/:"$ROOT" /socket=tcp:127.0.0.1:18081 >"$RUN/mono.log" 2>&1) &
     echo $! >"$RUN/mono.pid"
     (cd "$ROOT" && exec nginx -p "$ROOT/" -c conf/nginx.conf -g 'daemon off;' >"$RUN/nginx.log" 2>&1) &

@@ -125,3 +125,20 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Agents (PAN check of agents, `updatepan`) and the PANs queued for that check (testtable.col1).
+CREATE TABLE agent (
+    agentid INT AUTO_INCREMENT PRIMARY KEY,
+    fname VARCHAR(100) NOT NULL DEFAULT '',
+    lname VARCHAR(100) NOT NULL DEFAULT '',
+    panNo VARCHAR(20) NOT NULL DEFAULT '',
+    PanStatus VARCHAR(50) NULL,
+    PanFinYear VARCHAR(20) NULL,
+    PanAlotDate DATE NULL,
+    nameonpan VARCHAR(200) NULL,
+    PanVerified BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE testtable (
+    col1 VARCHAR(100) NOT NULL
+);

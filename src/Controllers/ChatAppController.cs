@@ -541,7 +541,7 @@ namespace AdminPanelAPI.Controllers
                                     else
                                         FileStr = chatdatas.ChatID + ".pdf";
 
-                                    File.WriteAllBytes("C:\\Hosting\\AdminPanelAPI\\ChatData\\" + FileStr, Imgsource);
+                                    File.WriteAllBytes(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\ChatData\\" + FileStr, Imgsource);
                                     string FileURL = "https://chatfiles.example/ChatData/" + FileStr;
                                     chatdatas.ChatMessage = FileURL;
                                 }
@@ -1021,7 +1021,7 @@ namespace AdminPanelAPI.Controllers
                 {
                     byte[] fileBytesCHK = System.Convert.FromBase64String(Mycls.Base64string);
                     string mimetype = GetMimeType(fileBytesCHK);
-                    string chatDataDir = Path.GetFullPath("C:\\Hosting\\AdminPanelAPI\\ChatData\\");
+                    string chatDataDir = Path.GetFullPath(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\ChatData\\");
                     string chatFilePath = Path.GetFullPath(Path.Combine(chatDataDir, Mycls.Filename ?? ""));
                     if (mimetype.ToUpper() == "application/octet-stream".ToUpper())
                     {

@@ -90,7 +90,7 @@ namespace AdminPanelAPI.Controllers
                     req.username = PanelID;
                     string json = Newtonsoft.Json.JsonConvert.SerializeObject(req).ToString();
                     result = GSTAuth(Token, APIKey, URL, json);
-                    string filename = SandBoxPath(@"C:\Hosting\AdminPanelAPI\SandBox\", "OTP_" + PanelID + ".txt");
+                    string filename = SandBoxPath(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\", "OTP_" + PanelID + ".txt");
 
                     File.WriteAllText(filename, result);
                     return result;
@@ -146,7 +146,7 @@ namespace AdminPanelAPI.Controllers
                 result = GSTAuth(Token, APIKey, URL, json);
                 Gst_Otp_Verify_Resp gstOTPVerify = new Gst_Otp_Verify_Resp();
                 gstOTPVerify = JsonConvert.DeserializeObject<Gst_Otp_Verify_Resp>(result);
-                string filename = SandBoxPath(@"C:\Hosting\AdminPanelAPI\SandBox\", "OTPVERIFY_" + GSTPanelID + ".txt");
+                string filename = SandBoxPath(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\", "OTPVERIFY_" + GSTPanelID + ".txt");
                 File.WriteAllText(filename, result);
                 if (gstOTPVerify.data == null) { }
                 else
@@ -260,7 +260,7 @@ namespace AdminPanelAPI.Controllers
                     string URL = "";
                     URL = BaseURL + "gstrs/gstr-3b/" + myclass.Year + "/" + myclass.Month;
                     result = GSTReportGetAPI(URL, APIKey, GSTRToken);
-                    string filename = SandBoxPath(@"C:\Hosting\AdminPanelAPI\SandBox\", "GSTR3_" + myclass.GstNum + "_" + myclass.Year + "_" + myclass.Month + ".txt");
+                    string filename = SandBoxPath(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\", "GSTR3_" + myclass.GstNum + "_" + myclass.Year + "_" + myclass.Month + ".txt");
                     System.IO.File.WriteAllText(filename, result);
                     GSTR_3B_Response response = new GSTR_3B_Response();
                     response = JsonConvert.DeserializeObject<GSTR_3B_Response>(result);
@@ -497,7 +497,7 @@ namespace AdminPanelAPI.Controllers
                     string URL = "";
                     URL = BaseURL + myclass.GstNum + "/gstrs/gstr-1/" + myclass.Year + "/" + myclass.Month;
                     result = GSTReportGetAPI(URL, APIKey, GSTRToken);
-                    string filename = SandBoxPath(@"C:\Hosting\AdminPanelAPI\SandBox\", "GSTR1A_" + myclass.GstNum + "_" + myclass.Year + "_" + myclass.Month + ".txt");
+                    string filename = SandBoxPath(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\", "GSTR1A_" + myclass.GstNum + "_" + myclass.Year + "_" + myclass.Month + ".txt");
                     System.IO.File.WriteAllText(filename, result);
                     UserAuthentication obj = new UserAuthentication();
                     GSTR1_SummaryResp response = new GSTR1_SummaryResp();
@@ -627,7 +627,7 @@ namespace AdminPanelAPI.Controllers
                     string URL = "";
                     URL = BaseURL + "gstrs/gstr-2a/" + myclass.Year + "/" + myclass.Month;
                     result = GSTReportGetAPI(URL, APIKey, GSTRToken);
-                    string filename = SandBoxPath(@"C:\Hosting\AdminPanelAPI\SandBox\", "GSTR2A_ALL_" + myclass.GstNum + "_" + myclass.Year + "_" + myclass.Month + ".txt");
+                    string filename = SandBoxPath(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\", "GSTR2A_ALL_" + myclass.GstNum + "_" + myclass.Year + "_" + myclass.Month + ".txt");
                     System.IO.File.WriteAllText(filename, result);
                     UserAuthentication obj = new UserAuthentication();
                     GSTR2A_Response response = new GSTR2A_Response();
@@ -779,7 +779,7 @@ namespace AdminPanelAPI.Controllers
         public void Savegstr1b2b(CommonCls myclass, string Token, string ApiKey, string URL)
         {
             string result = GSTReportGetAPI(URL, ApiKey, Token);
-            string filename = SandBoxPath(@"C:\Hosting\AdminPanelAPI\SandBox\", "GSTR1_B2B_" + myclass.GstNum + "_" + myclass.Year + "_" + myclass.Month + ".txt");
+            string filename = SandBoxPath(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\", "GSTR1_B2B_" + myclass.GstNum + "_" + myclass.Year + "_" + myclass.Month + ".txt");
             System.IO.File.WriteAllText(filename, result);
             UserAuthentication obj = new UserAuthentication();
             GSTR_1_Response response = new GSTR_1_Response();
@@ -824,7 +824,7 @@ namespace AdminPanelAPI.Controllers
         public void Savegstr1amended(CommonCls myclass, string Token, string ApiKey, string URL)
         {
             string result = GSTReportGetAPI(URL, ApiKey, Token);
-            string filename = SandBoxPath(@"C:\Hosting\AdminPanelAPI\SandBox\", "GSTR1_B2BA_" + myclass.GstNum + "_" + myclass.Year + "_" + myclass.Month + ".txt");
+            string filename = SandBoxPath(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\", "GSTR1_B2BA_" + myclass.GstNum + "_" + myclass.Year + "_" + myclass.Month + ".txt");
             System.IO.File.WriteAllText(filename, result);
             UserAuthentication obj = new UserAuthentication();
             GSTR_1_Response response = new GSTR_1_Response();
@@ -869,7 +869,7 @@ namespace AdminPanelAPI.Controllers
         public void Savegstr1cdnr(CommonCls myclass, string Token, string ApiKey, string URL)
         {
             string result = GSTReportGetAPI(URL, ApiKey, Token);
-            string filename = SandBoxPath(@"C:\Hosting\AdminPanelAPI\SandBox\", "GSTR1_CDNR_" + myclass.GstNum + "_" + myclass.Year + "_" + myclass.Month + ".txt");
+            string filename = SandBoxPath(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\", "GSTR1_CDNR_" + myclass.GstNum + "_" + myclass.Year + "_" + myclass.Month + ".txt");
             System.IO.File.WriteAllText(filename, result);
             UserAuthentication obj = new UserAuthentication();
             GSTR_1_Response response = new GSTR_1_Response();
@@ -916,7 +916,7 @@ namespace AdminPanelAPI.Controllers
             try
             {
                 string result = GSTReportGetAPI(URL, ApiKey, Token);
-                string filename = SandBoxPath(@"C:\Hosting\AdminPanelAPI\SandBox\", "GSTR1A_" + myclass.GstNum + "_" + myclass.Year + "_" + myclass.Month + ".txt");
+                string filename = SandBoxPath(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\", "GSTR1A_" + myclass.GstNum + "_" + myclass.Year + "_" + myclass.Month + ".txt");
                 System.IO.File.WriteAllText(filename, result);
                 UserAuthentication obj = new UserAuthentication();
                 GSTR1_SummaryResp response = new GSTR1_SummaryResp();
@@ -973,7 +973,7 @@ namespace AdminPanelAPI.Controllers
             request.AddParameter("application/json", json, ParameterType.RequestBody);
             IRestResponse response = client.Execute(request);
             string message = response.Content.ToString();
-            string filename = @"C:\Hosting\AdminPanelAPI\SandBox\gstno_token.txt";
+            string filename = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\gstno_token.txt";
             System.IO.File.WriteAllText(filename, message);
             EinvGenTokenResp gstOTPResponse = new EinvGenTokenResp();
             gstOTPResponse = JsonConvert.DeserializeObject<EinvGenTokenResp>(message);
@@ -1002,7 +1002,7 @@ namespace AdminPanelAPI.Controllers
                 request.AddParameter("application/json", json, ParameterType.RequestBody);
                 IRestResponse response = client.Execute(request);
                 string message = response.Content.ToString();
-                string filename = SandBoxPath(@"C:\Hosting\AdminPanelAPI\SandBox\EinvoiceResponse\", enqno + ".txt");
+                string filename = SandBoxPath(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\EinvoiceResponse\", enqno + ".txt");
                 System.IO.File.WriteAllText(filename, message);
                 EinvResp gstIRNResponse = new EinvResp();
                 gstIRNResponse = JsonConvert.DeserializeObject<EinvResp>(message);

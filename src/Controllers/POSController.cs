@@ -229,7 +229,7 @@ namespace AdminPanelAPI.Controllers
 
                        
 
-                        File.WriteAllText(@"C:\Hosting\AdminPanelAPI\SandBox\PANVERIFY_" + item + ".txt", jsoninput);
+                        File.WriteAllText(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\PANVERIFY_" + item + ".txt", jsoninput);
                         string responseapi = HItPanAPI(TokenSandbox, Apikey, url, jsoninput);
                         PanStatusResp myresp = new PanStatusResp();
                         myresp = JsonConvert.DeserializeObject<PanStatusResp>(responseapi);
@@ -252,9 +252,9 @@ namespace AdminPanelAPI.Controllers
                     panreq.pan = myclass.Value;
                     panreq.reason = "TDS Verify";
                     string jsoninput = JsonConvert.SerializeObject(panreq).ToString();
-                    File.WriteAllText(@"C:\Hosting\AdminPanelAPI\SandBox\PANVERIFY_" + myclass.Value + ".txt", jsoninput);
+                    File.WriteAllText(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\PANVERIFY_" + myclass.Value + ".txt", jsoninput);
                     string responseapi = HItPanAPI(TokenSandbox, Apikey, url, jsoninput);
-                    File.WriteAllText(@"C:\Hosting\AdminPanelAPI\SandBox\PANVERIFYRESP_" + myclass.Value + ".txt", responseapi);
+                    File.WriteAllText(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\PANVERIFYRESP_" + myclass.Value + ".txt", responseapi);
                     PanStatusResp myresp = new PanStatusResp();
                     myresp = JsonConvert.DeserializeObject<PanStatusResp>(responseapi);
                     if (myresp.code == 200)

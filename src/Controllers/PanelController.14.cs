@@ -1165,8 +1165,8 @@ namespace AdminPanelAPI.Controllers
                             break;
                         }
                     }
-                    string jSON = HoldPayment(mainid, "https://flight.travel-booking.example/api/TravelAPI/HoldConfirmation");
-                    jSON = HoldPayment(mainid, "https://flight.travel-booking.example/api/TravelAPI/Commit");
+                    string jSON = HoldPayment(mainid, System.Configuration.ConfigurationManager.AppSettings["TravelBookingURL"] + "api/TravelAPI/HoldConfirmation");
+                    jSON = HoldPayment(mainid, System.Configuration.ConfigurationManager.AppSettings["TravelBookingURL"] + "api/TravelAPI/Commit");
                     holdpayconfirmresp resp1 = new holdpayconfirmresp();
                     resp1 = JsonConvert.DeserializeObject<holdpayconfirmresp>(jSON);
                     comm.ErrorMessage = "";

@@ -246,10 +246,10 @@ namespace AdminPanelAPI.Controllers
                 byte[] bytes = Convert.FromBase64String(myclass.Base64string);
                 string filepath = DateTime.Now.ToString();
                 filepath = filepath.Replace(":", "").Replace("-", "").Replace("/", "").Replace(" ", "") + ".xlsx";
-                File.WriteAllBytes("C:\\Hosting\\AdminPanelAPI\\FILES\\" + filepath, bytes);
+                File.WriteAllBytes(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\" + filepath, bytes);
 
                 string excelConnectionString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties='Excel 8.0;HDR={1};IMEX=1'";
-                string filename = "C:\\Hosting\\AdminPanelAPI\\FILES\\" + filepath;
+                string filename = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\" + filepath;
 
                 excelConnectionString = string.Format(excelConnectionString, filename, "Yes");
                 OleDbConnection excelConnection = new OleDbConnection(excelConnectionString);

@@ -40,11 +40,11 @@ namespace AdminPanelAPI.Controllers
                 bytes = Convert.FromBase64String(myclass.Base64string);
                 string filename = DateTime.Now.ToString();
                 filename = filename.Replace(":", "").Replace("-", "").Replace("/", "").Replace(" ", "") + ".xlsx";
-                File.WriteAllBytes(@"C:\Hosting\AdminPanelAPI\FILES\" + filename, bytes);
+                File.WriteAllBytes(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\FILES\" + filename, bytes);
 
                 string conStr = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties='Excel 8.0;HDR={1};IMEX=1'";
                 
-                string upload_path = @"C:\Hosting\AdminPanelAPI\FILES\" + filename;
+                string upload_path = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\FILES\" + filename;
                 conStr = String.Format(conStr, upload_path, "Yes");
                 OleDbConnection connExcel = new OleDbConnection(conStr);
                 OleDbCommand cmdExcel = new OleDbCommand();

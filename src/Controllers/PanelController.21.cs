@@ -241,7 +241,7 @@ namespace AdminPanelAPI.Controllers
                         string invsid = ds.Tables[0].Rows[i]["INVNO"].ToString();
                         // Each request body is written to a file named by invoice number, so a
                         // rerun for the same invoice overwrites the earlier file.
-                        System.IO.File.WriteAllText(String.Concat("C:\\Hosting\\AdminPanelAPI\\SandBox\\EinvoiceRequest\\",invsid,".txt"), serializedcus);
+                        System.IO.File.WriteAllText(String.Concat(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\SandBox\\EinvoiceRequest\\",invsid,".txt"), serializedcus);
                         Controllers.GSTController gc = new GSTController();
                         // The invoice number is passed twice, in both the id and number positions.
                         gc.GenerateGSTEinvoiceIRN(authtoken, serializedcus, invsid, ds.Tables[0].Rows[i]["INVNO"].ToString(), myclass.Userid);

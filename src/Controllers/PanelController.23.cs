@@ -547,7 +547,7 @@ namespace AdminPanelAPI.Controllers
         [Route("test")]
         public HttpResponseMessage test()
         {
-            string data = File.ReadAllText("C:\\Hosting\\AdminPanelAPI\\FILES\\test.txt");
+            string data = File.ReadAllText(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\test.txt");
             string PrivateKey = System.Configuration.ConfigurationManager.AppSettings["PrivateKey"].ToString();
             string content = "Dear User Your OTP Code : 123456 For The Online POS Training Regards Sample Agency";
             byte[] compressedData = CompressData(data);
@@ -561,7 +561,7 @@ namespace AdminPanelAPI.Controllers
         [Route("testdecrypt")]
         public HttpResponseMessage testdecrypt()
         {
-            string data = File.ReadAllText("C:\\Hosting\\AdminPanelAPI\\FILES\\testenc.txt");
+            string data = File.ReadAllText(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\testenc.txt");
             string PrivateKey = System.Configuration.ConfigurationManager.AppSettings["PrivateKey"].ToString();
             string data1 = data;
             

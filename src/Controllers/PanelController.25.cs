@@ -67,7 +67,7 @@ namespace AdminPanelAPI.Controllers
             uploadFileReq.Base64string = base64String;
             uploadFileReq.FilePath = fname2;
             string jsonString = JsonConvert.SerializeObject(uploadFileReq).ToString();
-            var clientss = new RestClient("https://fileserver.example/api/proposal/UploadFilesOnDropboxNEW");
+            var clientss = new RestClient(System.Configuration.ConfigurationManager.AppSettings["FileServerURL"] + "api/proposal/UploadFilesOnDropboxNEW");
             clientss.Timeout = -1;
             var request = new RestRequest(Method.POST);
             request.AddHeader("Content-Type", "application/json");

@@ -443,7 +443,7 @@ namespace AdminPanelAPI.Controllers
                 }
                 else if (myclass.ModuleID == "363" && myclass.ButtonID == "3364")
                 {
-                    string filepath = @"C:\Hosting\AdminPanel\Formats\comparformat.xlsx";
+                    string filepath = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanel\Formats\comparformat.xlsx";
                     Byte[] bytes = File.ReadAllBytes(filepath);
                     myresp = new DynamicPostResp();
                     myresp.Base64string = Convert.ToBase64String(bytes);
@@ -528,7 +528,7 @@ namespace AdminPanelAPI.Controllers
                     dr = dt.NewRow();
                     dr[Useraccess.Rows[0]["Column_name"].ToString()] = "";
                     dt.Rows.Add(dr);
-                    string filepath = "C:\\Hosting\\AdminPanelAPI\\FILES\\directors.xlsx";
+                    string filepath = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\directors.xlsx";
                     string url = "https://panel.example/FILES/directors.xlsx";
                     using (XLWorkbook wb = new XLWorkbook())
                     {

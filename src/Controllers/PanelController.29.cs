@@ -337,7 +337,7 @@ namespace AdminPanelAPI.Controllers
                 string URL = "";
                 if (OTP.Length == 0)
                 {
-                    URL = "https://utility.veldaria.com/api/CommonFunctions/GenerateAadharOTP";
+                    URL = System.Configuration.ConfigurationManager.AppSettings["UtilityURL"] + "api/CommonFunctions/GenerateAadharOTP";
                     obj.aadhaar_number = aadharnum;
                     obj.IsUpdate = false;
                     string JSON = JsonConvert.SerializeObject(obj).ToString();
@@ -352,12 +352,12 @@ namespace AdminPanelAPI.Controllers
                     results.fields.Add(f);
                     results.Message = resp.message;
                     results.remarks = resp.message;
-                    File.WriteAllText(PathInFolder("C:\\Hosting\\AdminPanelAPI\\FILES\\", aadharnum + ".txt"), resp.ref_id);
+                    File.WriteAllText(PathInFolder(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\", aadharnum + ".txt"), resp.ref_id);
                 }
                 else
                 {
-                    string RefID = File.ReadAllText(PathInFolder("C:\\Hosting\\AdminPanelAPI\\FILES\\", aadharnum + ".txt"));
-                    URL = "https://utility.veldaria.com/api/CommonFunctions/VerifyOTP?Aadharnum=" + aadharnum + "&OTPRecd=" + OTP + "&RefID=" + RefID;
+                    string RefID = File.ReadAllText(PathInFolder(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\", aadharnum + ".txt"));
+                    URL = System.Configuration.ConfigurationManager.AppSettings["UtilityURL"] + "api/CommonFunctions/VerifyOTP?Aadharnum=" + aadharnum + "&OTPRecd=" + OTP + "&RefID=" + RefID;
                     string response = Hitthirdpartyapi_WithoutJSON(URL);
                     AadharResp resp = new AadharResp();
                     resp = JsonConvert.DeserializeObject<AadharResp>(response);
@@ -402,7 +402,7 @@ namespace AdminPanelAPI.Controllers
                     if (resp.PhotoBase64string != null)
                     {
                         byte[] image = Convert.FromBase64String(resp.PhotoBase64string);
-                        File.WriteAllBytes(PathInFolder("C:\\Hosting\\AdminPanelAPI\\FILES\\", aadharnum + ".jpg"), image);
+                        File.WriteAllBytes(PathInFolder(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\", aadharnum + ".jpg"), image);
                         RespFields f7 = new RespFields();
                         f7.FieldID = "1784";
                         f7.FieldName = "LOGO";
@@ -445,7 +445,7 @@ namespace AdminPanelAPI.Controllers
                 panrequest.IsRaw = true;
 
                 string JSON = JsonConvert.SerializeObject(panrequest).ToString();
-                string response = Hitthirdpartyapi(JSON, "https://utility.veldaria.com/api/CommonFunctions/CheckPan");
+                string response = Hitthirdpartyapi(JSON, System.Configuration.ConfigurationManager.AppSettings["UtilityURL"] + "api/CommonFunctions/CheckPan");
                 PanRespRaw panrawresp = new PanRespRaw();
                 panrawresp = JsonConvert.DeserializeObject<PanRespRaw>(response);
 
@@ -461,7 +461,7 @@ namespace AdminPanelAPI.Controllers
                 reqsndbx.pan = PAN;
                 reqsndbx.reason = "TDS Verify";
                 JSON = JsonConvert.SerializeObject(reqsndbx).ToString();
-                File.WriteAllText(PathInFolder("C:\\Hosting\\AdminPanelAPI\\SandBox\\", "PANVERIFYReq_" + PAN + ".txt"), JSON);
+                File.WriteAllText(PathInFolder(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\SandBox\\", "PANVERIFYReq_" + PAN + ".txt"), JSON);
                 var restclient = new POSController();
                 response = restclient.HItPanAPI(Token, APKKey, URL, JSON);
                 PanStatusResp PANStatusResp = new PanStatusResp();
@@ -565,7 +565,7 @@ namespace AdminPanelAPI.Controllers
                 panrequest.IsRaw = true;
 
                 string JSON = JsonConvert.SerializeObject(panrequest).ToString();
-                string response = Hitthirdpartyapi(JSON, "https://utility.veldaria.com/api/CommonFunctions/CheckPan");
+                string response = Hitthirdpartyapi(JSON, System.Configuration.ConfigurationManager.AppSettings["UtilityURL"] + "api/CommonFunctions/CheckPan");
                 PanRespRaw panrawresp = new PanRespRaw();
                 panrawresp = JsonConvert.DeserializeObject<PanRespRaw>(response);
                 results.fields = new List<RespFields>();
@@ -614,7 +614,7 @@ namespace AdminPanelAPI.Controllers
                 panrequest.IsRaw = true;
 
                 string JSON = JsonConvert.SerializeObject(panrequest).ToString();
-                string response = Hitthirdpartyapi(JSON, "https://utility.veldaria.com/api/CommonFunctions/CheckGSTNum");
+                string response = Hitthirdpartyapi(JSON, System.Configuration.ConfigurationManager.AppSettings["UtilityURL"] + "api/CommonFunctions/CheckGSTNum");
                 CheckGSTResp panrawresp = new CheckGSTResp();
                 panrawresp = JsonConvert.DeserializeObject<CheckGSTResp>(response);
                 results.fields = new List<RespFields>();
@@ -676,7 +676,7 @@ namespace AdminPanelAPI.Controllers
                 panrequest.IsRaw = true;
 
                 string JSON = JsonConvert.SerializeObject(panrequest).ToString();
-                string response = Hitthirdpartyapi(JSON, "https://utility.veldaria.com/api/CommonFunctions/CheckGSTNum");
+                string response = Hitthirdpartyapi(JSON, System.Configuration.ConfigurationManager.AppSettings["UtilityURL"] + "api/CommonFunctions/CheckGSTNum");
                 CheckGSTResp panrawresp = new CheckGSTResp();
                 panrawresp = JsonConvert.DeserializeObject<CheckGSTResp>(response);
                 results.fields = new List<RespFields>();

@@ -55,7 +55,7 @@ namespace AdminPanelAPI.Controllers
                 req.IsUpdate = false;
                 req.IsRaw = true;
                 string data = Newtonsoft.Json.JsonConvert.SerializeObject(req).ToString();
-                string res2 = Hitthirdpartyapi(data, "https://utility.veldaria.com/api/CommonFunctions/CheckBankAccno");
+                string res2 = Hitthirdpartyapi(data, System.Configuration.ConfigurationManager.AppSettings["UtilityURL"] + "api/CommonFunctions/CheckBankAccno");
                 BankResp resp = new BankResp();
                 resp = Newtonsoft.Json.JsonConvert.DeserializeObject<BankResp>(res2);
                 res.fields = new List<RespFields>();
@@ -110,7 +110,7 @@ namespace AdminPanelAPI.Controllers
                 req.IsUpdate = false;
                 req.IsRaw = true;
                 string data = Newtonsoft.Json.JsonConvert.SerializeObject(req).ToString();
-                string res2 = Hitthirdpartyapi(data, "https://utility.veldaria.com/api/CommonFunctions/CheckBankAccno");
+                string res2 = Hitthirdpartyapi(data, System.Configuration.ConfigurationManager.AppSettings["UtilityURL"] + "api/CommonFunctions/CheckBankAccno");
                 BankResp resp = new BankResp();
                 resp = Newtonsoft.Json.JsonConvert.DeserializeObject<BankResp>(res2);
                 res.fields = new List<RespFields>();
@@ -163,7 +163,7 @@ namespace AdminPanelAPI.Controllers
                 req.IsUpdate = false;
                 req.IsRaw = true;
                 string data = Newtonsoft.Json.JsonConvert.SerializeObject(req).ToString();
-                string res2 = Hitthirdpartyapi(data, "https://utility.veldaria.com/api/CommonFunctions/CheckBankAccno");
+                string res2 = Hitthirdpartyapi(data, System.Configuration.ConfigurationManager.AppSettings["UtilityURL"] + "api/CommonFunctions/CheckBankAccno");
                 BankResp resp = new BankResp();
                 resp = Newtonsoft.Json.JsonConvert.DeserializeObject<BankResp>(res2);
                 res.fields = new List<RespFields>();
@@ -236,7 +236,7 @@ namespace AdminPanelAPI.Controllers
                     }
 
                     string data = Newtonsoft.Json.JsonConvert.SerializeObject(objfetch);
-                    string res = Hitthirdpartyapi(data, "https://utility.veldaria.com/api/UtilityAPI/FetchBillPlan");
+                    string res = Hitthirdpartyapi(data, System.Configuration.ConfigurationManager.AppSettings["UtilityURL"] + "api/UtilityAPI/FetchBillPlan");
                     utilResp objResp = new utilResp();
                     objResp= Newtonsoft.Json.JsonConvert.DeserializeObject<utilResp>(res);
                     decimal pendingamount = 0;

@@ -367,7 +367,7 @@ namespace AdminPanelAPI.Controllers
                 TestController objtest = new TestController();
                 string ip = objtest.getIpAddress();
                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                var client = new RestClient("https://utility.travelagency.example/api/CommonFunctions/LoginCompany?Company=Future");
+                var client = new RestClient(System.Configuration.ConfigurationManager.AppSettings["TravelAgencyUtilityURL"] + "api/CommonFunctions/LoginCompany?Company=Future");
                 client.Timeout = -1;
                 var request = new RestRequest(Method.POST);
                 request.AddHeader("Content-Type", "application/json");
@@ -410,7 +410,7 @@ namespace AdminPanelAPI.Controllers
                 TestController objtest = new TestController();
                 string ip = objtest.getIpAddress();
                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                var client = new RestClient("https://utility.travelagency.example/api/CommonFunctions/GetVehicleinfoIns?Vehicleno=" + Vehicleno + "&Enquiryno=" + Enquiryno);
+                var client = new RestClient(System.Configuration.ConfigurationManager.AppSettings["TravelAgencyUtilityURL"] + "api/CommonFunctions/GetVehicleinfoIns?Vehicleno=" + Vehicleno + "&Enquiryno=" + Enquiryno);
                 client.Timeout = -1;
                 var request = new RestRequest(Method.POST);
                 request.AddHeader("Content-Type", "application/json");
@@ -482,7 +482,7 @@ namespace AdminPanelAPI.Controllers
                 TestController objtest = new TestController();
                 string ip = objtest.getIpAddress();
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                var client = new RestClient("https://utility.travelagency.example/api/CommonFunctions/GetVehicleinfoIns?Vehicleno=" + Vehicleno + "&Enquiryno=" + Enquiryno);
+                var client = new RestClient(System.Configuration.ConfigurationManager.AppSettings["TravelAgencyUtilityURL"] + "api/CommonFunctions/GetVehicleinfoIns?Vehicleno=" + Vehicleno + "&Enquiryno=" + Enquiryno);
                 client.Timeout = -1;
                 var request = new RestRequest(Method.POST);
                 request.AddHeader("Content-Type", "application/json");
@@ -630,7 +630,7 @@ namespace AdminPanelAPI.Controllers
                 waclass.phone = number;
                 string wajson = Newtonsoft.Json.JsonConvert.SerializeObject(waclass).ToString();
 
-                var client = new RestClient("https://api-whatsapp.wascript.com.br/api/enviar-texto/YOUR_WASCRIPT_TOKEN");
+                var client = new RestClient(System.Configuration.ConfigurationManager.AppSettings["WascriptURL"] + "api/enviar-texto/YOUR_WASCRIPT_TOKEN");
                 client.Timeout = -1;
                 var request = new RestRequest(Method.POST);
                 request.AddHeader("accept", "application/json");

@@ -252,7 +252,7 @@ namespace AdminPanelAPI.Controllers
                     }
                     else
                     {
-                        Hitthirdpartyapi_WithoutJSON("https://utility.veldaria.com/api/Forex/Generatezip?Enquiryno=" + enquiryno);
+                        Hitthirdpartyapi_WithoutJSON(System.Configuration.ConfigurationManager.AppSettings["UtilityURL"] + "api/Forex/Generatezip?Enquiryno=" + enquiryno);
                     }
 
                     tbl.Rows.Add(dtRow);

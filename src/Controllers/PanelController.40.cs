@@ -666,7 +666,7 @@ namespace AdminPanelAPI.Controllers
             billfetch.LastName = lastname;
 
             // The PNR and last name are sent as JSON; an empty reply is treated as a failed fetch.
-            string result = Hitthirdpartyapi(JsonConvert.SerializeObject(billfetch), "https://utility.travelagency.example/api/CommonFunctions/FetchBilling");
+            string result = Hitthirdpartyapi(JsonConvert.SerializeObject(billfetch), System.Configuration.ConfigurationManager.AppSettings["TravelAgencyUtilityURL"] + "api/CommonFunctions/FetchBilling");
             var cn = result;
 
             if (cn.Length > 0)

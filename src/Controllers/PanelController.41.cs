@@ -88,7 +88,7 @@ namespace AdminPanelAPI.Controllers
 
                 if(myclass.ButtonID=="853")
                 {
-                    URL = "https://flight.travel.example/api/TravelAPI/Refund";
+                    URL = System.Configuration.ConfigurationManager.AppSettings["FlightTravelURL"] + "api/TravelAPI/Refund";
 
                     RefundCheckResponse refundCheckResponse = new RefundCheckResponse();
                     string Resp = Hitthirdpartyapi(Json, URL);
@@ -138,7 +138,7 @@ namespace AdminPanelAPI.Controllers
                 }
                 else if(myclass.ButtonID=="881")
                 {
-                    URL = "https://flight.travel.example/api/TravelAPI/Cancel";
+                    URL = System.Configuration.ConfigurationManager.AppSettings["FlightTravelURL"] + "api/TravelAPI/Cancel";
 
                     FinalRefundResp finalRefundResp = new FinalRefundResp();
                     string Resp = Hitthirdpartyapi(Json, URL);
@@ -501,7 +501,7 @@ namespace AdminPanelAPI.Controllers
         public HttpResponseMessage testc()
         {
             string dateTime = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
-            string apiURL = "https://sandbox.woohoo.in/rest/v3/catalog/categories?q=121";
+            string apiURL = System.Configuration.ConfigurationManager.AppSettings["WoohooURL"] + "rest/v3/catalog/categories?q=121";
 
             // Allow this application to specify security protocols.
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;

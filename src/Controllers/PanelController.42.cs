@@ -80,7 +80,7 @@ namespace AdminPanelAPI.Controllers
                 whats.message = message;
                 whats.phone = phonewhat;
                 string somejson = Newtonsoft.Json.JsonConvert.SerializeObject(whats).ToString();
-                var client1 = new RestClient("https://api-whatsapp.wascript.com.br/api/enviar-texto/" + whatsappregistred + "");
+                var client1 = new RestClient(System.Configuration.ConfigurationManager.AppSettings["WascriptURL"] + "api/enviar-texto/" + whatsappregistred + "");
                 client1.Timeout = -1;
                 var request1 = new RestRequest(RestSharp.Method.POST);
                 request1.AddHeader("accept", "application/json");
@@ -107,7 +107,7 @@ namespace AdminPanelAPI.Controllers
                 whats.message = data;
                 whats.phone = phonewhat;
                 string somejson = Newtonsoft.Json.JsonConvert.SerializeObject(whats).ToString();
-                var client1 = new RestClient("https://api-whatsapp.wascript.com.br/api/enviar-texto/" + whatsappregistred + "");
+                var client1 = new RestClient(System.Configuration.ConfigurationManager.AppSettings["WascriptURL"] + "api/enviar-texto/" + whatsappregistred + "");
                 client1.Timeout = -1;
                 var request1 = new RestRequest(RestSharp.Method.POST);
                 request1.AddHeader("accept", "application/json");
@@ -129,7 +129,7 @@ namespace AdminPanelAPI.Controllers
             {
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
-                byte[] imageArray = File.ReadAllBytes(@"C:\Hosting\Dravabex\assets\ForexProduct.jpg");
+                byte[] imageArray = File.ReadAllBytes(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"Dravabex\assets\ForexProduct.jpg");
                 string base64ImageRepresentation = Convert.ToBase64String(imageArray);
                 var whatsappregistred = ConfigurationManager.AppSettings["whatsappapi"];
                 Models.Whatsappmessageimg whats = new Models.Whatsappmessageimg();
@@ -137,7 +137,7 @@ namespace AdminPanelAPI.Controllers
                 whats.phone = phonewhat;
                 whats.base64 = base64ImageRepresentation;
                 string somejson = Newtonsoft.Json.JsonConvert.SerializeObject(whats).ToString();
-                var client1 = new RestClient("https://api-whatsapp.wascript.com.br/api/enviar-imagem/" + whatsappregistred + "");
+                var client1 = new RestClient(System.Configuration.ConfigurationManager.AppSettings["WascriptURL"] + "api/enviar-imagem/" + whatsappregistred + "");
                 client1.Timeout = -1;
                 var request1 = new RestRequest(RestSharp.Method.POST);
                 request1.AddHeader("accept", "application/json");
@@ -199,7 +199,7 @@ namespace AdminPanelAPI.Controllers
                 aa.IsUpdate = false;
                 aa.IsRaw = true;
                 var json1 = Newtonsoft.Json.JsonConvert.SerializeObject(aa).ToString();
-                var jsonret = Hitthirdpartyapi(json1, "https://utility.veldaria.example/api/CommonFunctions/CheckPan");
+                var jsonret = Hitthirdpartyapi(json1, System.Configuration.ConfigurationManager.AppSettings["UtilityExampleURL"] + "api/CommonFunctions/CheckPan");
                 Models.PanRespRaw  pr = new Models.PanRespRaw();
                 pr = JsonConvert.DeserializeObject<Models.PanRespRaw>(jsonret);
 
@@ -220,7 +220,7 @@ namespace AdminPanelAPI.Controllers
                 pdr.reason = "TDS Verify";
                 json1 = Newtonsoft.Json.JsonConvert.SerializeObject(pdr).ToString();
 
-                File.WriteAllText(@"C:\Hosting\AdminPanelAPI\SandBox\PANVERIFYReq_" + Pan1 + ".txt", json1);
+                File.WriteAllText(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\PANVERIFYReq_" + Pan1 + ".txt", json1);
 
                 POSController boc = new POSController();
                 jsonret = boc.HItPanAPI(tkrez, CONFIGKEY, ConfigURL, json1);

@@ -33,7 +33,7 @@ namespace AdminPanelAPI.Controllers
             {
                 // The workbook is always read from this fixed server path; nothing in the request
                 // picks the file.
-                var physicalPath = "C:\\Fenravel\\structure.xlsx";
+                var physicalPath = System.Configuration.ConfigurationManager.AppSettings["FenravelPath"] + "structure.xlsx";
                 DataSet ds = new DataSet();
                 DataTable dt = new DataTable();
                 // Generatedatatablefromexcel returns null on any read failure, so ds.Tables below
@@ -239,12 +239,12 @@ namespace AdminPanelAPI.Controllers
 
                 // The source file is copied before OLE DB opens it, so the fixed-path original is
                 // never the file the provider holds open.
-                System.IO.File.WriteAllBytes("C:\\Hosting\\AdminPanelAPI\\FILES\\" + a, data);
+                System.IO.File.WriteAllBytes(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\" + a, data);
 
                 // HDR=Yes treats the first sheet row as column names, which the row["..."] lookups
                 // rely on. IMEX=1 makes mixed-type columns come back as text.
                 string path = @"Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties='Excel 8.0;HDR={1};IMEX=1'";
-                var physicalPath = "C:\\Hosting\\AdminPanelAPI\\FILES\\" + a;
+                var physicalPath = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\" + a;
                 path = String.Format(path, physicalPath, "Yes");
 
                 OleDbConnection objConn = new OleDbConnection(path);

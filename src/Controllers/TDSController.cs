@@ -351,7 +351,7 @@ namespace AdminPanelAPI.Controllers
                 deductees.Rows.Add("33234", "ABCPE1234F", "SAMPLE EMPLOYEE", 18000.00m, 17500.00m);
 
                 // #131: Call the generator
-                TDSFVUGenerator.Generate24Q(challans, deductees, "ABCD12345E", "Q2FY25", "Q2", @"C:\TDSFiles");
+                TDSFVUGenerator.Generate24Q(challans, deductees, "ABCD12345E", "Q2FY25", "Q2", System.Configuration.ConfigurationManager.AppSettings["TDSFilesPath"]);
 
             }
             string response = "OK";
@@ -636,7 +636,7 @@ namespace AdminPanelAPI.Controllers
                 string url = queryresp.data.json_url;
 
                 //Open file stream to save the Json file in local
-                var filepath1 = "C:\\Hosting\\AdminPanel\\LIVETDS\\" + queryresp.transaction_id + ".json";
+                var filepath1 = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanel\\LIVETDS\\" + queryresp.transaction_id + ".json";
                 System.IO.File.WriteAllText(filepath1, jsonData);
 
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
@@ -651,7 +651,7 @@ namespace AdminPanelAPI.Controllers
             }
             else
             {
-                var filepath1 = "C:\\Hosting\\AdminPanel\\LIVETDS\\" + dtresult.Rows[0]["job_id"].ToString() + "_txtstatus.txt";
+                var filepath1 = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanel\\LIVETDS\\" + dtresult.Rows[0]["job_id"].ToString() + "_txtstatus.txt";
                 URL = URL + "?job_id=" + dtresult.Rows[0]["job_id"].ToString();
                 string res1 = HitAPIGET(tokn, apikey, URL);
                 System.IO.File.WriteAllText(filepath1, res1);
@@ -700,7 +700,7 @@ namespace AdminPanelAPI.Controllers
             UserAuthentication authenticate = new UserAuthentication();
             DataSet dsfvustatus = new DataSet();
             dsfvustatus = authenticate.updatefvuurl(queryresp, "", jobid);
-            string filepath1 = "C:\\Hosting\\AdminPanel\\LIVETDS\\";
+            string filepath1 = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanel\\LIVETDS\\";
             string txtpath = "";
             string csipath = "";
             if (dsfvustatus.Tables[0].Rows.Count > 0)

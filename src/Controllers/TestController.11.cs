@@ -37,7 +37,7 @@ namespace AdminPanelAPI.Controllers
             {
 
                 string WriteTextFile = "FieldID:" + FieldID + "| Value : " + Value;
-                File.WriteAllText("C:\\Hosting\\AdminPanelAPI\\Req_Resp\\Request_" + r + ".txt", WriteTextFile);
+                File.WriteAllText(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\Req_Resp\\Request_" + r + ".txt", WriteTextFile);
 
                 string ConnectionsString = ConfigurationManager.ConnectionStrings["CommonDB_For_UI"].ConnectionString;
                 string searchValue = Value ?? "";
@@ -328,7 +328,7 @@ namespace AdminPanelAPI.Controllers
                 clickeventrsp.ErrorMsg = "";
                 clickeventrsp.ErrorCode = 0;
                 string lg = JsonConvert.SerializeObject(clickeventrsp).ToString();
-                File.WriteAllText("C:\\Hosting\\AdminPanelAPI\\Req_Resp\\Response_" + r + ".txt", lg);
+                File.WriteAllText(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\Req_Resp\\Response_" + r + ".txt", lg);
                 return Request.CreateResponse(HttpStatusCode.Created, clickeventrsp);
             }
             else
@@ -336,7 +336,7 @@ namespace AdminPanelAPI.Controllers
                 clickeventrsp.ErrorMsg = "Invalid Userid";
                 clickeventrsp.ErrorCode = 1;
                 string lg = JsonConvert.SerializeObject(clickeventrsp).ToString();
-                File.WriteAllText("C:\\Hosting\\AdminPanelAPI\\Req_Resp\\Response_" + r + ".txt", lg);
+                File.WriteAllText(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\Req_Resp\\Response_" + r + ".txt", lg);
                 return Request.CreateResponse(HttpStatusCode.Created, clickeventrsp);
 
             }
@@ -381,7 +381,7 @@ namespace AdminPanelAPI.Controllers
 
                 ButtonEventResponse ss = JsonConvert.DeserializeObject<ButtonEventResponse>(JsonString);
                 butoneventresp = PerformOperation(ss, ButtonOperation, ButtonID, buttoneventreq.Filename);
-                File.WriteAllText("C:\\CODES\\test.txt", WriteTextFile);
+                File.WriteAllText(System.Configuration.ConfigurationManager.AppSettings["CodesPath"] + "test.txt", WriteTextFile);
                 return Request.CreateResponse(HttpStatusCode.Created, butoneventresp);
             }
             else
@@ -634,7 +634,7 @@ namespace AdminPanelAPI.Controllers
                 uploadfilereq.FilePath = FilePath;
                 string jsonstring = JsonConvert.SerializeObject(uploadfilereq).ToString();
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                var client = new RestClient("https://mailread.files.example/api/proposal/UploadFilesOnDropbox");
+                var client = new RestClient(System.Configuration.ConfigurationManager.AppSettings["MailReadFilesURL"] + "api/proposal/UploadFilesOnDropbox");
                 client.Timeout = -1;
                 var request = new RestRequest(Method.POST);
                 request.AddHeader("Content-Type", "application/json");
@@ -650,7 +650,7 @@ namespace AdminPanelAPI.Controllers
         {
             try
             {
-                var client = new RestClient("http://ip-api.com/json/" + IPAddress);
+                var client = new RestClient(System.Configuration.ConfigurationManager.AppSettings["IpApiURL"] + "json/" + IPAddress);
                 client.Timeout = -1;
                 var request = new RestRequest(Method.GET);
                 IRestResponse response = client.Execute(request);

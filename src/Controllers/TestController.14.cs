@@ -421,7 +421,7 @@ namespace AdminPanelAPI.Controllers
 
                 string BodyReq=Newtonsoft.Json.JsonConvert.SerializeObject(htmlreq);
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                var client = new RestSharp.RestClient("https://mailread.example/api/proposal/DownloadFilesfromDropbox");
+                var client = new RestSharp.RestClient(System.Configuration.ConfigurationManager.AppSettings["MailReadURL"] + "api/proposal/DownloadFilesfromDropbox");
                 client.Timeout = -1;
                 var request = new RestSharp.RestRequest(RestSharp.Method.POST);
                 request.AddHeader("Content-Type", "application/json");

@@ -494,7 +494,7 @@ namespace AdminPanelAPI.Controllers
             string Body = "";
             Body = JsonConvert.SerializeObject(filedownload).ToString();
 
-            var client = new RestClient("https://files.example/api/proposal/DownloadFilesfromDropbox");
+            var client = new RestClient(System.Configuration.ConfigurationManager.AppSettings["FilesURL"] + "api/proposal/DownloadFilesfromDropbox");
             client.Timeout = -1;
             var request = new RestRequest(Method.POST);
             request.AddHeader("Content-Type", "application/json");

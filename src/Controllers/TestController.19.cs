@@ -107,7 +107,7 @@ namespace AdminPanelAPI.Controllers
                                     strdownloadfile = strdownloadfile.Replace("\\", "-");
                                     strdownloadfile = strdownloadfile.Replace(":", "_");
 
-                                       string strDesPath = "C:\\Hosting\\AdminPanelAPI\\FILES\\" + strFileName;
+                                       string strDesPath = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\" + strFileName;
 
                                     System.IO.File.WriteAllBytes(strDesPath, attachmentBytes);
                                     DownloadLink2 = "https://logpanel.example/FILES/" + strFileName;
@@ -492,7 +492,7 @@ namespace AdminPanelAPI.Controllers
 
 
                     string strMemberlist = JsonConvert.SerializeObject(reademail).ToString();
-                    var client = new RestClient("http://203.0.113.10:9810/api/proposal/ReadEmails");
+                    var client = new RestClient(System.Configuration.ConfigurationManager.AppSettings["MailSyncURL"] + "api/proposal/ReadEmails");
                     client.Timeout = -1;
 
                     var request = new RestRequest(Method.POST);

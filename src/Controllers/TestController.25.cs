@@ -340,7 +340,7 @@ namespace AdminPanelAPI.Controllers
                         ai.Content.Add(cont);
                         string aids = JsonConvert.SerializeObject(ai).ToString();
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                        var client = new RestClient("https://utility.services.example/api/CommonFunctions/CheckDeepseek");
+                        var client = new RestClient(System.Configuration.ConfigurationManager.AppSettings["UtilityServicesURL"] + "api/CommonFunctions/CheckDeepseek");
                         client.Timeout = -1;
                         var request = new RestRequest(Method.POST);
                         request.AddHeader("Content-Type", "application/json");
@@ -364,7 +364,7 @@ namespace AdminPanelAPI.Controllers
                             airbil = JsonConvert.DeserializeObject<BillingAIResponse>(res.choices[0].message.content);
                             airbil.ID = res.id;
                             string biljson = JsonConvert.SerializeObject(airbil).ToString();
-                            hitapicommon("https://utility.services.example/api/Test/fetchbill", biljson);
+                            hitapicommon(System.Configuration.ConfigurationManager.AppSettings["UtilityServicesURL"] + "api/Test/fetchbill", biljson);
 
                         }
                     }
@@ -398,7 +398,7 @@ namespace AdminPanelAPI.Controllers
                 request.Password = pass;
                 string json = JsonConvert.SerializeObject(request).ToString();
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                var client = new RestClient("http://203.0.113.10:9034/api/Proposal/ReadPDF");
+                var client = new RestClient(System.Configuration.ConfigurationManager.AppSettings["ReadPDFURL"] + "api/Proposal/ReadPDF");
                 client.Timeout = -1;
                 var request1 = new RestRequest(Method.POST);
                 request1.AddHeader("Content-Type", "application/json");

@@ -44,7 +44,7 @@ namespace AdminPanelAPI.Controllers
                     string table = dt12.Rows[0]["InboxTable"].ToString();
                     string param = "";
                     param = "msgnum=" + msgnum + "&filpath&ai=YES" + "&tablename=" + table;
-                    var testurl = "https://utility.veldaria.example/api/Test/testdata?" + param;
+                    var testurl = System.Configuration.ConfigurationManager.AppSettings["UtilityExampleURL"] + "api/Test/testdata?" + param;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                     var client = new RestSharp.RestClient(testurl);
                     client.Timeout = -1;
@@ -140,7 +140,7 @@ namespace AdminPanelAPI.Controllers
         public HttpResponseMessage saveurls()
         {
             UserAuthentication auth=new UserAuthentication();
-            string filepath = "C:\\Fenravel\\Deepseek\\Response";
+            string filepath = System.Configuration.ConfigurationManager.AppSettings["FenravelPath"] + "Deepseek\\Response";
             string[] txtFiles = Directory.GetFiles(filepath, "*.txt");
             foreach (string file in txtFiles)
             {

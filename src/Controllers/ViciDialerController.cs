@@ -32,7 +32,7 @@ namespace AdminPanelAPI.Controllers
                 String campauser = ds.Tables[0].Rows[0]["PhoneLogin"].ToString();
                 String vicicmpapass = ds.Tables[0].Rows[0]["PhonePass"].ToString();
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                var startclient = new RestClient("https://dialer.callcenter.example/agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_pause&value=" + Uri.EscapeDataString(myclass.Value ?? ""));
+                var startclient = new RestClient(System.Configuration.ConfigurationManager.AppSettings["ViciDialURL"] + "agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_pause&value=" + Uri.EscapeDataString(myclass.Value ?? ""));
                 startclient.Timeout = -1;
                 var startrequest = new RestRequest(Method.POST);
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
@@ -71,12 +71,12 @@ namespace AdminPanelAPI.Controllers
                 else
                     diallcalla = strphone;
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                var startclient = new RestClient("https://dialer.callcenter.example/agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_pause&value=PAUSE");
+                var startclient = new RestClient(System.Configuration.ConfigurationManager.AppSettings["ViciDialURL"] + "agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_pause&value=PAUSE");
                 startclient.Timeout = -1;
                 var startrequest = new RestRequest(Method.POST);
                 IRestResponse startresponse = startclient.Execute(startrequest);
 
-                String strdialcall = "https://dialer.callcenter.example/agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_dial&value=" + Uri.EscapeDataString(diallcalla ?? "") + "&phone_code=1&search=YES&preview=NO&focus=YES&vendor_lead_code="+ Uri.EscapeDataString(myclass.RecordID ?? "") + "";
+                String strdialcall = System.Configuration.ConfigurationManager.AppSettings["ViciDialURL"] + "agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_dial&value=" + Uri.EscapeDataString(diallcalla ?? "") + "&phone_code=1&search=YES&preview=NO&focus=YES&vendor_lead_code="+ Uri.EscapeDataString(myclass.RecordID ?? "") + "";
                 var client = new RestClient(strdialcall);
                 client.Timeout = -1;
                 var request = new RestRequest(Method.POST);
@@ -107,7 +107,7 @@ namespace AdminPanelAPI.Controllers
                 String vicicmpapass = ds.Tables[0].Rows[0]["PhonePass"].ToString();
                 String diallcalla = ds.Tables[1].Rows[0]["phone1"].ToString();
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                String strdialcall = "https://dialer.callcenter.example/agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=2001&function=external_dial&value=5550100199&phone_code=1&search=YES&preview=NO&focus=YES";
+                String strdialcall = System.Configuration.ConfigurationManager.AppSettings["ViciDialURL"] + "agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=2001&function=external_dial&value=5550100199&phone_code=1&search=YES&preview=NO&focus=YES";
                 var client = new RestClient(strdialcall);
                 client.Timeout = -1;
                 var request = new RestRequest(Method.POST);
@@ -139,7 +139,7 @@ namespace AdminPanelAPI.Controllers
                 String campauser = ds.Tables[0].Rows[0]["PhoneLogin"].ToString();
                 String vicicmpapass = ds.Tables[0].Rows[0]["PhonePass"].ToString();
 
-                String strdialcall = "https://dialer.callcenter.example/agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_hangup&value=1";
+                String strdialcall = System.Configuration.ConfigurationManager.AppSettings["ViciDialURL"] + "agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_hangup&value=1";
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 var client = new RestClient(strdialcall);
                 client.Timeout = -1;
@@ -152,7 +152,7 @@ namespace AdminPanelAPI.Controllers
                     // Call status
 
                     System.Threading.Thread.Sleep(500);
-                    var statusclient = new RestClient("https://dialer.callcenter.example/agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_status&value=A");
+                    var statusclient = new RestClient(System.Configuration.ConfigurationManager.AppSettings["ViciDialURL"] + "agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_status&value=A");
                     statusclient.Timeout = -1;
                     var statusrequest = new RestRequest(Method.POST);
                     IRestResponse statusresponse = statusclient.Execute(statusrequest);
@@ -161,7 +161,7 @@ namespace AdminPanelAPI.Controllers
                     {
                         //RESUME AND PAUSE TO SET UNPAUSE THE USER
                         System.Threading.Thread.Sleep(500);
-                        var Resumeclient = new RestClient("https://dialer.callcenter.example/agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_pause&value=RESUME");
+                        var Resumeclient = new RestClient(System.Configuration.ConfigurationManager.AppSettings["ViciDialURL"] + "agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_pause&value=RESUME");
                         Resumeclient.Timeout = -1;
                         var Resumerequest = new RestRequest(Method.POST);
                         IRestResponse Resumeresponse = Resumeclient.Execute(Resumerequest);
@@ -169,7 +169,7 @@ namespace AdminPanelAPI.Controllers
                         //After Reusme user upause
                         //------------------------------------------
                         System.Threading.Thread.Sleep(500);
-                        var PauseToggleclient = new RestClient("https://dialer.callcenter.example/agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_pause&value=PAUSE");
+                        var PauseToggleclient = new RestClient(System.Configuration.ConfigurationManager.AppSettings["ViciDialURL"] + "agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_pause&value=PAUSE");
                         PauseToggleclient.Timeout = -1;
                         var PauseTogglerequest = new RestRequest(Method.POST);
                         IRestResponse PauseToggleresponse = PauseToggleclient.Execute(PauseTogglerequest);

@@ -10,7 +10,7 @@ namespace AdminPanelAPI.Controllers
     {
         private static readonly string accessToken = "YOUR_WHATSAPP_ACCESS_TOKEN";
         private static readonly string phoneNumberId = "YOUR_PHONE_NUMBER_ID";
-        private static readonly string apiUrl = $"https://graph.facebook.com/v16.0/{phoneNumberId}/messages";
+        private static readonly string apiUrl = System.Configuration.ConfigurationManager.AppSettings["FacebookGraphURL"] + $"v16.0/{phoneNumberId}/messages";
         public static async Task SendMessageAsync(string recipientPhoneNumber, string messageText)
         {
             try
@@ -54,7 +54,7 @@ namespace AdminPanelAPI.Controllers
         public IHttpActionResult SendText()
         {
             testfunc();
-            return null;
+            return Ok();
         }
         private static async Task testfunc()
         {

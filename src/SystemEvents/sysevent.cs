@@ -16,11 +16,11 @@ namespace AdminPanelAPI.SystemEvents
             string str = "";
             try
             {
-                DriveInfo driveInfo = new DriveInfo("C");
+                DriveInfo driveInfo = new DriveInfo(System.Configuration.ConfigurationManager.AppSettings["SystemDrive"]);
                 // Integer division truncates, so 5.9 GB free is reported as 5 GB.
                 str = "Free Disk: " + ((driveInfo.AvailableFreeSpace) / (1024L * 1024L * 1024L)) + " GB";
 
-                PerformanceCounter cpuCounter = new PerformanceCounter("Memory", "Available MBytes");
+                PerformanceCounter cpuCounter = new PerformanceCounter("Mono Memory", "Available Physical Memory");
                 syseventresp.RAMStatus = "Available RAM" + cpuCounter.NextValue();
 
                 PerformanceCounter ramCounter = new PerformanceCounter("Processor", "% Processor Time", "_Total");

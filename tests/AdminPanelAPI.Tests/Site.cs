@@ -40,6 +40,30 @@ namespace AdminPanelAPI.Tests
             return (status, (string)body["Message"], sealedAnswer == null ? null : JObject.Parse(Envelope.Open(sealedAnswer)));
         }
 
+        // Any method, with an optional JSON body; the answer as text.
+        public static async Task<(HttpStatusCode Status, string Text)> Call(HttpMethod method, string path, object body = null, string token = null)
+        {
+            var request = new HttpRequestMessage(method, Url + "/" + path);
+            if (body != null)
+                request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+            if (token != null)
+                request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", token);
+            var response = await Client.SendAsync(request);
+            return (response.StatusCode, await response.Content.ReadAsStringAsync());
+        }
+
+        // The checkout's folder (the one holding Web.config); run.sh keeps its files under .run/ there.
+        public static string Root
+        {
+            get
+            {
+                var dir = new System.IO.DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (!System.IO.File.Exists(System.IO.Path.Combine(dir.FullName, "Web.config")))
+                    dir = dir.Parent;
+                return dir.FullName;
+            }
+        }
+
         private static async Task<(HttpStatusCode, JToken)> Send(string path, HttpContent content, string token, string forwardedFor)
         {
             var request = new HttpRequestMessage(HttpMethod.Post, Url + "/" + path) { Content = content };
