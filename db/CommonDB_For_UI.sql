@@ -28,3 +28,707 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Job: panels, menus and headers configuration (GetPanelList, Add_UpdatePanelList, GetPanelDetails,
+-- Update_AddPanelDetails, MainMenuList, Add_UpdateMainMenuList, Add_UpdateSubMenuList, GetHeadersList,
+-- Add_UpdateMenuHeaderName, GetDBTablesofSubMenu). A panel has header-bar items with values, main menus
+-- under menu headers, and submenus (MenuItems) naming their default database and table.
+CREATE TABLE PanelList (
+    PanelID INT AUTO_INCREMENT PRIMARY KEY,
+    PanelName VARCHAR(200) NOT NULL,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    Vertical BOOLEAN NOT NULL DEFAULT 0,
+    MainLogoURL VARCHAR(500) NOT NULL DEFAULT '',
+    UpdatedBy VARCHAR(100) NOT NULL DEFAULT '',
+    UpdateTime DATETIME NULL
+);
+
+CREATE TABLE PanelHeaderItems (
+    ItemID INT AUTO_INCREMENT PRIMARY KEY,
+    PanelID INT NOT NULL,
+    Itemname VARCHAR(200) NOT NULL,
+    ItemType VARCHAR(50) NOT NULL DEFAULT '',
+    itemiconpath VARCHAR(500) NOT NULL DEFAULT '',
+    Seqno INT NOT NULL DEFAULT 0,
+    Isactive BOOLEAN NOT NULL DEFAULT 1,
+    UpdateTime DATETIME NULL
+);
+
+CREATE TABLE PanelHeaderItemValues (
+    ValueID INT AUTO_INCREMENT PRIMARY KEY,
+    PanelID INT NOT NULL,
+    itemid INT NOT NULL,
+    displayValue VARCHAR(500) NOT NULL DEFAULT '',
+    Isactive BOOLEAN NOT NULL DEFAULT 1,
+    ValueIconPathUrl VARCHAR(500) NOT NULL DEFAULT '',
+    CreatedOn DATETIME NULL
+);
+
+CREATE TABLE MenuHeaders (
+    HeadingID INT AUTO_INCREMENT PRIMARY KEY,
+    PanelID INT NOT NULL,
+    HeaderName VARCHAR(200) NOT NULL,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    SortOrder INT NOT NULL DEFAULT 99,
+    CreatedBy VARCHAR(100) NOT NULL DEFAULT '',
+    Createdon DATETIME NULL
+);
+
+CREATE TABLE MainMenu (
+    MainMenuID INT AUTO_INCREMENT PRIMARY KEY,
+    PanelID INT NOT NULL,
+    MainMenuName VARCHAR(200) NOT NULL,
+    MainMenuLogopath VARCHAR(500) NOT NULL DEFAULT '',
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    IconHeight VARCHAR(20) NOT NULL DEFAULT '',
+    IconWidth VARCHAR(20) NOT NULL DEFAULT '',
+    IconClassName VARCHAR(200) NOT NULL DEFAULT '',
+    MenuSequenceNo INT NOT NULL DEFAULT 0,
+    HeadingID INT NOT NULL DEFAULT 0,
+    HeaderName VARCHAR(200) NOT NULL DEFAULT '',
+    DefaultDBname VARCHAR(200) NOT NULL DEFAULT '',
+    DefaultTableName VARCHAR(200) NOT NULL DEFAULT '',
+    DefaultServerName VARCHAR(200) NOT NULL DEFAULT '',
+    CreatedBy VARCHAR(100) NOT NULL DEFAULT '',
+    Createdon DATETIME NULL
+);
+
+CREATE TABLE MenuItems (
+    MenuID INT AUTO_INCREMENT PRIMARY KEY,
+    MainMenuID INT NOT NULL,
+    PanelID INT NOT NULL,
+    SubmenuName VARCHAR(200) NOT NULL,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    SubMenuSequenceNo INT NOT NULL DEFAULT 0,
+    DeviceType INT NOT NULL DEFAULT 0,
+    IconPathUrl VARCHAR(500) NOT NULL DEFAULT '',
+    SubMenuIconClsName VARCHAR(200) NOT NULL DEFAULT '',
+    defaultdbname VARCHAR(200) NOT NULL DEFAULT '',
+    defaulttabname VARCHAR(200) NOT NULL DEFAULT '',
+    PathUrl VARCHAR(500) NOT NULL DEFAULT '',
+    HeadingID INT NOT NULL DEFAULT 0,
+    HeadingName VARCHAR(200) NOT NULL DEFAULT '',
+    Servername VARCHAR(200) NOT NULL DEFAULT '',
+    LinkURL VARCHAR(500) NOT NULL DEFAULT '',
+    CreatedBy VARCHAR(100) NOT NULL DEFAULT '',
+    Createdon DATETIME NULL
+);
+
+-- The API log that each menu save writes (SaveIPLogs).
+CREATE TABLE IPLogs (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Userid VARCHAR(100) NOT NULL,
+    ApiUsed VARCHAR(200) NOT NULL,
+    IPAddress VARCHAR(100) NOT NULL DEFAULT '',
+    Createdon DATETIME NULL,
+    Remarks VARCHAR(2000) NOT NULL DEFAULT '',
+    Latitude VARCHAR(50) NOT NULL DEFAULT '',
+    Longitude VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+DELIMITER //
+
+CREATE PROCEDURE InsertIPLogs(IN Userid VARCHAR(100), IN ApiUsed VARCHAR(200), IN IPAddress VARCHAR(100),
+    IN Createdon DATETIME, IN Remarks VARCHAR(2000), IN Latitude VARCHAR(50), IN Longitude VARCHAR(50))
+BEGIN
+    INSERT INTO IPLogs (Userid, ApiUsed, IPAddress, Createdon, Remarks, Latitude, Longitude)
+    VALUES (Userid, ApiUsed, IFNULL(IPAddress, ''), Createdon, IFNULL(Remarks, ''), IFNULL(Latitude, ''), IFNULL(Longitude, ''));
+END //
+
+CREATE PROCEDURE GetPanelList(IN Userid VARCHAR(100))
+BEGIN
+    SELECT p.PanelID, p.PanelName, p.IsActive, p.Vertical, p.MainLogoURL FROM PanelList p ORDER BY p.PanelID;
+END //
+
+CREATE PROCEDURE Add_UpdatePanelList(IN userid VARCHAR(100), IN PanelID INT, IN PanelName VARCHAR(200),
+    IN IsActive BOOLEAN, IN Vertical BOOLEAN, IN MainLogoURL VARCHAR(500), IN Createdon DATETIME)
+BEGIN
+    IF PanelID = 0 THEN
+        INSERT INTO PanelList (PanelName, IsActive, Vertical, MainLogoURL, UpdatedBy, UpdateTime)
+        VALUES (PanelName, IsActive, Vertical, IFNULL(MainLogoURL, ''), userid, Createdon);
+    ELSE
+        UPDATE PanelList p SET p.PanelName = PanelName, p.IsActive = IsActive, p.Vertical = Vertical,
+            p.MainLogoURL = IFNULL(MainLogoURL, ''), p.UpdatedBy = userid, p.UpdateTime = Createdon
+        WHERE p.PanelID = PanelID;
+    END IF;
+END //
+
+CREATE PROCEDURE GetPanelDetails(IN Userid VARCHAR(100), IN PanelID INT)
+BEGIN
+    SELECT p.PanelID, p.PanelName, p.IsActive AS Isactive, p.Vertical, p.MainLogoURL FROM PanelList p WHERE p.PanelID = PanelID;
+    SELECT i.ItemID, i.Itemname, i.ItemType, i.itemiconpath, i.Seqno, i.Isactive
+    FROM PanelHeaderItems i WHERE i.PanelID = PanelID ORDER BY i.Seqno, i.ItemID;
+    SELECT v.itemid, v.ValueID, v.displayValue, v.Isactive, v.ValueIconPathUrl
+    FROM PanelHeaderItemValues v WHERE v.PanelID = PanelID ORDER BY v.ValueID;
+END //
+
+CREATE PROCEDURE Update_AddPanelDetails(IN Userid VARCHAR(100), IN PanelID INT, IN PanelName VARCHAR(200),
+    IN Updateby VARCHAR(100), IN UpdateTime DATETIME, IN Isactive BOOLEAN, IN Vertical BOOLEAN, IN MainLogoURL VARCHAR(500))
+BEGIN
+    DECLARE id INT DEFAULT PanelID;
+    IF PanelID = 0 THEN
+        INSERT INTO PanelList (PanelName, IsActive, Vertical, MainLogoURL, UpdatedBy, UpdateTime)
+        VALUES (PanelName, Isactive, Vertical, IFNULL(MainLogoURL, ''), Updateby, UpdateTime);
+        SET id = LAST_INSERT_ID();
+    ELSE
+        UPDATE PanelList p SET p.PanelName = PanelName, p.IsActive = Isactive, p.Vertical = Vertical,
+            p.MainLogoURL = IFNULL(MainLogoURL, ''), p.UpdatedBy = Updateby, p.UpdateTime = UpdateTime
+        WHERE p.PanelID = PanelID;
+    END IF;
+    SELECT p.PanelID FROM PanelList p WHERE p.PanelID = id;
+END //
+
+CREATE PROCEDURE Update_AddPanelHeaderDetails(IN Userid VARCHAR(100), IN PanelID INT, IN ItemID INT, IN ItemName VARCHAR(200),
+    IN UpdateTime DATETIME, IN IsActive BOOLEAN, IN ItemType VARCHAR(50), IN ItemIconPath VARCHAR(500), IN Seqno INT)
+BEGIN
+    DECLARE id INT DEFAULT ItemID;
+    IF ItemID = 0 THEN
+        INSERT INTO PanelHeaderItems (PanelID, Itemname, ItemType, itemiconpath, Seqno, Isactive, UpdateTime)
+        VALUES (PanelID, ItemName, IFNULL(ItemType, ''), IFNULL(ItemIconPath, ''), Seqno, IsActive, UpdateTime);
+        SET id = LAST_INSERT_ID();
+    ELSE
+        UPDATE PanelHeaderItems i SET i.Itemname = ItemName, i.ItemType = IFNULL(ItemType, ''), i.itemiconpath = IFNULL(ItemIconPath, ''),
+            i.Seqno = Seqno, i.Isactive = IsActive, i.UpdateTime = UpdateTime
+        WHERE i.ItemID = ItemID AND i.PanelID = PanelID;
+    END IF;
+    SELECT i.ItemID FROM PanelHeaderItems i WHERE i.ItemID = id AND i.PanelID = PanelID;
+END //
+
+CREATE PROCEDURE Insert_UpdateHeaderItemValue(IN Userid VARCHAR(100), IN PanelID INT, IN ItemID INT, IN ValueID INT,
+    IN DisplayValue VARCHAR(500), IN isactive BOOLEAN, IN CreatedOn DATETIME, IN valueIConPathUrl VARCHAR(500))
+BEGIN
+    IF ValueID = 0 THEN
+        INSERT INTO PanelHeaderItemValues (PanelID, itemid, displayValue, Isactive, ValueIconPathUrl, CreatedOn)
+        VALUES (PanelID, ItemID, IFNULL(DisplayValue, ''), isactive, IFNULL(valueIConPathUrl, ''), CreatedOn);
+    ELSE
+        UPDATE PanelHeaderItemValues v SET v.displayValue = IFNULL(DisplayValue, ''), v.Isactive = isactive,
+            v.ValueIconPathUrl = IFNULL(valueIConPathUrl, '')
+        WHERE v.ValueID = ValueID AND v.itemid = ItemID;
+    END IF;
+END //
+
+CREATE PROCEDURE GetMainMenuList(IN Userid VARCHAR(100), IN PanelID INT)
+BEGIN
+    SELECT m.MainMenuID, m.MainMenuName, m.MainMenuLogopath, m.IsActive, m.IconHeight, m.IconWidth, m.IconClassName,
+        m.PanelID, m.MenuSequenceNo, m.HeadingID, m.HeaderName, m.DefaultDBname, m.DefaultTableName, m.DefaultServerName
+    FROM MainMenu m WHERE m.PanelID = PanelID ORDER BY m.MenuSequenceNo, m.MainMenuID;
+END //
+
+CREATE PROCEDURE Add_UpdateMainMenuList(IN Userid VARCHAR(100), IN PanelID INT, IN MainMenuID INT, IN MainMenuName VARCHAR(200),
+    IN MainMenuLogopath VARCHAR(500), IN IsActive BOOLEAN, IN IconHeight VARCHAR(20), IN IconWidth VARCHAR(20),
+    IN IconClassName VARCHAR(200), IN Createdon DATETIME, IN MenuSequenceNo INT, IN Headerid INT, IN HeaderName VARCHAR(200),
+    IN DefaultDBname VARCHAR(200), IN DefaultTableName VARCHAR(200), IN ServerName VARCHAR(200))
+BEGIN
+    IF MainMenuID = 0 THEN
+        INSERT INTO MainMenu (PanelID, MainMenuName, MainMenuLogopath, IsActive, IconHeight, IconWidth, IconClassName, MenuSequenceNo,
+            HeadingID, HeaderName, DefaultDBname, DefaultTableName, DefaultServerName, CreatedBy, Createdon)
+        VALUES (PanelID, MainMenuName, IFNULL(MainMenuLogopath, ''), IsActive, IFNULL(IconHeight, ''), IFNULL(IconWidth, ''),
+            IFNULL(IconClassName, ''), MenuSequenceNo, Headerid, IFNULL(HeaderName, ''), IFNULL(DefaultDBname, ''),
+            IFNULL(DefaultTableName, ''), IFNULL(ServerName, ''), Userid, Createdon);
+    ELSE
+        UPDATE MainMenu m SET m.PanelID = PanelID, m.MainMenuName = MainMenuName, m.MainMenuLogopath = IFNULL(MainMenuLogopath, ''),
+            m.IsActive = IsActive, m.IconHeight = IFNULL(IconHeight, ''), m.IconWidth = IFNULL(IconWidth, ''),
+            m.IconClassName = IFNULL(IconClassName, ''), m.MenuSequenceNo = MenuSequenceNo, m.HeadingID = Headerid,
+            m.HeaderName = IFNULL(HeaderName, ''), m.DefaultDBname = IFNULL(DefaultDBname, ''),
+            m.DefaultTableName = IFNULL(DefaultTableName, ''), m.DefaultServerName = IFNULL(ServerName, '')
+        WHERE m.MainMenuID = MainMenuID;
+    END IF;
+END //
+
+CREATE PROCEDURE Add_UpdateSubMenuList(IN Userid VARCHAR(100), IN MainMenuID INT, IN MenuID INT, IN SubmenuName VARCHAR(200),
+    IN IsActive BOOLEAN, IN PanelID INT, IN SubMenuSequenceNo INT, IN DeviceType INT, IN IconPathUrl VARCHAR(500),
+    IN SubMenuIconClsName VARCHAR(200), IN Createdon DATETIME, IN DefaultDbname VARCHAR(200), IN DefaultTabname VARCHAR(200),
+    IN PathUrl VARCHAR(500), IN HeadingID INT, IN HeadingName VARCHAR(200), IN Servername VARCHAR(200), IN LinkURL VARCHAR(500))
+BEGIN
+    IF MenuID = 0 THEN
+        INSERT INTO MenuItems (MainMenuID, PanelID, SubmenuName, IsActive, SubMenuSequenceNo, DeviceType, IconPathUrl, SubMenuIconClsName,
+            defaultdbname, defaulttabname, PathUrl, HeadingID, HeadingName, Servername, LinkURL, CreatedBy, Createdon)
+        VALUES (MainMenuID, PanelID, SubmenuName, IsActive, SubMenuSequenceNo, DeviceType, IFNULL(IconPathUrl, ''),
+            IFNULL(SubMenuIconClsName, ''), DefaultDbname, DefaultTabname, IFNULL(PathUrl, ''), HeadingID, IFNULL(HeadingName, ''),
+            IFNULL(Servername, ''), IFNULL(LinkURL, ''), Userid, Createdon);
+    ELSE
+        UPDATE MenuItems s SET s.MainMenuID = MainMenuID, s.PanelID = PanelID, s.SubmenuName = SubmenuName, s.IsActive = IsActive,
+            s.SubMenuSequenceNo = SubMenuSequenceNo, s.DeviceType = DeviceType, s.IconPathUrl = IFNULL(IconPathUrl, ''),
+            s.SubMenuIconClsName = IFNULL(SubMenuIconClsName, ''), s.defaultdbname = DefaultDbname, s.defaulttabname = DefaultTabname,
+            s.PathUrl = IFNULL(PathUrl, ''), s.HeadingID = HeadingID, s.HeadingName = IFNULL(HeadingName, ''),
+            s.Servername = IFNULL(Servername, ''), s.LinkURL = IFNULL(LinkURL, '')
+        WHERE s.MenuID = MenuID;
+    END IF;
+END //
+
+-- A header named again in the same panel is the same header (a save lists its menus one call each).
+CREATE PROCEDURE Add_UpdateHeader_Menu(IN Userid VARCHAR(100), IN MenuHeaderID INT, IN MenuHeaderName VARCHAR(200), IN MenuID INT,
+    IN IsActive BOOLEAN, IN Createdon DATETIME, IN PanelID INT, IN SortOrder INT)
+BEGIN
+    DECLARE id INT DEFAULT MenuHeaderID;
+    IF MenuHeaderID = 0 THEN
+        SELECT MIN(h.HeadingID) INTO id FROM MenuHeaders h WHERE h.PanelID = PanelID AND h.HeaderName = MenuHeaderName;
+        IF id IS NULL THEN
+            INSERT INTO MenuHeaders (PanelID, HeaderName, IsActive, SortOrder, CreatedBy, Createdon)
+            VALUES (PanelID, MenuHeaderName, IsActive, SortOrder, Userid, Createdon);
+            SET id = LAST_INSERT_ID();
+        END IF;
+    ELSE
+        UPDATE MenuHeaders h SET h.HeaderName = MenuHeaderName, h.IsActive = IsActive, h.SortOrder = SortOrder
+        WHERE h.HeadingID = MenuHeaderID;
+        UPDATE MainMenu m SET m.HeaderName = MenuHeaderName WHERE m.HeadingID = MenuHeaderID;
+    END IF;
+    IF MenuID <> 0 THEN
+        UPDATE MainMenu m SET m.HeadingID = id, m.HeaderName = MenuHeaderName WHERE m.MainMenuID = MenuID;
+    END IF;
+END //
+
+CREATE PROCEDURE GetHeadersList(IN PanelID INT, IN Userid VARCHAR(100))
+BEGIN
+    SELECT h.HeadingID, h.HeaderName, m.MainMenuID, m.MainMenuName
+    FROM MenuHeaders h JOIN MainMenu m ON m.HeadingID = h.HeadingID
+    WHERE h.PanelID = PanelID
+    ORDER BY h.SortOrder, h.HeadingID, m.MenuSequenceNo, m.MainMenuID;
+END //
+
+DELIMITER ;
+
+-- Job: module, field and section designer (GetModuleList, GetModuleDetails, Add_UpdateModuleDetails, GetFieldID,
+-- GetFieldIDDetails, GetBulkFieldIDDetails, InsertStaticValues, Insert_Save_FinalMappingFields,
+-- Insert_Save_BulkFinalMappingFields, DeleteFieldID, Add_UpdateSectionDetails). A module (under a submenu) has
+-- fields and buttons (one id space), sections placing them, fixed dropdown values (DynamicModuleStaticValues,
+-- which the dynamic UI reads), field dependencies and section visibility rules.
+CREATE TABLE Modules (
+    ModuleID INT AUTO_INCREMENT PRIMARY KEY,
+    PanelID INT NOT NULL DEFAULT 0,
+    MenuID INT NOT NULL DEFAULT 0,
+    ModuleName VARCHAR(200) NOT NULL,
+    DisplayTabular BOOLEAN NOT NULL DEFAULT 0,
+    IDPrefix VARCHAR(50) NOT NULL DEFAULT '',
+    IDTypeSearch VARCHAR(50) NOT NULL DEFAULT '',
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    IsIDGenerate BOOLEAN NOT NULL DEFAULT 0,
+    SeoCharset VARCHAR(100) NOT NULL DEFAULT '',
+    SeoContentType VARCHAR(100) NOT NULL DEFAULT '',
+    SeoCopyRight VARCHAR(200) NOT NULL DEFAULT '',
+    SeoMetaDescription VARCHAR(1000) NOT NULL DEFAULT '',
+    SeoMetaKeywords VARCHAR(1000) NOT NULL DEFAULT '',
+    SeoPageTitle VARCHAR(300) NOT NULL DEFAULT '',
+    SeoRobots VARCHAR(100) NOT NULL DEFAULT '',
+    SeoViewPort VARCHAR(200) NOT NULL DEFAULT '',
+    IsPhysicalPage BOOLEAN NOT NULL DEFAULT 0,
+    PhysicalPagePath VARCHAR(500) NOT NULL DEFAULT '',
+    IsForMail BOOLEAN NOT NULL DEFAULT 0,
+    CreatedBy VARCHAR(100) NOT NULL DEFAULT '',
+    Createdon DATETIME NULL
+);
+
+CREATE TABLE DynamicModuleFields (
+    FieldID INT NOT NULL PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    FieldName VARCHAR(200) NOT NULL,
+    inputtype VARCHAR(50) NOT NULL DEFAULT '',
+    PlaceHolder_Label VARCHAR(300) NOT NULL DEFAULT '',
+    IsMandatory BOOLEAN NOT NULL DEFAULT 0,
+    IsAutoFill BOOLEAN NOT NULL DEFAULT 0,
+    IsCalender BOOLEAN NOT NULL DEFAULT 0,
+    DefaultVisibility BOOLEAN NOT NULL DEFAULT 1,
+    Row_IDX INT NOT NULL DEFAULT 0,
+    Col_IDX INT NOT NULL DEFAULT 0,
+    DBColumnName VARCHAR(200) NOT NULL DEFAULT '',
+    DependentCol BOOLEAN NOT NULL DEFAULT 0,
+    Tabname VARCHAR(200) NOT NULL DEFAULT '',
+    DBName VARCHAR(200) NOT NULL DEFAULT '',
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    CreatedBy VARCHAR(100) NOT NULL DEFAULT '',
+    CreatedOn DATETIME NULL,
+    MainFieldID INT NOT NULL DEFAULT 0,
+    Values_static_db_api_computed INT NOT NULL DEFAULT 0,
+    value_dbname VARCHAR(200) NOT NULL DEFAULT '',
+    value_tablename VARCHAR(200) NOT NULL DEFAULT '',
+    ValueColumnname VARCHAR(200) NOT NULL DEFAULT '',
+    SearchColumn VARCHAR(200) NOT NULL DEFAULT '',
+    SearchValueDropDown VARCHAR(200) NOT NULL DEFAULT '',
+    AutoIDDisplay BOOLEAN NOT NULL DEFAULT 0,
+    IsClickEventAvailable BOOLEAN NOT NULL DEFAULT 0,
+    FieldHeight VARCHAR(20) NOT NULL DEFAULT '',
+    FieldWidth VARCHAR(20) NOT NULL DEFAULT '',
+    IsToolTip BOOLEAN NOT NULL DEFAULT 0,
+    ToolTipText VARCHAR(500) NOT NULL DEFAULT '',
+    IsCheckinDependentTable BOOLEAN NOT NULL DEFAULT 0,
+    ConditionalFields VARCHAR(500) NOT NULL DEFAULT '',
+    ConditionalFieldsColumns VARCHAR(500) NOT NULL DEFAULT '',
+    colspan VARCHAR(20) NOT NULL DEFAULT '',
+    Align VARCHAR(20) NOT NULL DEFAULT '',
+    IsHeaderField BOOLEAN NOT NULL DEFAULT 0,
+    IsForMail BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE DynamicModuleButtons (
+    buttonid INT NOT NULL PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    buttonname VARCHAR(200) NOT NULL,
+    ButtonOperation VARCHAR(200) NOT NULL DEFAULT '',
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    CreatedOn DATETIME NULL,
+    buttonheight VARCHAR(20) NOT NULL DEFAULT '',
+    buttonwidth VARCHAR(20) NOT NULL DEFAULT '',
+    Buttoncolorcode VARCHAR(50) NOT NULL DEFAULT '',
+    Row_IDX INT NOT NULL DEFAULT 0,
+    Col_IDX INT NOT NULL DEFAULT 0,
+    IsButtonforFileUpload BOOLEAN NOT NULL DEFAULT 0,
+    UploadPathforfile VARCHAR(500) NOT NULL DEFAULT '',
+    colspan VARCHAR(20) NOT NULL DEFAULT '',
+    Align VARCHAR(20) NOT NULL DEFAULT '',
+    IsHeaderField BOOLEAN NOT NULL DEFAULT 0,
+    IsForMail BOOLEAN NOT NULL DEFAULT 0
+);
+
+-- The fields a button sends or fills.
+CREATE TABLE ButtonFields (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    buttonID INT NOT NULL,
+    FieldID INT NOT NULL,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    DBname VARCHAR(200) NOT NULL DEFAULT '',
+    Tabname VARCHAR(200) NOT NULL DEFAULT '',
+    Colname VARCHAR(200) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE DynamicModuleStaticValues (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    fieldid INT NOT NULL,
+    value VARCHAR(500) NOT NULL,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    Seqno INT NOT NULL DEFAULT 0,
+    CreatedBy VARCHAR(100) NOT NULL DEFAULT '',
+    Createdon DATETIME NULL
+);
+
+-- A sub field shown (or hidden) when the main field holds a value.
+CREATE TABLE DynamicModuleDependentFields (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    MainFieldID INT NOT NULL,
+    MainColValue VARCHAR(500) NOT NULL DEFAULT '',
+    SubcolID INT NOT NULL,
+    FieldVisible BOOLEAN NOT NULL DEFAULT 1,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    CreatedOn DATETIME NULL
+);
+
+CREATE TABLE DynamicModuleSections (
+    SectionID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    SectionName VARCHAR(200) NOT NULL,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    CreatedBy VARCHAR(100) NOT NULL DEFAULT '',
+    Createdon DATETIME NULL
+);
+
+-- Where a field sits in a section.
+CREATE TABLE DynamicModuleSectionFields (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    SectionID INT NOT NULL,
+    SectionName VARCHAR(200) NOT NULL DEFAULT '',
+    FieldID INT NOT NULL,
+    Sec_RowIDX INT NOT NULL DEFAULT 0,
+    Sec_ColIDX INT NOT NULL DEFAULT 0,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    Createdon DATETIME NULL
+);
+
+-- A section shown (or hidden) when the main field holds a value.
+CREATE TABLE DynamicModuleDependSections (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    mainfieldid INT NOT NULL,
+    mainfieldvalue VARCHAR(500) NOT NULL DEFAULT '',
+    SectionID INT NOT NULL,
+    SectionName VARCHAR(200) NOT NULL DEFAULT '',
+    SectionVisibility BOOLEAN NOT NULL DEFAULT 1,
+    Createdon DATETIME NULL
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetModules(IN Userid VARCHAR(100))
+BEGIN
+    SELECT m.ModuleID, m.ModuleName FROM Modules m ORDER BY m.ModuleID;
+END //
+
+CREATE PROCEDURE GetModulesDetails(IN Userid VARCHAR(100), IN Moduleid INT)
+BEGIN
+    SELECT m.PanelID, m.ModuleID, IFNULL(s.MainMenuID, 0) AS MainMenuId, m.DisplayTabular, m.IDPrefix, m.IDTypeSearch, m.IsActive,
+        m.IsIDGenerate, m.MenuID, m.ModuleName, m.SeoCharset, m.SeoContentType, m.SeoCopyRight, m.SeoMetaDescription,
+        m.SeoMetaKeywords, m.SeoPageTitle, m.SeoRobots, m.SeoViewPort, m.IsForMail
+    FROM Modules m LEFT JOIN MenuItems s ON s.MenuID = m.MenuID
+    WHERE m.ModuleID = Moduleid;
+END //
+
+CREATE PROCEDURE Add_UpdateModuleDetails(IN userid VARCHAR(100), IN PanelID INT, IN ModuleID INT, IN DisplayTabular BOOLEAN,
+    IN IDPrefix VARCHAR(50), IN IDTypeSearch VARCHAR(50), IN IsActive BOOLEAN, IN IsIDGenerate BOOLEAN, IN MenuID INT,
+    IN ModuleName VARCHAR(200), IN SeoCharset VARCHAR(100), IN SeoContentType VARCHAR(100), IN SeoCopyRight VARCHAR(200),
+    IN SeoMetaDescription VARCHAR(1000), IN SeoMetaKeywords VARCHAR(1000), IN SeoPageTitle VARCHAR(300), IN SeoRobots VARCHAR(100),
+    IN SeoViewPort VARCHAR(200), IN Createdon DATETIME, IN IsPhysicalPage BOOLEAN, IN PhysicalPagePath VARCHAR(500), IN IsForMail BOOLEAN)
+BEGIN
+    IF ModuleID = 0 THEN
+        INSERT INTO Modules (PanelID, MenuID, ModuleName, DisplayTabular, IDPrefix, IDTypeSearch, IsActive, IsIDGenerate, SeoCharset,
+            SeoContentType, SeoCopyRight, SeoMetaDescription, SeoMetaKeywords, SeoPageTitle, SeoRobots, SeoViewPort, IsPhysicalPage,
+            PhysicalPagePath, IsForMail, CreatedBy, Createdon)
+        VALUES (PanelID, MenuID, ModuleName, DisplayTabular, IFNULL(IDPrefix, ''), IFNULL(IDTypeSearch, ''), IsActive, IsIDGenerate,
+            IFNULL(SeoCharset, ''), IFNULL(SeoContentType, ''), IFNULL(SeoCopyRight, ''), IFNULL(SeoMetaDescription, ''),
+            IFNULL(SeoMetaKeywords, ''), IFNULL(SeoPageTitle, ''), IFNULL(SeoRobots, ''), IFNULL(SeoViewPort, ''), IsPhysicalPage,
+            IFNULL(PhysicalPagePath, ''), IsForMail, userid, Createdon);
+    ELSE
+        UPDATE Modules m SET m.PanelID = PanelID, m.MenuID = MenuID, m.ModuleName = ModuleName, m.DisplayTabular = DisplayTabular,
+            m.IDPrefix = IFNULL(IDPrefix, ''), m.IDTypeSearch = IFNULL(IDTypeSearch, ''), m.IsActive = IsActive,
+            m.IsIDGenerate = IsIDGenerate, m.SeoCharset = IFNULL(SeoCharset, ''), m.SeoContentType = IFNULL(SeoContentType, ''),
+            m.SeoCopyRight = IFNULL(SeoCopyRight, ''), m.SeoMetaDescription = IFNULL(SeoMetaDescription, ''),
+            m.SeoMetaKeywords = IFNULL(SeoMetaKeywords, ''), m.SeoPageTitle = IFNULL(SeoPageTitle, ''),
+            m.SeoRobots = IFNULL(SeoRobots, ''), m.SeoViewPort = IFNULL(SeoViewPort, ''), m.IsPhysicalPage = IsPhysicalPage,
+            m.PhysicalPagePath = IFNULL(PhysicalPagePath, ''), m.IsForMail = IsForMail
+        WHERE m.ModuleID = ModuleID;
+    END IF;
+END //
+
+CREATE PROCEDURE Add_UpdateSectionDetails(IN userid VARCHAR(100), IN SectionID INT, IN SectionName VARCHAR(200), IN ModuleID INT,
+    IN Createdon DATETIME, IN Isactive BOOLEAN)
+BEGIN
+    IF SectionID = 0 THEN
+        INSERT INTO DynamicModuleSections (ModuleID, SectionName, IsActive, CreatedBy, Createdon)
+        VALUES (ModuleID, SectionName, Isactive, userid, Createdon);
+    ELSE
+        UPDATE DynamicModuleSections s SET s.SectionName = SectionName, s.IsActive = Isactive WHERE s.SectionID = SectionID;
+    END IF;
+END //
+
+-- Fields and buttons of a module.
+CREATE PROCEDURE GetFieldID(IN Userid VARCHAR(100), IN ModuleID INT)
+BEGIN
+    SELECT f.FieldID, f.FieldName AS fieldname FROM DynamicModuleFields f WHERE f.ModuleID = ModuleID
+    UNION ALL
+    SELECT b.buttonid, b.buttonname FROM DynamicModuleButtons b WHERE b.ModuleID = ModuleID
+    ORDER BY 1;
+END //
+
+CREATE PROCEDURE InsertStaticValues(IN Userid VARCHAR(100), IN FieldID INT, IN IsActive BOOLEAN, IN Seqno INT, IN Value VARCHAR(500),
+    IN Createdon DATETIME)
+BEGIN
+    INSERT INTO DynamicModuleStaticValues (fieldid, value, IsActive, Seqno, CreatedBy, Createdon)
+    VALUES (FieldID, Value, IsActive, Seqno, Userid, Createdon);
+END //
+
+-- Fields and buttons share one id space: a new one takes the next id over both.
+CREATE PROCEDURE Insert_UpdateDynamicFields(IN Userid VARCHAR(100), IN ModuleID INT, IN FieldID INT, IN FieldName VARCHAR(200),
+    IN inputtype VARCHAR(50), IN PlaceHolder_Label VARCHAR(300), IN IsMandatory BOOLEAN, IN IsAutoFill BOOLEAN, IN IsCalender BOOLEAN,
+    IN DefaultVisibility BOOLEAN, IN Row_IDX INT, IN Col_IDX INT, IN DBColumnName VARCHAR(200), IN DependentCol BOOLEAN,
+    IN Tabname VARCHAR(200), IN DBName VARCHAR(200), IN IsActive BOOLEAN, IN CreatedBy VARCHAR(100), IN CreatedOn DATETIME,
+    IN MainFieldID INT, IN Values_static_db_api_computed INT, IN value_dbname VARCHAR(200), IN value_tablename VARCHAR(200),
+    IN ValueColumnname VARCHAR(200), IN SearchColumn VARCHAR(200), IN SearchValueDropDown VARCHAR(200), IN AutoIDDisplay BOOLEAN,
+    IN IsClickEventAvailable BOOLEAN, IN FieldHeight VARCHAR(20), IN FieldWidth VARCHAR(20), IN IsToolTip BOOLEAN,
+    IN ToolTipText VARCHAR(500), IN IsCheckinDependentTable BOOLEAN, IN colspan VARCHAR(20), IN Align VARCHAR(20),
+    IN IsHeaderField BOOLEAN, IN IsForMail BOOLEAN)
+BEGIN
+    DECLARE id INT DEFAULT FieldID;
+    IF FieldID = 0 THEN
+        SELECT GREATEST(IFNULL((SELECT MAX(f.FieldID) FROM DynamicModuleFields f), 0),
+            IFNULL((SELECT MAX(b.buttonid) FROM DynamicModuleButtons b), 0)) + 1 INTO id;
+        INSERT INTO DynamicModuleFields (FieldID, ModuleID, FieldName) VALUES (id, ModuleID, FieldName);
+    END IF;
+    UPDATE DynamicModuleFields f SET f.ModuleID = ModuleID, f.FieldName = FieldName, f.inputtype = IFNULL(inputtype, ''),
+        f.PlaceHolder_Label = IFNULL(PlaceHolder_Label, ''), f.IsMandatory = IsMandatory, f.IsAutoFill = IsAutoFill,
+        f.IsCalender = IsCalender, f.DefaultVisibility = DefaultVisibility, f.Row_IDX = Row_IDX, f.Col_IDX = Col_IDX,
+        f.DBColumnName = IFNULL(DBColumnName, ''), f.DependentCol = DependentCol, f.Tabname = IFNULL(Tabname, ''),
+        f.DBName = IFNULL(DBName, ''), f.IsActive = IsActive, f.CreatedBy = CreatedBy, f.CreatedOn = CreatedOn,
+        f.MainFieldID = MainFieldID, f.Values_static_db_api_computed = Values_static_db_api_computed,
+        f.value_dbname = IFNULL(value_dbname, ''), f.value_tablename = IFNULL(value_tablename, ''),
+        f.ValueColumnname = IFNULL(ValueColumnname, ''), f.SearchColumn = IFNULL(SearchColumn, ''),
+        f.SearchValueDropDown = IFNULL(SearchValueDropDown, ''), f.AutoIDDisplay = AutoIDDisplay,
+        f.IsClickEventAvailable = IsClickEventAvailable, f.FieldHeight = IFNULL(FieldHeight, ''), f.FieldWidth = IFNULL(FieldWidth, ''),
+        f.IsToolTip = IsToolTip, f.ToolTipText = IFNULL(ToolTipText, ''), f.IsCheckinDependentTable = IsCheckinDependentTable,
+        f.colspan = IFNULL(colspan, ''), f.Align = IFNULL(Align, ''), f.IsHeaderField = IFNULL(IsHeaderField, 0),
+        f.IsForMail = IFNULL(IsForMail, 0)
+    WHERE f.FieldID = id;
+    SELECT f.FieldID AS FinalID FROM DynamicModuleFields f WHERE f.FieldID = id;
+END //
+
+CREATE PROCEDURE Insert_UpdateButtonFields(IN Userid VARCHAR(100), IN ModuleID INT, IN buttonid INT, IN buttonname VARCHAR(200),
+    IN buttonoperation VARCHAR(200), IN isactive BOOLEAN, IN CreatedOn DATETIME, IN buttonheight VARCHAR(20), IN buttonwidth VARCHAR(20),
+    IN buttoncolorcode VARCHAR(50), IN rowidx INT, IN colidx INT, IN isbuttonforfileupload BOOLEAN, IN uploadpathforfile VARCHAR(500),
+    IN colspan VARCHAR(20), IN Align VARCHAR(20), IN IsHeaderField BOOLEAN, IN IsForMail BOOLEAN)
+BEGIN
+    DECLARE id INT DEFAULT buttonid;
+    IF buttonid = 0 THEN
+        SELECT GREATEST(IFNULL((SELECT MAX(f.FieldID) FROM DynamicModuleFields f), 0),
+            IFNULL((SELECT MAX(b.buttonid) FROM DynamicModuleButtons b), 0)) + 1 INTO id;
+        INSERT INTO DynamicModuleButtons (buttonid, ModuleID, buttonname) VALUES (id, ModuleID, buttonname);
+    END IF;
+    UPDATE DynamicModuleButtons b SET b.ModuleID = ModuleID, b.buttonname = buttonname, b.ButtonOperation = IFNULL(buttonoperation, ''),
+        b.IsActive = isactive, b.CreatedOn = CreatedOn, b.buttonheight = IFNULL(buttonheight, ''), b.buttonwidth = IFNULL(buttonwidth, ''),
+        b.Buttoncolorcode = IFNULL(buttoncolorcode, ''), b.Row_IDX = rowidx, b.Col_IDX = colidx,
+        b.IsButtonforFileUpload = isbuttonforfileupload, b.UploadPathforfile = IFNULL(uploadpathforfile, ''),
+        b.colspan = IFNULL(colspan, ''), b.Align = IFNULL(Align, ''), b.IsHeaderField = IFNULL(IsHeaderField, 0),
+        b.IsForMail = IFNULL(IsForMail, 0)
+    WHERE b.buttonid = id;
+END //
+
+CREATE PROCEDURE Insert_UpdateButtonDependFields(IN Userid VARCHAR(100), IN ModuleID INT, IN buttonid INT, IN fieldid INT,
+    IN isactive BOOLEAN, IN dbname VARCHAR(200), IN tabname VARCHAR(200), IN colname VARCHAR(200))
+BEGIN
+    DELETE bf FROM ButtonFields bf WHERE bf.ModuleID = ModuleID AND bf.buttonID = buttonid AND bf.FieldID = fieldid;
+    INSERT INTO ButtonFields (ModuleID, buttonID, FieldID, IsActive, DBname, Tabname, Colname)
+    VALUES (ModuleID, buttonid, fieldid, isactive, IFNULL(dbname, ''), IFNULL(tabname, ''), IFNULL(colname, ''));
+END //
+
+CREATE PROCEDURE Insert_UpdateDependentFields(IN Userid VARCHAR(100), IN ModuleID INT, IN MainfieldID INT, IN Maincolvalue VARCHAR(500),
+    IN SubFieldid INT, IN FieldVisibile BOOLEAN, IN CreatedOn DATETIME, IN Isactive BOOLEAN)
+BEGIN
+    DELETE d FROM DynamicModuleDependentFields d WHERE d.MainFieldID = MainfieldID AND d.MainColValue = IFNULL(Maincolvalue, '')
+        AND d.SubcolID = SubFieldid;
+    INSERT INTO DynamicModuleDependentFields (ModuleID, MainFieldID, MainColValue, SubcolID, FieldVisible, IsActive, CreatedOn)
+    VALUES (ModuleID, MainfieldID, IFNULL(Maincolvalue, ''), SubFieldid, FieldVisibile, Isactive, CreatedOn);
+END //
+
+CREATE PROCEDURE DisableSectionList_on_Fields(IN Userid VARCHAR(100), IN FieldID INT)
+BEGIN
+    UPDATE DynamicModuleSectionFields s SET s.IsActive = 0 WHERE s.FieldID = FieldID;
+END //
+
+CREATE PROCEDURE InsertSectionList(IN Userid VARCHAR(100), IN SectionName VARCHAR(200), IN Sec_RowIDX INT, IN Sec_ColIDX INT,
+    IN ModuleId INT, IN SectionID INT, IN FieldID INT, IN Createdon DATETIME)
+BEGIN
+    INSERT INTO DynamicModuleSectionFields (ModuleID, SectionID, SectionName, FieldID, Sec_RowIDX, Sec_ColIDX, IsActive, Createdon)
+    VALUES (ModuleId, SectionID, IFNULL(SectionName, ''), FieldID, Sec_RowIDX, Sec_ColIDX, 1, Createdon);
+END //
+
+CREATE PROCEDURE InsertDependSectionValues(IN Userid VARCHAR(100), IN MainFieldID INT, IN IsActive BOOLEAN, IN Value VARCHAR(500),
+    IN SectionID INT, IN Createdon DATETIME, IN SectionName VARCHAR(200))
+BEGIN
+    INSERT INTO DynamicModuleDependSections (mainfieldid, mainfieldvalue, SectionID, SectionName, SectionVisibility, Createdon)
+    VALUES (MainFieldID, IFNULL(Value, ''), SectionID, IFNULL(SectionName, ''), IsActive, Createdon);
+END //
+
+-- The field's row, its fixed values, dependent fields, button row and button fields, the module's sections,
+-- the field's section rules, the module's field placements and the field's own placements.
+CREATE PROCEDURE GetFieldIDDetails(IN Userid VARCHAR(100), IN ModuleID INT, IN FieldID INT)
+BEGIN
+    SELECT f.* FROM DynamicModuleFields f WHERE f.FieldID = FieldID AND f.ModuleID = ModuleID;
+    SELECT v.IsActive, v.Seqno, v.value AS Value FROM DynamicModuleStaticValues v WHERE v.fieldid = FieldID ORDER BY v.Seqno, v.RecID;
+    SELECT IFNULL(s.DBName, '') AS Dbname, d.FieldVisible, d.IsActive, d.MainColValue, d.MainFieldID, d.ModuleID, d.SubcolID,
+        IFNULL(s.Tabname, '') AS Tabname
+    FROM DynamicModuleDependentFields d LEFT JOIN DynamicModuleFields s ON s.FieldID = d.SubcolID
+    WHERE d.MainFieldID = FieldID;
+    SELECT b.* FROM DynamicModuleButtons b WHERE b.buttonid = FieldID AND b.ModuleID = ModuleID;
+    SELECT bf.buttonID, bf.Colname, bf.DBname, bf.FieldID, bf.IsActive, bf.Tabname FROM ButtonFields bf
+    WHERE bf.buttonID = FieldID AND bf.ModuleID = ModuleID;
+    SELECT s.SectionID, s.SectionName FROM DynamicModuleSections s WHERE s.ModuleID = ModuleID AND s.IsActive = 1 ORDER BY s.SectionID;
+    SELECT d.mainfieldid, d.mainfieldvalue, d.SectionID, d.SectionName, d.SectionVisibility
+    FROM DynamicModuleDependSections d WHERE d.mainfieldid = FieldID;
+    SELECT p.SectionID, p.SectionName, p.FieldID, p.Sec_ColIDX, p.Sec_RowIDX FROM DynamicModuleSectionFields p
+    WHERE p.ModuleID = ModuleID AND p.IsActive = 1 ORDER BY p.SectionID, p.Sec_RowIDX, p.Sec_ColIDX;
+    SELECT p.SectionID, p.SectionName, p.Sec_ColIDX, p.Sec_RowIDX FROM DynamicModuleSectionFields p
+    WHERE p.FieldID = FieldID AND p.ModuleID = ModuleID AND p.IsActive = 1;
+END //
+
+CREATE PROCEDURE DeleteFieldID(IN Userid VARCHAR(100), IN FieldID INT, IN ModuleID INT, IN InputType VARCHAR(50))
+BEGIN
+    IF UPPER(InputType) = 'BUTTON' THEN
+        DELETE b FROM DynamicModuleButtons b WHERE b.buttonid = FieldID AND b.ModuleID = ModuleID;
+        DELETE bf FROM ButtonFields bf WHERE bf.buttonID = FieldID AND bf.ModuleID = ModuleID;
+    ELSE
+        DELETE f FROM DynamicModuleFields f WHERE f.FieldID = FieldID AND f.ModuleID = ModuleID;
+        DELETE v FROM DynamicModuleStaticValues v WHERE v.fieldid = FieldID;
+    END IF;
+    DELETE p FROM DynamicModuleSectionFields p WHERE p.FieldID = FieldID AND p.ModuleID = ModuleID;
+END //
+
+DELIMITER ;
+
+-- Job: field properties (Updatefieldproperty, Updatefieldpropertyv2): where a record screen's field
+-- (TabViewFields) sits on screen, on the card, in the PDF and in the search panel, and any of its other
+-- columns by name.
+CREATE TABLE TabViewFields (
+    FieldID INT NOT NULL,
+    ModuleID INT NOT NULL,
+    ServerName VARCHAR(200) NOT NULL DEFAULT '',
+    Dbname VARCHAR(200) NOT NULL DEFAULT '',
+    Tabname VARCHAR(200) NOT NULL DEFAULT '',
+    Colname VARCHAR(200) NOT NULL DEFAULT '',
+    FieldName VARCHAR(200) NOT NULL DEFAULT '',
+    FieldType VARCHAR(50) NOT NULL DEFAULT '',
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    Rownum VARCHAR(20) NOT NULL DEFAULT '',
+    Colnum VARCHAR(20) NOT NULL DEFAULT '',
+    Height VARCHAR(20) NOT NULL DEFAULT '',
+    Width VARCHAR(20) NOT NULL DEFAULT '',
+    zindex VARCHAR(20) NOT NULL DEFAULT '0',
+    PDFRownum VARCHAR(20) NOT NULL DEFAULT '0',
+    PDFColnum VARCHAR(20) NOT NULL DEFAULT '0',
+    PDFHeight VARCHAR(20) NOT NULL DEFAULT '',
+    PDFWidth VARCHAR(20) NOT NULL DEFAULT '',
+    IsPDFCol BOOLEAN NOT NULL DEFAULT 0,
+    IsSearch BOOLEAN NOT NULL DEFAULT 0,
+    SearchRownum VARCHAR(20) NOT NULL DEFAULT '',
+    SearchColnum VARCHAR(20) NOT NULL DEFAULT '',
+    SearchHeight VARCHAR(20) NOT NULL DEFAULT '',
+    SearchWidth VARCHAR(20) NOT NULL DEFAULT '',
+    CardRownum VARCHAR(20) NOT NULL DEFAULT '',
+    CardColnum VARCHAR(20) NOT NULL DEFAULT '',
+    CardRowspan VARCHAR(20) NOT NULL DEFAULT '',
+    CardColspan VARCHAR(20) NOT NULL DEFAULT '',
+    UpdatedBy VARCHAR(100) NOT NULL DEFAULT '',
+    PRIMARY KEY (FieldID, ModuleID)
+);
+
+DELIMITER //
+
+-- Null Rownum (IsSearch) means the search-panel place is being set, not the screen's.
+CREATE PROCEDURE UpdateFieldPropertyV2(IN Moduleid INT, IN FieldID INT, IN Rownum VARCHAR(20), IN Colnum VARCHAR(20),
+    IN Height VARCHAR(20), IN Width VARCHAR(20), IN zindex VARCHAR(20), IN PDFRownum VARCHAR(20), IN PDFColnum VARCHAR(20),
+    IN IsPDFCol BOOLEAN, IN IsSearch BOOLEAN, IN Userid VARCHAR(100), IN Searchrownum VARCHAR(20), IN Searchcolnum VARCHAR(20),
+    IN SearchHeight VARCHAR(20), IN SearchWidth VARCHAR(20))
+BEGIN
+    IF IsSearch THEN
+        UPDATE TabViewFields t SET t.IsSearch = 1, t.SearchRownum = IFNULL(Searchrownum, ''), t.SearchColnum = IFNULL(Searchcolnum, ''),
+            t.SearchHeight = IFNULL(SearchHeight, ''), t.SearchWidth = IFNULL(SearchWidth, ''), t.UpdatedBy = Userid
+        WHERE t.FieldID = FieldID AND t.ModuleID = Moduleid;
+    ELSE
+        UPDATE TabViewFields t SET t.Rownum = Rownum, t.Colnum = IFNULL(Colnum, ''), t.Height = IFNULL(Height, ''),
+            t.Width = IFNULL(Width, ''), t.zindex = zindex, t.PDFRownum = PDFRownum, t.PDFColnum = PDFColnum, t.IsPDFCol = IsPDFCol,
+            t.UpdatedBy = Userid
+        WHERE t.FieldID = FieldID AND t.ModuleID = Moduleid;
+    END IF;
+END //
+
+CREATE PROCEDURE UpdateFieldPropertyPDF(IN Moduleid INT, IN FieldID INT, IN PDFRownum VARCHAR(20), IN PDFColnum VARCHAR(20),
+    IN PDFHeight VARCHAR(20), IN PDFWidth VARCHAR(20))
+BEGIN
+    UPDATE TabViewFields t SET t.PDFRownum = IFNULL(PDFRownum, '0'), t.PDFColnum = IFNULL(PDFColnum, '0'),
+        t.PDFHeight = IFNULL(PDFHeight, ''), t.PDFWidth = IFNULL(PDFWidth, ''), t.IsPDFCol = 1
+    WHERE t.FieldID = FieldID AND t.ModuleID = Moduleid;
+END //
+
+CREATE PROCEDURE UpdateFieldPropertyCARD(IN Moduleid INT, IN FieldID INT, IN cardRownum VARCHAR(20), IN cardColnum VARCHAR(20),
+    IN Height VARCHAR(20), IN Width VARCHAR(20))
+BEGIN
+    UPDATE TabViewFields t SET t.CardRownum = cardRownum, t.CardColnum = cardColnum, t.CardRowspan = IFNULL(Height, ''),
+        t.CardColspan = IFNULL(Width, '')
+    WHERE t.FieldID = FieldID AND t.ModuleID = Moduleid;
+END //
+
+-- The field by its id, else by its column, else a new field of the module for that column.
+CREATE PROCEDURE GenerateFieldID(IN Moduleid INT, IN FieldID INT, IN Servername VARCHAR(200), IN Dbname VARCHAR(200),
+    IN Tabname VARCHAR(200), IN Colname VARCHAR(200))
+BEGIN
+    DECLARE id INT DEFAULT NULL;
+    SELECT MIN(t.FieldID) INTO id FROM TabViewFields t WHERE t.ModuleID = Moduleid AND t.FieldID = FieldID;
+    IF id IS NULL THEN
+        SELECT MIN(t.FieldID) INTO id FROM TabViewFields t
+        WHERE t.ModuleID = Moduleid AND t.Dbname = Dbname AND t.Tabname = Tabname AND t.Colname = Colname;
+    END IF;
+    IF id IS NULL AND Colname <> '' THEN
+        SELECT IFNULL(MAX(t.FieldID), 0) + 1 INTO id FROM TabViewFields t;
+        INSERT INTO TabViewFields (FieldID, ModuleID, ServerName, Dbname, Tabname, Colname, FieldName)
+        VALUES (id, Moduleid, IFNULL(Servername, ''), Dbname, Tabname, Colname, Colname);
+    END IF;
+    SELECT t.FieldID FROM TabViewFields t WHERE t.FieldID = id AND t.ModuleID = Moduleid;
+END //
+
+DELIMITER ;

@@ -21,6 +21,18 @@ namespace SqlServerStandIn
             (new Regex($@"(?<![\w$#`.@])(?:dbo|`dbo`)\.(?={Name})", Options), ""),               // dbo.t → t
             (new Regex(@"\bISNULL\s*\(", Options), "IFNULL("),
             (new Regex(@"\bGETDATE\s*\(\s*\)", Options), "NOW()"),
+            // master.sys.sysdatabases: MariaDB's schemas, its own four with dbid 1 as SQL Server's system ones
+            (new Regex(@"(?<![\w$#`.])(?:master\.)?sys\.sysdatabases\b", Options),
+                "(SELECT s.SCHEMA_NAME AS name, CASE WHEN s.SCHEMA_NAME IN ('information_schema', 'mysql', 'performance_schema', 'sys') " +
+                "THEN 1 ELSE 5 END AS dbid FROM information_schema.SCHEMATA s) sysdatabases"),
+            // db.INFORMATION_SCHEMA.TABLES / COLUMNS: that database's rows, its name as TABLE_CATALOG
+            (new Regex(@"(?<![\w$#`.])`?(\w+)`?\.INFORMATION_SCHEMA\.TABLES\b", Options),
+                "(SELECT t.TABLE_SCHEMA AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, t.TABLE_NAME, t.TABLE_TYPE " +
+                "FROM information_schema.TABLES t WHERE t.TABLE_SCHEMA = '$1') `TABLES`"),
+            (new Regex(@"(?<![\w$#`.])`?(\w+)`?\.INFORMATION_SCHEMA\.COLUMNS\b", Options),
+                "(SELECT c.TABLE_SCHEMA AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, c.TABLE_NAME, c.COLUMN_NAME, c.ORDINAL_POSITION, " +
+                "c.COLUMN_DEFAULT, c.IS_NULLABLE, c.DATA_TYPE, c.CHARACTER_MAXIMUM_LENGTH " +
+                "FROM information_schema.COLUMNS c WHERE c.TABLE_SCHEMA = '$1') `COLUMNS`"),
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);
