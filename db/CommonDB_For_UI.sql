@@ -356,7 +356,9 @@ CREATE TABLE DynamicModuleFields (
     colspan VARCHAR(20) NOT NULL DEFAULT '',
     Align VARCHAR(20) NOT NULL DEFAULT '',
     IsHeaderField BOOLEAN NOT NULL DEFAULT 0,
-    IsForMail BOOLEAN NOT NULL DEFAULT 0
+    IsForMail BOOLEAN NOT NULL DEFAULT 0,
+    IsDataSourceCommon BOOLEAN NOT NULL DEFAULT 0,
+    ReadColnameType VARCHAR(200) NOT NULL DEFAULT ''
 );
 
 CREATE TABLE DynamicModuleButtons (
@@ -729,6 +731,234 @@ BEGIN
         VALUES (id, Moduleid, IFNULL(Servername, ''), Dbname, Tabname, Colname, Colname);
     END IF;
     SELECT t.FieldID FROM TabViewFields t WHERE t.FieldID = id AND t.ModuleID = Moduleid;
+END //
+
+DELIMITER ;
+
+-- Job: dynamic form (GetDynamicUI, GetClickEventFieldData, ButtonEventData) and its value sources
+-- (GetDistinctValues, GetDistinctValuesBulk, GetValuesForUI, GetWebControls, GetAutocallFields). A module's
+-- form is read from the designer's tables above; here are its styles (ModuleID 0: every module's), extra
+-- controls, ID counters, tab visibility by field value, split-print columns, product value mappings, product
+-- controls and the auto-call field structure.
+CREATE TABLE UIStyles (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL DEFAULT 0,
+    inputtype VARCHAR(50) NOT NULL,
+    bgcolorcode VARCHAR(50) NOT NULL DEFAULT '',
+    forcolorcode VARCHAR(50) NOT NULL DEFAULT '',
+    FontName VARCHAR(100) NOT NULL DEFAULT '',
+    Fontsize VARCHAR(20) NOT NULL DEFAULT '',
+    height VARCHAR(20) NOT NULL DEFAULT '',
+    Width VARCHAR(20) NOT NULL DEFAULT '',
+    Isbold BOOLEAN NOT NULL DEFAULT 0,
+    IsItalic BOOLEAN NOT NULL DEFAULT 0,
+    IsUnderLine BOOLEAN NOT NULL DEFAULT 0,
+    LeftMgn VARCHAR(20) NOT NULL DEFAULT '',
+    RightMgn VARCHAR(20) NOT NULL DEFAULT '',
+    TopMgn VARCHAR(20) NOT NULL DEFAULT '',
+    BottomMgn VARCHAR(20) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE UICommonStyle (
+    ModuleID INT NOT NULL PRIMARY KEY,
+    bgcolorcode VARCHAR(50) NOT NULL DEFAULT '',
+    forcolorcode VARCHAR(50) NOT NULL DEFAULT '',
+    Fontname VARCHAR(100) NOT NULL DEFAULT '',
+    fontsize VARCHAR(20) NOT NULL DEFAULT '',
+    pagecolor VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE ExtraControls (
+    controlid INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    controlType VARCHAR(50) NOT NULL,
+    RowIDX INT NOT NULL DEFAULT 0,
+    ColIDX INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ExtraSubcontrolTypes (
+    subcontrolid INT AUTO_INCREMENT PRIMARY KEY,
+    controlID INT NOT NULL,
+    subcontrolitemname VARCHAR(200) NOT NULL,
+    Seqno INT NOT NULL DEFAULT 0,
+    IsClickEvent BOOLEAN NOT NULL DEFAULT 0,
+    isactive BOOLEAN NOT NULL DEFAULT 1
+);
+
+-- The last number given out for each ID type.
+CREATE TABLE IDCounters (
+    IDTypeSearch VARCHAR(50) NOT NULL PRIMARY KEY,
+    IDCounter INT NOT NULL
+);
+
+-- Tabs shown (or hidden) when a field holds a value; IsOuter for the record's outer tabs.
+CREATE TABLE TabVisibility (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    Fieldid INT NOT NULL,
+    Moduleid INT NOT NULL,
+    tabname VARCHAR(200) NOT NULL,
+    FieldValue VARCHAR(500) NOT NULL DEFAULT '',
+    Visibility BOOLEAN NOT NULL DEFAULT 1,
+    IsOuter BOOLEAN NOT NULL DEFAULT 0
+);
+
+-- A field whose values are shown with other fields' columns, in PrintIndex order.
+CREATE TABLE FieldsSplitPrint (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    Moduleid INT NOT NULL,
+    Fieldid INT NOT NULL,
+    PrintinFieldid INT NOT NULL,
+    PrintIndex INT NOT NULL DEFAULT 0
+);
+
+-- A product's drop-down: which column of which table, read through which connection string.
+CREATE TABLE UIDistinctValueMapping (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    productname VARCHAR(200) NOT NULL,
+    dbname VARCHAR(200) NOT NULL,
+    Tabname VARCHAR(200) NOT NULL,
+    Colname VARCHAR(200) NOT NULL,
+    constr VARCHAR(100) NOT NULL,
+    isactive BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE UIControls (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    Productname VARCHAR(200) NOT NULL,
+    ControlName VARCHAR(200) NOT NULL,
+    ControlType VARCHAR(50) NOT NULL DEFAULT '',
+    ControlValue VARCHAR(500) NOT NULL DEFAULT '',
+    Seqno INT NOT NULL DEFAULT 0,
+    IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+
+-- Auto-call fields by tab, each with the server, database, table and column its values are read from.
+CREATE TABLE ModuleTabStructure (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    FieldTabname VARCHAR(200) NOT NULL,
+    FieldName VARCHAR(200) NOT NULL,
+    ValueType VARCHAR(50) NOT NULL DEFAULT '',
+    ReadServername VARCHAR(100) NOT NULL DEFAULT '',
+    ReadDbname VARCHAR(200) NOT NULL DEFAULT '',
+    ReadTabname VARCHAR(200) NOT NULL DEFAULT '',
+    Readcolname VARCHAR(200) NOT NULL DEFAULT '',
+    Seqno INT NOT NULL DEFAULT 0
+);
+
+DELIMITER //
+
+-- The menu's module: its fields, buttons, styles (its own, then every module's), common style, extra
+-- controls, sections and field placements.
+CREATE PROCEDURE GetUIitems(IN UserID VARCHAR(100), IN MenuID INT)
+BEGIN
+    DECLARE mid INT;
+    SELECT MIN(m.ModuleID) INTO mid FROM Modules m WHERE m.MenuID = MenuID AND m.IsActive = 1;
+    SELECT m.ModuleName, m.ModuleID, m.SeoCharset, m.SeoContentType, m.SeoCopyRight, m.SeoMetaDescription, m.SeoMetaKeywords,
+        m.SeoPageTitle, m.SeoRobots, m.SeoViewPort, m.IsIDGenerate, m.IDTypeSearch, m.IDPrefix, f.*
+    FROM Modules m JOIN DynamicModuleFields f ON f.ModuleID = m.ModuleID
+    WHERE m.ModuleID = mid AND f.IsActive = 1 ORDER BY f.Row_IDX, f.Col_IDX, f.FieldID;
+    SELECT b.* FROM DynamicModuleButtons b WHERE b.ModuleID = mid AND b.IsActive = 1 ORDER BY b.Row_IDX, b.Col_IDX;
+    SELECT s.* FROM UIStyles s WHERE s.ModuleID = mid ORDER BY s.RecID;
+    SELECT s.* FROM UIStyles s WHERE s.ModuleID = 0 ORDER BY s.RecID;
+    SELECT c.bgcolorcode, c.forcolorcode, c.Fontname, c.fontsize, c.pagecolor FROM UICommonStyle c
+    WHERE c.ModuleID IN (mid, 0) ORDER BY c.ModuleID DESC;
+    SELECT e.controlid, e.controlType, e.RowIDX, e.ColIDX FROM ExtraControls e WHERE e.ModuleID = mid ORDER BY e.controlid;
+    SELECT s.SectionID, s.SectionName FROM DynamicModuleSections s WHERE s.ModuleID = mid AND s.IsActive = 1 ORDER BY s.SectionID;
+    SELECT p.FieldID, p.SectionID, p.SectionName, p.Sec_ColIDX, p.Sec_RowIDX FROM DynamicModuleSectionFields p
+    WHERE p.ModuleID = mid AND p.IsActive = 1 ORDER BY p.SectionID, p.Sec_RowIDX, p.Sec_ColIDX;
+END //
+
+CREATE PROCEDURE Getbuttonfield(IN UserID VARCHAR(100), IN MenuID INT)
+BEGIN
+    SELECT bf.buttonID AS buttonid, bf.FieldID AS fieldid FROM ButtonFields bf JOIN Modules m ON m.ModuleID = bf.ModuleID
+    WHERE m.MenuID = MenuID AND bf.IsActive = 1 ORDER BY bf.buttonID, bf.RecID;
+END //
+
+-- The next number of an ID type.
+CREATE PROCEDURE GetCounters(IN IDTypeSearch VARCHAR(50), IN ModuleID INT)
+BEGIN
+    INSERT INTO IDCounters (IDTypeSearch, IDCounter) VALUES (IFNULL(IDTypeSearch, ''), 1)
+        ON DUPLICATE KEY UPDATE IDCounter = IDCounter + 1;
+    SELECT c.IDCounter FROM IDCounters c WHERE c.IDTypeSearch = IFNULL(IDTypeSearch, '');
+END //
+
+-- The fields that follow the clicked field (its sub fields and those its rules name), the rules, the
+-- rules for this value, the sections this value shows or hides, and the field's default section rules.
+CREATE PROCEDURE GetClickEvent(IN UserID VARCHAR(100), IN FieldID INT, IN Value VARCHAR(500))
+BEGIN
+    SELECT f.FieldID AS Fieldid, f.FieldName AS Fieldname, f.IsCheckinDependentTable, f.MainFieldID AS mainfieldid,
+        f.Values_static_db_api_computed, f.value_dbname, f.value_tablename, f.ValueColumnname, f.SearchValueDropDown,
+        f.SearchValueDropDown AS mainsearchvalue, f.SearchColumn AS maincolvalue, f.inputtype, f.SearchColumn, f.ConditionalFields,
+        f.ConditionalFieldsColumns
+    FROM DynamicModuleFields f
+    WHERE f.FieldID <> FieldID AND (f.MainFieldID = FieldID
+        OR f.FieldID IN (SELECT d.SubcolID FROM DynamicModuleDependentFields d WHERE d.MainFieldID = FieldID AND d.IsActive = 1))
+    ORDER BY f.FieldID;
+    SELECT d.SubcolID AS subcolid, d.MainColValue AS maincolvalue, d.FieldVisible FROM DynamicModuleDependentFields d
+    WHERE d.MainFieldID = FieldID AND d.IsActive = 1;
+    SELECT d.SubcolID AS fieldid, d.FieldVisible AS visibility FROM DynamicModuleDependentFields d
+    WHERE d.MainFieldID = FieldID AND d.IsActive = 1 AND d.MainColValue = Value;
+    SELECT d.SectionID, d.SectionName, d.SectionVisibility FROM DynamicModuleDependSections d
+    WHERE d.mainfieldid = FieldID AND d.mainfieldvalue = Value;
+    SELECT d.SectionID, d.SectionName, d.SectionVisibility FROM DynamicModuleDependSections d
+    WHERE d.mainfieldid = FieldID AND d.mainfieldvalue = '';
+END //
+
+-- The button's fields with where they are saved, then its module's fields (the auto ID field among them).
+CREATE PROCEDURE GetFieldsData(IN ButtonID INT)
+BEGIN
+    SELECT IF(bf.DBname = '', f.DBName, bf.DBname) AS dbname, IF(bf.Tabname = '', f.Tabname, bf.Tabname) AS tabname,
+        b.UploadPathforfile, IF(bf.Colname = '', f.DBColumnName, bf.Colname) AS colname, bf.FieldID AS fieldid, IFNULL(f.inputtype, '') AS inputtype
+    FROM ButtonFields bf JOIN DynamicModuleButtons b ON b.buttonid = bf.buttonID LEFT JOIN DynamicModuleFields f ON f.FieldID = bf.FieldID
+    WHERE bf.buttonID = ButtonID AND bf.IsActive = 1 ORDER BY bf.RecID;
+    SELECT f.AutoIDDisplay, f.DBColumnName AS dbcolumnname, f.FieldID FROM DynamicModuleFields f
+    JOIN DynamicModuleButtons b ON b.ModuleID = f.ModuleID WHERE b.buttonid = ButtonID ORDER BY f.FieldID;
+END //
+
+-- A field's sub fields, its split-print columns, and where its values come from.
+CREATE PROCEDURE GetChildandsplitfields(IN FieldID INT, IN Moduleid INT, IN Userid VARCHAR(100))
+BEGIN
+    SELECT f.FieldID AS Fieldid FROM DynamicModuleFields f WHERE f.MainFieldID = FieldID AND f.FieldID <> FieldID ORDER BY f.FieldID;
+    SELECT f.DBColumnName AS Colname, p.DBColumnName AS PrintColname FROM FieldsSplitPrint s
+    JOIN DynamicModuleFields f ON f.FieldID = s.Fieldid JOIN DynamicModuleFields p ON p.FieldID = s.PrintinFieldid
+    WHERE s.Fieldid = FieldID AND s.Moduleid = Moduleid ORDER BY s.PrintIndex;
+    SELECT f.IsDataSourceCommon AS isdatasourcecommon, f.ReadColnameType FROM DynamicModuleFields f WHERE f.FieldID = FieldID;
+END //
+
+-- A field's main field and the column that holds the main field's value.
+CREATE PROCEDURE GetParentFields(IN FieldID INT)
+BEGIN
+    SELECT p.FieldID AS ParentID, p.DBColumnName AS ParentColname FROM DynamicModuleFields f
+    JOIN DynamicModuleFields p ON p.FieldID = f.MainFieldID WHERE f.FieldID = FieldID;
+END //
+
+CREATE PROCEDURE Gettabvisible(IN Fieldid INT, IN Moduleid INT)
+BEGIN
+    SELECT t.FieldValue, t.Visibility AS visibility, t.tabname FROM TabVisibility t
+    WHERE t.Fieldid = Fieldid AND t.Moduleid = Moduleid AND t.IsOuter = 0 ORDER BY t.RecID;
+    SELECT t.FieldValue, t.Visibility AS visibility, t.tabname FROM TabVisibility t
+    WHERE t.Fieldid = Fieldid AND t.Moduleid = Moduleid AND t.IsOuter = 1 ORDER BY t.RecID;
+END //
+
+-- The sub fields that a value of the main field shows or hides, with their names.
+CREATE PROCEDURE GetFieldsVisibility(IN Moduleid INT, IN Value VARCHAR(500), IN MainID INT)
+BEGIN
+    SELECT d.SubcolID AS subcolid, d.FieldVisible, IFNULL(s.FieldName, '') AS SubFieldName
+    FROM DynamicModuleDependentFields d LEFT JOIN DynamicModuleFields s ON s.FieldID = d.SubcolID
+    WHERE d.MainFieldID = MainID AND d.MainColValue = Value AND d.IsActive = 1 ORDER BY d.RecID;
+END //
+
+CREATE PROCEDURE GetControlsVal(IN Productname VARCHAR(200))
+BEGIN
+    SELECT c.ControlName, c.ControlType, c.ControlValue FROM UIControls c
+    WHERE c.Productname = Productname AND c.IsActive = 1 ORDER BY c.Seqno, c.RecID;
+END //
+
+CREATE PROCEDURE GetModuleTabstrucproc()
+BEGIN
+    SELECT t.FieldTabname FROM ModuleTabStructure t GROUP BY t.FieldTabname ORDER BY MIN(t.Seqno), t.FieldTabname;
+    SELECT t.FieldTabname AS fieldtabname, t.FieldName, t.ValueType, t.ReadServername, t.ReadDbname, t.ReadTabname, t.Readcolname
+    FROM ModuleTabStructure t ORDER BY t.Seqno, t.RecID;
 END //
 
 DELIMITER ;

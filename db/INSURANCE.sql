@@ -142,3 +142,16 @@ CREATE TABLE agent (
 CREATE TABLE testtable (
     col1 VARCHAR(100) NOT NULL
 );
+
+-- Job: dynamic form (ButtonEventData saves a form's fields into the table its button names; GetAutoFillValues
+-- and the value-source routes read them back). Leads taken in through such a form.
+CREATE TABLE leads (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    LeadID VARCHAR(50) NULL,
+    CustomerName VARCHAR(200) NULL,
+    state VARCHAR(100) NULL,
+    city VARCHAR(100) NULL,
+    Premium VARCHAR(50) NULL,
+    FILENAME VARCHAR(300) NULL,
+    Filelink VARCHAR(500) NULL
+);

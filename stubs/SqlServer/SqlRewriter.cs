@@ -3,6 +3,7 @@
 // rules never touch their text; [name] becomes `name` and N'text' becomes 'text' on the way.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -46,6 +47,7 @@ namespace SqlServerStandIn
             string code = SetAside(tsql, setAside);
 
             foreach (var (pattern, replacement) in Rules) code = pattern.Replace(code, replacement);
+            code = JoinStrings(code, setAside);
 
             changesDatabase = false;
             string[] statements = code.Split(';');
@@ -57,6 +59,22 @@ namespace SqlServerStandIn
             code = string.Join(";", statements);
 
             return Placeholder.Replace(code, m => setAside[int.Parse(m.Groups[1].Value)]);
+        }
+
+        // a + b + ... with a string literal among its terms → CONCAT(a, b, ...): SQL Server's + joins strings.
+        private const string Term = @"(?:\u0001\d+\u0002|@\w+|(?!(?:END|ELSE|THEN|WHEN|AND|OR|NOT|IN|IS|LIKE|ON|WHERE|SELECT)\b)" + Name + @"(?:\." + Name + @")*(?:\s*" + Parens + ")?|" + Parens + ")";
+        private const string Parens = @"\((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!))\)";
+        private static readonly Regex Sum = new Regex(@"(?<![\w$#`.@])(?<t>" + Term + @")(?:\s*\+\s*(?<t>" + Term + "))+", Options);
+
+        private static string JoinStrings(string code, List<string> setAside)
+        {
+            return Sum.Replace(code, m =>
+            {
+                var terms = m.Groups["t"].Captures.Cast<Capture>().Select(c => c.Value).ToList();
+                bool joinsText = terms.Any(t => Placeholder.Match(t) is Match p && p.Success && p.Length == t.Length
+                    && setAside[int.Parse(p.Groups[1].Value)].StartsWith("'"));
+                return joinsText ? "CONCAT(" + string.Join(", ", terms) + ")" : m.Value;
+            });
         }
 
         // SELECT TOP n ... → SELECT ... LIMIT n, when the SELECT is not inside parentheses.
