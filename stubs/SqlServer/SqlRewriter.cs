@@ -22,6 +22,7 @@ namespace SqlServerStandIn
             (new Regex($@"(?<![\w$#`.@])(?:dbo|`dbo`)\.(?={Name})", Options), ""),               // dbo.t → t
             (new Regex(@"\bISNULL\s*\(", Options), "IFNULL("),
             (new Regex(@"\bGETDATE\s*\(\s*\)", Options), "NOW()"),
+            (new Regex(@"\bAS\s+N?VARCHAR\b(?:\s*\(\s*MAX\s*\))?", Options), "AS CHAR"),        // CAST(x AS NVARCHAR(n))
             // master.sys.sysdatabases: MariaDB's schemas, its own four with dbid 1 as SQL Server's system ones
             (new Regex(@"(?<![\w$#`.])(?:master\.)?sys\.sysdatabases\b", Options),
                 "(SELECT s.SCHEMA_NAME AS name, CASE WHEN s.SCHEMA_NAME IN ('information_schema', 'mysql', 'performance_schema', 'sys') " +

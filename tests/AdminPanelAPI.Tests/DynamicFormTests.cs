@@ -117,6 +117,9 @@ namespace AdminPanelAPI.Tests
             var states = await Post("GetDistinctValues", f.Token, new { f.Userid, Dbname = "INSURANCE", Tabname = "leads", Colname = "state", f.ModuleId, FieldID = f.StateField, SearchText = f.Tag });
             Assert.Equal(new[] { f.StateA, f.StateB }, states["colvalues"].Select(v => (string)v["Colvalue"]).OrderBy(v => v));
             Assert.Equal(f.CityField, (int)states["childfields"].Single()["FieldID"]);
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO FieldsSplitPrint (Moduleid, Fieldid, PrintinFieldid, PrintIndex) VALUES (@m, @s, @c, 1)", ("@m", f.ModuleId), ("@s", f.StateField), ("@c", f.CityField));
+            var printed = await Post("GetDistinctValues", f.Token, new { f.Userid, Dbname = "INSURANCE", Tabname = "leads", Colname = "state", f.ModuleId, FieldID = f.StateField, SearchText = "Kerala " + f.Tag });
+            Assert.Equal(f.StateB + "|Kochi", (string)printed["colvalues"].Single()["Colvalue"]);
 
             var bulk = await Post("GetDistinctValuesBulk", f.Token, new { f.Userid, valueReqs = new[] { new { Dbname = "INSURANCE", Tabname = "leads", Colname = "state" }, new { Dbname = "INSURANCE", Tabname = "leads", Colname = "city" } } });
             Assert.Contains(f.StateB, bulk["valueResps"][0]["colvalues"].Select(v => (string)v["Colvalue"]));
