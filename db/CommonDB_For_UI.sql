@@ -28,3 +28,28 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Financial stats (issue 17): the balance-sheet heads (SearchType 'BL': Col1 the head's name,
+-- Col2 its GL_MAIN digit) that GetStats sums from the ledgers, and the record screen (module) that
+-- opens each voucher type (dbo.GetModuleID).
+CREATE TABLE DropdownItemsValue (
+    SearchType VARCHAR(50) NOT NULL,
+    Col1 VARCHAR(200) NOT NULL,
+    Col2 VARCHAR(200) NOT NULL,
+    PRIMARY KEY (SearchType, Col2)
+);
+
+CREATE TABLE VoucherTypeModules (
+    VC_TYPE VARCHAR(10) NOT NULL PRIMARY KEY,
+    ModuleID INT NOT NULL
+);
+
+DELIMITER //
+
+CREATE FUNCTION GetModuleID(VcType VARCHAR(10)) RETURNS INT
+READS SQL DATA
+BEGIN
+    RETURN (SELECT m.ModuleID FROM VoucherTypeModules m WHERE m.VC_TYPE = VcType);
+END //
+
+DELIMITER ;

@@ -142,3 +142,119 @@ CREATE TABLE agent (
 CREATE TABLE testtable (
     col1 VARCHAR(100) NOT NULL
 );
+
+-- Company balances, financial stats, party and vendor ledgers (issue 17): the companies, whose
+-- ledgers are the Aldevex databases named by AldevexName (see db/Aldevex.sql), the staff who see
+-- each one, and the companies' bank accounts and credit cards with their approval and statement
+-- figures and the ledger head (AldevexCode) that books them.
+CREATE TABLE Companies (
+    Company VARCHAR(200) NOT NULL PRIMARY KEY,
+    AldevexName VARCHAR(100) NOT NULL,
+    PrevYearDataView INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE CompanyStaff (
+    Company VARCHAR(200) NOT NULL,
+    Userid VARCHAR(100) NOT NULL,
+    PRIMARY KEY (Company, Userid)
+);
+
+CREATE TABLE BankAccounts (
+    AccountNumber VARCHAR(50) NOT NULL PRIMARY KEY,
+    Company VARCHAR(200) NOT NULL,
+    InputType VARCHAR(10) NOT NULL,
+    Bank VARCHAR(100) NOT NULL DEFAULT '',
+    Holder VARCHAR(100) NOT NULL DEFAULT '',
+    CardLimit DECIMAL(18,2) NULL,
+    AldevexName VARCHAR(100) NOT NULL,
+    AldevexCode VARCHAR(20) NOT NULL,
+    ApAmount DECIMAL(18,2) NOT NULL DEFAULT 0,
+    ApPeriod VARCHAR(50) NOT NULL DEFAULT '',
+    StatementAmount DECIMAL(18,2) NOT NULL DEFAULT 0,
+    StatementPeriod VARCHAR(50) NOT NULL DEFAULT '',
+    UpdateDate DATETIME NULL,
+    APPID VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+-- Statement lines of the bank accounts and cards (GetTransactionsList).
+CREATE TABLE BankTransactions (
+    Recno INT AUTO_INCREMENT PRIMARY KEY,
+    AccountNumber VARCHAR(50) NOT NULL,
+    TransDate DATE NOT NULL,
+    Description VARCHAR(500) NOT NULL DEFAULT '',
+    DrCr VARCHAR(2) NOT NULL DEFAULT '',
+    Amount DECIMAL(18,2) NOT NULL DEFAULT 0
+);
+
+DELIMITER //
+
+-- All companies when Userid is empty, else the companies the user sees.
+CREATE PROCEDURE CompaniesList(IN Userid VARCHAR(100))
+BEGIN
+    SELECT c.Company, c.AldevexName
+    FROM Companies c
+    WHERE IFNULL(Userid, '') = ''
+       OR EXISTS (SELECT 1 FROM CompanyStaff s WHERE s.Company = c.Company AND s.Userid = Userid)
+    ORDER BY c.Company;
+END //
+
+-- The ledger database prefix of a company the user sees, and how many years its year-wise view shows.
+CREATE PROCEDURE GetYatraname(IN CompanyName VARCHAR(200), IN Userid VARCHAR(100), IN Type VARCHAR(20))
+BEGIN
+    SELECT c.AldevexName AS Aldevex, c.PrevYearDataView
+    FROM Companies c
+    JOIN CompanyStaff s ON s.Company = c.Company AND s.Userid = Userid
+    WHERE c.Company = CompanyName;
+END //
+
+-- A company's cards (InputType CC) or bank accounts (BANK).
+CREATE PROCEDURE GetBank_CCNumbers(IN InputType VARCHAR(10), IN Value VARCHAR(200))
+BEGIN
+    SELECT b.Bank, b.Holder, b.AccountNumber, b.CardLimit AS `Limit`
+    FROM BankAccounts b
+    WHERE b.InputType = InputType AND b.Company = Value
+    ORDER BY b.AccountNumber;
+END //
+
+CREATE PROCEDURE GetBalances(IN InputType VARCHAR(10), IN Value VARCHAR(50))
+BEGIN
+    SELECT b.AldevexName, b.AldevexCode, b.ApAmount, b.ApPeriod, b.StatementAmount, b.StatementPeriod,
+           b.UpdateDate, b.APPID
+    FROM BankAccounts b
+    WHERE b.InputType = InputType AND b.AccountNumber = Value;
+END //
+
+-- The ledger balance of a bank head (BANK) or a card's vendor (CC) up to PeriodTo in the year
+-- database AldevexName (prefix + year): its opening, then the sum of its vouchers.
+CREATE PROCEDURE GetAldevexBalance(IN InputType VARCHAR(10), IN AldevexCode VARCHAR(20), IN AldevexName VARCHAR(100),
+    IN PeriodTo VARCHAR(30))
+BEGIN
+    SET @code = AldevexCode, @upto = PeriodTo;
+    IF InputType = 'CC' THEN
+        SET @opening = CONCAT('SELECT v.VN_OB_', RIGHT(AldevexName, 4), ' AS Opening FROM `',
+            LEFT(AldevexName, CHAR_LENGTH(AldevexName) - 4), '`.VENDOR v WHERE v.VN_VEN_COD = ?');
+        SET @ledger = CONCAT('SELECT SUM(v.VC_AMOUNT) AS LedgerBal FROM `', AldevexName,
+            '`.Voucher v WHERE v.VC_SUB_LED = ? AND v.VC_CODE = ''250010'' AND v.VC_VOUCHDT <= ?');
+    ELSE
+        SET @opening = CONCAT('SELECT g.GL_OB_BAL AS Opening FROM `', AldevexName,
+            '`.GLMST g WHERE CONCAT(g.GL_MAIN, g.GL_SUBHEAD, g.GL_MINOR) = ?');
+        SET @ledger = CONCAT('SELECT SUM(v.VC_AMOUNT) AS LedgerBal FROM `', AldevexName,
+            '`.Voucher v WHERE v.VC_CODE = ? AND v.VC_VOUCHDT <= ?');
+    END IF;
+    PREPARE opening FROM @opening;
+    EXECUTE opening USING @code;
+    DEALLOCATE PREPARE opening;
+    PREPARE ledger FROM @ledger;
+    EXECUTE ledger USING @code, @upto;
+    DEALLOCATE PREPARE ledger;
+END //
+
+CREATE PROCEDURE GetTransactionsList(IN Value VARCHAR(50), IN InputType VARCHAR(20))
+BEGIN
+    SELECT t.TransDate, t.Description, t.DrCr, t.Amount
+    FROM BankTransactions t
+    WHERE t.AccountNumber = Value
+    ORDER BY t.TransDate, t.Recno;
+END //
+
+DELIMITER ;

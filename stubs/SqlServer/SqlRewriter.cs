@@ -34,12 +34,13 @@ namespace SqlServerStandIn
             string code = SetAside(tsql, setAside);
 
             foreach (var (pattern, replacement) in Rules) code = pattern.Replace(code, replacement);
+            code = ConcatColumns(code);
 
             changesDatabase = false;
             string[] statements = code.Split(';');
             for (int i = 0; i < statements.Length; i++)
             {
-                statements[i] = TopToLimit(statements[i]);
+                statements[i] = TopToLimit(NestedTopToLimit(statements[i]));
                 changesDatabase |= Use.IsMatch(statements[i]);
             }
             code = string.Join(";", statements);
@@ -64,6 +65,37 @@ namespace SqlServerStandIn
                 + statement.Substring(match.Index + match.Length);
             string body = rewritten.TrimEnd();
             return body + " LIMIT " + count + rewritten.Substring(body.Length);
+        }
+
+        // (a + b + c) of column names: T-SQL joins strings with +, so the sum becomes CONCAT when the
+        // first column holds text (MariaDB gives a number's charset as binary).
+        private static readonly Regex ColumnSum = new Regex(
+            $@"\(\s*((?<![\w$#`.@]){Name}(?:\.{Name})?(?:\s*\+\s*{Name}(?:\.{Name})?)+)\s*\)", Options);
+
+        private static string ConcatColumns(string code)
+        {
+            return ColumnSum.Replace(code, m =>
+            {
+                string[] parts = Regex.Split(m.Groups[1].Value, @"\s*\+\s*");
+                return "(IF(CHARSET(" + parts[0] + ") = 'binary', " + string.Join(" + ", parts) + ", CONCAT(" + string.Join(", ", parts) + ")))";
+            });
+        }
+
+        // (SELECT TOP n ... ) in a subquery → (SELECT ... LIMIT n), the LIMIT before the closing parenthesis.
+        private static string NestedTopToLimit(string statement)
+        {
+            for (Match match = Top.Match(statement); match.Success; match = Top.Match(statement, match.Index + 1))
+            {
+                int depth = 0, end = match.Index + match.Length;
+                for (int i = 0; i < match.Index; i++) depth += statement[i] == '(' ? 1 : statement[i] == ')' ? -1 : 0;
+                if (depth == 0) continue;
+                for (depth = 0; end < statement.Length && (statement[end] != ')' || depth > 0); end++)
+                    depth += statement[end] == '(' ? 1 : statement[end] == ')' ? -1 : 0;
+                string count = match.Groups[2].Success ? match.Groups[2].Value : match.Groups[3].Value;
+                statement = statement.Substring(0, match.Index) + "SELECT" + match.Groups[1].Value + " "
+                    + statement.Substring(match.Index + match.Length, end - match.Index - match.Length) + " LIMIT " + count + statement.Substring(end);
+            }
+            return statement;
         }
 
         // Replaces literals, comments and quoted names by \u0001n\u0002 markers (kept in setAside);
