@@ -266,4 +266,101 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(years[1].ToString(), sealedYears[1].ToString());
         }
     }
+
+    // Dynamic reports over a table the test fills (INSURANCE.BankTransactions), each under a menu of its own.
+    public class DynamicReportTests
+    {
+        private static readonly Random Random = new Random();
+
+        private static object Column(string name, int seqNo, bool isChecked = true, bool isMaincol = false, bool markasFilter = false)
+        {
+            return new { ServerName = "", dbName = "INSURANCE", tableName = "BankTransactions", columnName = name, Inputtype = "TEXT", IsChecked = isChecked, seqNo, IsMaincol = isMaincol, MarkasFilter = markasFilter };
+        }
+
+        private static object Report(string userid, int reportid, int menu, params object[] columns)
+        {
+            return new
+            {
+                Userid = userid, reportid, reportName = "Statement " + menu, headings = "Bank statement", IsActive = true, MainMenuID = menu, MainMenuName = "Finance", MenuID = menu + 1, MenuName = "Reports",
+                columnsArray = columns, dbnameLists = new[] { new { Dbname = "INSURANCE", tablenameLists = new[] { new { Tablename = "BankTransactions" } } } }
+            };
+        }
+
+        private static object Run(string userid, int reportid, object[] columns, params object[] conditions)
+        {
+            return new { Userid = userid, ReportID = reportid, reportsColumns = columns, selected_DB_Tables = new[] { new { SelectedDb = "INSURANCE", SelectedTab = "BankTransactions" } }, conditionalColsLists = conditions };
+        }
+
+        private static object Filter(string column, string type, params string[] values)
+        {
+            return new { ConditionDbname = "INSURANCE", ConditionTabname = "BankTransactions", ConditionColumn = column, ConditionTypeApply = type, conditionValues = values.Select(v => new { ConditionValue = v }).ToArray() };
+        }
+
+        private static object Read(string colname, string agg = null) => new { Dbname = "INSURANCE", Tabname = "BankTransactions", Colname = colname, AggFuncApplied = agg };
+
+        private static (int Menu, string Account) NewStatement()
+        {
+            int menu;
+            lock (Random) menu = Random.Next(100000, 1000000) * 2;
+            string account = "R" + menu;
+            Ledgers.Sql("INSERT INTO BankTransactions (AccountNumber, TransDate, Description, DrCr, Amount) VALUES (@a, '2026-05-01', 'Rent', 'DR', 1200), (@a, '2026-05-02', 'Fees', 'CR', 300), (@a, '2026-05-03', 'Rent', 'DR', 50), (@b, '2026-05-02', 'Other', 'CR', 999)",
+                ("@a", account), ("@b", account + "X"));
+            return (menu, account);
+        }
+
+        [Fact]
+        public async Task AReportIsSavedListedLoadedAndRunWithItsFilterAndAHiddenColumn()
+        {
+            var (userid, token) = await Ledgers.SignIn();
+            var (menu, account) = NewStatement();
+            var columns = new[] { Column("Recno", 1, isMaincol: true), Column("AccountNumber", 2, markasFilter: true), Column("Description", 3), Column("DrCr", 4, isChecked: false), Column("Amount", 5) };
+            Assert.Equal("Success", (string)await Ledgers.Post("Add_UpdateReport", Report(userid, 0, menu, columns), token));
+
+            var list = (await Ledgers.Post("GetDynamicReports", new { Userid = userid, MainMenuID = menu.ToString(), MenuID = (menu + 1).ToString() }, token))["reportLists"].Single();
+            int reportid = (int)list["ReportID"];
+            var detail = await Ledgers.Post("GetDynamicReportDetail", new { Userid = userid, ReportID = reportid }, token);
+            Assert.Equal("Bank statement", (string)detail["headings"]);
+            Assert.Equal(new[] { "Recno", "AccountNumber", "Description", "DrCr", "Amount" }, detail["columnsArray"].Select(c => (string)c["columnName"]));
+            Assert.Equal(new[] { "DrCr" }, detail["columnsArray"].Where(c => !(bool)c["IsChecked"]).Select(c => (string)c["columnName"]));
+            Assert.True((bool)detail["columnsArray"][1]["MarkasFilter"]);
+            Assert.Equal("BankTransactions", (string)detail["dbnameLists"].Single()["tablenameLists"].Single()["Tablename"]);
+
+            // The shown columns, for the filtered account only, with the report's module and main column.
+            var shown = new[] { Read("Description"), Read("Amount") };
+            var report = await Ledgers.Post("GetReportData", Run(userid, reportid, shown, Filter("AccountNumber", "EQUAL", account)), token);
+            Assert.Equal(new[] { "Rent|1200.00", "Fees|300.00", "Rent|50.00" }, report["Report"].Select(r => (string)r["Description"] + "|" + (string)r["Amount"]));
+            Assert.Equal(new[] { "Description", "Amount", "ModuleID", "Maincol" }, ((JObject)report["Report"][0]).Properties().Select(p => p.Name));
+            Assert.Equal(((menu + 1).ToString(), "Recno"), ((string)report["Report"][0]["ModuleID"], (string)report["Report"][0]["Maincol"]));
+            Assert.Contains("= '" + account + "'", (string)report["Query Executed"].Single()["QueryExecuted"]);
+
+            var hide = new { Userid = userid, ModuleID = menu + 1, ButtonID = 0, columnslist = new[] { new { colname = "DrCr", IsDisplay = false } } };
+            Assert.Equal("Success", (string)await Ledgers.Post("UpdateReportColumn", hide, token));
+            Assert.Equal(0, Convert.ToInt32(Db.Scalar("CommonDB_For_UI", "SELECT IsDisplay FROM TableWidths WHERE ModuleID = @m AND Colname = 'DrCr'", ("@m", menu + 1))));
+        }
+
+        [Fact]
+        public async Task ReportsResaveTheirColumnsGroupAggregatesAndRefuseBadAggregatesAndOtherUsers()
+        {
+            var (userid, token) = await Ledgers.SignIn();
+            var (menu, account) = NewStatement();
+            Assert.Equal("Success", (string)await Ledgers.Post("Add_UpdateReport", Report(userid, 0, menu, Column("Recno", 1), Column("DrCr", 2), Column("Amount", 3)), token));
+            int reportid = (int)(await Ledgers.Post("GetDynamicReports", new { Userid = userid, MainMenuID = menu.ToString(), MenuID = (menu + 1).ToString() }, token))["reportLists"].Single()["ReportID"];
+            Assert.Equal("Success", (string)await Ledgers.Post("Add_UpdateReport", Report(userid, reportid, menu, Column("Amount", 1), Column("DrCr", 2, isMaincol: true)), token));
+            var detail = await Ledgers.Post("GetDynamicReportDetail", new { Userid = userid, ReportID = reportid }, token);
+            Assert.Equal(new[] { "Amount", "DrCr" }, detail["columnsArray"].Select(c => (string)c["columnName"]));
+
+            var totals = await Ledgers.Post("GetReportData", Run(userid, reportid, new[] { Read("DrCr", "distinct"), Read("Amount", "sum") }, Filter("AccountNumber", "EQUAL", account)), token);
+            Assert.Equal(new[] { "CR|300.00|DrCr", "DR|1250.00|DrCr" }, totals["Report"].Select(r => (string)r["DrCr"] + "|" + (string)r["Amount"] + "|" + (string)r["Maincol"]).OrderBy(s => s));
+            var between = await Ledgers.Post("GetReportData", Run(userid, reportid, new[] { Read("Amount") }, Filter("AccountNumber", "EQUAL", account), Filter("TransDate", "BETWEEN", "2026-05-02", "2026-05-03")), token);
+            Assert.Equal(new[] { "300.00", "50.00" }, between["Report"].Select(r => (string)r["Amount"]));
+            var like = await Ledgers.Post("GetReportData", Run(userid, reportid, new[] { Read("Amount") }, Filter("AccountNumber", "LIKE", account + "X")), token);
+            Assert.Equal("999.00", (string)like["Report"].Single()["Amount"]);
+
+            var (status, _) = await Site.PostJson("api/Login/GetReportData", Run(userid, reportid, new[] { Read("Amount", "sum(1);--") }, Filter("AccountNumber", "EQUAL", account)), token);
+            Assert.Equal(HttpStatusCode.BadRequest, status);
+            var (forbidden, _) = await Site.PostJson("api/Login/UpdateReportColumn", new { Userid = "someone@else", ModuleID = 1, ButtonID = 0, columnslist = new object[0] }, token);
+            Assert.Equal(HttpStatusCode.Forbidden, forbidden);
+            Assert.Equal("Invalid User/Session Expired", (string)await Ledgers.Post("Add_UpdateReport", Report("someone@else", 0, menu, Column("Amount", 1)), token));
+        }
+    }
 }
