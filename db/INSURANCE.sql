@@ -115,10 +115,14 @@ END //
 
 CREATE PROCEDURE GetUserDetails(IN Userid VARCHAR(100))
 BEGIN
-    SELECT s.userid, s.usertype, s.Firstname, s.LastName, s.Mobile, s.EmailID, s.status
+    SELECT s.userid, s.usertype, s.Firstname, s.LastName, s.Mobile, s.EmailID, s.status,
+           s.EmailID AS Email, s.viciuser, s.vicipass, s.phonelogin, s.phonepass,
+           TIMESTAMPDIFF(YEAR, p.DateofBirth, CURDATE()) AS age, sup.Mobile AS Superiorphone, p.*
     FROM staff s
+    LEFT JOIN StaffProfile p ON p.userid = s.userid
+    LEFT JOIN staff sup ON sup.userid = p.SUPERIORID
     WHERE s.userid = Userid;
-    SELECT f.FileType, f.FileName, f.FileLink, f.CreationDate
+    SELECT f.FileType, f.FileType AS Type, f.FileName, f.FileLink, f.CreationDate
     FROM StaffFiles f
     WHERE f.userid = Userid
     ORDER BY f.Recnumber;
@@ -136,9 +140,153 @@ CREATE TABLE agent (
     PanFinYear VARCHAR(20) NULL,
     PanAlotDate DATE NULL,
     nameonpan VARCHAR(200) NULL,
-    PanVerified BOOLEAN NOT NULL DEFAULT 0
+    PanVerified BOOLEAN NOT NULL DEFAULT 0,
+    status VARCHAR(20) NULL,
+    usertype VARCHAR(20) NULL,
+    reference_by VARCHAR(100) NULL,
+    creationdate DATETIME NULL,
+    lastupdatedate DATETIME NULL,
+    ActiveDate DATE NULL
 );
 
 CREATE TABLE testtable (
     col1 VARCHAR(100) NOT NULL
 );
+
+-- Profile, home dashboard and lookup lists (GetUserProfile, GetDashBoard, GetMasterData, GetUserList,
+-- GetCompanyList, GetDepartmentList, GetAutoAssignedstaff).
+-- A staff member's profile beyond the sign-in columns; SUPERIORID names the senior they report to.
+CREATE TABLE StaffProfile (
+    userid VARCHAR(100) NOT NULL PRIMARY KEY,
+    Title VARCHAR(20) NULL, Gender VARCHAR(20) NULL, DateofBirth DATE NULL,
+    Address1 VARCHAR(300) NULL, Address2 VARCHAR(300) NULL, City VARCHAR(100) NULL, State VARCHAR(100) NULL,
+    Country VARCHAR(100) NULL, Pincode VARCHAR(20) NULL, AlternateNumber VARCHAR(20) NULL, GuardianNumber VARCHAR(20) NULL,
+    AadharNumber VARCHAR(20) NULL, Panno VARCHAR(20) NULL, NAME_ON_PAN VARCHAR(200) NULL, PanVerified VARCHAR(10) NULL,
+    KycVerified VARCHAR(10) NULL, LicenseNumber VARCHAR(50) NULL, BankName VARCHAR(100) NULL,
+    BankAccountNumber VARCHAR(50) NULL, NameonBankAccount VARCHAR(200) NULL, BankVerified VARCHAR(10) NULL,
+    Gstname VARCHAR(200) NULL, GstNumber VARCHAR(20) NULL, GSTVerified VARCHAR(10) NULL, TradeName VARCHAR(200) NULL,
+    Company VARCHAR(100) NULL, CompanyType VARCHAR(50) NULL, BranchName VARCHAR(100) NULL, Department VARCHAR(100) NULL,
+    RoleName VARCHAR(100) NULL, SUPERIORID VARCHAR(100) NULL, EmailHostedon VARCHAR(100) NULL,
+    EmailPassword VARCHAR(100) NULL, AldevexCode VARCHAR(50) NULL, MemberID VARCHAR(50) NULL, GroupName VARCHAR(100) NULL,
+    CreditLimit DECIMAL(12,2) NULL, Balance DECIMAL(12,2) NULL, AvailableLimit DECIMAL(12,2) NULL, WalletBal DECIMAL(12,2) NULL,
+    Basic DECIMAL(12,2) NULL, HRA DECIMAL(12,2) NULL, Conv DECIMAL(12,2) NULL, Bonus DECIMAL(12,2) NULL,
+    Gross DECIMAL(12,2) NULL, bonusapply VARCHAR(10) NULL, payrolltype VARCHAR(50) NULL, Salarytype VARCHAR(50) NULL,
+    Weekday VARCHAR(20) NULL, WeekDays VARCHAR(20) NULL, Weeklyoff VARCHAR(20) NULL, Fortnightoff VARCHAR(20) NULL,
+    Monthlyoff VARCHAR(20) NULL, DailyJobHours VARCHAR(10) NULL, TotalCL INT NULL, TotalEL INT NULL, BalanceLeaves INT NULL,
+    MediclaimPolicyNo VARCHAR(50) NULL, PolicyType VARCHAR(50) NULL, Noofperson VARCHAR(10) NULL,
+    Suminsured VARCHAR(20) NULL, CompanyName VARCHAR(100) NULL, ValidFrom DATE NULL, ValidTo DATE NULL,
+    TrainingStdate DATE NULL, TrainingEnddate DATE NULL, ExamDate DATE NULL, ActivationDate DATE NULL
+);
+
+-- Master dropdown lists by request type, and the dashboard's categories (products).
+CREATE TABLE MasterData (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    ReqType VARCHAR(50) NOT NULL,
+    mastertext VARCHAR(200) NOT NULL,
+    mastervalue VARCHAR(200) NOT NULL
+);
+
+CREATE TABLE products (
+    ProductID INT AUTO_INCREMENT PRIMARY KEY,
+    ProductName VARCHAR(100) NOT NULL DEFAULT '',
+    APIDashBoardCategory VARCHAR(50) NULL,
+    APIDashBoardCategorySeq INT NULL
+);
+
+-- What the dashboard's boxes count.
+CREATE TABLE ip_Log_Report (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    recordno INT NOT NULL,
+    remarks VARCHAR(200) NOT NULL DEFAULT '',
+    entrydate DATETIME NOT NULL
+);
+
+CREATE TABLE agent_query (
+    query_id INT AUTO_INCREMENT PRIMARY KEY,
+    staff_id VARCHAR(100) NOT NULL DEFAULT '',
+    status VARCHAR(20) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE amc (
+    amc_id INT AUTO_INCREMENT PRIMARY KEY,
+    enddate DATE NOT NULL
+);
+
+CREATE TABLE reminder_details (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    entry_by VARCHAR(100) NOT NULL DEFAULT '',
+    reminder_date DATE NOT NULL,
+    status VARCHAR(20) NULL
+);
+
+CREATE TABLE policy_record_manual (
+    recordno INT AUTO_INCREMENT PRIMARY KEY,
+    verify_by VARCHAR(100) NOT NULL DEFAULT '',
+    status VARCHAR(20) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE approvals (
+    app_id INT AUTO_INCREMENT PRIMARY KEY,
+    person_id VARCHAR(100) NOT NULL DEFAULT '',
+    verifier VARCHAR(100) NOT NULL DEFAULT '',
+    checker VARCHAR(100) NOT NULL DEFAULT '',
+    status VARCHAR(20) NOT NULL DEFAULT '',
+    payment_type VARCHAR(50) NOT NULL DEFAULT '',
+    label1 VARCHAR(50) NOT NULL DEFAULT '',
+    gst_frm DATE NULL,
+    gst_verify VARCHAR(10) NULL
+);
+
+CREATE TABLE insurance_vendor_business (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    status VARCHAR(20) NULL
+);
+
+CREATE TABLE bank_info (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    bank_name VARCHAR(100) NOT NULL,
+    acc_no VARCHAR(50) NOT NULL,
+    status VARCHAR(20) NOT NULL DEFAULT 'ACTIVE'
+);
+
+DELIMITER //
+
+-- The staff who report to the user, as one comma list (no row when there are none).
+CREATE PROCEDURE GetStaffList(IN userid VARCHAR(100))
+BEGIN
+    SELECT GROUP_CONCAT(p.userid ORDER BY p.userid) AS Users
+    FROM StaffProfile p
+    WHERE p.SUPERIORID = userid
+    GROUP BY p.SUPERIORID;
+END //
+
+-- The user and the staff who report to them: userid|first name|last name|department|company, comma-separated.
+CREATE PROCEDURE GetStaffListAPI(IN userid VARCHAR(100))
+BEGIN
+    SELECT GROUP_CONCAT(CONCAT_WS('|', s.userid, s.Firstname, s.LastName, IFNULL(p.Department, ''), IFNULL(p.Company, ''))
+                        ORDER BY s.userid SEPARATOR ',') AS users
+    FROM staff s
+    LEFT JOIN StaffProfile p ON p.userid = s.userid
+    WHERE s.userid = userid OR p.SUPERIORID = userid;
+END //
+
+-- A new lead of the type goes to the user's active junior with the fewest leads of that type.
+CREATE PROCEDURE GetAssignedStaff(IN Userid VARCHAR(100), IN LeadType VARCHAR(50))
+BEGIN
+    SELECT p.userid AS Userid
+    FROM StaffProfile p
+    JOIN staff s ON s.userid = p.userid AND s.status = 'ACTIVE'
+    WHERE p.SUPERIORID = Userid
+    ORDER BY (SELECT COUNT(*) FROM OUTBOUNDCALLS.call_data c WHERE c.caller_id = p.userid AND c.lead_type = LeadType), p.userid
+    LIMIT 1;
+END //
+
+CREATE PROCEDURE GetMasterDataCommonForAPI(IN Userid VARCHAR(100), IN ReqType VARCHAR(50))
+BEGIN
+    SELECT m.mastertext, m.mastervalue
+    FROM MasterData m
+    WHERE m.ReqType = ReqType
+    ORDER BY m.Recnumber;
+END //
+
+DELIMITER ;

@@ -6,7 +6,14 @@ CREATE TABLE call_data (
     cust_name VARCHAR(200) NOT NULL DEFAULT '',
     phone1 VARCHAR(20) NOT NULL DEFAULT '',
     caller_id VARCHAR(100) NOT NULL DEFAULT '',
-    status VARCHAR(50) NOT NULL DEFAULT ''
+    status VARCHAR(50) NOT NULL DEFAULT '',
+    lead_type VARCHAR(50) NULL,
+    REMIND_DATE DATE NULL,
+    CreationDate DATETIME NULL,
+    LASTUPDATEDATE DATETIME NULL,
+    assignlead VARCHAR(10) NULL,
+    AssignDate DATETIME NULL,
+    filesentstatus VARCHAR(20) NULL
 );
 
 DELIMITER //

@@ -35,7 +35,7 @@ namespace AdminPanelAPI.Controllers
             if (myclass.Userid.ToUpper() == identity.Name.ToString().ToUpper())
             {
                 HttpRequest Request = HttpContext.Current.Request;
-                string bTest = Request.LogonUserIdentity.Token.ToString();
+                string bTest = System.Security.Principal.WindowsIdentity.GetCurrent().Token.ToString();
                 System.Collections.Specialized.NameValueCollection collection = HttpContext.Current.Request.Headers;
                 string[] arr1 = collection.AllKeys;
                 string valBinders = "", valParams = "";

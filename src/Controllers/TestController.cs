@@ -177,7 +177,7 @@ namespace AdminPanelAPI.Controllers
                 pr.HRStats.Boxitems.BalanceLeaves = BalanceLeaves;
                 pr.HRStats.Boxitems.MediclaimPolicyno = ds.Tables[0].Rows[0]["MediclaimPolicyNo"].ToString();
                 pr.HRStats.Boxitems.ValidFrom = DateTime.Parse(ds.Tables[0].Rows[0]["ValidFrom"].ToString()).ToString("dd-MM-yyyy");
-                pr.HRStats.Boxitems.ValidFrom = DateTime.Parse(ds.Tables[0].Rows[0]["ValidTo"].ToString()).ToString("dd-MM-yyyy");
+                pr.HRStats.Boxitems.ValidTo = DateTime.Parse(ds.Tables[0].Rows[0]["ValidTo"].ToString()).ToString("dd-MM-yyyy");
                 pr.HRStats.Boxitems.PolicyType = ds.Tables[0].Rows[0]["PolicyType"].ToString();
                 pr.HRStats.Boxitems.NoofPerson = ds.Tables[0].Rows[0]["Noofperson"].ToString();
                 pr.HRStats.Boxitems.Suminsured = ds.Tables[0].Rows[0]["Suminsured"].ToString();

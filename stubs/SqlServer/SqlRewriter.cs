@@ -21,6 +21,8 @@ namespace SqlServerStandIn
             (new Regex($@"(?<![\w$#`.@])(?:dbo|`dbo`)\.(?={Name})", Options), ""),               // dbo.t → t
             (new Regex(@"\bISNULL\s*\(", Options), "IFNULL("),
             (new Regex(@"\bGETDATE\s*\(\s*\)", Options), "NOW()"),
+            (new Regex(@"\bDATEADD\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPADD($1,"),   // same argument order
+            (new Regex(@"\bDATEDIFF\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPDIFF($1,"), // end - start
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);
@@ -34,6 +36,7 @@ namespace SqlServerStandIn
             string code = SetAside(tsql, setAside);
 
             foreach (var (pattern, replacement) in Rules) code = pattern.Replace(code, replacement);
+            code = ConcatStrings(code, setAside);
 
             changesDatabase = false;
             string[] statements = code.Split(';');
@@ -45,6 +48,17 @@ namespace SqlServerStandIn
             code = string.Join(";", statements);
 
             return Placeholder.Replace(code, m => setAside[int.Parse(m.Groups[1].Value)]);
+        }
+
+        // 'text' + name and name + 'text' (string concatenation) → CONCAT('text', name).
+        private static readonly Regex Concat = new Regex($@"(\u0001\d+\u0002)\s*\+\s*({Name}(?:\.{Name})?)|(?<![\w$#@`.])({Name}(?:\.{Name})?)\s*\+\s*(\u0001\d+\u0002)", Options);
+
+        private static string ConcatStrings(string code, List<string> setAside)
+        {
+            bool IsText(string marker) => setAside[int.Parse(marker.Trim('\u0001', '\u0002'))].StartsWith("'");
+            return Concat.Replace(code, m => m.Groups[1].Success
+                ? (IsText(m.Groups[1].Value) ? "CONCAT(" + m.Groups[1].Value + ", " + m.Groups[2].Value + ")" : m.Value)
+                : (IsText(m.Groups[4].Value) ? "CONCAT(" + m.Groups[3].Value + ", " + m.Groups[4].Value + ")" : m.Value));
         }
 
         // SELECT TOP n ... → SELECT ... LIMIT n, when the SELECT is not inside parentheses.
