@@ -61,7 +61,8 @@ CREATE TABLE PanelHeaderItemValues (
     displayValue VARCHAR(500) NOT NULL DEFAULT '',
     Isactive BOOLEAN NOT NULL DEFAULT 1,
     ValueIconPathUrl VARCHAR(500) NOT NULL DEFAULT '',
-    CreatedOn DATETIME NULL
+    CreatedOn DATETIME NULL,
+    Searchboxbgcolor VARCHAR(20) NOT NULL DEFAULT ''
 );
 
 CREATE TABLE MenuHeaders (
@@ -71,7 +72,12 @@ CREATE TABLE MenuHeaders (
     IsActive BOOLEAN NOT NULL DEFAULT 1,
     SortOrder INT NOT NULL DEFAULT 99,
     CreatedBy VARCHAR(100) NOT NULL DEFAULT '',
-    Createdon DATETIME NULL
+    Createdon DATETIME NULL,
+    FontName VARCHAR(50) NOT NULL DEFAULT '', FontSize VARCHAR(10) NOT NULL DEFAULT '',
+    Headerbgcolor VARCHAR(20) NOT NULL DEFAULT '', HeaderFontColor VARCHAR(20) NOT NULL DEFAULT '',
+    IconClassName VARCHAR(100) NOT NULL DEFAULT '', IconClscolor VARCHAR(20) NOT NULL DEFAULT '',
+    IsBold BOOLEAN NOT NULL DEFAULT 0, isitallic BOOLEAN NOT NULL DEFAULT 0, isunderline BOOLEAN NOT NULL DEFAULT 0,
+    Moduleid INT NULL
 );
 
 CREATE TABLE MainMenu (
@@ -90,7 +96,11 @@ CREATE TABLE MainMenu (
     DefaultTableName VARCHAR(200) NOT NULL DEFAULT '',
     DefaultServerName VARCHAR(200) NOT NULL DEFAULT '',
     CreatedBy VARCHAR(100) NOT NULL DEFAULT '',
-    Createdon DATETIME NULL
+    Createdon DATETIME NULL,
+    IconClscolor VARCHAR(20) NOT NULL DEFAULT '', BgColor VARCHAR(20) NOT NULL DEFAULT '',
+    FontColor VARCHAR(20) NOT NULL DEFAULT '', FontName VARCHAR(50) NOT NULL DEFAULT '', FontSize VARCHAR(10) NOT NULL DEFAULT '',
+    IsBold BOOLEAN NOT NULL DEFAULT 0, IsItallic BOOLEAN NOT NULL DEFAULT 0, IsUnderline BOOLEAN NOT NULL DEFAULT 0,
+    Moduleid INT NULL
 );
 
 CREATE TABLE MenuItems (
@@ -111,7 +121,11 @@ CREATE TABLE MenuItems (
     Servername VARCHAR(200) NOT NULL DEFAULT '',
     LinkURL VARCHAR(500) NOT NULL DEFAULT '',
     CreatedBy VARCHAR(100) NOT NULL DEFAULT '',
-    Createdon DATETIME NULL
+    Createdon DATETIME NULL,
+    SubMenuIconClscolor VARCHAR(20) NOT NULL DEFAULT '', BgColor VARCHAR(20) NOT NULL DEFAULT '',
+    FontColor VARCHAR(20) NOT NULL DEFAULT '', FontName VARCHAR(50) NOT NULL DEFAULT '', FontSize VARCHAR(10) NOT NULL DEFAULT '',
+    Isbold BOOLEAN NOT NULL DEFAULT 0, IsItalic BOOLEAN NOT NULL DEFAULT 0, IsUnderline BOOLEAN NOT NULL DEFAULT 0,
+    ModuleID INT NULL
 );
 
 -- The API log that each menu save writes (SaveIPLogs).
@@ -1002,6 +1016,127 @@ BEGIN
     VALUES (ModuleID, ButtonID, Colname, Userid, IsDisplay, UpdateDate)
     ON DUPLICATE KEY UPDATE TableWidths.IsDisplay = VALUES(IsDisplay), TableWidths.Userid = VALUES(Userid),
         TableWidths.UpdateDate = VALUES(UpdateDate);
+END //
+
+DELIMITER ;
+
+-- Profile, navigation menu and the calls log (GetUserProfile1, GetMenuItems, GetMenuItems1, GetMenuItems2,
+-- GetDashBoard).
+-- The profile screen's fields (Colname names a column of the user's row), by tab (Groupname) and
+-- nested tab, and the file types a user may upload.
+CREATE TABLE ProfileFields (
+    FieldID INT AUTO_INCREMENT PRIMARY KEY,
+    Groupname VARCHAR(100) NOT NULL,
+    NestedTab VARCHAR(100) NOT NULL DEFAULT '',
+    Colname VARCHAR(100) NOT NULL,
+    FieldName VARCHAR(100) NOT NULL,
+    FieldType VARCHAR(50) NOT NULL DEFAULT 'TEXT',
+    ValueType VARCHAR(50) NOT NULL DEFAULT 'STRING',
+    ToolTip VARCHAR(200) NOT NULL DEFAULT '',
+    Dbname VARCHAR(100) NOT NULL DEFAULT 'INSURANCE',
+    Tabname VARCHAR(100) NOT NULL DEFAULT 'staff',
+    ServerName VARCHAR(100) NOT NULL DEFAULT '',
+    IsReadonly BOOLEAN NOT NULL DEFAULT 0,
+    IsMaincol BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ProfileFileTypes (
+    filetype VARCHAR(50) NOT NULL PRIMARY KEY
+);
+
+-- The submenus each user may open, and the menu colours of a panel (ProjectType is the panel's id); the
+-- headers, main menus, submenus and header-bar items are the designer's tables above.
+CREATE TABLE UserMenus (
+    UserID VARCHAR(100) NOT NULL,
+    MenuID INT NOT NULL,
+    PRIMARY KEY (UserID, MenuID)
+);
+
+CREATE TABLE MenuColors (
+    ProjectType INT NOT NULL PRIMARY KEY,
+    MenuColor VARCHAR(20) NOT NULL,
+    Hovercolor VARCHAR(20) NOT NULL
+);
+
+DELIMITER //
+
+-- The user's row (from INSURANCE), files, the profile fields, tabs, nested tabs, the main column and the
+-- allowed file types.
+CREATE PROCEDURE GetUserDetails(IN Userid VARCHAR(100))
+BEGIN
+    SELECT s.userid, s.usertype, s.Firstname, s.LastName, s.Mobile, s.EmailID, s.status, p.*
+    FROM INSURANCE.staff s
+    LEFT JOIN INSURANCE.StaffProfile p ON p.userid = s.userid
+    WHERE s.userid = Userid;
+    SELECT f.FileType AS Type, f.FileName AS Filename, f.FileLink
+    FROM INSURANCE.StaffFiles f
+    WHERE f.userid = Userid
+    ORDER BY f.Recnumber;
+    SELECT f.Groupname, f.NestedTab, f.IsReadonly, f.Colname, f.Dbname, f.FieldName, f.FieldType, f.ValueType,
+           f.ToolTip, f.Tabname, f.ServerName, f.IsMaincol
+    FROM ProfileFields f
+    ORDER BY f.FieldID;
+    SELECT f.Groupname FROM ProfileFields f GROUP BY f.Groupname ORDER BY MIN(f.FieldID);
+    SELECT f.Groupname, f.NestedTab FROM ProfileFields f GROUP BY f.Groupname, f.NestedTab ORDER BY MIN(f.FieldID);
+    SELECT f.Colname FROM ProfileFields f WHERE f.IsMaincol = 1 ORDER BY f.FieldID;
+    SELECT t.filetype FROM ProfileFileTypes t ORDER BY t.filetype;
+END //
+
+-- The old menu: one row per submenu the user may open, the header bar's items and values, and the headers.
+CREATE PROCEDURE GetMenuItems(IN UserID VARCHAR(100), IN ProjectType INT)
+BEGIN
+    SELECT m.MainMenuName, m.MainMenuID, m.MainMenuLogopath, m.IconWidth, m.IconHeight, m.IconClassName,
+           h.HeadingID, h.HeaderName, p.Vertical, p.PanelName, s.MenuID, s.SubmenuName,
+           s.SubMenuIconClsName, s.SubMenuSequenceNo, s.IconPathUrl AS SubmenuIconPathUrl, s.IsActive AS IsSubmenuActive,
+           s.defaultdbname AS DefaultDbname, s.Servername AS ServerName, s.defaulttabname AS DefaultTabname, s.PathUrl, s.LinkURL
+    FROM UserMenus u
+    JOIN MenuItems s ON s.MenuID = u.MenuID
+    JOIN MainMenu m ON m.MainMenuID = s.MainMenuID
+    JOIN MenuHeaders h ON h.HeadingID = m.HeadingID
+    JOIN PanelList p ON p.PanelID = h.PanelID
+    WHERE u.UserID = UserID AND h.PanelID = ProjectType
+    ORDER BY h.SortOrder, m.MenuSequenceNo, s.SubMenuSequenceNo;
+    SELECT i.ItemID, i.ItemType, i.Itemname AS ItemName, i.itemiconpath AS ItemIconPath FROM PanelHeaderItems i WHERE i.PanelID = ProjectType ORDER BY i.ItemID;
+    SELECT v.itemid AS ItemID, v.displayValue AS DisplayValue, v.ValueIconPathUrl AS ValueIconPathURL, v.ValueID, v.Searchboxbgcolor
+    FROM PanelHeaderItemValues v WHERE v.PanelID = ProjectType ORDER BY v.ValueID;
+    SELECT h.HeadingID, h.HeaderName, h.SortOrder AS Seqno FROM MenuHeaders h WHERE h.PanelID = ProjectType ORDER BY h.SortOrder;
+END //
+
+-- The new menu: the headers, main menus and submenus that hold a submenu the user may open, with their
+-- styles, the header bar's items and values, and the menu colours.
+CREATE PROCEDURE GetMenuItemsNew(IN UserID VARCHAR(100), IN ProjectType INT)
+BEGIN
+    SELECT h.HeadingID, h.HeaderName, h.SortOrder AS Seqno, h.FontName, h.FontSize, h.Headerbgcolor, h.HeaderFontColor,
+           h.IconClassName, h.IconClscolor, h.IsBold, h.isitallic, h.isunderline, h.Moduleid, p.Vertical AS isVertical
+    FROM MenuHeaders h
+    JOIN PanelList p ON p.PanelID = h.PanelID
+    WHERE h.PanelID = ProjectType AND h.HeadingID IN (SELECT m.HeadingID FROM UserMenus u
+        JOIN MenuItems s ON s.MenuID = u.MenuID JOIN MainMenu m ON m.MainMenuID = s.MainMenuID WHERE u.UserID = UserID)
+    ORDER BY h.SortOrder;
+    SELECT m.HeadingID, h.HeaderName, m.MenuSequenceNo, m.DefaultDBname AS DefaultDbname, m.DefaultServerName AS DefaultServername,
+           m.DefaultTableName AS DefaultTablename, m.IconClassName, m.IconHeight, m.IconWidth, m.MainMenuLogopath, m.MainMenuID,
+           m.MainMenuName, p.PanelName, m.BgColor, m.IconClscolor, m.FontColor, m.FontSize, m.FontName, m.IsBold, m.IsItallic,
+           m.IsUnderline, m.Moduleid
+    FROM MainMenu m
+    JOIN MenuHeaders h ON h.HeadingID = m.HeadingID
+    JOIN PanelList p ON p.PanelID = h.PanelID
+    WHERE h.PanelID = ProjectType AND m.MainMenuID IN (SELECT s.MainMenuID FROM UserMenus u
+        JOIN MenuItems s ON s.MenuID = u.MenuID WHERE u.UserID = UserID)
+    ORDER BY h.SortOrder, m.MenuSequenceNo;
+    SELECT s.MainMenuID, m.HeadingID, s.MenuID, s.SubmenuName AS SubMenuName, s.SubMenuSequenceNo, s.IconPathUrl AS iconpathurl,
+           s.SubMenuIconClsName, s.PathUrl AS PathURL, s.Servername AS ServerName, s.defaultdbname AS DefaultDbname,
+           s.defaulttabname AS DefaultTabname, s.LinkURL, s.Isbold, s.IsItalic, s.IsUnderline,
+           s.BgColor, s.FontColor, s.FontName, s.FontSize, s.SubMenuIconClscolor, s.ModuleID
+    FROM UserMenus u
+    JOIN MenuItems s ON s.MenuID = u.MenuID
+    JOIN MainMenu m ON m.MainMenuID = s.MainMenuID
+    JOIN MenuHeaders h ON h.HeadingID = m.HeadingID
+    WHERE u.UserID = UserID AND h.PanelID = ProjectType
+    ORDER BY s.SubMenuSequenceNo;
+    SELECT i.ItemID, i.ItemType, i.Itemname AS ItemName, i.itemiconpath AS ItemIconPath FROM PanelHeaderItems i WHERE i.PanelID = ProjectType ORDER BY i.ItemID;
+    SELECT v.itemid AS ItemID, v.displayValue AS DisplayValue, v.ValueIconPathUrl AS ValueIconPathURL, v.ValueID, v.Searchboxbgcolor
+    FROM PanelHeaderItemValues v WHERE v.PanelID = ProjectType ORDER BY v.ValueID;
+    SELECT c.MenuColor, c.Hovercolor FROM MenuColors c WHERE c.ProjectType = ProjectType;
 END //
 
 DELIMITER ;

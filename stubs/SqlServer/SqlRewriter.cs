@@ -33,6 +33,8 @@ namespace SqlServerStandIn
                 "(SELECT c.TABLE_SCHEMA AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, c.TABLE_NAME, c.COLUMN_NAME, c.ORDINAL_POSITION, " +
                 "c.COLUMN_DEFAULT, c.IS_NULLABLE, c.DATA_TYPE, c.CHARACTER_MAXIMUM_LENGTH " +
                 "FROM information_schema.COLUMNS c WHERE c.TABLE_SCHEMA = '$1') `COLUMNS`"),
+            (new Regex(@"\bDATEADD\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPADD($1,"),   // same argument order
+            (new Regex(@"\bDATEDIFF\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPDIFF($1,"), // end - start
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);
@@ -47,6 +49,7 @@ namespace SqlServerStandIn
 
             foreach (var (pattern, replacement) in Rules) code = pattern.Replace(code, replacement);
             code = ConcatColumns(code);
+            code = ConcatStrings(code, setAside);
 
             changesDatabase = false;
             string[] statements = code.Split(';');
@@ -58,6 +61,17 @@ namespace SqlServerStandIn
             code = string.Join(";", statements);
 
             return Placeholder.Replace(code, m => setAside[int.Parse(m.Groups[1].Value)]);
+        }
+
+        // 'text' + name and name + 'text' (string concatenation) → CONCAT('text', name).
+        private static readonly Regex Concat = new Regex($@"(\u0001\d+\u0002)\s*\+\s*({Name}(?:\.{Name})?)|(?<![\w$#@`.])({Name}(?:\.{Name})?)\s*\+\s*(\u0001\d+\u0002)", Options);
+
+        private static string ConcatStrings(string code, List<string> setAside)
+        {
+            bool IsText(string marker) => setAside[int.Parse(marker.Trim('\u0001', '\u0002'))].StartsWith("'");
+            return Concat.Replace(code, m => m.Groups[1].Success
+                ? (IsText(m.Groups[1].Value) ? "CONCAT(" + m.Groups[1].Value + ", " + m.Groups[2].Value + ")" : m.Value)
+                : (IsText(m.Groups[4].Value) ? "CONCAT(" + m.Groups[3].Value + ", " + m.Groups[4].Value + ")" : m.Value));
         }
 
         // SELECT TOP n ... → SELECT ... LIMIT n, when the SELECT is not inside parentheses.
