@@ -142,3 +142,185 @@ CREATE TABLE agent (
 CREATE TABLE testtable (
     col1 VARCHAR(100) NOT NULL
 );
+
+-- Payment approvals, compliance calendar, notifications and the approval condition run (testcond):
+-- approvals, their attachments and the group companies (with their ledger, aldevex_name) that they
+-- are paid on account of; the approvals to notify; the calendar's session check.
+-- Status runs Pending -> Verified -> Approved, or Rejected; an open approval is neither of the last two.
+CREATE TABLE approvals (
+    app_id INT AUTO_INCREMENT PRIMARY KEY,
+    payment_type VARCHAR(100) NOT NULL DEFAULT '',
+    paymentfor VARCHAR(100) NOT NULL DEFAULT '',
+    amount DECIMAL(18,2) NOT NULL DEFAULT 0,
+    due_date DATE NOT NULL,
+    company VARCHAR(200) NOT NULL DEFAULT '',
+    remarks VARCHAR(500) NULL,
+    status VARCHAR(30) NOT NULL DEFAULT 'Pending',
+    admin_comment VARCHAR(500) NULL,
+    verifier VARCHAR(100) NULL,
+    verifier_comment VARCHAR(500) NULL,
+    account_of VARCHAR(200) NOT NULL DEFAULT '',
+    person_id VARCHAR(100) NULL,
+    person_comments VARCHAR(500) NULL,
+    period_frm DATE NULL,
+    period_to DATE NULL,
+    sub_drpdwn VARCHAR(100) NULL,
+    label1 VARCHAR(100) NULL,
+    label2 VARCHAR(100) NULL,
+    label3 VARCHAR(100) NULL,
+    amount_paid DECIMAL(18,2) NOT NULL DEFAULT 0,
+    credit_point VARCHAR(100) NULL,
+    close_point VARCHAR(100) NULL,
+    gst_input VARCHAR(50) NULL,
+    CGST VARCHAR(50) NULL,
+    SGST VARCHAR(50) NULL,
+    IGST VARCHAR(50) NULL,
+    Bank_chg_apply VARCHAR(50) NULL,
+    Bank_charges VARCHAR(50) NULL,
+    Month_chg_apply VARCHAR(50) NULL,
+    Monthly_charges VARCHAR(50) NULL,
+    gst_frm VARCHAR(50) NULL,
+    gst_to VARCHAR(50) NULL,
+    billno VARCHAR(100) NULL,
+    billdate VARCHAR(50) NULL,
+    vengstnumber VARCHAR(50) NULL,
+    yatravouchno VARCHAR(100) NULL,
+    gst_verify VARCHAR(50) NULL,
+    gst_verify_by VARCHAR(100) NULL,
+    gst_verify_date VARCHAR(50) NULL,
+    gst_on VARCHAR(50) NULL,
+    yatravouchertype VARCHAR(50) NULL,
+    gst_verifier_comments VARCHAR(500) NULL,
+    gst_rate VARCHAR(50) NULL,
+    report_type VARCHAR(100) NULL,
+    bill_amount VARCHAR(50) NULL,
+    reco_type VARCHAR(100) NULL,
+    aldevex_bal VARCHAR(50) NULL,
+    gtnumber VARCHAR(100) NULL,
+    JURVouchersApply VARCHAR(50) NULL,
+    AldevexCode VARCHAR(100) NULL,
+    telephoneexpense VARCHAR(50) NULL,
+    CCPass VARCHAR(100) NULL,
+    FilePeriodFrom VARCHAR(50) NULL,
+    FilePeriodTo VARCHAR(50) NULL,
+    SectionCode VARCHAR(50) NULL,
+    colorcode VARCHAR(20) NULL,
+    Colorname VARCHAR(50) NULL
+);
+
+CREATE TABLE ApprovalFiles (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    app_id INT NOT NULL,
+    FileName VARCHAR(300) NOT NULL,
+    FileLink VARCHAR(1000) NOT NULL,
+    UploadDate DATETIME NOT NULL
+);
+
+CREATE TABLE Products (
+    company_name VARCHAR(200) NOT NULL PRIMARY KEY,
+    aldevex_name VARCHAR(100) NOT NULL
+);
+
+DELIMITER //
+
+-- STATUS: the open approvals due by EndDate, by status; ALL: every approval, by status.
+CREATE PROCEDURE GetApprovalsDashboardData(IN UserID VARCHAR(100), IN EndDate DATE, IN Type VARCHAR(20), IN SearchKey VARCHAR(200))
+BEGIN
+    SELECT a.status, COUNT(*) AS CNT
+    FROM approvals a
+    WHERE (Type <> 'STATUS' OR (a.status NOT IN ('Approved', 'Rejected') AND a.due_date <= EndDate))
+      AND (IFNULL(SearchKey, '') = '' OR CONCAT_WS(' ', a.app_id, a.company, a.account_of, a.remarks) LIKE CONCAT('%', SearchKey, '%'))
+    GROUP BY a.status
+    ORDER BY a.status;
+END //
+
+CREATE PROCEDURE GetApprovalsCompany(IN UserID VARCHAR(100), IN EndDate DATE, IN Status VARCHAR(30))
+BEGIN
+    SELECT a.company AS COMPANY, COUNT(*) AS cnt
+    FROM approvals a
+    WHERE a.status = Status
+    GROUP BY a.company
+    ORDER BY a.company;
+END //
+
+-- Financial years start in April. Status and Company 'ALL' take every approval.
+CREATE PROCEDURE GetApprovalsDetails(IN UserID VARCHAR(100), IN EndDate DATE, IN Status VARCHAR(30), IN Company VARCHAR(200), IN SearchKey VARCHAR(200))
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS chosen;
+    CREATE TEMPORARY TABLE chosen AS
+    SELECT CAST(YEAR(a.due_date) - (MONTH(a.due_date) < 4) AS CHAR) AS FinancialYear,
+           a.payment_type, a.paymentfor, a.sub_drpdwn, a.label1
+    FROM approvals a
+    WHERE (IFNULL(Status, 'ALL') = 'ALL' OR a.status = Status)
+      AND (IFNULL(Company, 'ALL') = 'ALL' OR a.company = Company)
+      AND (IFNULL(SearchKey, '') = '' OR CONCAT_WS(' ', a.app_id, a.company, a.account_of, a.remarks) LIKE CONCAT('%', SearchKey, '%'));
+    SELECT c.FinancialYear, c.payment_type, c.paymentfor, c.sub_drpdwn, c.label1 FROM chosen c;
+    SELECT c.FinancialYear, COUNT(*) AS cnt FROM chosen c GROUP BY c.FinancialYear ORDER BY c.FinancialYear;
+    DROP TEMPORARY TABLE chosen;
+END //
+
+-- One cell of the breakdown: the year's approvals of a sub-head, payment-for and sub-type.
+CREATE PROCEDURE GetApprovalRecords(IN UserID VARCHAR(100), IN EndDate DATE, IN Status VARCHAR(30), IN Company VARCHAR(200),
+    IN Year VARCHAR(10), IN Subhead VARCHAR(100), IN PaymentFor VARCHAR(100), IN finstdate DATE, IN finenddate DATE,
+    IN Value1 VARCHAR(100), IN SearchKey VARCHAR(200))
+BEGIN
+    SELECT a.*
+    FROM approvals a
+    WHERE a.due_date BETWEEN finstdate AND finenddate
+      AND (IFNULL(Status, 'ALL') = 'ALL' OR a.status = Status)
+      AND (IFNULL(Company, 'ALL') = 'ALL' OR a.company = Company)
+      AND (IFNULL(Subhead, '') = '' OR a.payment_type = Subhead)
+      AND (IFNULL(PaymentFor, '') = '' OR a.paymentfor = PaymentFor)
+      AND (IFNULL(Value1, '') = '' OR a.sub_drpdwn = Value1)
+      AND (IFNULL(SearchKey, '') = '' OR CONCAT_WS(' ', a.app_id, a.company, a.account_of, a.remarks) LIKE CONCAT('%', SearchKey, '%'))
+    ORDER BY a.due_date, a.app_id;
+END //
+
+CREATE PROCEDURE GetAttachmentsofrecords(IN Userid VARCHAR(100), IN RecordNo VARCHAR(20))
+BEGIN
+    SELECT f.Recnumber, f.app_id, f.FileName, f.FileLink, f.UploadDate
+    FROM ApprovalFiles f
+    WHERE f.app_id = RecordNo
+    ORDER BY f.Recnumber;
+END //
+
+-- The ledger (Aldevex) of a group company.
+CREATE PROCEDURE GetYatraname(IN CompanyName VARCHAR(200), IN Userid VARCHAR(100), IN Type VARCHAR(20))
+BEGIN
+    SELECT p.aldevex_name AS Aldevex FROM Products p WHERE p.company_name = CompanyName;
+END //
+
+-- APPROVAL: the approvals on account of the ledger's companies whose id, bill number or payee is
+-- the value, then their files.
+CREATE PROCEDURE GetSearchData(IN Userid VARCHAR(100), IN Aldevex VARCHAR(100), IN InputType VARCHAR(50), IN Value VARCHAR(200))
+BEGIN
+    IF UPPER(InputType) = 'APPROVAL' THEN
+        DROP TEMPORARY TABLE IF EXISTS found;
+        CREATE TEMPORARY TABLE found AS
+        SELECT a.* FROM approvals a JOIN Products p ON p.company_name = a.account_of
+        WHERE p.aldevex_name = Aldevex AND (CAST(a.app_id AS CHAR) = Value OR a.billno = Value OR a.company LIKE CONCAT('%', Value, '%'));
+        SELECT f.* FROM found f ORDER BY f.app_id;
+        SELECT af.Recnumber, af.app_id, af.FileName, af.FileLink, af.UploadDate
+        FROM ApprovalFiles af JOIN found f ON f.app_id = af.app_id
+        ORDER BY af.Recnumber;
+        DROP TEMPORARY TABLE found;
+    END IF;
+END //
+
+-- ErrorCode 0 while the token is an open, unexpired session of the user; 1 otherwise.
+CREATE PROCEDURE checksession(IN Userid VARCHAR(100), IN token VARCHAR(500))
+BEGIN
+    SELECT IF(EXISTS(SELECT 1 FROM LoginTokenLogs l WHERE l.userid = Userid AND l.token = token
+        AND l.Isactive = 1 AND l.ExpireDate > NOW()), 0, 1) AS ErrorCode;
+END //
+
+-- The open approvals due by today, per payee (0 once none is left open).
+CREATE PROCEDURE CalcNotification(IN Today DATE)
+BEGIN
+    SELECT 'Approvals Pending' AS NotificationType, a.company AS Category,
+           SUM(a.status NOT IN ('Approved', 'Rejected') AND a.due_date <= Today) AS cnt
+    FROM approvals a
+    GROUP BY a.company;
+END //
+
+DELIMITER ;
