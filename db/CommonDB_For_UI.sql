@@ -110,6 +110,75 @@ CREATE TABLE Notifications (
     PRIMARY KEY (UserID, NotificationType, Category, TodayDate)
 );
 
+-- The conditions of a module's button: tables read (filters from posted fields or static values),
+-- their columns, the checks made in Seqno order (each adds the operator that held to a symbol),
+-- and per symbol the status, colour and section written to the record.
+CREATE TABLE DynamicCondColumns (
+    Moduleid INT NOT NULL,
+    Button_tabid INT NOT NULL,
+    Seqno INT NOT NULL,
+    TableSeq INT NOT NULL,
+    Alias VARCHAR(20) NOT NULL,
+    Colname VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE DynamicCondTables (
+    Moduleid INT NOT NULL,
+    Button_tabid INT NOT NULL,
+    TableSeq INT NOT NULL,
+    Alias VARCHAR(20) NOT NULL,
+    Colname VARCHAR(100) NOT NULL,
+    operationperform VARCHAR(10) NOT NULL DEFAULT '=',
+    IsStaticValue BOOLEAN NOT NULL DEFAULT 0,
+    Defaultvalue VARCHAR(200) NOT NULL DEFAULT '',
+    FilterField VARCHAR(20) NOT NULL DEFAULT '',
+    dbname VARCHAR(100) NOT NULL,
+    tablename VARCHAR(100) NOT NULL,
+    Servername VARCHAR(50) NOT NULL DEFAULT '',
+    IsDbDynamic BOOLEAN NOT NULL DEFAULT 0,
+    IsDBYearisFin BOOLEAN NOT NULL DEFAULT 0,
+    IsYearaddinDb BOOLEAN NOT NULL DEFAULT 0,
+    PeriodFieldforDb VARCHAR(20) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE DynamicCondMapping (
+    Moduleid INT NOT NULL,
+    Button_tabid INT NOT NULL,
+    Seqno INT NOT NULL,
+    tableseq INT NOT NULL,
+    colname VARCHAR(100) NOT NULL,
+    fieldtype VARCHAR(20) NOT NULL,
+    cond1 VARCHAR(5) NOT NULL DEFAULT '',
+    cond2 VARCHAR(5) NOT NULL DEFAULT '',
+    cond3 VARCHAR(5) NOT NULL DEFAULT '',
+    cond4 VARCHAR(5) NOT NULL DEFAULT '',
+    condmatchingseq VARCHAR(10) NOT NULL DEFAULT '0',
+    SkipCondSeqifMatch VARCHAR(50) NOT NULL DEFAULT '',
+    IsStaticValue BOOLEAN NOT NULL DEFAULT 0,
+    Defaultvalue VARCHAR(200) NOT NULL DEFAULT '',
+    isNested BOOLEAN NOT NULL DEFAULT 0,
+    NestDbname VARCHAR(100) NOT NULL DEFAULT '',
+    Nesttablename VARCHAR(100) NOT NULL DEFAULT '',
+    nestcolname VARCHAR(100) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE DynamicCondResults (
+    Moduleid INT NOT NULL,
+    Button_tabid INT NOT NULL,
+    ConditionSymbol VARCHAR(50) NOT NULL,
+    Statuscol VARCHAR(100) NOT NULL,
+    Status VARCHAR(50) NOT NULL,
+    colorcode VARCHAR(20) NOT NULL,
+    colorname VARCHAR(50) NOT NULL,
+    servername VARCHAR(50) NOT NULL DEFAULT '',
+    dbname VARCHAR(100) NOT NULL,
+    tablename VARCHAR(100) NOT NULL,
+    maincol VARCHAR(100) NOT NULL,
+    MainColFieldid VARCHAR(20) NOT NULL,
+    sectioncode VARCHAR(50) NOT NULL DEFAULT '',
+    Message VARCHAR(500) NOT NULL DEFAULT ''
+);
+
 DELIMITER //
 
 CREATE PROCEDURE GetCalenderData(IN fromdate DATE, IN EndDate DATE, IN Userid VARCHAR(100))
@@ -153,6 +222,21 @@ BEGIN
     FROM Notifications n
     WHERE n.UserID = UserID AND n.TodayDate = Today AND n.cnt > 0
     ORDER BY n.NotificationType, n.Category;
+END //
+
+CREATE PROCEDURE GetDynamicCond(IN Moduleid INT, IN Button_tabid INT)
+BEGIN
+    SELECT c.Seqno, c.TableSeq, c.Alias, c.Colname FROM DynamicCondColumns c
+    WHERE c.Moduleid = Moduleid AND c.Button_tabid = Button_tabid ORDER BY c.TableSeq, c.Seqno;
+    SELECT r.ConditionSymbol, r.Statuscol, r.Status, r.colorcode, r.colorname, r.servername, r.dbname, r.tablename,
+           r.maincol, r.MainColFieldid, r.sectioncode, r.Message
+    FROM DynamicCondResults r WHERE r.Moduleid = Moduleid AND r.Button_tabid = Button_tabid;
+    SELECT t.TableSeq, t.Alias, t.Colname, t.operationperform, t.IsStaticValue, t.Defaultvalue, t.FilterField, t.dbname,
+           t.tablename, t.Servername, t.IsDbDynamic, t.IsDBYearisFin, t.IsYearaddinDb, t.PeriodFieldforDb
+    FROM DynamicCondTables t WHERE t.Moduleid = Moduleid AND t.Button_tabid = Button_tabid ORDER BY t.TableSeq;
+    SELECT m.tableseq, m.Seqno, m.colname, m.fieldtype, m.cond1, m.cond2, m.cond3, m.cond4, m.condmatchingseq,
+           m.SkipCondSeqifMatch, m.IsStaticValue, m.Defaultvalue, m.isNested, m.NestDbname, m.Nesttablename, m.nestcolname
+    FROM DynamicCondMapping m WHERE m.Moduleid = Moduleid AND m.Button_tabid = Button_tabid ORDER BY m.Seqno;
 END //
 
 DELIMITER ;

@@ -39,7 +39,7 @@ namespace SqlServerStandIn
             string[] statements = code.Split(';');
             for (int i = 0; i < statements.Length; i++)
             {
-                statements[i] = TopToLimit(statements[i]);
+                statements[i] = NestedTopToLimit(TopToLimit(statements[i]));
                 changesDatabase |= Use.IsMatch(statements[i]);
             }
             code = string.Join(";", statements);
@@ -64,6 +64,27 @@ namespace SqlServerStandIn
                 + statement.Substring(match.Index + match.Length);
             string body = rewritten.TrimEnd();
             return body + " LIMIT " + count + rewritten.Substring(body.Length);
+        }
+
+        // (SELECT TOP n ...) → (SELECT ... LIMIT n) for each TOP inside parentheses.
+        private static string NestedTopToLimit(string statement)
+        {
+            for (Match match = Top.Match(statement); match.Success; match = Top.Match(statement, match.Index + 1))
+            {
+                int depth = 0, close = -1;
+                for (int i = 0; i < match.Index; i++) depth += statement[i] == '(' ? 1 : statement[i] == ')' ? -1 : 0;
+                for (int i = match.Index + match.Length, level = 0; i < statement.Length && close < 0; i++)
+                {
+                    if (statement[i] == '(') level++;
+                    else if (statement[i] == ')' && level-- == 0) close = i;
+                }
+                if (depth == 0 || close < 0) continue;
+                string count = match.Groups[2].Success ? match.Groups[2].Value : match.Groups[3].Value;
+                statement = statement.Substring(0, match.Index) + "SELECT" + match.Groups[1].Value + " "
+                    + statement.Substring(match.Index + match.Length, close - match.Index - match.Length)
+                    + " LIMIT " + count + statement.Substring(close);
+            }
+            return statement;
         }
 
         // Replaces literals, comments and quoted names by \u0001n\u0002 markers (kept in setAside);

@@ -131,6 +131,34 @@ namespace AdminPanelAPI.Tests
             var (_, again) = await Site.PostJson("api/Login/GetNotificationsENC", new { Userid = userid }, token);
             Assert.DoesNotContain(JObject.Parse((string)again)["Notifications"], n => (string)n["Category"] == payee);
         }
+
+        [Fact]
+        public async Task TestcondAppliesTheStoredConditionsToEachApproval()
+        {
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO DynamicCondTables (Moduleid, Button_tabid, TableSeq, Alias, Colname, FilterField, dbname, tablename) " +
+                "VALUES (334, 1951, 1, 'ap', 'app_id', '1887', 'INSURANCE', 'approvals');" +
+                "INSERT INTO DynamicCondColumns VALUES (334, 1951, 1, 1, 'ap', 'app_id'), (334, 1951, 2, 1, 'ap', 'amount'), (334, 1951, 3, 1, 'ap', 'amount_paid');" +
+                "INSERT INTO DynamicCondMapping (Moduleid, Button_tabid, Seqno, tableseq, colname, fieldtype, cond1, cond2, condmatchingseq, IsStaticValue, Defaultvalue) " +
+                "VALUES (334, 1951, 1, 1, 'amount', 'NUMERIC', '<', '>', '0', 1, '50000'), (334, 1951, 2, 1, 'amount_paid', 'NUMERIC', '=', '>', '2', 0, '');" +
+                "INSERT INTO DynamicCondResults (Moduleid, Button_tabid, ConditionSymbol, Statuscol, Status, colorcode, colorname, dbname, tablename, maincol, MainColFieldid, sectioncode) " +
+                "VALUES (334, 1951, '<=', 'status', 'Approved', '#0ea41c', 'Green', 'INSURANCE', 'approvals', 'app_id', '1887', 'AUTO'), " +
+                "(334, 1951, '<>', 'status', 'Verified', '#f0df13', 'Yellow', 'INSURANCE', 'approvals', 'app_id', '1887', 'AUTO')");
+            DateTime due = new DateTime(2030, 1, 5);
+            string paid = Approvals.New("Fuel Co", "Alpha regd", due, 1200, 1200), part = Approvals.New("Fuel Co", "Alpha regd", due, 1200, 200);
+            string large = Approvals.New("Fuel Co", "Alpha regd", due, 90000, 90000), other = Approvals.New("Fuel Co", "Alpha Travels", due, 100, 100);
+            Func<string, object> state = id => Db.Scalar("INSURANCE", "SELECT CONCAT_WS('|', status, colorcode, Colorname, SectionCode) FROM approvals WHERE app_id = @id", ("@id", id));
+
+            var (status, text) = await Site.Call(HttpMethod.Get, "testcond");
+            Assert.Equal(HttpStatusCode.Created, status);
+            Assert.Equal("\"done\"", text);
+            Assert.Equal("Approved|#0ea41c|Green|AUTO", state(paid));
+            Assert.Equal("Verified|#f0df13|Yellow|AUTO", state(part));
+            Assert.Equal("Pending", state(large));
+            Assert.Equal("Pending", state(other));
+
+            Assert.Equal("\"done\"", (await Site.Call(HttpMethod.Get, "testcond?APPID=" + other + "&Period=2029-12-01")).Text);
+            Assert.Equal("Approved|#0ea41c|Green|AUTO", state(other));
+        }
     }
 
     public class CalendarTests
