@@ -28,3 +28,35 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Chat app's pages (GetPageContent): each page's components by product and page, and the images linked
+-- to a component through its ItemID (blank: none).
+CREATE TABLE ChatPageItems (
+    Recid INT AUTO_INCREMENT PRIMARY KEY,
+    Product VARCHAR(50) NOT NULL,
+    PageName VARCHAR(100) NOT NULL,
+    ItemType VARCHAR(100) NOT NULL,
+    SortOrder INT NOT NULL,
+    SubHeading VARCHAR(500) NOT NULL DEFAULT '',
+    BodyContent TEXT NOT NULL,
+    ItemID VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE ChatPageImages (
+    Recid INT AUTO_INCREMENT PRIMARY KEY,
+    LinkID VARCHAR(50) NOT NULL,
+    itemImgURL VARCHAR(1000) NOT NULL
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetChatPageData(IN Product VARCHAR(50), IN PageName VARCHAR(100))
+BEGIN
+    SELECT i.ItemType, i.SortOrder, i.SubHeading, i.BodyContent, i.ItemID
+    FROM ChatPageItems i WHERE i.Product = Product AND i.PageName = PageName ORDER BY i.SortOrder, i.Recid;
+    SELECT g.LinkID, g.itemImgURL FROM ChatPageImages g
+    WHERE g.LinkID IN (SELECT i.ItemID FROM ChatPageItems i WHERE i.Product = Product AND i.PageName = PageName AND i.ItemID <> '')
+    ORDER BY g.Recid;
+END //
+
+DELIMITER ;

@@ -231,7 +231,7 @@ namespace AdminPanelAPI
             return ds.Tables[0];
         }
 
-        public DataSet SaveChatMessage(string ChatID, string SenderID, string RecID, string MessageType, string Caption, string TextMessage, string FileBasestring, bool IsGroup)
+        public DataSet SaveChatMessage(string ChatID, string SenderID, string RecID, string MessageType, string Caption, string TextMessage, string FileBasestring, bool IsGroup, string GroupID = "")
         {
             DataSet ds = new DataSet();
             string Dbname = ConfigurationManager.ConnectionStrings["InsuranceCon"].ConnectionString;
@@ -251,6 +251,7 @@ namespace AdminPanelAPI
                         command.Parameters.AddWithValue("@TextMessage", TextMessage);
                         command.Parameters.AddWithValue("@FileBasestring", Convert.FromBase64String(FileBasestring));
                         command.Parameters.AddWithValue("@IsGroup", IsGroup);
+                        command.Parameters.AddWithValue("@GroupID", GroupID);
                         command.CommandTimeout = 0;
                         using (SqlDataAdapter da = new SqlDataAdapter(command))
                         {

@@ -1049,7 +1049,7 @@ namespace AdminPanelAPI.Controllers
                         else
                         {
                             for (int j = 0; j < dtprofile.Rows.Count; ++j)
-                                dt = chatobj.SaveChatMessage("", Mycls.Senderid, dtprofile.Rows[j]["Userid"].ToString(), Mycls.MessageType, Mycls.Caption, "", Mycls.Base64string, true);
+                                dt = chatobj.SaveChatMessage("", Mycls.Senderid, dtprofile.Rows[j]["Userid"].ToString(), Mycls.MessageType, Mycls.Caption, "", Mycls.Base64string, true, Mycls.Recid);
                             grpind = "GROUP";
                         }
 
