@@ -61,7 +61,8 @@ CREATE TABLE PanelHeaderItemValues (
     displayValue VARCHAR(500) NOT NULL DEFAULT '',
     Isactive BOOLEAN NOT NULL DEFAULT 1,
     ValueIconPathUrl VARCHAR(500) NOT NULL DEFAULT '',
-    CreatedOn DATETIME NULL
+    CreatedOn DATETIME NULL,
+    Searchboxbgcolor VARCHAR(20) NOT NULL DEFAULT ''
 );
 
 CREATE TABLE MenuHeaders (
@@ -71,7 +72,12 @@ CREATE TABLE MenuHeaders (
     IsActive BOOLEAN NOT NULL DEFAULT 1,
     SortOrder INT NOT NULL DEFAULT 99,
     CreatedBy VARCHAR(100) NOT NULL DEFAULT '',
-    Createdon DATETIME NULL
+    Createdon DATETIME NULL,
+    FontName VARCHAR(50) NOT NULL DEFAULT '', FontSize VARCHAR(10) NOT NULL DEFAULT '',
+    Headerbgcolor VARCHAR(20) NOT NULL DEFAULT '', HeaderFontColor VARCHAR(20) NOT NULL DEFAULT '',
+    IconClassName VARCHAR(100) NOT NULL DEFAULT '', IconClscolor VARCHAR(20) NOT NULL DEFAULT '',
+    IsBold BOOLEAN NOT NULL DEFAULT 0, isitallic BOOLEAN NOT NULL DEFAULT 0, isunderline BOOLEAN NOT NULL DEFAULT 0,
+    Moduleid INT NULL
 );
 
 CREATE TABLE MainMenu (
@@ -90,7 +96,11 @@ CREATE TABLE MainMenu (
     DefaultTableName VARCHAR(200) NOT NULL DEFAULT '',
     DefaultServerName VARCHAR(200) NOT NULL DEFAULT '',
     CreatedBy VARCHAR(100) NOT NULL DEFAULT '',
-    Createdon DATETIME NULL
+    Createdon DATETIME NULL,
+    IconClscolor VARCHAR(20) NOT NULL DEFAULT '', BgColor VARCHAR(20) NOT NULL DEFAULT '',
+    FontColor VARCHAR(20) NOT NULL DEFAULT '', FontName VARCHAR(50) NOT NULL DEFAULT '', FontSize VARCHAR(10) NOT NULL DEFAULT '',
+    IsBold BOOLEAN NOT NULL DEFAULT 0, IsItallic BOOLEAN NOT NULL DEFAULT 0, IsUnderline BOOLEAN NOT NULL DEFAULT 0,
+    Moduleid INT NULL
 );
 
 CREATE TABLE MenuItems (
@@ -111,7 +121,11 @@ CREATE TABLE MenuItems (
     Servername VARCHAR(200) NOT NULL DEFAULT '',
     LinkURL VARCHAR(500) NOT NULL DEFAULT '',
     CreatedBy VARCHAR(100) NOT NULL DEFAULT '',
-    Createdon DATETIME NULL
+    Createdon DATETIME NULL,
+    SubMenuIconClscolor VARCHAR(20) NOT NULL DEFAULT '', BgColor VARCHAR(20) NOT NULL DEFAULT '',
+    FontColor VARCHAR(20) NOT NULL DEFAULT '', FontName VARCHAR(50) NOT NULL DEFAULT '', FontSize VARCHAR(10) NOT NULL DEFAULT '',
+    Isbold BOOLEAN NOT NULL DEFAULT 0, IsItalic BOOLEAN NOT NULL DEFAULT 0, IsUnderline BOOLEAN NOT NULL DEFAULT 0,
+    ModuleID INT NULL
 );
 
 -- The API log that each menu save writes (SaveIPLogs).
@@ -731,6 +745,644 @@ BEGIN
         VALUES (id, Moduleid, IFNULL(Servername, ''), Dbname, Tabname, Colname, Colname);
     END IF;
     SELECT t.FieldID FROM TabViewFields t WHERE t.FieldID = id AND t.ModuleID = Moduleid;
+END //
+
+DELIMITER ;
+-- Financial stats (issue 17): the balance-sheet heads (SearchType 'BL': Col1 the head's name,
+-- Col2 its GL_MAIN digit) that GetStats sums from the ledgers, and the record screen (module) that
+-- opens each voucher type (dbo.GetModuleID).
+CREATE TABLE DropdownItemsValue (
+    SearchType VARCHAR(50) NOT NULL,
+    Col1 VARCHAR(200) NOT NULL,
+    Col2 VARCHAR(200) NOT NULL,
+    PRIMARY KEY (SearchType, Col2)
+);
+
+CREATE TABLE VoucherTypeModules (
+    VC_TYPE VARCHAR(10) NOT NULL PRIMARY KEY,
+    ModuleID INT NOT NULL
+);
+
+DELIMITER //
+
+CREATE FUNCTION GetModuleID(VcType VARCHAR(10)) RETURNS INT
+READS SQL DATA
+BEGIN
+    RETURN (SELECT m.ModuleID FROM VoucherTypeModules m WHERE m.VC_TYPE = VcType);
+END //
+
+DELIMITER ;
+
+-- Dynamic reports (issue 17): the reports of each menu (DynamicReportList), one row per column of
+-- a report (DynamicReports: where it is read from, how it is shown, charted and filtered), the
+-- databases and tables a report reads (DynamicReportSelectedDB) and the file types a report that
+-- takes Excel uploads accepts. Saving a report disables its columns and tables, then saves the
+-- posted ones active again.
+CREATE TABLE DynamicReportList (
+    ReportID INT AUTO_INCREMENT PRIMARY KEY,
+    Reportname VARCHAR(200) NOT NULL,
+    Userid VARCHAR(100) NOT NULL,
+    Createdon DATETIME NOT NULL,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    MainMenuID INT NOT NULL,
+    MainMenuName VARCHAR(200) NOT NULL DEFAULT '',
+    MenuId INT NOT NULL,
+    MenuName VARCHAR(200) NOT NULL DEFAULT '',
+    ReportTitlePosition VARCHAR(20) NOT NULL DEFAULT '',
+    Isreadonly BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE DynamicReports (
+    RecNo INT AUTO_INCREMENT PRIMARY KEY,
+    ReportID INT NOT NULL,
+    Reportname VARCHAR(200) NOT NULL,
+    HeadingName VARCHAR(500) NOT NULL DEFAULT '',
+    IsMultipleChart BOOLEAN NOT NULL DEFAULT 0,
+    ServerName VARCHAR(50) NOT NULL DEFAULT '',
+    Dbname VARCHAR(100) NOT NULL,
+    Tabname VARCHAR(100) NOT NULL,
+    Colname VARCHAR(100) NOT NULL,
+    Ischecked BOOLEAN NOT NULL DEFAULT 0,
+    Seqno INT NOT NULL DEFAULT 0,
+    IsChartColumn BOOLEAN NOT NULL DEFAULT 0,
+    ChartColumnType VARCHAR(50) NOT NULL DEFAULT '',
+    JoiningDbname VARCHAR(100) NOT NULL DEFAULT '',
+    JoiningTable VARCHAR(100) NOT NULL DEFAULT '',
+    JoiningCol VARCHAR(100) NOT NULL DEFAULT '',
+    Userid VARCHAR(100) NOT NULL,
+    Createdon DATETIME NOT NULL,
+    MenuID INT NOT NULL,
+    MenuName VARCHAR(200) NOT NULL DEFAULT '',
+    SubMenuID INT NOT NULL,
+    SubMenuName VARCHAR(200) NOT NULL DEFAULT '',
+    InputType VARCHAR(50) NOT NULL DEFAULT '',
+    MarkasFilter BOOLEAN NOT NULL DEFAULT 0,
+    ChartOperationType VARCHAR(50) NOT NULL DEFAULT '',
+    AggFuncApplied VARCHAR(50) NOT NULL DEFAULT '',
+    ChartjoinCols VARCHAR(500) NOT NULL DEFAULT '',
+    IsMandtory BOOLEAN NOT NULL DEFAULT 0,
+    IsHyperlink BOOLEAN NOT NULL DEFAULT 0,
+    RecordLinkPath VARCHAR(500) NOT NULL DEFAULT '',
+    IsMaincol BOOLEAN NOT NULL DEFAULT 0,
+    IsExcelUpload BOOLEAN NOT NULL DEFAULT 0,
+    ReadServername VARCHAR(50) NOT NULL DEFAULT '',
+    ReadDBName VARCHAR(100) NOT NULL DEFAULT '',
+    ReadTableName VARCHAR(100) NOT NULL DEFAULT '',
+    ReadColname VARCHAR(100) NOT NULL DEFAULT '',
+    IsAutoGenerateCol BOOLEAN NOT NULL DEFAULT 0,
+    IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE DynamicReportSelectedDB (
+    ReportID INT NOT NULL,
+    Dbname VARCHAR(100) NOT NULL,
+    Tablename VARCHAR(100) NOT NULL,
+    Userid VARCHAR(100) NOT NULL,
+    Createdon DATETIME NOT NULL,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    PRIMARY KEY (ReportID, Dbname, Tablename)
+);
+
+CREATE TABLE ReportUploadTypes (
+    ReportID INT NOT NULL,
+    UploadTypes VARCHAR(50) NOT NULL
+);
+
+-- The fields of the dynamic modules (screens); a report's columns become fields of its menu's module.
+CREATE TABLE ModuleFieldID_New (
+    FieldID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    ModuleName VARCHAR(200) NOT NULL DEFAULT '',
+    FieldName VARCHAR(200) NOT NULL,
+    FieldType VARCHAR(50) NOT NULL DEFAULT '',
+    ServerName VARCHAR(50) NOT NULL DEFAULT '',
+    Dbname VARCHAR(100) NOT NULL DEFAULT '',
+    TabName VARCHAR(100) NOT NULL DEFAULT '',
+    Colname VARCHAR(100) NOT NULL DEFAULT '',
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    Createdon DATETIME NOT NULL,
+    Seqno INT NOT NULL DEFAULT 0,
+    IsMainCol BOOLEAN NOT NULL DEFAULT 0,
+    Width VARCHAR(20) NOT NULL DEFAULT '0',
+    IsMandatory BOOLEAN NOT NULL DEFAULT 0,
+    ValueType VARCHAR(50) NOT NULL DEFAULT '',
+    LeftPos VARCHAR(20) NOT NULL DEFAULT '0',
+    TopPos VARCHAR(20) NOT NULL DEFAULT '0',
+    Height VARCHAR(20) NOT NULL DEFAULT '0',
+    IsDependent BOOLEAN NOT NULL DEFAULT 0,
+    ParentID VARCHAR(20) NOT NULL DEFAULT '0',
+    DefaultVisibility BOOLEAN NOT NULL DEFAULT 1,
+    LinkCol VARCHAR(100) NOT NULL DEFAULT '',
+    ReadServername VARCHAR(50) NOT NULL DEFAULT '',
+    ReadDbname VARCHAR(100) NOT NULL DEFAULT '',
+    ReadTabname VARCHAR(100) NOT NULL DEFAULT '',
+    ReadColname VARCHAR(100) NOT NULL DEFAULT '',
+    IsExcelUpload BOOLEAN NOT NULL DEFAULT 0,
+    IsAutoGenerateCol BOOLEAN NOT NULL DEFAULT 0
+);
+
+-- Which columns of a module's (and button's) table are shown.
+CREATE TABLE TableWidths (
+    ModuleID INT NOT NULL,
+    ButtonID INT NOT NULL DEFAULT 0,
+    Colname VARCHAR(100) NOT NULL,
+    Userid VARCHAR(100) NOT NULL,
+    IsDisplay BOOLEAN NOT NULL DEFAULT 1,
+    UpdateDate DATETIME NOT NULL,
+    PRIMARY KEY (ModuleID, ButtonID, Colname)
+);
+
+DELIMITER //
+
+CREATE PROCEDURE Add_UpdateReportList(IN Userid VARCHAR(100), IN ReportID INT, IN Reportname VARCHAR(200),
+    IN Createdon VARCHAR(30), IN isactive BOOLEAN, IN MainMenuID INT, IN MainMenuName VARCHAR(200), IN MenuId INT,
+    IN MenuName VARCHAR(200))
+BEGIN
+    IF IFNULL(ReportID, 0) = 0 THEN
+        INSERT INTO DynamicReportList (Reportname, Userid, Createdon, IsActive, MainMenuID, MainMenuName, MenuId, MenuName)
+        VALUES (Reportname, Userid, Createdon, isactive, MainMenuID, IFNULL(MainMenuName, ''), MenuId, IFNULL(MenuName, ''));
+        SELECT LAST_INSERT_ID() AS ReportID;
+    ELSE
+        UPDATE DynamicReportList r SET r.Reportname = Reportname, r.IsActive = isactive, r.MainMenuID = MainMenuID,
+            r.MainMenuName = IFNULL(MainMenuName, ''), r.MenuId = MenuId, r.MenuName = IFNULL(MenuName, '')
+        WHERE r.ReportID = ReportID;
+        SELECT ReportID AS ReportID;
+    END IF;
+END //
+
+CREATE PROCEDURE DisableReport(IN ReportID INT, IN Userid VARCHAR(100))
+BEGIN
+    UPDATE DynamicReports r SET r.IsActive = 0 WHERE r.ReportID = ReportID;
+    UPDATE DynamicReportSelectedDB s SET s.IsActive = 0 WHERE s.ReportID = ReportID;
+END //
+
+-- YES when the column numbers itself (an identity / AUTO_INCREMENT column).
+CREATE PROCEDURE GetIdentityStatus(IN dbname VARCHAR(100), IN tablename VARCHAR(100), IN colname VARCHAR(100))
+BEGIN
+    SELECT IF(c.EXTRA LIKE '%auto_increment%', 'YES', 'NO') AS IsIdentity
+    FROM information_schema.COLUMNS c
+    WHERE c.TABLE_SCHEMA = LOWER(dbname) AND LOWER(c.TABLE_NAME) = LOWER(tablename) AND c.COLUMN_NAME = colname;
+END //
+
+CREATE PROCEDURE Add_UpdateReport(IN Userid VARCHAR(100), IN ReportID INT, IN Reportname VARCHAR(200),
+    IN HeadingName VARCHAR(500), IN IsMultipleChart BOOLEAN, IN Dbname VARCHAR(100), IN Tabname VARCHAR(100),
+    IN Colname VARCHAR(100), IN Ischecked BOOLEAN, IN Seqno INT, IN IsChartColumn BOOLEAN, IN ChartColumnType VARCHAR(50),
+    IN JoiningDbname VARCHAR(100), IN JoiningTable VARCHAR(100), IN JoiningCol VARCHAR(100), IN Createdon VARCHAR(30),
+    IN MenuID INT, IN MenuName VARCHAR(200), IN SubMenuID INT, IN SubMenuName VARCHAR(200), IN Inputtype VARCHAR(50),
+    IN MarkasFilter BOOLEAN, IN ChartOperationType VARCHAR(50), IN AggFuncApplied VARCHAR(50), IN ChartjoinCols VARCHAR(500),
+    IN IsMandtory BOOLEAN, IN IsHyperlink BOOLEAN, IN RecordLinkPath VARCHAR(500), IN ServerName VARCHAR(50),
+    IN IsMaincol BOOLEAN, IN IsExcelUpload BOOLEAN, IN ReadServername VARCHAR(50), IN ReadDBName VARCHAR(100),
+    IN ReadTableName VARCHAR(100), IN ReadColname VARCHAR(100), IN IsAutoGenerateCol BOOLEAN)
+BEGIN
+    DELETE r FROM DynamicReports r
+    WHERE r.ReportID = ReportID AND r.Dbname = Dbname AND r.Tabname = Tabname AND r.Colname = Colname;
+    INSERT INTO DynamicReports (ReportID, Reportname, HeadingName, IsMultipleChart, ServerName, Dbname, Tabname, Colname,
+        Ischecked, Seqno, IsChartColumn, ChartColumnType, JoiningDbname, JoiningTable, JoiningCol, Userid, Createdon, MenuID,
+        MenuName, SubMenuID, SubMenuName, InputType, MarkasFilter, ChartOperationType, AggFuncApplied, ChartjoinCols,
+        IsMandtory, IsHyperlink, RecordLinkPath, IsMaincol, IsExcelUpload, ReadServername, ReadDBName, ReadTableName,
+        ReadColname, IsAutoGenerateCol, IsActive)
+    VALUES (ReportID, Reportname, IFNULL(HeadingName, ''), IsMultipleChart, IFNULL(ServerName, ''), Dbname, Tabname, Colname,
+        Ischecked, Seqno, IsChartColumn, IFNULL(ChartColumnType, ''), IFNULL(JoiningDbname, ''), IFNULL(JoiningTable, ''),
+        IFNULL(JoiningCol, ''), Userid, Createdon, MenuID, IFNULL(MenuName, ''), SubMenuID, IFNULL(SubMenuName, ''),
+        IFNULL(Inputtype, ''), MarkasFilter, IFNULL(ChartOperationType, ''), IFNULL(AggFuncApplied, ''),
+        IFNULL(ChartjoinCols, ''), IsMandtory, IsHyperlink, IFNULL(RecordLinkPath, ''), IsMaincol, IsExcelUpload,
+        IFNULL(ReadServername, ''), IFNULL(ReadDBName, ''), IFNULL(ReadTableName, ''), IFNULL(ReadColname, ''),
+        IsAutoGenerateCol, 1);
+END //
+
+-- A report column as a field of the menu's module, added once per module and column.
+CREATE PROCEDURE InsertModuleFieldsDynamic(IN Userid VARCHAR(100), IN ModuleID INT, IN ModuleName VARCHAR(200),
+    IN FieldName VARCHAR(200), IN FieldType VARCHAR(50), IN ServerName VARCHAR(50), IN Dbname VARCHAR(100),
+    IN TabName VARCHAR(100), IN Colname VARCHAR(100), IN IsActive BOOLEAN, IN Createdon VARCHAR(30), IN Seqno INT,
+    IN IsMainCol BOOLEAN, IN Width VARCHAR(20), IN IsMandatory BOOLEAN, IN ValueType VARCHAR(50), IN LeftPos VARCHAR(20),
+    IN TopPos VARCHAR(20), IN Height VARCHAR(20), IN IsDependent BOOLEAN, IN ParentID VARCHAR(20),
+    IN DefaultVisibility BOOLEAN, IN LinkCol VARCHAR(100), IN ReadServername VARCHAR(50), IN ReadDbname VARCHAR(100),
+    IN ReadTabname VARCHAR(100), IN ReadColname VARCHAR(100), IN IsExcelUpload BOOLEAN, IN IsAutoGenerateCol BOOLEAN)
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM ModuleFieldID_New f WHERE f.ModuleID = ModuleID AND f.Dbname = Dbname
+                   AND f.TabName = TabName AND f.Colname = Colname) THEN
+        INSERT INTO ModuleFieldID_New (ModuleID, ModuleName, FieldName, FieldType, ServerName, Dbname, TabName, Colname,
+            IsActive, Createdon, Seqno, IsMainCol, Width, IsMandatory, ValueType, LeftPos, TopPos, Height, IsDependent,
+            ParentID, DefaultVisibility, LinkCol, ReadServername, ReadDbname, ReadTabname, ReadColname, IsExcelUpload,
+            IsAutoGenerateCol)
+        VALUES (ModuleID, IFNULL(ModuleName, ''), FieldName, IFNULL(FieldType, ''), IFNULL(ServerName, ''), Dbname, TabName,
+            Colname, IsActive, Createdon, Seqno, IsMainCol, Width, IsMandatory, ValueType, LeftPos, TopPos, Height,
+            IsDependent, ParentID, DefaultVisibility, LinkCol, IFNULL(ReadServername, ''), Dbname, TabName, Colname,
+            IsExcelUpload, IsAutoGenerateCol);
+    END IF;
+END //
+
+CREATE PROCEDURE AddReportSelectedDB(IN Userid VARCHAR(100), IN ReportID INT, IN Dbname VARCHAR(100),
+    IN Tablename VARCHAR(100), IN Createdon VARCHAR(30))
+BEGIN
+    INSERT INTO DynamicReportSelectedDB (ReportID, Dbname, Tablename, Userid, Createdon, IsActive)
+    VALUES (ReportID, Dbname, Tablename, Userid, Createdon, 1)
+    ON DUPLICATE KEY UPDATE DynamicReportSelectedDB.IsActive = 1, DynamicReportSelectedDB.Userid = VALUES(Userid),
+        DynamicReportSelectedDB.Createdon = VALUES(Createdon);
+END //
+
+CREATE PROCEDURE GetDynamicReports(IN Userid VARCHAR(100), IN MainMenuID INT, IN MenuID INT)
+BEGIN
+    SELECT r.ReportID AS Reportid, r.Reportname
+    FROM DynamicReportList r
+    WHERE r.MainMenuID = MainMenuID AND r.MenuId = MenuID AND r.IsActive = 1
+    ORDER BY r.ReportID;
+END //
+
+-- The report's active columns (with the report's own fields on each row), its tables, and the
+-- file types it takes.
+CREATE PROCEDURE GetDynamicReportDetails(IN Userid VARCHAR(100), IN Reportid INT)
+BEGIN
+    SELECT r.HeadingName, l.IsActive, r.IsMultipleChart, l.MainMenuID AS MenuID, l.MainMenuName AS MenuName,
+           l.MenuId AS SubMenuID, l.MenuName AS SubMenuName, l.ReportID AS Reportid, l.Reportname AS ReportName,
+           l.ReportTitlePosition, l.Isreadonly, r.IsExcelUpload, r.ChartColumnType, r.Colname, r.Dbname AS dbname,
+           r.ServerName, r.InputType, r.IsChartColumn, r.Ischecked AS IsChecked, r.JoiningCol, r.JoiningDbname,
+           r.JoiningTable, r.MarkasFilter, r.Seqno AS seqNo, r.Tabname, r.ChartOperationType, r.AggFuncApplied,
+           r.ChartjoinCols, r.IsMandtory, r.IsHyperlink, r.RecordLinkPath, r.ReadServername, r.ReadDBName AS ReadDbname,
+           r.ReadTableName AS ReadTabName, r.ReadColname, r.IsMaincol
+    FROM DynamicReportList l
+    JOIN DynamicReports r ON r.ReportID = l.ReportID AND r.IsActive = 1
+    WHERE l.ReportID = Reportid
+    ORDER BY r.Seqno, r.RecNo;
+    SELECT s.Dbname, s.Tablename AS tabname
+    FROM DynamicReportSelectedDB s
+    WHERE s.ReportID = Reportid AND s.IsActive = 1
+    ORDER BY s.Dbname, s.Tablename;
+    SELECT u.UploadTypes FROM ReportUploadTypes u WHERE u.ReportID = Reportid;
+END //
+
+CREATE PROCEDURE UpdateReportcolvisbile(IN ModuleID INT, IN Colname VARCHAR(100), IN ButtonID INT, IN IsDisplay BOOLEAN,
+    IN Userid VARCHAR(100), IN UpdateDate VARCHAR(30))
+BEGIN
+    INSERT INTO TableWidths (ModuleID, ButtonID, Colname, Userid, IsDisplay, UpdateDate)
+    VALUES (ModuleID, ButtonID, Colname, Userid, IsDisplay, UpdateDate)
+    ON DUPLICATE KEY UPDATE TableWidths.IsDisplay = VALUES(IsDisplay), TableWidths.Userid = VALUES(Userid),
+        TableWidths.UpdateDate = VALUES(UpdateDate);
+END //
+
+DELIMITER ;
+
+-- Profile, navigation menu and the calls log (GetUserProfile1, GetMenuItems, GetMenuItems1, GetMenuItems2,
+-- GetDashBoard).
+-- The profile screen's fields (Colname names a column of the user's row), by tab (Groupname) and
+-- nested tab, and the file types a user may upload.
+CREATE TABLE ProfileFields (
+    FieldID INT AUTO_INCREMENT PRIMARY KEY,
+    Groupname VARCHAR(100) NOT NULL,
+    NestedTab VARCHAR(100) NOT NULL DEFAULT '',
+    Colname VARCHAR(100) NOT NULL,
+    FieldName VARCHAR(100) NOT NULL,
+    FieldType VARCHAR(50) NOT NULL DEFAULT 'TEXT',
+    ValueType VARCHAR(50) NOT NULL DEFAULT 'STRING',
+    ToolTip VARCHAR(200) NOT NULL DEFAULT '',
+    Dbname VARCHAR(100) NOT NULL DEFAULT 'INSURANCE',
+    Tabname VARCHAR(100) NOT NULL DEFAULT 'staff',
+    ServerName VARCHAR(100) NOT NULL DEFAULT '',
+    IsReadonly BOOLEAN NOT NULL DEFAULT 0,
+    IsMaincol BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ProfileFileTypes (
+    filetype VARCHAR(50) NOT NULL PRIMARY KEY
+);
+
+-- The submenus each user may open, and the menu colours of a panel (ProjectType is the panel's id); the
+-- headers, main menus, submenus and header-bar items are the designer's tables above.
+CREATE TABLE UserMenus (
+    UserID VARCHAR(100) NOT NULL,
+    MenuID INT NOT NULL,
+    PRIMARY KEY (UserID, MenuID)
+);
+
+CREATE TABLE MenuColors (
+    ProjectType INT NOT NULL PRIMARY KEY,
+    MenuColor VARCHAR(20) NOT NULL,
+    Hovercolor VARCHAR(20) NOT NULL
+);
+
+DELIMITER //
+
+-- The user's row (from INSURANCE), files, the profile fields, tabs, nested tabs, the main column and the
+-- allowed file types.
+CREATE PROCEDURE GetUserDetails(IN Userid VARCHAR(100))
+BEGIN
+    SELECT s.userid, s.usertype, s.Firstname, s.LastName, s.Mobile, s.EmailID, s.status, p.*
+    FROM INSURANCE.staff s
+    LEFT JOIN INSURANCE.StaffProfile p ON p.userid = s.userid
+    WHERE s.userid = Userid;
+    SELECT f.FileType AS Type, f.FileName AS Filename, f.FileLink
+    FROM INSURANCE.StaffFiles f
+    WHERE f.userid = Userid
+    ORDER BY f.Recnumber;
+    SELECT f.Groupname, f.NestedTab, f.IsReadonly, f.Colname, f.Dbname, f.FieldName, f.FieldType, f.ValueType,
+           f.ToolTip, f.Tabname, f.ServerName, f.IsMaincol
+    FROM ProfileFields f
+    ORDER BY f.FieldID;
+    SELECT f.Groupname FROM ProfileFields f GROUP BY f.Groupname ORDER BY MIN(f.FieldID);
+    SELECT f.Groupname, f.NestedTab FROM ProfileFields f GROUP BY f.Groupname, f.NestedTab ORDER BY MIN(f.FieldID);
+    SELECT f.Colname FROM ProfileFields f WHERE f.IsMaincol = 1 ORDER BY f.FieldID;
+    SELECT t.filetype FROM ProfileFileTypes t ORDER BY t.filetype;
+END //
+
+-- The old menu: one row per submenu the user may open, the header bar's items and values, and the headers.
+CREATE PROCEDURE GetMenuItems(IN UserID VARCHAR(100), IN ProjectType INT)
+BEGIN
+    SELECT m.MainMenuName, m.MainMenuID, m.MainMenuLogopath, m.IconWidth, m.IconHeight, m.IconClassName,
+           h.HeadingID, h.HeaderName, p.Vertical, p.PanelName, s.MenuID, s.SubmenuName,
+           s.SubMenuIconClsName, s.SubMenuSequenceNo, s.IconPathUrl AS SubmenuIconPathUrl, s.IsActive AS IsSubmenuActive,
+           s.defaultdbname AS DefaultDbname, s.Servername AS ServerName, s.defaulttabname AS DefaultTabname, s.PathUrl, s.LinkURL
+    FROM UserMenus u
+    JOIN MenuItems s ON s.MenuID = u.MenuID
+    JOIN MainMenu m ON m.MainMenuID = s.MainMenuID
+    JOIN MenuHeaders h ON h.HeadingID = m.HeadingID
+    JOIN PanelList p ON p.PanelID = h.PanelID
+    WHERE u.UserID = UserID AND h.PanelID = ProjectType
+    ORDER BY h.SortOrder, m.MenuSequenceNo, s.SubMenuSequenceNo;
+    SELECT i.ItemID, i.ItemType, i.Itemname AS ItemName, i.itemiconpath AS ItemIconPath FROM PanelHeaderItems i WHERE i.PanelID = ProjectType ORDER BY i.ItemID;
+    SELECT v.itemid AS ItemID, v.displayValue AS DisplayValue, v.ValueIconPathUrl AS ValueIconPathURL, v.ValueID, v.Searchboxbgcolor
+    FROM PanelHeaderItemValues v WHERE v.PanelID = ProjectType ORDER BY v.ValueID;
+    SELECT h.HeadingID, h.HeaderName, h.SortOrder AS Seqno FROM MenuHeaders h WHERE h.PanelID = ProjectType ORDER BY h.SortOrder;
+END //
+
+-- The new menu: the headers, main menus and submenus that hold a submenu the user may open, with their
+-- styles, the header bar's items and values, and the menu colours.
+CREATE PROCEDURE GetMenuItemsNew(IN UserID VARCHAR(100), IN ProjectType INT)
+BEGIN
+    SELECT h.HeadingID, h.HeaderName, h.SortOrder AS Seqno, h.FontName, h.FontSize, h.Headerbgcolor, h.HeaderFontColor,
+           h.IconClassName, h.IconClscolor, h.IsBold, h.isitallic, h.isunderline, h.Moduleid, p.Vertical AS isVertical
+    FROM MenuHeaders h
+    JOIN PanelList p ON p.PanelID = h.PanelID
+    WHERE h.PanelID = ProjectType AND h.HeadingID IN (SELECT m.HeadingID FROM UserMenus u
+        JOIN MenuItems s ON s.MenuID = u.MenuID JOIN MainMenu m ON m.MainMenuID = s.MainMenuID WHERE u.UserID = UserID)
+    ORDER BY h.SortOrder;
+    SELECT m.HeadingID, h.HeaderName, m.MenuSequenceNo, m.DefaultDBname AS DefaultDbname, m.DefaultServerName AS DefaultServername,
+           m.DefaultTableName AS DefaultTablename, m.IconClassName, m.IconHeight, m.IconWidth, m.MainMenuLogopath, m.MainMenuID,
+           m.MainMenuName, p.PanelName, m.BgColor, m.IconClscolor, m.FontColor, m.FontSize, m.FontName, m.IsBold, m.IsItallic,
+           m.IsUnderline, m.Moduleid
+    FROM MainMenu m
+    JOIN MenuHeaders h ON h.HeadingID = m.HeadingID
+    JOIN PanelList p ON p.PanelID = h.PanelID
+    WHERE h.PanelID = ProjectType AND m.MainMenuID IN (SELECT s.MainMenuID FROM UserMenus u
+        JOIN MenuItems s ON s.MenuID = u.MenuID WHERE u.UserID = UserID)
+    ORDER BY h.SortOrder, m.MenuSequenceNo;
+    SELECT s.MainMenuID, m.HeadingID, s.MenuID, s.SubmenuName AS SubMenuName, s.SubMenuSequenceNo, s.IconPathUrl AS iconpathurl,
+           s.SubMenuIconClsName, s.PathUrl AS PathURL, s.Servername AS ServerName, s.defaultdbname AS DefaultDbname,
+           s.defaulttabname AS DefaultTabname, s.LinkURL, s.Isbold, s.IsItalic, s.IsUnderline,
+           s.BgColor, s.FontColor, s.FontName, s.FontSize, s.SubMenuIconClscolor, s.ModuleID
+    FROM UserMenus u
+    JOIN MenuItems s ON s.MenuID = u.MenuID
+    JOIN MainMenu m ON m.MainMenuID = s.MainMenuID
+    JOIN MenuHeaders h ON h.HeadingID = m.HeadingID
+    WHERE u.UserID = UserID AND h.PanelID = ProjectType
+    ORDER BY s.SubMenuSequenceNo;
+    SELECT i.ItemID, i.ItemType, i.Itemname AS ItemName, i.itemiconpath AS ItemIconPath FROM PanelHeaderItems i WHERE i.PanelID = ProjectType ORDER BY i.ItemID;
+    SELECT v.itemid AS ItemID, v.displayValue AS DisplayValue, v.ValueIconPathUrl AS ValueIconPathURL, v.ValueID, v.Searchboxbgcolor
+    FROM PanelHeaderItemValues v WHERE v.PanelID = ProjectType ORDER BY v.ValueID;
+    SELECT c.MenuColor, c.Hovercolor FROM MenuColors c WHERE c.ProjectType = ProjectType;
+END //
+
+DELIMITER ;
+
+-- Payment approvals, compliance calendar, notifications and the approval condition run (testcond).
+-- Calendar: the month's events by calendar type (a Colname names the flag column of
+-- CalenderCompanies that picks the companies of an event without one), the types, their colours,
+-- sub-type colours, and what was done: report uploads, INSURANCE's approvals, airline and bank
+-- reconciliations.
+CREATE TABLE CalenderTypes (
+    CalenderType VARCHAR(50) NOT NULL PRIMARY KEY,
+    ReportID VARCHAR(20) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE CalenderColors (
+    CalenderType VARCHAR(50) NOT NULL,
+    ColorCode VARCHAR(20) NOT NULL,
+    ColorName VARCHAR(50) NOT NULL,
+    CondName VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE CalenderSubtypes (
+    calendersubtype VARCHAR(100) NOT NULL PRIMARY KEY,
+    Calendercolor VARCHAR(20) NOT NULL
+);
+
+CREATE TABLE CalenderCompanies (
+    Company_name VARCHAR(200) NOT NULL PRIMARY KEY,
+    TDS BOOLEAN NOT NULL DEFAULT 0,
+    GST BOOLEAN NOT NULL DEFAULT 0,
+    ESIC BOOLEAN NOT NULL DEFAULT 0,
+    EPF BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE CalenderEvents (
+    sno INT AUTO_INCREMENT PRIMARY KEY,
+    CalenderType VARCHAR(50) NOT NULL,
+    Type VARCHAR(100) NOT NULL,
+    Subtype VARCHAR(100) NOT NULL DEFAULT '',
+    Description VARCHAR(500) NOT NULL DEFAULT '',
+    Company_name VARCHAR(200) NOT NULL DEFAULT '',
+    Colname VARCHAR(50) NOT NULL DEFAULT '',
+    EventDate DATE NOT NULL,
+    dateflag DATE NOT NULL DEFAULT '1900-01-01',
+    Colorcode VARCHAR(20) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE CalenderReportUploads (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Uploaddate DATE NOT NULL,
+    ReportType VARCHAR(100) NOT NULL,
+    company VARCHAR(200) NOT NULL,
+    ReportUpload INT NOT NULL DEFAULT 0,
+    Screenshot INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE AirlineReconciliation (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Transaction_date DATE NOT NULL,
+    Airline VARCHAR(100) NOT NULL,
+    Login_id VARCHAR(100) NOT NULL,
+    Status VARCHAR(30) NOT NULL,
+    Ticket_Type VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE BankReconciliation (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    bank_date DATE NOT NULL,
+    bank_name VARCHAR(100) NOT NULL,
+    acc_no VARCHAR(50) NOT NULL,
+    Status VARCHAR(30) NOT NULL
+);
+
+-- A user's notifications of the day, one row per type and category, kept up to date.
+CREATE TABLE Notifications (
+    UserID VARCHAR(100) NOT NULL,
+    NotificationType VARCHAR(100) NOT NULL,
+    Category VARCHAR(200) NOT NULL,
+    cnt INT NOT NULL,
+    RecieveHours INT NOT NULL,
+    RecieveDate DATETIME NOT NULL,
+    TodayDate DATE NOT NULL,
+    PRIMARY KEY (UserID, NotificationType, Category, TodayDate)
+);
+
+-- The conditions of a module's button: tables read (filters from posted fields or static values),
+-- their columns, the checks made in Seqno order (each adds the operator that held to a symbol),
+-- and per symbol the status, colour and section written to the record.
+CREATE TABLE DynamicCondColumns (
+    Moduleid INT NOT NULL,
+    Button_tabid INT NOT NULL,
+    Seqno INT NOT NULL,
+    TableSeq INT NOT NULL,
+    Alias VARCHAR(20) NOT NULL,
+    Colname VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE DynamicCondTables (
+    Moduleid INT NOT NULL,
+    Button_tabid INT NOT NULL,
+    TableSeq INT NOT NULL,
+    Alias VARCHAR(20) NOT NULL,
+    Colname VARCHAR(100) NOT NULL,
+    operationperform VARCHAR(10) NOT NULL DEFAULT '=',
+    IsStaticValue BOOLEAN NOT NULL DEFAULT 0,
+    Defaultvalue VARCHAR(200) NOT NULL DEFAULT '',
+    FilterField VARCHAR(20) NOT NULL DEFAULT '',
+    dbname VARCHAR(100) NOT NULL,
+    tablename VARCHAR(100) NOT NULL,
+    Servername VARCHAR(50) NOT NULL DEFAULT '',
+    IsDbDynamic BOOLEAN NOT NULL DEFAULT 0,
+    IsDBYearisFin BOOLEAN NOT NULL DEFAULT 0,
+    IsYearaddinDb BOOLEAN NOT NULL DEFAULT 0,
+    PeriodFieldforDb VARCHAR(20) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE DynamicCondMapping (
+    Moduleid INT NOT NULL,
+    Button_tabid INT NOT NULL,
+    Seqno INT NOT NULL,
+    tableseq INT NOT NULL,
+    colname VARCHAR(100) NOT NULL,
+    fieldtype VARCHAR(20) NOT NULL,
+    cond1 VARCHAR(5) NOT NULL DEFAULT '',
+    cond2 VARCHAR(5) NOT NULL DEFAULT '',
+    cond3 VARCHAR(5) NOT NULL DEFAULT '',
+    cond4 VARCHAR(5) NOT NULL DEFAULT '',
+    condmatchingseq VARCHAR(10) NOT NULL DEFAULT '0',
+    SkipCondSeqifMatch VARCHAR(50) NOT NULL DEFAULT '',
+    IsStaticValue BOOLEAN NOT NULL DEFAULT 0,
+    Defaultvalue VARCHAR(200) NOT NULL DEFAULT '',
+    isNested BOOLEAN NOT NULL DEFAULT 0,
+    NestDbname VARCHAR(100) NOT NULL DEFAULT '',
+    Nesttablename VARCHAR(100) NOT NULL DEFAULT '',
+    nestcolname VARCHAR(100) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE DynamicCondResults (
+    Moduleid INT NOT NULL,
+    Button_tabid INT NOT NULL,
+    ConditionSymbol VARCHAR(50) NOT NULL,
+    Statuscol VARCHAR(100) NOT NULL,
+    Status VARCHAR(50) NOT NULL,
+    colorcode VARCHAR(20) NOT NULL,
+    colorname VARCHAR(50) NOT NULL,
+    servername VARCHAR(50) NOT NULL DEFAULT '',
+    dbname VARCHAR(100) NOT NULL,
+    tablename VARCHAR(100) NOT NULL,
+    maincol VARCHAR(100) NOT NULL,
+    MainColFieldid VARCHAR(20) NOT NULL,
+    sectioncode VARCHAR(50) NOT NULL DEFAULT '',
+    Message VARCHAR(500) NOT NULL DEFAULT ''
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetCalenderData(IN fromdate DATE, IN EndDate DATE, IN Userid VARCHAR(100))
+BEGIN
+    SELECT e.sno, e.CalenderType, e.Type, e.Subtype, e.Description, e.Company_name, e.Colname, e.EventDate,
+           e.dateflag, e.Colorcode
+    FROM CalenderEvents e
+    WHERE e.EventDate BETWEEN fromdate AND EndDate
+    ORDER BY e.EventDate, e.sno;
+    SELECT c.Company_name, c.TDS, c.GST, c.ESIC, c.EPF FROM CalenderCompanies c ORDER BY c.Company_name;
+    SELECT t.CalenderType, t.ReportID FROM CalenderTypes t ORDER BY t.CalenderType;
+    SELECT c.CalenderType, c.ColorCode, c.ColorName, c.CondName FROM CalenderColors c;
+    SELECT fromdate AS FromDate, EndDate AS ToDate;
+    SELECT s.calendersubtype, s.Calendercolor FROM CalenderSubtypes s;
+END //
+
+CREATE PROCEDURE GetDetailsforCalender(IN Periodfrm DATE, IN Periodto DATE, IN Userid VARCHAR(100))
+BEGIN
+    SELECT u.Uploaddate, u.ReportType, u.company, u.ReportUpload, u.Screenshot
+    FROM CalenderReportUploads u WHERE u.Uploaddate BETWEEN Periodfrm AND Periodto;
+    SELECT a.due_date, a.company, a.payment_type, a.account_of, a.status
+    FROM INSURANCE.approvals a WHERE a.due_date BETWEEN Periodfrm AND Periodto;
+    SELECT r.Transaction_date, r.Airline, r.Login_id, r.Status, r.Ticket_Type
+    FROM AirlineReconciliation r WHERE r.Transaction_date BETWEEN Periodfrm AND Periodto;
+    SELECT b.bank_date, b.bank_name, b.acc_no, b.Status
+    FROM BankReconciliation b WHERE b.bank_date BETWEEN Periodfrm AND Periodto;
+END //
+
+CREATE PROCEDURE InsertNotifications(IN UserID VARCHAR(100), IN NotificationType VARCHAR(100), IN Category VARCHAR(200),
+    IN cnt INT, IN RecieveHours INT, IN RecieveDate DATETIME, IN TodayDate DATE)
+BEGIN
+    DELETE n FROM Notifications n
+    WHERE n.UserID = UserID AND n.NotificationType = NotificationType AND n.Category = Category AND n.TodayDate = TodayDate;
+    INSERT INTO Notifications (UserID, NotificationType, Category, cnt, RecieveHours, RecieveDate, TodayDate)
+    VALUES (UserID, NotificationType, Category, cnt, RecieveHours, RecieveDate, TodayDate);
+END //
+
+CREATE PROCEDURE GetNotifications(IN UserID VARCHAR(100), IN Today DATE)
+BEGIN
+    SELECT n.NotificationType, n.Category, n.cnt, n.RecieveHours, n.RecieveDate
+    FROM Notifications n
+    WHERE n.UserID = UserID AND n.TodayDate = Today AND n.cnt > 0
+    ORDER BY n.NotificationType, n.Category;
+END //
+
+CREATE PROCEDURE GetDynamicCond(IN Moduleid INT, IN Button_tabid INT)
+BEGIN
+    SELECT c.Seqno, c.TableSeq, c.Alias, c.Colname FROM DynamicCondColumns c
+    WHERE c.Moduleid = Moduleid AND c.Button_tabid = Button_tabid ORDER BY c.TableSeq, c.Seqno;
+    SELECT r.ConditionSymbol, r.Statuscol, r.Status, r.colorcode, r.colorname, r.servername, r.dbname, r.tablename,
+           r.maincol, r.MainColFieldid, r.sectioncode, r.Message
+    FROM DynamicCondResults r WHERE r.Moduleid = Moduleid AND r.Button_tabid = Button_tabid;
+    SELECT t.TableSeq, t.Alias, t.Colname, t.operationperform, t.IsStaticValue, t.Defaultvalue, t.FilterField, t.dbname,
+           t.tablename, t.Servername, t.IsDbDynamic, t.IsDBYearisFin, t.IsYearaddinDb, t.PeriodFieldforDb
+    FROM DynamicCondTables t WHERE t.Moduleid = Moduleid AND t.Button_tabid = Button_tabid ORDER BY t.TableSeq;
+    SELECT m.tableseq, m.Seqno, m.colname, m.fieldtype, m.cond1, m.cond2, m.cond3, m.cond4, m.condmatchingseq,
+           m.SkipCondSeqifMatch, m.IsStaticValue, m.Defaultvalue, m.isNested, m.NestDbname, m.Nesttablename, m.nestcolname
+    FROM DynamicCondMapping m WHERE m.Moduleid = Moduleid AND m.Button_tabid = Button_tabid ORDER BY m.Seqno;
+END //
+
+DELIMITER ;
+
+-- Chat app's pages (GetPageContent): each page's components by product and page, and the images linked
+-- to a component through its ItemID (blank: none).
+CREATE TABLE ChatPageItems (
+    Recid INT AUTO_INCREMENT PRIMARY KEY,
+    Product VARCHAR(50) NOT NULL,
+    PageName VARCHAR(100) NOT NULL,
+    ItemType VARCHAR(100) NOT NULL,
+    SortOrder INT NOT NULL,
+    SubHeading VARCHAR(500) NOT NULL DEFAULT '',
+    BodyContent TEXT NOT NULL,
+    ItemID VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE ChatPageImages (
+    Recid INT AUTO_INCREMENT PRIMARY KEY,
+    LinkID VARCHAR(50) NOT NULL,
+    itemImgURL VARCHAR(1000) NOT NULL
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetChatPageData(IN Product VARCHAR(50), IN PageName VARCHAR(100))
+BEGIN
+    SELECT i.ItemType, i.SortOrder, i.SubHeading, i.BodyContent, i.ItemID
+    FROM ChatPageItems i WHERE i.Product = Product AND i.PageName = PageName ORDER BY i.SortOrder, i.Recid;
+    SELECT g.LinkID, g.itemImgURL FROM ChatPageImages g
+    WHERE g.LinkID IN (SELECT i.ItemID FROM ChatPageItems i WHERE i.Product = Product AND i.PageName = PageName AND i.ItemID <> '')
+    ORDER BY g.Recid;
 END //
 
 DELIMITER ;
