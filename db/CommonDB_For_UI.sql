@@ -690,6 +690,13 @@ CREATE TABLE TabViewFields (
     CardRowspan VARCHAR(20) NOT NULL DEFAULT '',
     CardColspan VARCHAR(20) NOT NULL DEFAULT '',
     UpdatedBy VARCHAR(100) NOT NULL DEFAULT '',
+    -- lead search's cards (GetCardData, SearchLeadv2_OtherData): a CARD field, and the fields shown on it
+    IsCardApply BOOLEAN NOT NULL DEFAULT 0,
+    IsMaincol BOOLEAN NOT NULL DEFAULT 0,
+    LinkURL VARCHAR(500) NOT NULL DEFAULT '',
+    IsTab BOOLEAN NOT NULL DEFAULT 0,
+    IsBrowser BOOLEAN NOT NULL DEFAULT 0,
+    IsModalPopup BOOLEAN NOT NULL DEFAULT 0,
     PRIMARY KEY (FieldID, ModuleID)
 );
 
@@ -1611,6 +1618,46 @@ BEGIN
     SELECT t.FieldTabname FROM ModuleTabStructure t GROUP BY t.FieldTabname ORDER BY MIN(t.Seqno), t.FieldTabname;
     SELECT t.FieldTabname AS fieldtabname, t.FieldName, t.ValueType, t.ReadServername, t.ReadDbname, t.ReadTabname, t.Readcolname
     FROM ModuleTabStructure t ORDER BY t.Seqno, t.RecID;
+END //
+
+DELIMITER ;
+
+-- Job: lead search and CRM (SearchLeadV2, SearchLeadV3, SearchLead2). A module's records are searched in the
+-- table of its main column (ModuleFieldID_New); its cards are TabViewFields' CARD fields and card fields.
+DELIMITER //
+
+-- The module's records whose main column holds the value, with the main column's name and the module.
+CREATE PROCEDURE SearchLeadV2(IN phone1 VARCHAR(200), IN `from` VARCHAR(30), IN `to` VARCHAR(30), IN ModuleID INT)
+BEGIN
+    DECLARE db, tab, col VARCHAR(100);
+    SELECT f.Dbname, f.TabName, f.Colname INTO db, tab, col FROM ModuleFieldID_New f
+    WHERE f.ModuleID = ModuleID AND f.IsMainCol = 1 AND f.IsActive = 1 ORDER BY f.FieldID LIMIT 1;
+    SET @searchleadv2 = CONCAT('SELECT ', QUOTE(col), ' AS MainCol, ', ModuleID, ' AS Moduleid, t.* FROM `', db, '`.`', tab,
+        '` t WHERE t.`', col, '` = ?');
+    SET @searchvalue = phone1;
+    PREPARE stmt FROM @searchleadv2;
+    EXECUTE stmt USING @searchvalue;
+    DEALLOCATE PREPARE stmt;
+END //
+
+-- The module's CARD fields, then the fields placed on its cards.
+CREATE PROCEDURE SearchLeadv2_OtherData(IN ModuleID INT, IN Userid VARCHAR(100))
+BEGIN
+    SELECT t.FieldID, t.FieldName, t.Rownum, t.Colnum, t.Height, t.Width, t.IsTab, t.IsBrowser, t.IsModalPopup
+    FROM TabViewFields t WHERE t.ModuleID = ModuleID AND t.FieldType = 'CARD' AND t.IsActive = 1 ORDER BY t.FieldID;
+    SELECT t.Colname AS colname, t.FieldID, t.CardRowspan AS Height, t.CardColspan AS Width, t.CardRownum AS Rownum,
+        t.CardColnum AS Colnum, t.CardRownum, t.CardColnum, t.LinkURL, t.IsMaincol AS IsMainCol
+    FROM TabViewFields t WHERE t.ModuleID = ModuleID AND t.IsCardApply = 1 AND t.IsActive = 1 ORDER BY t.FieldID;
+END //
+
+-- The module's columns (CNT 0 for one hidden from its table), then its main column.
+CREATE PROCEDURE GetReportcolsforsearch(IN ModuleID INT, IN Userid VARCHAR(100), IN UpdateDate VARCHAR(30))
+BEGIN
+    SELECT f.FieldID, f.FieldName, f.Colname, f.Width, IF(IFNULL(w.IsDisplay, 1), 1, 0) AS CNT
+    FROM ModuleFieldID_New f
+    LEFT JOIN TableWidths w ON w.ModuleID = f.ModuleID AND w.ButtonID = 0 AND w.Colname = f.Colname
+    WHERE f.ModuleID = ModuleID AND f.IsActive = 1 ORDER BY f.Seqno, f.FieldID;
+    SELECT f.Colname FROM ModuleFieldID_New f WHERE f.ModuleID = ModuleID AND f.IsMainCol = 1 AND f.IsActive = 1 ORDER BY f.FieldID;
 END //
 
 DELIMITER ;

@@ -902,3 +902,31 @@ CREATE TABLE leads (
     FILENAME VARCHAR(300) NULL,
     Filelink VARCHAR(500) NULL
 );
+
+-- Job: lead search and CRM (Mapclient): the type a client (user) is mapped to, and each mapping made.
+CREATE TABLE ClientMappings (
+    Userid VARCHAR(100) NOT NULL PRIMARY KEY,
+    Type VARCHAR(100) NOT NULL,
+    EntryTime DATETIME NOT NULL
+);
+
+CREATE TABLE ClientMappingHistory (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    Userid VARCHAR(100) NOT NULL,
+    Type VARCHAR(100) NOT NULL,
+    EntryTime DATETIME NOT NULL
+);
+
+DELIMITER //
+
+CREATE PROCEDURE ClientMapping(IN Userid VARCHAR(100), IN Type VARCHAR(100), IN EntryTime VARCHAR(30))
+BEGIN
+    REPLACE INTO ClientMappings (Userid, Type, EntryTime) VALUES (Userid, IFNULL(Type, ''), EntryTime);
+END //
+
+CREATE PROCEDURE ClientMapping1(IN Userid VARCHAR(100), IN Type VARCHAR(100), IN EntryTime VARCHAR(30))
+BEGIN
+    INSERT INTO ClientMappingHistory (Userid, Type, EntryTime) VALUES (Userid, IFNULL(Type, ''), EntryTime);
+END //
+
+DELIMITER ;

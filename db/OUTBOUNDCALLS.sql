@@ -13,7 +13,21 @@ CREATE TABLE call_data (
     LASTUPDATEDATE DATETIME NULL,
     assignlead VARCHAR(10) NULL,
     AssignDate DATETIME NULL,
-    filesentstatus VARCHAR(20) NULL
+    filesentstatus VARCHAR(20) NULL,
+    -- the lead's other columns (getNumber reads them all; SearchLead, caller_name and Vehicleno)
+    caller_name TEXT NULL, Manager_ID TEXT NULL, Cust_Company TEXT NULL, Phone2 TEXT NULL, Phone3 TEXT NULL,
+    Email TEXT NULL, Provider TEXT NULL, AgentID TEXT NULL, License TEXT NULL, Address TEXT NULL, City TEXT NULL,
+    State TEXT NULL, Pan_No TEXT NULL, UpdateDate TEXT NULL, Comments TEXT NULL, Process_By TEXT NULL,
+    Monitor TEXT NULL, portaluserid TEXT NULL, email2 TEXT NULL, remind_status TEXT NULL, remind_time TEXT NULL,
+    Recnumber TEXT NULL, meetingdate TEXT NULL, meeting_time TEXT NULL, meeting_assign_to TEXT NULL,
+    agent_meeting_date TEXT NULL, meet_remarks_by_caller TEXT NULL, meeting_assign TEXT NULL, Longitude TEXT NULL,
+    Latitude TEXT NULL, banktype TEXT NULL, compaddress TEXT NULL, currentaddress TEXT NULL, salary TEXT NULL,
+    filesentdate TEXT NULL, incompletedocs TEXT NULL, apptype TEXT NULL, docsrequired TEXT NULL, pincode TEXT NULL,
+    ccmail TEXT NULL, whatsapp TEXT NULL, VehicleType TEXT NULL, Manufacturer TEXT NULL, Vehicle TEXT NULL,
+    Fuel TEXT NULL, Variant TEXT NULL, rto TEXT NULL, PrevEnddate TEXT NULL, Vehicleno TEXT NULL, NcbPer TEXT NULL,
+    RegnDate TEXT NULL, IDV TEXT NULL, ManufYear TEXT NULL, PartyUserid TEXT NULL, PartyName TEXT NULL,
+    PolicyNo TEXT NULL, Product TEXT NULL, policyperiod TEXT NULL, issuetype TEXT NULL, policytype TEXT NULL,
+    Priority TEXT NULL
 );
 
 DELIMITER //
@@ -24,6 +38,27 @@ BEGIN
     SELECT s.viciuser AS ViciUser, s.vicipass AS Vicipass, s.phonelogin AS PhoneLogin, s.phonepass AS PhonePass
     FROM INSURANCE.staff s WHERE s.userid = Userid;
     SELECT c.phone1 FROM call_data c WHERE CAST(c.record_id AS CHAR) = RecordID;
+END //
+
+DELIMITER ;
+
+-- Job: lead search and CRM (DisplayFAQ, and the record screen's FAQ): the questions and answers by type;
+-- Moduleid 0 for every module's.
+CREATE TABLE Faq (
+    FaqID INT AUTO_INCREMENT PRIMARY KEY,
+    Moduleid INT NOT NULL DEFAULT 0,
+    FaqType VARCHAR(100) NOT NULL,
+    Question VARCHAR(1000) NOT NULL,
+    Answer TEXT NOT NULL
+);
+
+DELIMITER //
+
+-- The FAQ types, then the questions and answers.
+CREATE PROCEDURE GetFaq(IN Moduleid INT)
+BEGIN
+    SELECT f.FaqType FROM Faq f WHERE Moduleid = 0 OR f.Moduleid = Moduleid GROUP BY f.FaqType ORDER BY MIN(f.FaqID);
+    SELECT f.FaqID, f.FaqType, f.Question, f.Answer FROM Faq f WHERE Moduleid = 0 OR f.Moduleid = Moduleid ORDER BY f.FaqID;
 END //
 
 DELIMITER ;

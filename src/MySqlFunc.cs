@@ -38,9 +38,9 @@ namespace AdminPanelAPI
         {
             DataSet ds = new DataSet();
             string constr = ConfigurationManager.ConnectionStrings["ViciDialer"].ConnectionString;
-            string query = "SELECT VLOG.call_date,VLOG.phone_number,VLOG.status,VLOG.length_in_sec,'' AS CustName,VL.vendor_lead_code AS Record_ID "
-                + "FROM vicidial_log VLOG LEFT JOIN vicidial_list VL ON VL.lead_id=VLOG.lead_id "
-                + "WHERE VLOG.user=@user ORDER BY VLOG.call_date DESC LIMIT 10";
+            string query = "SELECT AC.phone_number,AC.status,'' AS CustName,VL.vendor_lead_code AS Record_ID "
+                + "FROM vicidial_auto_calls AC JOIN vicidial_list VL ON VL.lead_id=AC.lead_id "
+                + "WHERE VL.user=@user ORDER BY AC.auto_call_id DESC LIMIT 10";
             using (MySqlConnection con = new MySqlConnection(constr))
             {
                 try

@@ -37,6 +37,8 @@ namespace SqlServerStandIn
                 "FROM information_schema.COLUMNS c WHERE c.TABLE_SCHEMA = '$1') `COLUMNS`"),
             (new Regex(@"\bDATEADD\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPADD($1,"),   // same argument order
             (new Regex(@"\bDATEDIFF\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPDIFF($1,"), // end - start
+            (new Regex(@"\bCONVERT\s*\(\s*N?VARCHAR(?:\s*\(\s*(?:\d+|MAX)\s*\))?\s*,\s*([^,()]+?)\s*,\s*23\s*\)", Options),
+                "DATE_FORMAT($1, '%Y-%m-%d')"),                                                     // CONVERT(varchar, d, 23): yyyy-mm-dd
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);
