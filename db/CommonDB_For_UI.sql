@@ -404,7 +404,8 @@ CREATE TABLE ButtonFields (
     IsActive BOOLEAN NOT NULL DEFAULT 1,
     DBname VARCHAR(200) NOT NULL DEFAULT '',
     Tabname VARCHAR(200) NOT NULL DEFAULT '',
-    Colname VARCHAR(200) NOT NULL DEFAULT ''
+    Colname VARCHAR(200) NOT NULL DEFAULT '',
+    msgbox VARCHAR(500) NOT NULL DEFAULT ''
 );
 
 CREATE TABLE DynamicModuleStaticValues (
@@ -697,6 +698,33 @@ CREATE TABLE TabViewFields (
     IsTab BOOLEAN NOT NULL DEFAULT 0,
     IsBrowser BOOLEAN NOT NULL DEFAULT 0,
     IsModalPopup BOOLEAN NOT NULL DEFAULT 0,
+    -- the record screen (AutoCall, AutoCallv3, GetSideDrawerData): the field's tab and nested tab, how it is shown and
+    -- filled in, its main field (ParentFieldID); IsUseforDynamicPrint 1 for a field of the yearly balance tabs
+    Groupname TEXT NULL, NestedTab TEXT NULL, Regex TEXT NULL, RegexMessage TEXT NULL, tooltip TEXT NULL,
+    ValueType TEXT NULL, LabelDirection TEXT NULL, Align TEXT NULL, Bgcolor TEXT NULL, fontcolor TEXT NULL,
+    FontSize TEXT NULL, Fontname TEXT NULL, TextFontname TEXT NULL, bordercolor TEXT NULL, Shape TEXT NULL,
+    ClsIcon TEXT NULL, Linkmoduleid TEXT NULL, StructureModuleID TEXT NULL, TextFontSize TEXT NULL,
+    TextFontColor TEXT NULL, TextBgcolor TEXT NULL, TextAlignment TEXT NULL, PopupHeight TEXT NULL,
+    PopupWidth TEXT NULL, APIURL2 TEXT NULL, ControlImageUrl TEXT NULL, ControlImageHeight TEXT NULL,
+    ControlImageWidth TEXT NULL, CardAlign TEXT NULL, CardBackgroundImg TEXT NULL, CardBackgroundImgHeight TEXT NULL,
+    CardBackgroundImgWidth TEXT NULL, ReadServername TEXT NULL, ReadDbname TEXT NULL, ReadTabname TEXT NULL,
+    ReadColname TEXT NULL, Fieldbgcolor TEXT NULL, linkcol TEXT NULL, DefaultValue TEXT NULL, formula TEXT NULL,
+    ParentIDFormula TEXT NULL, ApiMethod TEXT NULL, APIURL TEXT NULL, enddate TEXT NULL, EditIconclass TEXT NULL,
+    WatermarkText TEXT NULL, Addmoregrpname TEXT NULL,
+    IsEncrypted BOOLEAN NOT NULL DEFAULT 0, IsReadonly BOOLEAN NOT NULL DEFAULT 0,
+    IsMandatory BOOLEAN NOT NULL DEFAULT 0, MWidth BOOLEAN NOT NULL DEFAULT 0, IsBold BOOLEAN NOT NULL DEFAULT 0,
+    IsItallic BOOLEAN NOT NULL DEFAULT 0, IsUnderline BOOLEAN NOT NULL DEFAULT 0,
+    IsReportcol BOOLEAN NOT NULL DEFAULT 0, Markasfilter BOOLEAN NOT NULL DEFAULT 0,
+    IsTextUnderLine BOOLEAN NOT NULL DEFAULT 0, IsTextItalic BOOLEAN NOT NULL DEFAULT 0,
+    IsTextBold BOOLEAN NOT NULL DEFAULT 0, IsFormulaApply BOOLEAN NOT NULL DEFAULT 0,
+    IsSideDrawer BOOLEAN NOT NULL DEFAULT 0, IsWatermarkPrint BOOLEAN NOT NULL DEFAULT 0,
+    IsFieldNamePrint BOOLEAN NOT NULL DEFAULT 0, IsPopUpOpen BOOLEAN NOT NULL DEFAULT 0,
+    iscalcapi BOOLEAN NOT NULL DEFAULT 0, IsAPICall BOOLEAN NOT NULL DEFAULT 0,
+    EnableFutureDate BOOLEAN NOT NULL DEFAULT 0, IsEdit BOOLEAN NOT NULL DEFAULT 0,
+    IsAddMore BOOLEAN NOT NULL DEFAULT 0,
+    DefaultVisibility BOOLEAN NOT NULL DEFAULT 1,
+    IsUseforDynamicPrint INT NOT NULL DEFAULT 0,
+    ParentFieldID INT NOT NULL DEFAULT 0,
     PRIMARY KEY (FieldID, ModuleID)
 );
 
@@ -1658,6 +1686,267 @@ BEGIN
     LEFT JOIN TableWidths w ON w.ModuleID = f.ModuleID AND w.ButtonID = 0 AND w.Colname = f.Colname
     WHERE f.ModuleID = ModuleID AND f.IsActive = 1 ORDER BY f.Seqno, f.FieldID;
     SELECT f.Colname FROM ModuleFieldID_New f WHERE f.ModuleID = ModuleID AND f.IsMainCol = 1 AND f.IsActive = 1 ORDER BY f.FieldID;
+END //
+
+DELIMITER ;
+
+-- Job: record screen (AutoCall, AutoCallv3, GetSideDrawerData). A module's record screen shows the record of its
+-- main column's table (TabViewFields' IsMaincol field) in outer tabs (RecordTabGroups) holding nested tabs
+-- (RecordNestedTabs) of fields (TabViewFields by Groupname and NestedTab), with the record's files, its
+-- history, the screen's bar buttons, table buttons and popup/drawer settings, and the tabs a user may see.
+CREATE TABLE RecordTabGroups (
+    GroupID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    Groupname VARCHAR(100) NOT NULL,
+    Groupseq INT NOT NULL DEFAULT 0,
+    bgcolor VARCHAR(20) NOT NULL DEFAULT '', Clsicon VARCHAR(100) NOT NULL DEFAULT '',
+    OuterActiveColor VARCHAR(20) NOT NULL DEFAULT '', Hovercolor VARCHAR(20) NOT NULL DEFAULT '',
+    OuterInactiveColor VARCHAR(20) NOT NULL DEFAULT '', fontcolor VARCHAR(20) NOT NULL DEFAULT '',
+    FontSize VARCHAR(20) NOT NULL DEFAULT '', Height VARCHAR(20) NOT NULL DEFAULT '', Width VARCHAR(20) NOT NULL DEFAULT '',
+    outertabtype VARCHAR(50) NOT NULL DEFAULT '', Fontname VARCHAR(100) NOT NULL DEFAULT '',
+    IsStepper BOOLEAN NOT NULL DEFAULT 0, IsAccordion BOOLEAN NOT NULL DEFAULT 0, IsUpdateTabWise BOOLEAN NOT NULL DEFAULT 0,
+    IsReport BOOLEAN NOT NULL DEFAULT 0, Isbold BOOLEAN NOT NULL DEFAULT 0, IsItalic BOOLEAN NOT NULL DEFAULT 0,
+    IsUnderline BOOLEAN NOT NULL DEFAULT 0
+);
+
+-- A nested tab of an outer tab; Subtabname names a sub tab of it.
+CREATE TABLE RecordNestedTabs (
+    tabid INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    Groupname VARCHAR(100) NOT NULL,
+    NestedTab VARCHAR(100) NOT NULL,
+    Subtabname VARCHAR(100) NOT NULL DEFAULT '',
+    SubmenuHeight VARCHAR(20) NOT NULL DEFAULT '', SubmenuWidth VARCHAR(20) NOT NULL DEFAULT '',
+    APIURL VARCHAR(500) NOT NULL DEFAULT '', TabType VARCHAR(50) NOT NULL DEFAULT '',
+    nest_fontcolor VARCHAR(20) NOT NULL DEFAULT '', nest_fontsize VARCHAR(20) NOT NULL DEFAULT '',
+    nest_bgcolor VARCHAR(20) NOT NULL DEFAULT '', nest_clsicon VARCHAR(100) NOT NULL DEFAULT '',
+    ActiveColor VARCHAR(20) NOT NULL DEFAULT '', inactivecolor VARCHAR(20) NOT NULL DEFAULT '',
+    nest_Hovercolor VARCHAR(20) NOT NULL DEFAULT '', Nest_fontname VARCHAR(100) NOT NULL DEFAULT '',
+    nestdtabsecbgcolor VARCHAR(20) NOT NULL DEFAULT '',
+    IsShowbalance BOOLEAN NOT NULL DEFAULT 0, Isaddmore BOOLEAN NOT NULL DEFAULT 0, IsTableDisplay BOOLEAN NOT NULL DEFAULT 0,
+    IsFileUpload BOOLEAN NOT NULL DEFAULT 0, IsTimeline BOOLEAN NOT NULL DEFAULT 0, IsAPICall BOOLEAN NOT NULL DEFAULT 0,
+    Nest_Isbold BOOLEAN NOT NULL DEFAULT 0, Nest_IsItalic BOOLEAN NOT NULL DEFAULT 0, Nest_IsUnderline BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE RecordFiles (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    RecordID VARCHAR(50) NOT NULL,
+    Type VARCHAR(50) NOT NULL DEFAULT '',
+    Filename VARCHAR(300) NOT NULL,
+    FileLink VARCHAR(500) NOT NULL DEFAULT '',
+    creationdate DATETIME NOT NULL,
+    AccuracyPer VARCHAR(20) NOT NULL DEFAULT '',
+    Status VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE RecordFileTypes (
+    ModuleID INT NOT NULL,
+    filetype VARCHAR(50) NOT NULL,
+    PRIMARY KEY (ModuleID, filetype)
+);
+
+-- Where an uploaded file's columns are read from in the record's own table (IsMain: the record's key).
+CREATE TABLE RecordFileColumns (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    FileColname VARCHAR(100) NOT NULL,
+    MappedColname VARCHAR(100) NOT NULL DEFAULT '',
+    IsMain BOOLEAN NOT NULL DEFAULT 0
+);
+
+-- What was done to a record, shown in its LOGS table and timeline.
+CREATE TABLE RecordHistory (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    RecordID VARCHAR(50) NOT NULL,
+    Updatedon DATETIME NOT NULL,
+    Updatedby VARCHAR(100) NOT NULL DEFAULT '',
+    Remarks VARCHAR(1000) NOT NULL DEFAULT ''
+);
+
+-- A record's bill (its number and date), for the screens of bills.
+CREATE TABLE RecordBills (
+    ModuleID INT NOT NULL,
+    RecordID VARCHAR(50) NOT NULL,
+    blivno VARCHAR(20) NOT NULL,
+    billdate DATE NOT NULL,
+    PRIMARY KEY (ModuleID, RecordID)
+);
+
+CREATE TABLE RecordBarButtons (
+    ButtonID INT NOT NULL PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    buttontext VARCHAR(100) NOT NULL,
+    iconclass VARCHAR(100) NOT NULL DEFAULT '', APIURL VARCHAR(500) NOT NULL DEFAULT '',
+    PopupHeight VARCHAR(20) NOT NULL DEFAULT '', PopupWidth VARCHAR(20) NOT NULL DEFAULT '',
+    Bgcolor VARCHAR(20) NOT NULL DEFAULT '', FontColor VARCHAR(20) NOT NULL DEFAULT '',
+    FontName VARCHAR(100) NOT NULL DEFAULT '', FontSize VARCHAR(20) NOT NULL DEFAULT '', Valuetype VARCHAR(50) NOT NULL DEFAULT '',
+    IsBold BOOLEAN NOT NULL DEFAULT 0, IsItalic BOOLEAN NOT NULL DEFAULT 0, IsUnderline BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE RecordTableButtons (
+    ButtonID INT NOT NULL PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    Buttonname VARCHAR(100) NOT NULL,
+    buttoncolor VARCHAR(20) NOT NULL DEFAULT '', buttonfontcolor VARCHAR(20) NOT NULL DEFAULT '',
+    buttonfontname VARCHAR(100) NOT NULL DEFAULT '', buttonfontsize VARCHAR(20) NOT NULL DEFAULT '',
+    buttonshape VARCHAR(50) NOT NULL DEFAULT '', ButtonURL VARCHAR(500) NOT NULL DEFAULT '',
+    visibility BOOLEAN NOT NULL DEFAULT 1
+);
+
+-- The screen's outer buttons and whether it opens as a popup or a side drawer.
+CREATE TABLE RecordScreenSettings (
+    ModuleID INT NOT NULL PRIMARY KEY,
+    Barbuttonbgcolor VARCHAR(20) NOT NULL DEFAULT '',
+    IsPopup BOOLEAN NOT NULL DEFAULT 0,
+    IsSidedrawer BOOLEAN NOT NULL DEFAULT 0,
+    popupheight VARCHAR(20) NOT NULL DEFAULT '',
+    popupwidth VARCHAR(20) NOT NULL DEFAULT '',
+    Position_Transition VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+-- The tabs and nested tabs a user may see (a user with none sees them all).
+CREATE TABLE RecordTabAccess (
+    Userid VARCHAR(100) NOT NULL,
+    ModuleID INT NOT NULL,
+    Groupname VARCHAR(100) NOT NULL,
+    nestedtab VARCHAR(100) NOT NULL
+);
+
+-- The JSON tags a side-drawer field sends.
+CREATE TABLE DynamicJsonFields (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    FieldID INT NOT NULL,
+    JsonTag VARCHAR(100) NOT NULL
+);
+
+DELIMITER //
+
+-- The record (from its main column's table), its files, the fields, outer tabs, nested tabs, main column, file
+-- types, column names as shown, split-print columns, add-more groups, main fields, sub tabs, add-more tables, button
+-- fields, bill, bar buttons, bar-button fields, API fields, the user's tabs, linked tables, file columns, history,
+-- the user's dialler login, the main table's records, screen settings and table buttons.
+CREATE PROCEDURE GetAutoCall(IN Userid VARCHAR(100), IN RecordID VARCHAR(50), IN ModuleID INT, IN ModelModuleID INT)
+BEGIN
+    DECLARE db, tab, col VARCHAR(200);
+    SELECT t.Dbname, t.Tabname, t.Colname INTO db, tab, col FROM TabViewFields t
+    WHERE t.ModuleID = ModuleID AND t.IsMaincol = 1 AND t.IsActive = 1 ORDER BY t.FieldID LIMIT 1;
+    IF col IS NULL THEN
+        SELECT '' AS RecordID FROM DUAL WHERE 1 = 0;
+    ELSE
+        SET @autocall = CONCAT('SELECT r.* FROM `', db, '`.`', tab, '` r WHERE r.`', col, '` = ?');
+        SET @autocallid = RecordID;
+        PREPARE stmt FROM @autocall;
+        EXECUTE stmt USING @autocallid;
+        DEALLOCATE PREPARE stmt;
+    END IF;
+    SELECT f.Type, f.Filename, f.FileLink, f.creationdate, f.AccuracyPer, f.Status FROM RecordFiles f
+    WHERE f.ModuleID = ModuleID AND f.RecordID = RecordID ORDER BY f.RecID;
+    SELECT t.*, t.IsPDFCol AS IsPDF FROM TabViewFields t WHERE t.ModuleID = ModuleID AND t.IsActive = 1 AND t.FieldType <> 'BARBUTTON'
+    ORDER BY t.FieldID;
+    SELECT g.* FROM RecordTabGroups g WHERE g.ModuleID = ModuleID ORDER BY g.Groupseq, g.GroupID;
+    SELECT n.* FROM RecordNestedTabs n WHERE n.ModuleID = ModuleID AND n.Subtabname = '' ORDER BY n.tabid;
+    SELECT t.Colname, t.Tabname AS tabname FROM TabViewFields t WHERE t.ModuleID = ModuleID AND t.IsMaincol = 1 AND t.IsActive = 1 ORDER BY t.FieldID;
+    SELECT ft.filetype FROM RecordFileTypes ft WHERE ft.ModuleID = ModuleID ORDER BY ft.filetype;
+    SELECT t.Colname AS dbcolname, t.FieldName AS UIColname FROM TabViewFields t WHERE t.ModuleID = ModuleID AND t.Colname <> '';
+    SELECT s.Fieldid AS fieldid, s.PrintinFieldid AS printinfieldid, s.PrintIndex AS printindex FROM FieldsSplitPrint s
+    WHERE s.Moduleid = ModuleID ORDER BY s.PrintIndex;
+    SELECT DISTINCT t.Addmoregrpname AS Addmoregroup FROM TabViewFields t
+    WHERE t.ModuleID = ModuleID AND t.IsAddMore = 1 AND IFNULL(t.Addmoregrpname, '') <> '';
+    SELECT t.ModuleID AS Moduleid, t.FieldID AS Fieldid, t.ParentFieldID AS ParentID FROM TabViewFields t
+    WHERE t.ModuleID = ModuleID AND t.ParentFieldID > 0;
+    SELECT n.Groupname AS Tabname, n.Subtabname FROM RecordNestedTabs n WHERE n.ModuleID = ModuleID AND n.Subtabname <> '' ORDER BY n.tabid;
+    SELECT DISTINCT t.ServerName AS Servername, t.Dbname AS dbname, t.Tabname AS tabname, IFNULL(t.Addmoregrpname, '') AS ADDMOREGRPNAME
+    FROM TabViewFields t WHERE t.ModuleID = ModuleID AND t.IsAddMore = 1 AND t.IsActive = 1;
+    SELECT bf.buttonID AS buttonid, bf.FieldID AS fieldid, bf.msgbox FROM ButtonFields bf
+    WHERE bf.ModuleID = ModuleID AND bf.IsActive = 1 ORDER BY bf.RecID;
+    SELECT b.blivno, b.billdate FROM RecordBills b WHERE b.ModuleID = ModuleID AND b.RecordID = RecordID;
+    SELECT b.* FROM RecordBarButtons b WHERE b.ModuleID = ModuleID ORDER BY b.ButtonID;
+    SELECT t.* FROM TabViewFields t WHERE t.ModuleID = ModuleID AND t.IsActive = 1 AND t.FieldType = 'BARBUTTON' ORDER BY t.FieldID;
+    SELECT t.FieldID, t.FieldName, t.Colname FROM TabViewFields t WHERE t.ModuleID = ModuleID AND t.IsAPICall = 1 ORDER BY t.FieldID;
+    SELECT a.Groupname, 1 AS IsVisible, a.nestedtab, 1 AS IsNestedVisible FROM RecordTabAccess a
+    WHERE a.Userid = Userid AND a.ModuleID = ModuleID;
+    SELECT DISTINCT t.Dbname AS dbname, t.ServerName AS servername, t.Tabname AS tabname, t.linkcol AS Colname FROM TabViewFields t
+    WHERE t.ModuleID = ModuleID AND t.IsActive = 1 AND IFNULL(t.linkcol, '') <> '';
+    SELECT c.FileColname, c.MappedColname, c.IsMain FROM RecordFileColumns c WHERE c.ModuleID = ModuleID ORDER BY c.RecID;
+    SELECT h.Updatedon, h.Updatedby, h.Remarks FROM RecordHistory h WHERE h.ModuleID = ModuleID AND h.RecordID = RecordID
+    ORDER BY h.Updatedon DESC, h.RecID DESC;
+    SELECT s.viciuser AS ViciUser, s.vicipass AS Vicipass, s.phonelogin, s.phonepass FROM INSURANCE.staff s WHERE s.userid = Userid;
+    IF col IS NULL THEN
+        SELECT '' AS RecordID FROM DUAL WHERE 1 = 0;
+    ELSE
+        SET @autocall = CONCAT('SELECT r.* FROM `', db, '`.`', tab, '` r ORDER BY r.`', col, '` DESC LIMIT 100');
+        PREPARE stmt FROM @autocall;
+        EXECUTE stmt;
+        DEALLOCATE PREPARE stmt;
+    END IF;
+    SELECT s.Barbuttonbgcolor, s.IsPopup, s.IsSidedrawer, s.popupheight, s.popupwidth, s.Position_Transition
+    FROM (SELECT ModuleID AS m) x LEFT JOIN RecordScreenSettings s ON s.ModuleID = x.m;
+    SELECT b.* FROM RecordTableButtons b WHERE b.ModuleID = ModuleID ORDER BY b.ButtonID;
+END //
+
+-- Version 3 of the record screen reads the same result sets.
+CREATE PROCEDURE GetAutoCallV3(IN Userid VARCHAR(100), IN RecordID VARCHAR(50), IN ModuleID INT)
+BEGIN
+    CALL GetAutoCall(Userid, RecordID, ModuleID, 0);
+END //
+
+-- A TAB or ACCORDION field holds the screen of its structure module: that module's fields by nested tab, and
+-- the nested tabs.
+CREATE PROCEDURE GetAutoCallsNestedStructure(IN Userid VARCHAR(100), IN FieldID INT, IN ModuleID INT)
+BEGIN
+    DECLARE structure INT;
+    SELECT CAST(f.StructureModuleID AS SIGNED) INTO structure FROM TabViewFields f WHERE f.ModuleID = ModuleID AND f.FieldID = FieldID;
+    SELECT t.FieldID AS Fieldid, t.FieldName, t.FieldType, t.Rownum AS ROWNUM, t.Colnum AS COLNUM, t.Colname, t.Dbname AS dbname,
+        t.IsFieldNamePrint, t.DefaultVisibility, t.Height, t.Width, t.NestedTab AS nestedtab
+    FROM TabViewFields t WHERE t.ModuleID = structure AND t.IsActive = 1 ORDER BY t.FieldID;
+    SELECT t.NestedTab FROM TabViewFields t WHERE t.ModuleID = structure AND t.IsActive = 1
+    GROUP BY t.NestedTab ORDER BY MIN(t.FieldID);
+END //
+
+-- The next number of the module's ID type, with its prefix, as a new record's id.
+CREATE PROCEDURE CreateIDModuleWise(IN ModuleID INT)
+BEGIN
+    DECLARE idtype VARCHAR(50);
+    SELECT CONCAT('MODULE', m.ModuleID, m.IDTypeSearch) INTO idtype FROM Modules m WHERE m.ModuleID = ModuleID;
+    INSERT INTO IDCounters (IDTypeSearch, IDCounter) VALUES (IFNULL(idtype, CONCAT('MODULE', ModuleID)), 1)
+        ON DUPLICATE KEY UPDATE IDCounter = IDCounter + 1;
+    SELECT CONCAT(IFNULL(m.IDPrefix, ''), c.IDCounter) AS RecordID FROM IDCounters c
+    LEFT JOIN Modules m ON m.ModuleID = ModuleID WHERE c.IDTypeSearch = IFNULL(idtype, CONCAT('MODULE', ModuleID));
+END //
+
+-- The record after (NEXT) or before (PREVIOUS) this one in the module's main column.
+CREATE PROCEDURE GetNext_Previous(IN ModuleID INT, IN Recordid VARCHAR(50), IN ValueType VARCHAR(20))
+BEGIN
+    DECLARE db, tab, col VARCHAR(200);
+    SELECT t.Dbname, t.Tabname, t.Colname INTO db, tab, col FROM TabViewFields t
+    WHERE t.ModuleID = ModuleID AND t.IsMaincol = 1 AND t.IsActive = 1 ORDER BY t.FieldID LIMIT 1;
+    SET @nextprev = CONCAT('SELECT ', IF(UPPER(ValueType) = 'NEXT', 'MIN', 'MAX'), '(r.`', col, '`) AS RecordID FROM `', db, '`.`', tab,
+        '` r WHERE r.`', col, '` ', IF(UPPER(ValueType) = 'NEXT', '>', '<'), ' ?');
+    SET @nextprevid = Recordid;
+    PREPARE stmt FROM @nextprev;
+    EXECUTE stmt USING @nextprevid;
+    DEALLOCATE PREPARE stmt;
+END //
+
+CREATE PROCEDURE GetDynamicJsonField(IN Moduleid INT, IN FieldID INT)
+BEGIN
+    SELECT j.JsonTag FROM DynamicJsonFields j WHERE j.ModuleID = Moduleid AND j.FieldID = FieldID ORDER BY j.RecID;
+END //
+
+-- The drawer of a field shows the screen of the module the field links to: its fields (GroupID: their nested
+-- tab), outer tabs and nested tabs.
+CREATE PROCEDURE GetSideDrawerData(IN Userid VARCHAR(100), IN FieldID INT, IN ModuleID INT)
+BEGIN
+    DECLARE linked INT;
+    SELECT CAST(f.Linkmoduleid AS SIGNED) INTO linked FROM TabViewFields f WHERE f.ModuleID = ModuleID AND f.FieldID = FieldID;
+    SELECT t.*, n.tabid AS GroupID FROM TabViewFields t
+    JOIN RecordNestedTabs n ON n.ModuleID = t.ModuleID AND n.Groupname = t.Groupname AND n.NestedTab = t.NestedTab
+    WHERE t.ModuleID = linked AND t.IsActive = 1 ORDER BY t.FieldID;
+    SELECT g.Groupname AS GroupName FROM RecordTabGroups g WHERE g.ModuleID = linked ORDER BY g.Groupseq, g.GroupID;
+    SELECT n.Groupname, n.NestedTab, n.tabid AS Groupid FROM RecordNestedTabs n WHERE n.ModuleID = linked AND n.Subtabname = '' ORDER BY n.tabid;
 END //
 
 DELIMITER ;

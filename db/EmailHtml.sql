@@ -25,3 +25,21 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Job: record screen (AutoCall on the dialler's module 67): the mails sent about a record.
+CREATE TABLE MailLogs (
+    MsgNum INT AUTO_INCREMENT PRIMARY KEY,
+    RecordID VARCHAR(50) NOT NULL,
+    Sentto VARCHAR(200) NOT NULL,
+    Subject VARCHAR(500) NOT NULL DEFAULT '',
+    Sentdate DATETIME NOT NULL
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetMailLogs(IN RecordID VARCHAR(50))
+BEGIN
+    SELECT m.MsgNum, m.Sentto, m.Subject, m.Sentdate FROM MailLogs m WHERE m.RecordID = RecordID ORDER BY m.Sentdate DESC, m.MsgNum DESC;
+END //
+
+DELIMITER ;

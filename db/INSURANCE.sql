@@ -930,3 +930,21 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Job: record screen (AutoCall on the dialler's module 67): the SMS sent about a record.
+CREATE TABLE SMSLogs (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    RecordID VARCHAR(50) NOT NULL,
+    Mobile VARCHAR(20) NOT NULL,
+    Message VARCHAR(1000) NOT NULL DEFAULT '',
+    Sentdate DATETIME NOT NULL
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetSMSLogs(IN RecordID VARCHAR(50))
+BEGIN
+    SELECT s.Mobile, s.Message, s.Sentdate FROM SMSLogs s WHERE s.RecordID = RecordID ORDER BY s.Sentdate DESC, s.RecID DESC;
+END //
+
+DELIMITER ;

@@ -62,3 +62,28 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Job: record screen (AutoCall, AutoCallv3 on the dialler's module 67): the lead a number belongs to, and the
+-- leads of the record's caller by how they ended.
+DELIMITER //
+
+CREATE PROCEDURE GetLeadID(IN phone VARCHAR(20))
+BEGIN
+    SELECT c.cust_name, c.record_id FROM call_data c WHERE c.phone1 = phone ORDER BY c.record_id DESC LIMIT 1;
+END //
+
+-- Pending, matured and not matured leads of the caller whose lead this is.
+CREATE PROCEDURE GetEnquiryData(IN RecordID VARCHAR(50))
+BEGIN
+    SELECT c.record_id AS RecordID, c.cust_name, c.phone1, c.status FROM call_data c
+    WHERE c.caller_id = (SELECT r.caller_id FROM call_data r WHERE CAST(r.record_id AS CHAR) = RecordID)
+        AND c.status NOT IN ('MATURED', 'NOT MATURED') ORDER BY c.record_id;
+    SELECT c.record_id AS RecordID, c.cust_name, c.phone1, c.status FROM call_data c
+    WHERE c.caller_id = (SELECT r.caller_id FROM call_data r WHERE CAST(r.record_id AS CHAR) = RecordID)
+        AND c.status = 'MATURED' ORDER BY c.record_id;
+    SELECT c.record_id AS RecordID, c.cust_name, c.phone1, c.status FROM call_data c
+    WHERE c.caller_id = (SELECT r.caller_id FROM call_data r WHERE CAST(r.record_id AS CHAR) = RecordID)
+        AND c.status = 'NOT MATURED' ORDER BY c.record_id;
+END //
+
+DELIMITER ;

@@ -39,6 +39,7 @@ namespace SqlServerStandIn
             (new Regex(@"\bDATEDIFF\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPDIFF($1,"), // end - start
             (new Regex(@"\bCONVERT\s*\(\s*N?VARCHAR(?:\s*\(\s*(?:\d+|MAX)\s*\))?\s*,\s*([^,()]+?)\s*,\s*23\s*\)", Options),
                 "DATE_FORMAT($1, '%Y-%m-%d')"),                                                     // CONVERT(varchar, d, 23): yyyy-mm-dd
+            (new Regex(@"\bCHARINDEX\s*\(", Options), "LOCATE("),                                   // same argument order
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);

@@ -6,9 +6,11 @@ using Xunit;
 
 namespace AdminPanelAPI.Tests
 {
-    // Lead search and CRM as an agent meets them: leads (OUTBOUNDCALLS.call_data) found by each key the
-    // searches offer, a module's search over its own table with its cards, the dialler's transferred call
-    // opening its lead, the FAQ and client mapping.
+    // The record screen and lead search as an agent meets them: a module's record (a lead of OUTBOUNDCALLS.call_data)
+    // opened with its tabs, fields, history and files, a new record and the next one, the dialler's module with the
+    // agent's last calls, leads, mails, SMS and reminders, the side drawer; leads found by each key the searches
+    // offer, a module's search over its own table with its cards, the dialler's transferred call opening its lead,
+    // the FAQ and client mapping.
     public class RecordScreenLeadSearchTests
     {
         private static async Task<(string Userid, string Token)> Agent()
@@ -30,6 +32,134 @@ namespace AdminPanelAPI.Tests
         }
 
         private static string Mobile() => "9" + new Random().Next(100000000, 999999999);
+
+        private static JToken Tab(JToken screen, string outer, string nested) =>
+            screen["Data"].Single(t => (string)t["Tabname"] == outer)["Fields"].Single(f => (string)f["Nestedtab"] == nested);
+
+        private static string Value(JToken nestedTab, string field) => (string)nestedTab["Values"].Single(v => (string)v["FieldName"] == field)["FieldValue"];
+
+        // A record screen over call_data: the lead's id (its main column), name and mobile on Customer/Details, and
+        // the record's history under History/Logs.
+        private static int NewScreen(string linkTo = "")
+        {
+            int module = new Random().Next(200000, 900000);
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO Modules (ModuleID, ModuleName, IDPrefix) VALUES (@m, @n, 'LD')", ("@m", module), ("@n", "Leads " + module));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO RecordTabGroups (ModuleID, Groupname, Groupseq) VALUES (@m, 'Customer', 1), (@m, 'History', 2)", ("@m", module));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO RecordNestedTabs (ModuleID, Groupname, NestedTab, IsTableDisplay) VALUES (@m, 'Customer', 'Details', 0), (@m, 'History', 'Logs', 1)", ("@m", module));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO TabViewFields (FieldID, ModuleID, Dbname, Tabname, Colname, FieldName, FieldType, Rownum, Colnum, Groupname, NestedTab, IsMaincol, Linkmoduleid) VALUES " +
+                "(1, @m, 'OUTBOUNDCALLS', 'call_data', 'record_id', 'Lead ID', 'TEXT', '1', '1', 'Customer', 'Details', 1, ''), " +
+                "(2, @m, 'OUTBOUNDCALLS', 'call_data', 'cust_name', 'Customer', 'TEXT', '1', '2', 'Customer', 'Details', 0, ''), " +
+                "(3, @m, 'OUTBOUNDCALLS', 'call_data', 'phone1', 'Mobile', 'TEXT', '2', '1', 'Customer', 'Details', 0, @l)", ("@m", module), ("@l", linkTo));
+            return module;
+        }
+
+        [Fact]
+        public async Task AutoCallOpensTheRecordWithItsTabsFieldsHistoryAndFilesANewRecordAndTheNextOne()
+        {
+            var (userid, token) = await Agent();
+            string tag = Tag(), mobile = Mobile();
+            int id = NewLead(tag, mobile), module = NewScreen();
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO RecordHistory (ModuleID, RecordID, Updatedon, Updatedby, Remarks) VALUES (@m, @r, NOW(), @u, @t)", ("@m", module), ("@r", id.ToString()), ("@u", userid), ("@t", "Called " + tag));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO RecordFiles (ModuleID, RecordID, Type, Filename, FileLink, creationdate, Status) VALUES (@m, @r, 'PAN', 'pan.pdf', '/files/pan.pdf', NOW(), 'OK')", ("@m", module), ("@r", id.ToString()));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO RecordFileTypes (ModuleID, filetype) VALUES (@m, 'PAN')", ("@m", module));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO RecordScreenSettings (ModuleID, IsPopup, popupheight) VALUES (@m, 1, '400')", ("@m", module));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO RecordBarButtons (ButtonID, ModuleID, buttontext, Valuetype) VALUES (@b, @m, 'Call', 'CHECK')", ("@b", module), ("@m", module));
+
+            var screen = await Post("AutoCall", token, new { Userid = userid, ModuleID = module, RecordID = id.ToString() });
+            Assert.Equal("record_id", (string)screen["MainCol"]);
+            var details = Tab(screen, "Customer", "Details");
+            Assert.Equal(id.ToString(), Value(details, "Lead ID"));
+            Assert.Equal("Ravi " + tag, Value(details, "Customer"));
+            Assert.Equal(mobile, Value(details, "Mobile"));
+            Assert.Equal("Called " + tag, (string)Tab(screen, "History", "Table")["TableData"].Single()["Remarks"]);
+            Assert.Equal("pan.pdf", (string)screen["UserUploadedFiles"][0]["Filename"]);
+            Assert.Equal("PAN", (string)screen["UserUploadedFiles"].Last()["fileTypes"].Single()["FileTypeName"]);
+            Assert.True((bool)screen["popupdrawersettings"]["IsPopup"]);
+            Assert.Equal("Call", (string)screen["barbuttons"].Single()["BarButtonName"]);
+
+            var fresh = Tab(await Post("AutoCall", token, new { Userid = userid, ModuleID = module, RecordID = "" }), "Customer", "Details");
+            string first = Value(fresh, "Lead ID");
+            Assert.StartsWith("LD", first);
+            Assert.Equal("", Value(fresh, "Customer"));
+            Assert.Equal("LD" + (int.Parse(first.Substring(2)) + 1), Value(Tab(await Post("AutoCall", token, new { Userid = userid, ModuleID = module, RecordID = "" }), "Customer", "Details"), "Lead ID"));
+
+            NewLead(Tag(), Mobile());
+            object next = Db.Scalar("OUTBOUNDCALLS", "SELECT MIN(record_id) FROM call_data WHERE record_id > @r", ("@r", id));
+            var after = Tab(await Post("AutoCall", token, new { Userid = userid, ModuleID = module, RecordID = id.ToString(), ValueType = "NEXT" }), "Customer", "Details");
+            Assert.Equal(next.ToString(), Value(after, "Lead ID"));
+            Assert.Equal("Invalid Userid Please Check the Userid", (string)(await Post("AutoCall", token, new { Userid = "someone@else.example", ModuleID = module, RecordID = "1" }))["ErrorMsg"]);
+        }
+
+        [Fact]
+        public async Task AutoCallv3NestsATabFieldsStructureAndTheSideDrawerShowsTheLinkedScreen()
+        {
+            var (userid, token) = await Agent();
+            string tag = Tag(), mobile = Mobile();
+            int id = NewLead(tag, mobile), linked = NewScreen(), module = NewScreen(linked.ToString());
+            Db.Scalar("CommonDB_For_UI", "UPDATE TabViewFields SET IsSideDrawer = 1 WHERE ModuleID = @m AND FieldID = 3", ("@m", module));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO DynamicJsonFields (ModuleID, FieldID, JsonTag) VALUES (@m, 3, 'Userid'), (@m, 3, 'FieldID')", ("@m", module));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO TabViewFields (FieldID, ModuleID, FieldName, FieldType, Rownum, Colnum, Groupname, NestedTab, StructureModuleID) VALUES (4, @m, 'Policy', 'TAB', '3', '1', 'Customer', 'Details', @s)", ("@m", module), ("@s", (module + 1).ToString()));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO TabViewFields (FieldID, ModuleID, Colname, FieldName, FieldType, Rownum, Colnum, NestedTab) VALUES (1, @s, 'PolicyNo', 'Policy no', 'TEXT', '1', '1', 'Motor'), (2, @s, 'IDV', 'IDV', 'TEXT', '1', '2', 'Motor')", ("@s", module + 1));
+
+            var details = Tab(await Post("AutoCallv3", token, new { Userid = userid, ModuleID = module, RecordID = id.ToString() }), "Customer", "Details");
+            Assert.Equal(mobile, Value(details, "Mobile"));
+            var drawerField = details["Values"].Single(v => (string)v["FieldName"] == "Mobile");
+            Assert.True((bool)drawerField["IsSideDrawer"]);
+            Assert.Equal("{\"Userid\":\"" + userid + "\",\"FieldID\":\"3\"}", (string)drawerField["NewJson"]);
+            var structure = details["Values"].Single(v => (string)v["FieldName"] == "Policy")["NestedStructure"].Single();
+            Assert.Equal("Motor", (string)structure["Nestedtab"]);
+            Assert.Equal(new[] { "Policy no", "IDV" }, structure["Values"].Select(v => (string)v["FieldName"]));
+
+            var drawer = await Post("GetSideDrawerData", token, new { Userid = userid, ModuleID = module, FieldID = 3 });
+            Assert.Equal(3, (int)drawer["NoofCols"]);
+            Assert.Equal(new[] { "Customer", "History" }, drawer["Data"].Select(t => (string)t["Tabname"]));
+            Assert.Equal(new[] { "Lead ID", "Customer", "Mobile" }, drawer["Data"][0]["Fields"].Single()["Values"].Select(v => (string)v["FieldName"]));
+            Assert.Equal("Invalid User", (string)await Post("GetSideDrawerData", token, new { Userid = "someone@else.example", ModuleID = module, FieldID = 3 }));
+        }
+
+        // The dialler's module (67) on a lead of the agent: the agent's calls from the dialler's tables with the
+        // lead they reached, the caller's pending leads, assigned leads, mails, SMS and today's reminders by hour;
+        // an agent with no calls sees none.
+        [Fact]
+        public async Task AutoCallOnTheDiallerModuleShowsTheAgentsLastCallsLeadsMailsSmsAndRemindersOrNoCalls()
+        {
+            var (userid, token) = await Agent();
+            string tag = Tag(), mobile = Mobile(), vici = "v" + new Random().Next(10000000, 99999999);
+            int id = NewLead(tag, mobile);
+            Db.Scalar("INSURANCE", "UPDATE staff SET viciuser = @v WHERE userid = @u", ("@v", vici), ("@u", userid));
+            Db.Scalar("OUTBOUNDCALLS", "UPDATE call_data SET caller_id = @u, status = 'CALLBACK', REMIND_DATE = CURDATE(), remind_time = '11:30', assignlead = 'YES', AssignDate = NOW() WHERE record_id = @r", ("@u", userid), ("@r", id));
+            Db.Scalar("asterisk", "INSERT INTO vicidial_list (user, vendor_lead_code, source_id) VALUES (@v, 'x', 'CRM')", ("@v", vici));
+            Db.Scalar("asterisk", "INSERT INTO vicidial_auto_calls (lead_id, status, phone_number) SELECT MAX(l.lead_id), 'INCALL', @p FROM vicidial_list l WHERE l.user = @v", ("@p", mobile), ("@v", vici));
+            Db.Scalar("EmailHtml", "INSERT INTO MailLogs (RecordID, Sentto, Subject, Sentdate) VALUES (@r, 'ravi@mail.example', @s, NOW())", ("@r", id.ToString()), ("@s", "Quote " + tag));
+            Db.Scalar("INSURANCE", "INSERT INTO SMSLogs (RecordID, Mobile, Message, Sentdate) VALUES (@r, @p, @m, NOW())", ("@r", id.ToString()), ("@p", mobile), ("@m", "Renewal " + tag));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO RecordTabGroups (ModuleID, Groupname, Groupseq) VALUES (67, 'Customer', 2), (67, 'Calls', 3), (67, 'REMINDERS', 4)");
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO RecordNestedTabs (ModuleID, Groupname, NestedTab) VALUES (67, 'Customer', 'Details'), (67, 'Calls', 'Last 10 Calls'), " +
+                "(67, 'Calls', 'Pending Leads'), (67, 'Calls', 'Own Leads'), (67, 'Calls', 'EMAIL'), (67, 'Calls', 'SMS'), (67, 'REMINDERS', '11')");
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO TabViewFields (FieldID, ModuleID, Dbname, Tabname, Colname, FieldName, FieldType, Rownum, Colnum, Groupname, NestedTab, IsMaincol) VALUES " +
+                "(1, 67, 'OUTBOUNDCALLS', 'call_data', 'record_id', 'Lead ID', 'TEXT', '1', '1', 'Customer', 'Details', 1), (2, 67, 'OUTBOUNDCALLS', 'call_data', 'cust_name', 'Customer', 'TEXT', '1', '2', 'Customer', 'Details', 0)");
+
+            var screen = await Post("AutoCall", token, new { Userid = userid, ModuleID = 67, RecordID = id.ToString() });
+            Assert.Contains("VD_login=" + vici + "&", (string)screen["IframeURL"]);
+            var call = Tab(screen, "Calls", "Last 10 Calls")["ds"].Single();
+            Assert.Equal(mobile, (string)call["phone_number"]);
+            Assert.Equal("Ravi " + tag, (string)call["CustName"]);
+            Assert.Equal(id.ToString(), (string)call["Record_ID"]);
+            Assert.Equal(id, (int)Tab(screen, "Calls", "Pending Leads")["ds"].Single()["RecordID"]);
+            Assert.Equal(id, (int)Tab(screen, "Calls", "Own Leads")["ds"].Single()["Lead ID"]);
+            Assert.Equal("Quote " + tag, (string)Tab(screen, "Calls", "EMAIL")["ds"].Single()["Subject"]);
+            Assert.Equal("Renewal " + tag, (string)Tab(screen, "Calls", "SMS")["ds"].Single()["Message"]);
+            Assert.Equal("11:30", (string)Tab(screen, "REMINDERS", "11")["ds"].Single()["remind_time"]);
+            Db.Scalar("asterisk", "UPDATE vicidial_list SET user = '2001' WHERE user = @v", ("@v", vici));
+            var v3 = await Post("AutoCallv3", token, new { Userid = userid, ModuleID = 67, RecordID = id.ToString() });
+            Assert.Contains(id.ToString(), Tab(v3, "Calls", "Last 10 Calls")["ds"].Select(c => (string)c["Record_ID"]));
+
+            var (other, otherToken) = await Agent();
+            Db.Scalar("INSURANCE", "UPDATE staff SET viciuser = @v WHERE userid = @u", ("@v", "n" + vici), ("@u", other));
+            var quiet = await Post("AutoCall", otherToken, new { Userid = other, ModuleID = 67, RecordID = id.ToString() });
+            Assert.Empty(Tab(quiet, "Calls", "Last 10 Calls")["ds"]);
+            Assert.Empty(Tab(quiet, "Calls", "Own Leads")["ds"]);
+            Assert.Equal("Ravi " + tag, Value(Tab(quiet, "Customer", "Details"), "Customer"));
+        }
 
         [Fact]
         public async Task SearchLeadFindsALeadByItsIdMobileOrVehicleNumberAndNothingForAnUnknownKey()
