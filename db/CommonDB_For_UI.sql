@@ -28,3 +28,59 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- TDS return workbook (CreateTDSSheet): Get_Data_TDSSheet answers the payer (the company's TDS
+-- details), the column headers of the payee, challan, payment and salary-detail sheets, then the
+-- company's deductees, challans and payments of the return type asked for (SALARY for 24Q, else 26Q).
+CREATE TABLE TDSCompany (
+    Company VARCHAR(100) NOT NULL PRIMARY KEY,
+    TAN VARCHAR(10), pan VARCHAR(10), branch VARCHAR(100), gstnumber VARCHAR(15), street VARCHAR(200),
+    area VARCHAR(100), city VARCHAR(100), state VARCHAR(50), pincode VARCHAR(6), email VARCHAR(100),
+    mobile VARCHAR(15), TDSPersonName VARCHAR(100)
+);
+
+CREATE TABLE TDSSheetColumns (
+    Sheet VARCHAR(20) NOT NULL,
+    Seq INT NOT NULL,
+    Colname VARCHAR(100) NOT NULL,
+    PRIMARY KEY (Sheet, Seq)
+);
+
+CREATE TABLE TDSDeductee (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Company VARCHAR(100) NOT NULL, Type VARCHAR(20) NOT NULL,
+    PAN VARCHAR(10), Name VARCHAR(100), Category VARCHAR(20)
+);
+
+CREATE TABLE TDSChallan (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Company VARCHAR(100) NOT NULL, Type VARCHAR(20) NOT NULL,
+    ChallanNo VARCHAR(10), BSRCode VARCHAR(10), DepositDate DATE, TDS DECIMAL(18,2)
+);
+
+CREATE TABLE TDSPayment (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Company VARCHAR(100) NOT NULL, Type VARCHAR(20) NOT NULL,
+    ChallanNo VARCHAR(10), PAN VARCHAR(10), Section VARCHAR(10), Amount DECIMAL(18,2), TDS DECIMAL(18,2), PaidOn DATE
+);
+
+DELIMITER //
+
+CREATE PROCEDURE Get_Data_TDSSheet(IN Type VARCHAR(20), IN Company VARCHAR(100))
+BEGIN
+    SELECT c.Company, c.TAN, c.pan, c.branch, c.gstnumber, c.street, c.area, c.city, c.state, c.pincode, c.email,
+        c.mobile, c.TDSPersonName
+    FROM TDSCompany c WHERE c.Company = Company;
+    SELECT h.Colname FROM TDSSheetColumns h WHERE h.Sheet = 'payee' ORDER BY h.Seq;
+    SELECT h.Colname FROM TDSSheetColumns h WHERE h.Sheet = 'challan' ORDER BY h.Seq;
+    SELECT h.Colname FROM TDSSheetColumns h WHERE h.Sheet = 'payment' ORDER BY h.Seq;
+    SELECT h.Colname FROM TDSSheetColumns h WHERE h.Sheet = 'salary_detail' ORDER BY h.Seq;
+    SELECT ROW_NUMBER() OVER (ORDER BY d.Recnumber) AS SNo, d.PAN, d.Name, d.Category
+    FROM TDSDeductee d WHERE d.Company = Company AND d.Type = Type;
+    SELECT ROW_NUMBER() OVER (ORDER BY ch.Recnumber) AS SNo, ch.ChallanNo, ch.BSRCode, ch.DepositDate, ch.TDS
+    FROM TDSChallan ch WHERE ch.Company = Company AND ch.Type = Type;
+    SELECT ROW_NUMBER() OVER (ORDER BY p.Recnumber) AS SNo, p.ChallanNo, p.PAN, p.Section, p.Amount, p.TDS, p.PaidOn
+    FROM TDSPayment p WHERE p.Company = Company AND p.Type = Type;
+END //
+
+DELIMITER ;

@@ -136,9 +136,181 @@ CREATE TABLE agent (
     PanFinYear VARCHAR(20) NULL,
     PanAlotDate DATE NULL,
     nameonpan VARCHAR(200) NULL,
-    PanVerified BOOLEAN NOT NULL DEFAULT 0
+    PanVerified BOOLEAN NOT NULL DEFAULT 0,
+    Userid VARCHAR(100) NULL,
+    AuthToken VARCHAR(500) NULL
 );
 
 CREATE TABLE testtable (
     col1 VARCHAR(100) NOT NULL
 );
+
+-- Party token and documents (AuthenticateParty, GetAuthenticateParty, CheckDigilockerDocs): the
+-- agent's AuthToken column above, and the DigiLocker documents fetched for a user.
+CREATE TABLE Digilockerdocs (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Userid VARCHAR(100) NOT NULL,
+    Docname VARCHAR(200) NOT NULL,
+    Finalstatus BOOLEAN NOT NULL DEFAULT 0
+);
+
+-- GST portal link and returns (GenerateGstOTP, VerifyGstOTP, GSTGSTR1, GetGSTR1Summary,
+-- GetCompleteGST2A, GetGSTR3): the sandbox and portal tokens per GSTIN, and the imported returns.
+-- DisableGSTRReport retires the rows of a return and period before they are imported again.
+CREATE TABLE GSTToken (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Gstnumber VARCHAR(20) NOT NULL,
+    GstUsername VARCHAR(100) NOT NULL,
+    SandboxToken VARCHAR(500) NULL,
+    GSTToken VARCHAR(500) NULL,
+    GenerateBy VARCHAR(100) NULL,
+    TokenGenerated DATE NULL
+);
+
+CREATE TABLE GSTR_1_Report_API (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    transaction_id VARCHAR(100), timestamp VARCHAR(30), GstNumber VARCHAR(20), FyPeriod VARCHAR(10),
+    ReportType VARCHAR(20), InvoiceType VARCHAR(20), PartyFilingStatus VARCHAR(10), PartyGSTNumber VARCHAR(20),
+    fldtr1 VARCHAR(20), cfs3b VARCHAR(10), flprdr1 VARCHAR(10), dtcancel VARCHAR(20), chksum VARCHAR(100),
+    InvNumber VARCHAR(50), InvDate DATE, InvVal DECIMAL(18,2), placeofsupply VARCHAR(10), rchrg VARCHAR(5),
+    inv_typ VARCHAR(10), diff_percent VARCHAR(10), oidt DATE, num VARCHAR(10), rate DECIMAL(9,2), gston DECIMAL(18,2),
+    csamt DECIMAL(18,2), igst DECIMAL(18,2), cgst DECIMAL(18,2), sgst DECIMAL(18,2), ntty VARCHAR(5),
+    crnoteinvnum VARCHAR(50), creditnotedate DATE, p_gst VARCHAR(10), cflag VARCHAR(10), updby VARCHAR(10),
+    d_flag VARCHAR(10), ont_num VARCHAR(50), ont_dt VARCHAR(20), CreatedOn DATETIME, IsActive BOOLEAN
+);
+
+CREATE TABLE GSTR_2_Report_API LIKE GSTR_1_Report_API;
+
+CREATE TABLE GSTR3_Report (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    transaction_id VARCHAR(100), timestamp VARCHAR(30), GSTNumber VARCHAR(20), SupplyType VARCHAR(200),
+    SupplyNumber VARCHAR(50), TotTaxValue DECIMAL(18,2), CGST DECIMAL(18,2), SGST DECIMAL(18,2), IGST DECIMAL(18,2),
+    Cess DECIMAL(18,2), Createdon DATETIME, Createdby VARCHAR(100), TaxPaidInCash DECIMAL(18,2),
+    InterestPaidInCash DECIMAL(18,2), LateFeePaidinCash DECIMAL(18,2), ReturnPeriod VARCHAR(10), LedgerID VARCHAR(20),
+    TransType VARCHAR(20), IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE GSTR_1_Summary (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    TransactionID VARCHAR(100), TimeStamp VARCHAR(30), ret_period VARCHAR(10), gstin VARCHAR(20), chksum VARCHAR(100),
+    ttl_igst DECIMAL(18,2), sec_nm VARCHAR(50), ttl_cgst DECIMAL(18,2), ttl_cess DECIMAL(18,2), ttl_tax DECIMAL(18,2),
+    ttl_val DECIMAL(18,2), chksum1 VARCHAR(100), ttl_rec INT, ttl_sgst DECIMAL(18,2), ttl_doc_issued INT,
+    net_doc_issued INT, ttl_doc_cancelled INT, ttl_nilsup_amt DECIMAL(18,2), ttl_expt_amt DECIMAL(18,2),
+    ttl_ngsup_amt DECIMAL(18,2), IsActive BOOLEAN, Createdon DATETIME
+);
+
+CREATE TABLE GSTR_1_DetailsSummary (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    TransactionID VARCHAR(100), TimeStamp VARCHAR(30), ret_period VARCHAR(10), gstin VARCHAR(20), chksum VARCHAR(100),
+    ttl_igst DECIMAL(18,2), ttl_cgst DECIMAL(18,2), ctin VARCHAR(20), ttl_cess DECIMAL(18,2), ttl_tax DECIMAL(18,2),
+    ttl_val DECIMAL(18,2), chksum1 VARCHAR(100), ttl_rec INT, ttl_sgst DECIMAL(18,2), IsActive BOOLEAN,
+    Createdon DATETIME, sec_nm VARCHAR(50)
+);
+
+DELIMITER //
+
+CREATE PROCEDURE update_getsandboxtoken(IN gstnumber VARCHAR(20), IN gstusername VARCHAR(100), IN sandboxtoken VARCHAR(500))
+BEGIN
+    UPDATE GSTToken t SET t.SandboxToken = sandboxtoken WHERE t.Gstnumber = gstnumber AND t.GstUsername = gstusername;
+    IF ROW_COUNT() = 0 THEN
+        INSERT INTO GSTToken (Gstnumber, GstUsername, SandboxToken) VALUES (gstnumber, gstusername, sandboxtoken);
+    END IF;
+END //
+
+CREATE PROCEDURE InsertGSTToken(IN Gstnumber VARCHAR(20), IN GstUsername VARCHAR(100), IN GSTToken VARCHAR(500),
+    IN GenerateBy VARCHAR(100), IN TokenGenerated VARCHAR(30))
+BEGIN
+    UPDATE GSTToken t SET t.GSTToken = GSTToken, t.GenerateBy = GenerateBy, t.TokenGenerated = TokenGenerated
+    WHERE t.Gstnumber = Gstnumber AND t.GstUsername = GstUsername;
+    IF ROW_COUNT() = 0 THEN
+        INSERT INTO GSTToken (Gstnumber, GstUsername, GSTToken, GenerateBy, TokenGenerated)
+        VALUES (Gstnumber, GstUsername, GSTToken, GenerateBy, TokenGenerated);
+    END IF;
+END //
+
+CREATE PROCEDURE GetGSTRTOKEN(IN gstnum VARCHAR(20))
+BEGIN
+    SELECT t.GSTToken FROM GSTToken t
+    WHERE t.Gstnumber = gstnum AND t.GSTToken IS NOT NULL
+    ORDER BY t.TokenGenerated DESC, t.Recnumber DESC LIMIT 1;
+END //
+
+CREATE PROCEDURE DisableGSTRReport(IN Type VARCHAR(20), IN GSTNumber VARCHAR(20), IN FyPeriod VARCHAR(10))
+BEGIN
+    IF Type = 'GSTR-3B' THEN
+        UPDATE GSTR3_Report r SET r.IsActive = 0 WHERE r.GSTNumber = GSTNumber AND r.ReturnPeriod = FyPeriod;
+    ELSEIF Type = 'GSTR-1' THEN
+        UPDATE GSTR_1_Report_API r SET r.IsActive = 0 WHERE r.GstNumber = GSTNumber AND r.FyPeriod = FyPeriod;
+        UPDATE GSTR_1_Summary r SET r.IsActive = 0 WHERE r.gstin = GSTNumber AND r.ret_period = FyPeriod;
+        UPDATE GSTR_1_DetailsSummary r SET r.IsActive = 0 WHERE r.gstin = GSTNumber AND r.ret_period = FyPeriod;
+    ELSE
+        UPDATE GSTR_2_Report_API r SET r.IsActive = 0 WHERE r.GstNumber = GSTNumber AND r.FyPeriod = FyPeriod AND r.ReportType = Type;
+    END IF;
+END //
+
+CREATE PROCEDURE InsertGSTR_1(IN transaction_id VARCHAR(100), IN timestamp VARCHAR(30), IN GstNumber VARCHAR(20),
+    IN FyPeriod VARCHAR(10), IN ReportType VARCHAR(20), IN InvoiceType VARCHAR(20), IN PartyFilingStatus VARCHAR(10),
+    IN PartyGSTNumber VARCHAR(20), IN fldtr1 VARCHAR(20), IN cfs3b VARCHAR(10), IN flprdr1 VARCHAR(10), IN dtcancel VARCHAR(20),
+    IN chksum VARCHAR(100), IN InvNumber VARCHAR(50), IN InvDate DATE, IN InvVal DECIMAL(18,2), IN placeofsupply VARCHAR(10),
+    IN rchrg VARCHAR(5), IN inv_typ VARCHAR(10), IN diff_percent VARCHAR(10), IN oidt DATE, IN num VARCHAR(10),
+    IN rate DECIMAL(9,2), IN gston DECIMAL(18,2), IN csamt DECIMAL(18,2), IN igst DECIMAL(18,2), IN cgst DECIMAL(18,2),
+    IN sgst DECIMAL(18,2), IN ntty VARCHAR(5), IN crnoteinvnum VARCHAR(50), IN creditnotedate DATE, IN p_gst VARCHAR(10),
+    IN cflag VARCHAR(10), IN updby VARCHAR(10), IN d_flag VARCHAR(10), IN ont_num VARCHAR(50), IN ont_dt VARCHAR(20),
+    IN CreatedOn DATETIME, IN IsActive BOOLEAN)
+BEGIN
+    INSERT INTO GSTR_1_Report_API VALUES (NULL, transaction_id, timestamp, GstNumber, FyPeriod, ReportType, InvoiceType,
+        PartyFilingStatus, PartyGSTNumber, fldtr1, cfs3b, flprdr1, dtcancel, chksum, InvNumber, InvDate, InvVal, placeofsupply,
+        rchrg, inv_typ, diff_percent, oidt, num, rate, gston, csamt, igst, cgst, sgst, ntty, crnoteinvnum, creditnotedate,
+        p_gst, cflag, updby, d_flag, ont_num, ont_dt, CreatedOn, IsActive);
+END //
+
+CREATE PROCEDURE InsertGSTR_2(IN transaction_id VARCHAR(100), IN timestamp VARCHAR(30), IN GstNumber VARCHAR(20),
+    IN FyPeriod VARCHAR(10), IN ReportType VARCHAR(20), IN InvoiceType VARCHAR(20), IN PartyFilingStatus VARCHAR(10),
+    IN PartyGSTNumber VARCHAR(20), IN fldtr1 VARCHAR(20), IN cfs3b VARCHAR(10), IN flprdr1 VARCHAR(10), IN dtcancel VARCHAR(20),
+    IN chksum VARCHAR(100), IN InvNumber VARCHAR(50), IN InvDate DATE, IN InvVal DECIMAL(18,2), IN placeofsupply VARCHAR(10),
+    IN rchrg VARCHAR(5), IN inv_typ VARCHAR(10), IN diff_percent VARCHAR(10), IN oidt DATE, IN num VARCHAR(10),
+    IN rate DECIMAL(9,2), IN gston DECIMAL(18,2), IN csamt DECIMAL(18,2), IN igst DECIMAL(18,2), IN cgst DECIMAL(18,2),
+    IN sgst DECIMAL(18,2), IN ntty VARCHAR(5), IN crnoteinvnum VARCHAR(50), IN creditnotedate DATE, IN p_gst VARCHAR(10),
+    IN cflag VARCHAR(10), IN updby VARCHAR(10), IN d_flag VARCHAR(10), IN ont_num VARCHAR(50), IN ont_dt VARCHAR(20),
+    IN CreatedOn DATETIME, IN IsActive BOOLEAN)
+BEGIN
+    INSERT INTO GSTR_2_Report_API VALUES (NULL, transaction_id, timestamp, GstNumber, FyPeriod, ReportType, InvoiceType,
+        PartyFilingStatus, PartyGSTNumber, fldtr1, cfs3b, flprdr1, dtcancel, chksum, InvNumber, InvDate, InvVal, placeofsupply,
+        rchrg, inv_typ, diff_percent, oidt, num, rate, gston, csamt, igst, cgst, sgst, ntty, crnoteinvnum, creditnotedate,
+        p_gst, cflag, updby, d_flag, ont_num, ont_dt, CreatedOn, IsActive);
+END //
+
+CREATE PROCEDURE InsertGSTR3_Report(IN transaction_id VARCHAR(100), IN timestamp VARCHAR(30), IN GSTNumber VARCHAR(20),
+    IN SupplyType VARCHAR(200), IN SupplyNumber VARCHAR(50), IN TotTaxValue DECIMAL(18,2), IN CGST DECIMAL(18,2),
+    IN SGST DECIMAL(18,2), IN IGST DECIMAL(18,2), IN Cess DECIMAL(18,2), IN Createdon DATETIME, IN Createdby VARCHAR(100),
+    IN TaxPaidInCash DECIMAL(18,2), IN InterestPaidInCash DECIMAL(18,2), IN LateFeePaidinCash DECIMAL(18,2),
+    IN ReturnPeriod VARCHAR(10), IN LedgerID VARCHAR(20), IN TransType VARCHAR(20))
+BEGIN
+    INSERT INTO GSTR3_Report (transaction_id, timestamp, GSTNumber, SupplyType, SupplyNumber, TotTaxValue, CGST, SGST, IGST,
+        Cess, Createdon, Createdby, TaxPaidInCash, InterestPaidInCash, LateFeePaidinCash, ReturnPeriod, LedgerID, TransType)
+    VALUES (transaction_id, timestamp, GSTNumber, SupplyType, SupplyNumber, TotTaxValue, CGST, SGST, IGST, Cess, Createdon,
+        Createdby, TaxPaidInCash, InterestPaidInCash, LateFeePaidinCash, ReturnPeriod, LedgerID, TransType);
+END //
+
+CREATE PROCEDURE InsertGSTR_1_Summary(IN TransactionID VARCHAR(100), IN TimeStamp VARCHAR(30), IN ret_period VARCHAR(10),
+    IN gstin VARCHAR(20), IN chksum VARCHAR(100), IN ttl_igst DECIMAL(18,2), IN sec_nm VARCHAR(50), IN ttl_cgst DECIMAL(18,2),
+    IN ttl_cess DECIMAL(18,2), IN ttl_tax DECIMAL(18,2), IN ttl_val DECIMAL(18,2), IN chksum1 VARCHAR(100), IN ttl_rec INT,
+    IN ttl_sgst DECIMAL(18,2), IN ttl_doc_issued INT, IN net_doc_issued INT, IN ttl_doc_cancelled INT,
+    IN ttl_nilsup_amt DECIMAL(18,2), IN ttl_expt_amt DECIMAL(18,2), IN ttl_ngsup_amt DECIMAL(18,2), IN IsActive BOOLEAN,
+    IN Createdon DATETIME)
+BEGIN
+    INSERT INTO GSTR_1_Summary VALUES (NULL, TransactionID, TimeStamp, ret_period, gstin, chksum, ttl_igst, sec_nm, ttl_cgst,
+        ttl_cess, ttl_tax, ttl_val, chksum1, ttl_rec, ttl_sgst, ttl_doc_issued, net_doc_issued, ttl_doc_cancelled,
+        ttl_nilsup_amt, ttl_expt_amt, ttl_ngsup_amt, IsActive, Createdon);
+END //
+
+CREATE PROCEDURE InsertGSTR_1_DetailsSummary(IN TransactionID VARCHAR(100), IN TimeStamp VARCHAR(30), IN ret_period VARCHAR(10),
+    IN gstin VARCHAR(20), IN chksum VARCHAR(100), IN ttl_igst DECIMAL(18,2), IN ttl_cgst DECIMAL(18,2), IN ctin VARCHAR(20),
+    IN ttl_cess DECIMAL(18,2), IN ttl_tax DECIMAL(18,2), IN ttl_val DECIMAL(18,2), IN chksum1 VARCHAR(100), IN ttl_rec INT,
+    IN ttl_sgst DECIMAL(18,2), IN IsActive BOOLEAN, IN Createdon DATETIME, IN sec_nm VARCHAR(50))
+BEGIN
+    INSERT INTO GSTR_1_DetailsSummary VALUES (NULL, TransactionID, TimeStamp, ret_period, gstin, chksum, ttl_igst, ttl_cgst,
+        ctin, ttl_cess, ttl_tax, ttl_val, chksum1, ttl_rec, ttl_sgst, IsActive, Createdon, sec_nm);
+END //
+
+DELIMITER ;

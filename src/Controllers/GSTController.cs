@@ -467,7 +467,7 @@ namespace AdminPanelAPI.Controllers
 
         private static string SandBoxPath(string folder, string fileName)
         {
-            string baseDir = Path.GetFullPath(folder);
+            string baseDir = Path.GetFullPath(folder.Replace('\\', Path.DirectorySeparatorChar));
             string fullPath = Path.GetFullPath(Path.Combine(baseDir, fileName));
             if (!fullPath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
                 throw new ArgumentException("Invalid file name.");

@@ -38,6 +38,8 @@ namespace ServicesStandIn
             WhatsApp.Map(app);
             ViciDial.Map(app);
             GiftCards.Map(app);
+            GstPortal.Map(app);
+            Einvoice.Map(app);
             app.Run();
         }
 

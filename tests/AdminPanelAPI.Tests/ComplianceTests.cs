@@ -1,0 +1,160 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace AdminPanelAPI.Tests
+{
+    // GST portal and e-invoicing, party token and documents, TDS returns and the AI batch jobs.
+    public class ComplianceTests
+    {
+        private static readonly Random Random = new Random();
+
+        private static string NewGstin()
+        {
+            lock (Random)
+                return "07" + new string(Enumerable.Range(0, 5).Select(_ => (char)('A' + Random.Next(26))).ToArray()) + Random.Next(1000, 10000) + "F1Z" + Random.Next(10);
+        }
+
+        private static async Task<(string Userid, string Token)> SignIn()
+        {
+            string userid = Db.NewStaff("Pw-gst-1");
+            return (userid, await Site.Token(userid, "Pw-gst-1"));
+        }
+
+        // Links a GSTIN with the OTP that the portal sent (read from the stand-in's log, as from the phone).
+        private static async Task<string> Link(string userid, string token, string gstin)
+        {
+            var (_, sent) = await Site.PostJson("api/Login/GenerateGstOTP", new { Userid = userid, GstNum = gstin, GSTPanelID = "user" + gstin }, token);
+            Assert.Contains("OTP sent", (string)sent);
+            string line = await Services.LogLine("GST OTP for " + gstin);
+            var (_, verified) = await Site.PostJson("api/Login/VerifyGstOTP", new { Userid = userid, GstNum = gstin, GSTPanelID = "user" + gstin, OTP = line.Substring(line.Length - 6) }, token);
+            return (string)verified;
+        }
+
+        private static int Count(string sql, string gstin) => Convert.ToInt32(Db.Scalar("INSURANCE", sql, ("@g", gstin)));
+
+        [Fact]
+        public async Task AGstinLinkedByOtpImportsItsReturns()
+        {
+            var (userid, token) = await SignIn();
+            string gstin = NewGstin();
+            Assert.Contains("access_token", await Link(userid, token, gstin));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM GSTToken WHERE Gstnumber = @g AND GSTToken IS NOT NULL AND SandboxToken IS NOT NULL", gstin));
+            var period = new { Userid = userid, GstNum = gstin, Month = "4", Year = "2025", GSTPanelID = "user" + gstin };
+
+            var (status, r3b) = await Site.PostJson("api/Login/GetGSTR3", period, token);
+            Assert.Equal(HttpStatusCode.Created, status);
+            decimal sales = (decimal)JObject.Parse((string)r3b)["data"]["data"]["sup_details"]["osup_det"]["txval"];
+            Assert.Equal(sales, Convert.ToDecimal(Db.Scalar("INSURANCE", "SELECT TotTaxValue FROM GSTR3_Report WHERE GSTNumber = @g AND SupplyNumber = '3.1(a)' AND ReturnPeriod = '042025'", ("@g", gstin))));
+            Assert.Equal(4, Count("SELECT COUNT(*) FROM GSTR3_Report WHERE GSTNumber = @g AND SupplyType LIKE 'Payment of Tax%'", gstin));
+
+            Assert.Equal("Done", (string)(await Site.PostJson("api/Login/GSTGSTR1", period, token)).Body);
+            Assert.Equal("B2B,B2BA,CDNR", Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(InvoiceType ORDER BY InvoiceType) FROM GSTR_1_Report_API WHERE GstNumber = @g AND FyPeriod = '042025' AND IsActive = 1", ("@g", gstin)));
+            var (_, summary) = await Site.PostJson("api/Login/GetGSTR1Summary", period, token);
+            Assert.Equal((string)JObject.Parse((string)summary)["data"]["sec_sum"][0]["cpty_sum"][0]["ctin"],
+                Db.Scalar("INSURANCE", "SELECT MAX(ctin) FROM GSTR_1_DetailsSummary WHERE gstin = @g AND IsActive = 1", ("@g", gstin)));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM GSTR_1_Summary WHERE gstin = @g AND IsActive = 1", gstin));
+
+            await Site.PostJson("api/Login/GetCompleteGST2A", period, token);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM GSTR_2_Report_API WHERE GstNumber = @g AND InvoiceType = 'B2B' AND InvNumber LIKE 'PI042025-%' AND IsActive = 1", gstin));
+        }
+
+        [Fact]
+        public async Task AWrongOtpLinksNothingAndAPeriodWithNoReturnRecordsNoTransaction()
+        {
+            var (userid, token) = await SignIn();
+            string gstin = NewGstin();
+            await Site.PostJson("api/Login/GenerateGstOTP", new { Userid = userid, GstNum = gstin, GSTPanelID = "user" + gstin }, token);
+            var (_, wrong) = await Site.PostJson("api/Login/VerifyGstOTP", new { Userid = userid, GstNum = gstin, GSTPanelID = "user" + gstin, OTP = "000000" }, token);
+            Assert.Contains("Invalid OTP", (string)wrong);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM GSTToken WHERE Gstnumber = @g AND GSTToken IS NOT NULL", gstin));
+            var (_, unlinked) = await Site.PostJson("api/Login/GetGSTR3", new { Userid = userid, GstNum = gstin, Month = "4", Year = "2025" }, token);
+            Assert.Equal("Unable To Generate Token", (string)unlinked);
+
+            string later = DateTime.Today.AddMonths(2).ToString("MMyyyy");
+            Assert.Contains("access_token", await Link(userid, token, gstin));
+            await Site.PostJson("api/Login/GetGSTR3", new { Userid = userid, GstNum = gstin, Month = later.Substring(0, 2), Year = later.Substring(2) }, token);
+            Assert.Equal("No Transaction", Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(SupplyType) FROM GSTR3_Report WHERE GSTNumber = @g AND ReturnPeriod = @p", ("@g", gstin), ("@p", later)));
+        }
+
+        [Fact]
+        public async Task APartyTokenIsKeptAndDigilockerDocsListTheFinalOnes()
+        {
+            var (userid, token) = await SignIn();
+            Db.Scalar("INSURANCE", "INSERT INTO agent (fname, Userid) VALUES ('Party', @u)", ("@u", userid));
+            Assert.Equal("SUCCESS", (string)(await Site.PostJson("api/Login/AuthenticateParty", new { Userid = userid, Value = "party-" + userid }, token)).Body);
+            Assert.Equal("party-" + userid, (string)(await Site.PostJson("api/Login/GetAuthenticateParty", new { Userid = userid }, token)).Body);
+            Assert.Equal("Invalid User", (string)(await Site.PostJson("api/Login/GetAuthenticateParty", new { Userid = "other@example.com" }, token)).Body);
+
+            Db.Scalar("INSURANCE", "INSERT INTO Digilockerdocs (Userid, Docname, Finalstatus) VALUES (@u, 'PAN', 1), (@u, 'AADHAAR', 0)", ("@u", userid));
+            var (status, text) = await Site.Call(System.Net.Http.HttpMethod.Get, "api/CheckDigilockerDocs?Userid=" + Uri.EscapeDataString(userid));
+            Assert.Equal(HttpStatusCode.Created, status);
+            Assert.Equal("[{\"Docname\":\"PAN\"}]", text);
+        }
+
+        [Fact]
+        public async Task CreateTDSSheetBuildsTheReturnWorkbookOfTheCompanyAndCreateTXTFileWritesTheFvuFiles()
+        {
+            var (userid, token) = await SignIn();
+            string company = "Co" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO TDSCompany VALUES (@c, 'DELA12345B', 'AAACD1234K', 'Head office', '07AAACD1234K1Z5', '1 Ring Road', 'Lajpat Nagar', 'Delhi', 'DELHI', '110024', 'tds@example.com', '9811111111', 'R Mehta')", ("@c", company));
+            Db.Scalar("CommonDB_For_UI", "INSERT IGNORE INTO TDSSheetColumns VALUES ('payee', 1, 'sno'), ('payee', 2, 'pan'), ('payee', 3, 'name'), ('payee', 4, 'category'), " +
+                "('challan', 1, 'sno'), ('challan', 2, 'challan_serial'), ('challan', 3, 'bsr_code'), ('challan', 4, 'date_of_deposit'), ('challan', 5, 'tds')");
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO TDSDeductee (Company, Type, PAN, Name, Category) VALUES (@c, 'CONTRACT', 'ABKPS1234Q', 'S Kapoor', 'individual')", ("@c", company));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO TDSChallan (Company, Type, ChallanNo, BSRCode, DepositDate, TDS) VALUES (@c, 'CONTRACT', '20417', '0510308', '2025-07-07', 2400), (@c, 'SALARY', '99999', '0510308', '2025-07-07', 1)", ("@c", company));
+            var (status, text) = await Site.Call(System.Net.Http.HttpMethod.Post, "api/Login/CreateTDSSheet", new { Userid = userid, InputType = "CONTRACT", Company = company, CalcType = "26Q" }, token);
+            Assert.Equal(HttpStatusCode.OK, status);
+            var book = JObject.Parse(text);
+            Assert.Equal("form26q_workbook", (string)book["name"]);
+            Assert.Contains("\"tan\":\"DELA12345B\"", book["sheets"][0]["blocks"][0].ToString(Newtonsoft.Json.Formatting.None));
+            Assert.Contains("\"name\":\"R Mehta\"", book["sheets"][0]["blocks"][1].ToString(Newtonsoft.Json.Formatting.None));
+            Assert.Equal("[1,\"ABKPS1234Q\",\"S Kapoor\",\"individual\"]", book["sheets"][1]["blocks"][0]["rows"].Single().ToString(Newtonsoft.Json.Formatting.None));
+            var challan = book["sheets"][2]["blocks"][0];
+            Assert.Equal("challan_serial", (string)challan["header"][1]);
+            Assert.Equal("20417", (string)challan["rows"].Single()[1]);
+
+            var (txtStatus, ok) = await Site.Call(System.Net.Http.HttpMethod.Post, "api/Login/CreateTXTFile", new { Userid = userid }, token);
+            Assert.Equal("OK", ok);
+            string folder = System.IO.Path.Combine(Site.Root, ".run", "TDSFiles");
+            string[] fvu = System.IO.File.ReadAllLines(System.IO.Path.Combine(folder, "Q2FY25_24Q_FVU.txt"));
+            Assert.StartsWith("1^FH^NS1^R^" + DateTime.Now.ToString("ddMMyyyy") + "^1^D^ABCD12345E^", fvu[0]);
+            Assert.Equal(3, fvu.Count(l => l.StartsWith("3^CD^")));
+            Assert.Contains("CHALLANNO:45282", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "Q2FY25_24Q_FVU.csi")));
+        }
+
+        [Fact]
+        public async Task GeneratingEinvoicesRegistersAnIrnForEachB2BBillOnceOnly()
+        {
+            var (userid, token) = await SignIn();
+            string day;
+            lock (Random) day = new DateTime(1990, 1, 1).AddDays(Random.Next(20000)).ToString("yyyy-MM-dd");
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper(), buyer = NewGstin(), unknown = NewGstin();
+            Db.Scalar("PTS_B2B", "INSERT INTO PartyGST VALUES (@c, @g, 'Known Buyer Pvt Ltd', 'Known Buyer', '4 Park St', 'Central', 'Kolkata', 'WB.19', '700016')", ("@c", "C" + tag), ("@g", buyer));
+            Db.Scalar("PTS_B2B", "INSERT INTO MISInvoice VALUES (@a, @d, @c, @g, 1000, 180), (@b, @d, @u, @x, 500, 90), (@n, @d, @c, '', 200, 36)",
+                ("@a", "A" + tag), ("@b", "B" + tag), ("@n", "N" + tag), ("@d", day), ("@c", "C" + tag), ("@u", "U" + tag), ("@g", buyer), ("@x", unknown));
+            var period = new { Userid = userid, PeriodFrm = day, PeriodTo = day, GstNum = "07ABCDE1234F1Z5", GSTUsername = "einv-user", GSTPassword = "einv-pass" };
+            var (_, list) = await Site.PostJson("api/Login/Listgsteinvbills", period, token);
+            Assert.Equal(3, list["INVOICES"].Count());
+
+            var (status, done) = await Site.PostJson("api/Login/Generategsteinvbills", period, token);
+            Assert.Equal(HttpStatusCode.Created, status);
+            Assert.Equal(3, done["MISINVOICES"].Count());
+            string irn = (string)Db.Scalar("PTS_B2B", "SELECT IRNnumber FROM EinvoiceData WHERE Billno = @b AND Status = 'ACT' AND createdby = @u", ("@b", "A" + tag), ("@u", userid));
+            Assert.Matches("^[0-9a-f]{64}$", irn);
+            Assert.Equal(1, Convert.ToInt32(Db.Scalar("PTS_B2B", "SELECT COUNT(*) FROM EinvoiceData WHERE Billno = @b", ("@b", "B" + tag))));
+            Assert.Equal(0, Convert.ToInt32(Db.Scalar("PTS_B2B", "SELECT COUNT(*) FROM EinvoiceData WHERE Billno = @b", ("@b", "N" + tag))));
+            string sandbox = System.IO.Path.Combine(Site.Root, ".run", "Hosting", "AdminPanelAPI", "SandBox");
+            var sent = JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(sandbox, "EinvoiceRequest", "B" + tag + ".txt")));
+            Assert.Equal(unknown, (string)sent["BuyerDtls"]["Gstin"]);
+            Assert.Equal(590.0, (double)sent["ValDtls"]["TotInvVal"]);
+            Assert.Contains(irn, System.IO.File.ReadAllText(System.IO.Path.Combine(sandbox, "EinvoiceResponse", "A" + tag + ".txt")));
+
+            var (_, again) = await Site.PostJson("api/Login/Generategsteinvbills", period, token);
+            Assert.Equal("N" + tag, (string)again["MISINVOICES"].Single()["INVNO"]);
+            Assert.Equal(2, Convert.ToInt32(Db.Scalar("PTS_B2B", "SELECT COUNT(*) FROM EinvoiceData WHERE Billno IN (@a, @b)", ("@a", "A" + tag), ("@b", "B" + tag))));
+        }
+    }
+}
