@@ -84,3 +84,44 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- TDS challan extraction (`processtds`): Updatechallandata keeps the details the AI read from a challan.
+CREATE TABLE TDSChallanData (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Enquiryno VARCHAR(50), Sectioncode VARCHAR(50), tax INT, surcharge INT, cess INT, Highedu VARCHAR(10), interest INT,
+    penalty INT, FeeAmount INT, totalamount INT, total_in_words VARCHAR(300), bsrcode VARCHAR(20), taxdepdate DATE,
+    challanno VARCHAR(20), MajorHead VARCHAR(100), Minorhead VARCHAR(100), Createdon DATETIME, Createdby VARCHAR(100),
+    Company VARCHAR(200), Dbname VARCHAR(100), BankName VARCHAR(200), Bankrefno VARCHAR(50), tan VARCHAR(10),
+    payer_name VARCHAR(200), assessment_year VARCHAR(20), financial_year VARCHAR(20), nature_of_payment VARCHAR(50),
+    amount_in_rupees INT, amount_in_words VARCHAR(300), cin VARCHAR(50), mode_of_payment VARCHAR(50), tender_date VARCHAR(30)
+);
+
+-- AI URL import (`api/Login/saveurls`): the document URLs and what the AI read about each.
+CREATE TABLE URLDATA (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    EnquiryNo VARCHAR(100), url VARCHAR(700), company_name VARCHAR(200), product_name VARCHAR(200),
+    product_type VARCHAR(100), file_type VARCHAR(50), languagedoc VARCHAR(50), document_version_or_date VARCHAR(100),
+    base_document_type VARCHAR(100), official_document_title VARCHAR(300), form_no VARCHAR(100), page_count VARCHAR(10),
+    upload_year VARCHAR(10), upload_month VARCHAR(20), url_status VARCHAR(50), key_entities TEXT, tags TEXT,
+    readability_score VARCHAR(10), related_docs TEXT, section_headers_sample TEXT, file_name VARCHAR(300),
+    status VARCHAR(50), error TEXT
+);
+
+DELIMITER //
+
+CREATE PROCEDURE Updatechallandata(IN Enquiryno VARCHAR(50), IN Sectioncode VARCHAR(50), IN tax INT, IN surcharge INT,
+    IN cess INT, IN Highedu VARCHAR(10), IN interest INT, IN penalty INT, IN FeeAmount INT, IN totalamount INT,
+    IN total_in_words VARCHAR(300), IN bsrcode VARCHAR(20), IN taxdepdate DATE, IN challanno VARCHAR(20),
+    IN MajorHead VARCHAR(100), IN Minorhead VARCHAR(100), IN Createdon DATETIME, IN Createdby VARCHAR(100),
+    IN Company VARCHAR(200), IN Dbname VARCHAR(100), IN BankName VARCHAR(200), IN Bankrefno VARCHAR(50), IN tan VARCHAR(10),
+    IN payer_name VARCHAR(200), IN assessment_year VARCHAR(20), IN financial_year VARCHAR(20), IN nature_of_payment VARCHAR(50),
+    IN amount_in_rupees INT, IN amount_in_words VARCHAR(300), IN cin VARCHAR(50), IN mode_of_payment VARCHAR(50),
+    IN tender_date VARCHAR(30))
+BEGIN
+    INSERT INTO TDSChallanData VALUES (NULL, Enquiryno, Sectioncode, tax, surcharge, cess, Highedu, interest, penalty, FeeAmount,
+        totalamount, total_in_words, bsrcode, taxdepdate, challanno, MajorHead, Minorhead, Createdon, Createdby, Company, Dbname,
+        BankName, Bankrefno, tan, payer_name, assessment_year, financial_year, nature_of_payment, amount_in_rupees,
+        amount_in_words, cin, mode_of_payment, tender_date);
+END //
+
+DELIMITER ;

@@ -314,3 +314,21 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- TDS challan extraction (`processtds`): the TDS payments awaiting approval and their challan PDFs;
+-- a payment whose challan has gone through AI extraction is marked fname 'Done'.
+CREATE TABLE approvals (
+    app_id VARCHAR(30) NOT NULL PRIMARY KEY,
+    company VARCHAR(100) NOT NULL DEFAULT '',
+    account_of VARCHAR(100) NOT NULL DEFAULT '',
+    payment_type VARCHAR(100) NOT NULL DEFAULT '',
+    due_date DATE NULL,
+    fname VARCHAR(100) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE approval_pdf (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    app_id VARCHAR(30) NOT NULL,
+    type VARCHAR(30) NOT NULL,
+    FileLink VARCHAR(500) NOT NULL
+);

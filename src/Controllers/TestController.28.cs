@@ -140,7 +140,7 @@ namespace AdminPanelAPI.Controllers
         public HttpResponseMessage saveurls()
         {
             UserAuthentication auth=new UserAuthentication();
-            string filepath = System.Configuration.ConfigurationManager.AppSettings["FenravelPath"] + "Deepseek\\Response";
+            string filepath = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["FenravelPath"], "Deepseek", "Response");
             string[] txtFiles = Directory.GetFiles(filepath, "*.txt");
             foreach (string file in txtFiles)
             {

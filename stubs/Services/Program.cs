@@ -40,6 +40,7 @@ namespace ServicesStandIn
             GiftCards.Map(app);
             GstPortal.Map(app);
             Einvoice.Map(app);
+            AiExtraction.Map(app);
             app.Run();
         }
 

@@ -39,6 +39,7 @@ namespace SqlServerStandIn
             string[] statements = code.Split(';');
             for (int i = 0; i < statements.Length; i++)
             {
+                statements[i] = SubqueryTopToLimit(statements[i]);
                 statements[i] = TopToLimit(statements[i]);
                 changesDatabase |= Use.IsMatch(statements[i]);
             }
@@ -64,6 +65,26 @@ namespace SqlServerStandIn
                 + statement.Substring(match.Index + match.Length);
             string body = rewritten.TrimEnd();
             return body + " LIMIT " + count + rewritten.Substring(body.Length);
+        }
+
+        // (SELECT TOP n ...) → (SELECT ... LIMIT n): a TOP in a parenthesised subquery.
+        private static readonly Regex SubqueryTop = new Regex(@"\(\s*SELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);
+
+        private static string SubqueryTopToLimit(string statement)
+        {
+            for (Match match = SubqueryTop.Match(statement); match.Success; match = SubqueryTop.Match(statement))
+            {
+                int depth = 0, end = match.Index;
+                for (; end < statement.Length; end++)
+                    if (statement[end] == '(') depth++;
+                    else if (statement[end] == ')' && --depth == 0) break;
+                if (end == statement.Length) break;
+                string count = match.Groups[2].Success ? match.Groups[2].Value : match.Groups[3].Value;
+                int rest = match.Index + match.Length;
+                statement = statement.Substring(0, match.Index) + "(SELECT" + match.Groups[1].Value + " "
+                    + statement.Substring(rest, end - rest) + " LIMIT " + count + statement.Substring(end);
+            }
+            return statement;
         }
 
         // Replaces literals, comments and quoted names by \u0001n\u0002 markers (kept in setAside);

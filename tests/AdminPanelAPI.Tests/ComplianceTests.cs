@@ -156,5 +156,60 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("N" + tag, (string)again["MISINVOICES"].Single()["INVNO"]);
             Assert.Equal(2, Convert.ToInt32(Db.Scalar("PTS_B2B", "SELECT COUNT(*) FROM EinvoiceData WHERE Billno IN (@a, @b)", ("@a", "A" + tag), ("@b", "B" + tag))));
         }
+
+        // A one-page PDF whose page shows the lines given (none: a scanned page with no text).
+        private static string Pdf(params string[] lines)
+        {
+            string text = string.Concat(lines.Select(l => "(" + l.Replace("(", "\\(").Replace(")", "\\)") + ") Tj T* "));
+            return "%PDF-1.4\n1 0 obj << /Type /Page >> endobj\n2 0 obj << /Length " + text.Length + " >>\nstream\nBT /F1 10 Tf 14 TL 40 800 Td " + text + "ET\nendstream\nendobj\n%%EOF\n";
+        }
+
+        [Fact]
+        public async Task ProcesstdsExtractsEachChallanOfTheCompanyAndMarksItsApprovalDone()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper(), company = "Payer " + tag;
+            Db.Scalar("EmailHtml", "INSERT IGNORE INTO AIPrompts VALUES ('CHALLAN', 'Read this TDS challan and answer its details as JSON.', 'ai-key', 'DEEPSEEK')");
+            string folder = System.IO.Path.Combine(Site.Root, ".run", "Hosting", "AdminPanelAPI", "FILES");
+            string readable = System.IO.Path.Combine(folder, "challan" + tag + ".pdf"), scanned = System.IO.Path.Combine(folder, "scan" + tag + ".pdf");
+            System.IO.File.WriteAllText(readable, Pdf("TAN: DELA12345B", "Payer Name: " + company, "Assessment Year: 2026-27", "Financial Year: 2025-26",
+                "Major Head: Income Tax (Other than Companies) (0021)", "Minor Head: TDS/TCS Payable by Taxpayer (200)", "Nature of Payment: 194C",
+                "Amount in Rupees: 2400", "Amount in Words: Two Thousand Four Hundred Only", "CIN: 25070705103" + tag, "Mode of Payment: Net Banking",
+                "Bank Name: State Bank", "Bank Reference Number: IK" + tag, "Date of Deposit: 2025-07-07", "BSR Code: 0510308", "Challan Number: 20417",
+                "Tender Date: 07/07/2025", "Tax: 2400", "Surcharge: 0", "Cess: 0", "Interest: 0", "Penalty: 0", "Fee under section 234E: 0", "Total Amount: 2400",
+                "Total in Words: Two Thousand Four Hundred Only"));
+            System.IO.File.WriteAllText(scanned, Pdf());
+            Db.Scalar("INSURANCE", "INSERT INTO approvals VALUES (@a, 'TDS', @c, 'GOVT PAYMENT', '2025-07-07', ''), (@b, 'TDS', @c, 'GOVT PAYMENT', '2025-07-06', '')",
+                ("@a", "A" + tag), ("@b", "B" + tag), ("@c", company));
+            Db.Scalar("INSURANCE", "INSERT INTO approval_pdf (app_id, type, FileLink) VALUES (@a, 'CHALLAN', @fa), (@b, 'CHALLAN', @fb)",
+                ("@a", "A" + tag), ("@b", "B" + tag), ("@fa", new Uri(readable).AbsoluteUri), ("@fb", new Uri(scanned).AbsoluteUri));
+
+            var (status, text) = await Site.Call(System.Net.Http.HttpMethod.Get, "processtds?Company=" + Uri.EscapeDataString(company));
+            Assert.Equal(HttpStatusCode.Created, status);
+            Assert.Equal("\"Success\"", text);
+            Assert.Equal("Done,Done", Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(fname) FROM approvals WHERE account_of = @c", ("@c", company)));
+            Assert.Equal("20417|0510308|2025-07-07|2400|194C|DELA12345B", Db.Scalar("CommonDB_For_UI",
+                "SELECT CONCAT_WS('|', challanno, bsrcode, taxdepdate, totalamount, Sectioncode, tan) FROM TDSChallanData WHERE payer_name = @c", ("@c", company)));
+            Assert.Equal(1, Convert.ToInt32(Db.Scalar("CommonDB_For_UI", "SELECT COUNT(*) FROM TDSChallanData WHERE payer_name = @c", ("@c", company))));
+        }
+
+        [Fact]
+        public async Task SaveurlsImportsTheAiUrlMetadataOnceEvenFromATruncatedAnswer()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string Doc(string n) => "{\"url\":\"https://docs.example/" + tag + "/" + n + ".pdf\",\"company_name\":\"Insurer " + tag + "\",\"product_name\":\"Plan " + n + "\",\"file_type\":\"pdf\"," +
+                "\"page_count\":" + n + ",\"key_entities\":[\"premium\",\"cover\"],\"tags\":[\"brochure\"],\"related_docs\":[],\"section_headers_sample\":[\"Benefits\"],\"status\":\"ok\",\"error\":\"\"}";
+            var answer = new JObject { ["id"] = "resp-" + tag, ["choices"] = new JArray(new JObject { ["index"] = 0, ["message"] = new JObject { ["role"] = "assistant", ["content"] = "```json[" + Doc("1") + "," + Doc("2") + ",{\"url\":\"https://docs.ex" } }) };
+            string folder = System.IO.Path.Combine(Site.Root, ".run", "Fenravel", "Deepseek", "Response");
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, tag + ".txt"), answer.ToString());
+
+            for (int i = 0; i < 2; i++)
+            {
+                var (status, text) = await Site.Call(System.Net.Http.HttpMethod.Get, "api/Login/saveurls");
+                Assert.Equal(HttpStatusCode.Accepted, status);
+                Assert.Equal("\"ok\"", text);
+            }
+            Assert.Equal("resp-" + tag + "|Plan 1|1|premium,cover,|brochure,|Benefits,;resp-" + tag + "|Plan 2|2|premium,cover,|brochure,|Benefits,", Db.Scalar("CommonDB_For_UI",
+                "SELECT GROUP_CONCAT(CONCAT_WS('|', EnquiryNo, product_name, page_count, key_entities, tags, section_headers_sample) ORDER BY url SEPARATOR ';') FROM URLDATA WHERE company_name = @c", ("@c", "Insurer " + tag)));
+        }
     }
 }
