@@ -115,10 +115,14 @@ END //
 
 CREATE PROCEDURE GetUserDetails(IN Userid VARCHAR(100))
 BEGIN
-    SELECT s.userid, s.usertype, s.Firstname, s.LastName, s.Mobile, s.EmailID, s.status
+    SELECT s.userid, s.usertype, s.Firstname, s.LastName, s.Mobile, s.EmailID, s.status,
+           s.EmailID AS Email, s.viciuser, s.vicipass, s.phonelogin, s.phonepass,
+           TIMESTAMPDIFF(YEAR, p.DateofBirth, CURDATE()) AS age, sup.Mobile AS Superiorphone, p.*
     FROM staff s
+    LEFT JOIN StaffProfile p ON p.userid = s.userid
+    LEFT JOIN staff sup ON sup.userid = p.SUPERIORID
     WHERE s.userid = Userid;
-    SELECT f.FileType, f.FileName, f.FileLink, f.CreationDate
+    SELECT f.FileType, f.FileType AS Type, f.FileName, f.FileLink, f.CreationDate
     FROM StaffFiles f
     WHERE f.userid = Userid
     ORDER BY f.Recnumber;
@@ -137,6 +141,12 @@ CREATE TABLE agent (
     PanAlotDate DATE NULL,
     nameonpan VARCHAR(200) NULL,
     PanVerified BOOLEAN NOT NULL DEFAULT 0,
+    status VARCHAR(20) NULL,
+    usertype VARCHAR(20) NULL,
+    reference_by VARCHAR(100) NULL,
+    creationdate DATETIME NULL,
+    lastupdatedate DATETIME NULL,
+    ActiveDate DATE NULL,
     Userid VARCHAR(100) NULL,
     AuthToken VARCHAR(500) NULL
 );
@@ -144,6 +154,264 @@ CREATE TABLE agent (
 CREATE TABLE testtable (
     col1 VARCHAR(100) NOT NULL
 );
+
+-- Profile, home dashboard and lookup lists (GetUserProfile, GetDashBoard, GetMasterData, GetUserList,
+-- GetCompanyList, GetDepartmentList, GetAutoAssignedstaff).
+-- A staff member's profile beyond the sign-in columns; SUPERIORID names the senior they report to.
+CREATE TABLE StaffProfile (
+    userid VARCHAR(100) NOT NULL PRIMARY KEY,
+    Title VARCHAR(20) NULL, Gender VARCHAR(20) NULL, DateofBirth DATE NULL,
+    Address1 VARCHAR(300) NULL, Address2 VARCHAR(300) NULL, City VARCHAR(100) NULL, State VARCHAR(100) NULL,
+    Country VARCHAR(100) NULL, Pincode VARCHAR(20) NULL, AlternateNumber VARCHAR(20) NULL, GuardianNumber VARCHAR(20) NULL,
+    AadharNumber VARCHAR(20) NULL, Panno VARCHAR(20) NULL, NAME_ON_PAN VARCHAR(200) NULL, PanVerified VARCHAR(10) NULL,
+    KycVerified VARCHAR(10) NULL, LicenseNumber VARCHAR(50) NULL, BankName VARCHAR(100) NULL,
+    BankAccountNumber VARCHAR(50) NULL, NameonBankAccount VARCHAR(200) NULL, BankVerified VARCHAR(10) NULL,
+    Gstname VARCHAR(200) NULL, GstNumber VARCHAR(20) NULL, GSTVerified VARCHAR(10) NULL, TradeName VARCHAR(200) NULL,
+    Company VARCHAR(100) NULL, CompanyType VARCHAR(50) NULL, BranchName VARCHAR(100) NULL, Department VARCHAR(100) NULL,
+    RoleName VARCHAR(100) NULL, SUPERIORID VARCHAR(100) NULL, EmailHostedon VARCHAR(100) NULL,
+    EmailPassword VARCHAR(100) NULL, AldevexCode VARCHAR(50) NULL, MemberID VARCHAR(50) NULL, GroupName VARCHAR(100) NULL,
+    CreditLimit DECIMAL(12,2) NULL, Balance DECIMAL(12,2) NULL, AvailableLimit DECIMAL(12,2) NULL, WalletBal DECIMAL(12,2) NULL,
+    Basic DECIMAL(12,2) NULL, HRA DECIMAL(12,2) NULL, Conv DECIMAL(12,2) NULL, Bonus DECIMAL(12,2) NULL,
+    Gross DECIMAL(12,2) NULL, bonusapply VARCHAR(10) NULL, payrolltype VARCHAR(50) NULL, Salarytype VARCHAR(50) NULL,
+    Weekday VARCHAR(20) NULL, WeekDays VARCHAR(20) NULL, Weeklyoff VARCHAR(20) NULL, Fortnightoff VARCHAR(20) NULL,
+    Monthlyoff VARCHAR(20) NULL, DailyJobHours VARCHAR(10) NULL, TotalCL INT NULL, TotalEL INT NULL, BalanceLeaves INT NULL,
+    MediclaimPolicyNo VARCHAR(50) NULL, PolicyType VARCHAR(50) NULL, Noofperson VARCHAR(10) NULL,
+    Suminsured VARCHAR(20) NULL, CompanyName VARCHAR(100) NULL, ValidFrom DATE NULL, ValidTo DATE NULL,
+    TrainingStdate DATE NULL, TrainingEnddate DATE NULL, ExamDate DATE NULL, ActivationDate DATE NULL
+);
+
+-- Master dropdown lists by request type, and the dashboard's categories (products).
+CREATE TABLE MasterData (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    ReqType VARCHAR(50) NOT NULL,
+    mastertext VARCHAR(200) NOT NULL,
+    mastervalue VARCHAR(200) NOT NULL
+);
+
+CREATE TABLE products (
+    ProductID INT AUTO_INCREMENT PRIMARY KEY,
+    ProductName VARCHAR(100) NOT NULL DEFAULT '',
+    APIDashBoardCategory VARCHAR(50) NULL,
+    APIDashBoardCategorySeq INT NULL
+);
+
+-- What the dashboard's boxes count.
+CREATE TABLE ip_Log_Report (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    recordno INT NOT NULL,
+    remarks VARCHAR(200) NOT NULL DEFAULT '',
+    entrydate DATETIME NOT NULL
+);
+
+CREATE TABLE agent_query (
+    query_id INT AUTO_INCREMENT PRIMARY KEY,
+    staff_id VARCHAR(100) NOT NULL DEFAULT '',
+    status VARCHAR(20) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE amc (
+    amc_id INT AUTO_INCREMENT PRIMARY KEY,
+    enddate DATE NOT NULL
+);
+
+CREATE TABLE reminder_details (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    entry_by VARCHAR(100) NOT NULL DEFAULT '',
+    reminder_date DATE NOT NULL,
+    status VARCHAR(20) NULL
+);
+
+CREATE TABLE policy_record_manual (
+    recordno INT AUTO_INCREMENT PRIMARY KEY,
+    verify_by VARCHAR(100) NOT NULL DEFAULT '',
+    status VARCHAR(20) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE approvals (
+    app_id INT AUTO_INCREMENT PRIMARY KEY,
+    person_id VARCHAR(100) NOT NULL DEFAULT '',
+    verifier VARCHAR(100) NOT NULL DEFAULT '',
+    checker VARCHAR(100) NOT NULL DEFAULT '',
+    status VARCHAR(20) NOT NULL DEFAULT '',
+    payment_type VARCHAR(50) NOT NULL DEFAULT '',
+    label1 VARCHAR(50) NOT NULL DEFAULT '',
+    gst_frm DATE NULL,
+    gst_verify VARCHAR(10) NULL,
+    company VARCHAR(100) NOT NULL DEFAULT '',
+    account_of VARCHAR(100) NOT NULL DEFAULT '',
+    due_date DATE NULL,
+    fname VARCHAR(100) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE insurance_vendor_business (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    status VARCHAR(20) NULL
+);
+
+CREATE TABLE bank_info (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    bank_name VARCHAR(100) NOT NULL,
+    acc_no VARCHAR(50) NOT NULL,
+    status VARCHAR(20) NOT NULL DEFAULT 'ACTIVE'
+);
+
+DELIMITER //
+
+-- The staff who report to the user, as one comma list (no row when there are none).
+CREATE PROCEDURE GetStaffList(IN userid VARCHAR(100))
+BEGIN
+    SELECT GROUP_CONCAT(p.userid ORDER BY p.userid) AS Users
+    FROM StaffProfile p
+    WHERE p.SUPERIORID = userid
+    GROUP BY p.SUPERIORID;
+END //
+
+-- The user and the staff who report to them: userid|first name|last name|department|company, comma-separated.
+CREATE PROCEDURE GetStaffListAPI(IN userid VARCHAR(100))
+BEGIN
+    SELECT GROUP_CONCAT(CONCAT_WS('|', s.userid, s.Firstname, s.LastName, IFNULL(p.Department, ''), IFNULL(p.Company, ''))
+                        ORDER BY s.userid SEPARATOR ',') AS users
+    FROM staff s
+    LEFT JOIN StaffProfile p ON p.userid = s.userid
+    WHERE s.userid = userid OR p.SUPERIORID = userid;
+END //
+
+-- A new lead of the type goes to the user's active junior with the fewest leads of that type.
+CREATE PROCEDURE GetAssignedStaff(IN Userid VARCHAR(100), IN LeadType VARCHAR(50))
+BEGIN
+    SELECT p.userid AS Userid
+    FROM StaffProfile p
+    JOIN staff s ON s.userid = p.userid AND s.status = 'ACTIVE'
+    WHERE p.SUPERIORID = Userid
+    ORDER BY (SELECT COUNT(*) FROM OUTBOUNDCALLS.call_data c WHERE c.caller_id = p.userid AND c.lead_type = LeadType), p.userid
+    LIMIT 1;
+END //
+
+CREATE PROCEDURE GetMasterDataCommonForAPI(IN Userid VARCHAR(100), IN ReqType VARCHAR(50))
+BEGIN
+    SELECT m.mastertext, m.mastervalue
+    FROM MasterData m
+    WHERE m.ReqType = ReqType
+    ORDER BY m.Recnumber;
+END //
+
+DELIMITER ;
+
+-- Company balances, financial stats, party and vendor ledgers (issue 17): the companies, whose
+-- ledgers are the Aldevex databases named by AldevexName (see db/Aldevex.sql), the staff who see
+-- each one, and the companies' bank accounts and credit cards with their approval and statement
+-- figures and the ledger head (AldevexCode) that books them.
+CREATE TABLE Companies (
+    Company VARCHAR(200) NOT NULL PRIMARY KEY,
+    AldevexName VARCHAR(100) NOT NULL,
+    PrevYearDataView INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE CompanyStaff (
+    Company VARCHAR(200) NOT NULL,
+    Userid VARCHAR(100) NOT NULL,
+    PRIMARY KEY (Company, Userid)
+);
+
+CREATE TABLE BankAccounts (
+    AccountNumber VARCHAR(50) NOT NULL PRIMARY KEY,
+    Company VARCHAR(200) NOT NULL,
+    InputType VARCHAR(10) NOT NULL,
+    Bank VARCHAR(100) NOT NULL DEFAULT '',
+    Holder VARCHAR(100) NOT NULL DEFAULT '',
+    CardLimit DECIMAL(18,2) NULL,
+    AldevexName VARCHAR(100) NOT NULL,
+    AldevexCode VARCHAR(20) NOT NULL,
+    ApAmount DECIMAL(18,2) NOT NULL DEFAULT 0,
+    ApPeriod VARCHAR(50) NOT NULL DEFAULT '',
+    StatementAmount DECIMAL(18,2) NOT NULL DEFAULT 0,
+    StatementPeriod VARCHAR(50) NOT NULL DEFAULT '',
+    UpdateDate DATETIME NULL,
+    APPID VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+-- Statement lines of the bank accounts and cards (GetTransactionsList).
+CREATE TABLE BankTransactions (
+    Recno INT AUTO_INCREMENT PRIMARY KEY,
+    AccountNumber VARCHAR(50) NOT NULL,
+    TransDate DATE NOT NULL,
+    Description VARCHAR(500) NOT NULL DEFAULT '',
+    DrCr VARCHAR(2) NOT NULL DEFAULT '',
+    Amount DECIMAL(18,2) NOT NULL DEFAULT 0
+);
+
+DELIMITER //
+
+-- All companies when Userid is empty, else the companies the user sees.
+CREATE PROCEDURE CompaniesList(IN Userid VARCHAR(100))
+BEGIN
+    SELECT c.Company, c.AldevexName
+    FROM Companies c
+    WHERE IFNULL(Userid, '') = ''
+       OR EXISTS (SELECT 1 FROM CompanyStaff s WHERE s.Company = c.Company AND s.Userid = Userid)
+    ORDER BY c.Company;
+END //
+
+-- The ledger database prefix of a company the user sees, and how many years its year-wise view shows.
+CREATE PROCEDURE GetYatraname(IN CompanyName VARCHAR(200), IN Userid VARCHAR(100), IN Type VARCHAR(20))
+BEGIN
+    SELECT c.AldevexName AS Aldevex, c.PrevYearDataView
+    FROM Companies c
+    JOIN CompanyStaff s ON s.Company = c.Company AND s.Userid = Userid
+    WHERE c.Company = CompanyName;
+END //
+
+-- A company's cards (InputType CC) or bank accounts (BANK).
+CREATE PROCEDURE GetBank_CCNumbers(IN InputType VARCHAR(10), IN Value VARCHAR(200))
+BEGIN
+    SELECT b.Bank, b.Holder, b.AccountNumber, b.CardLimit AS `Limit`
+    FROM BankAccounts b
+    WHERE b.InputType = InputType AND b.Company = Value
+    ORDER BY b.AccountNumber;
+END //
+
+CREATE PROCEDURE GetBalances(IN InputType VARCHAR(10), IN Value VARCHAR(50))
+BEGIN
+    SELECT b.AldevexName, b.AldevexCode, b.ApAmount, b.ApPeriod, b.StatementAmount, b.StatementPeriod,
+           b.UpdateDate, b.APPID
+    FROM BankAccounts b
+    WHERE b.InputType = InputType AND b.AccountNumber = Value;
+END //
+
+-- The ledger balance of a bank head (BANK) or a card's vendor (CC) up to PeriodTo in the year
+-- database AldevexName (prefix + year): its opening, then the sum of its vouchers.
+CREATE PROCEDURE GetAldevexBalance(IN InputType VARCHAR(10), IN AldevexCode VARCHAR(20), IN AldevexName VARCHAR(100),
+    IN PeriodTo VARCHAR(30))
+BEGIN
+    SET @code = AldevexCode, @upto = PeriodTo;
+    IF InputType = 'CC' THEN
+        SET @opening = CONCAT('SELECT v.VN_OB_', RIGHT(AldevexName, 4), ' AS Opening FROM `',
+            LEFT(AldevexName, CHAR_LENGTH(AldevexName) - 4), '`.VENDOR v WHERE v.VN_VEN_COD = ?');
+        SET @ledger = CONCAT('SELECT SUM(v.VC_AMOUNT) AS LedgerBal FROM `', AldevexName,
+            '`.Voucher v WHERE v.VC_SUB_LED = ? AND v.VC_CODE = ''250010'' AND v.VC_VOUCHDT <= ?');
+    ELSE
+        SET @opening = CONCAT('SELECT g.GL_OB_BAL AS Opening FROM `', AldevexName,
+            '`.GLMST g WHERE CONCAT(g.GL_MAIN, g.GL_SUBHEAD, g.GL_MINOR) = ?');
+        SET @ledger = CONCAT('SELECT SUM(v.VC_AMOUNT) AS LedgerBal FROM `', AldevexName,
+            '`.Voucher v WHERE v.VC_CODE = ? AND v.VC_VOUCHDT <= ?');
+    END IF;
+    PREPARE opening FROM @opening;
+    EXECUTE opening USING @code;
+    DEALLOCATE PREPARE opening;
+    PREPARE ledger FROM @ledger;
+    EXECUTE ledger USING @code, @upto;
+    DEALLOCATE PREPARE ledger;
+END //
+
+CREATE PROCEDURE GetTransactionsList(IN Value VARCHAR(50), IN InputType VARCHAR(20))
+BEGIN
+    SELECT t.TransDate, t.Description, t.DrCr, t.Amount
+    FROM BankTransactions t
+    WHERE t.AccountNumber = Value
+    ORDER BY t.TransDate, t.Recno;
+END //
+
+DELIMITER ;
 
 -- Party token and documents (AuthenticateParty, GetAuthenticateParty, CheckDigilockerDocs): the
 -- agent's AuthToken column above, and the DigiLocker documents fetched for a user.
@@ -315,20 +583,11 @@ END //
 
 DELIMITER ;
 
--- TDS challan extraction (`processtds`): the TDS payments awaiting approval and their challan PDFs;
--- a payment whose challan has gone through AI extraction is marked fname 'Done'.
-CREATE TABLE approvals (
-    app_id VARCHAR(30) NOT NULL PRIMARY KEY,
-    company VARCHAR(100) NOT NULL DEFAULT '',
-    account_of VARCHAR(100) NOT NULL DEFAULT '',
-    payment_type VARCHAR(100) NOT NULL DEFAULT '',
-    due_date DATE NULL,
-    fname VARCHAR(100) NOT NULL DEFAULT ''
-);
-
+-- TDS challan extraction (`processtds`): the challan PDFs of approvals (approvals above, with its
+-- company, account_of, due_date and fname columns); an extracted one is marked fname 'Done'.
 CREATE TABLE approval_pdf (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
-    app_id VARCHAR(30) NOT NULL,
+    app_id INT NOT NULL,
     type VARCHAR(30) NOT NULL,
     FileLink VARCHAR(500) NOT NULL
 );

@@ -21,6 +21,20 @@ namespace SqlServerStandIn
             (new Regex($@"(?<![\w$#`.@])(?:dbo|`dbo`)\.(?={Name})", Options), ""),               // dbo.t → t
             (new Regex(@"\bISNULL\s*\(", Options), "IFNULL("),
             (new Regex(@"\bGETDATE\s*\(\s*\)", Options), "NOW()"),
+            // master.sys.sysdatabases: MariaDB's schemas, its own four with dbid 1 as SQL Server's system ones
+            (new Regex(@"(?<![\w$#`.])(?:master\.)?sys\.sysdatabases\b", Options),
+                "(SELECT s.SCHEMA_NAME AS name, CASE WHEN s.SCHEMA_NAME IN ('information_schema', 'mysql', 'performance_schema', 'sys') " +
+                "THEN 1 ELSE 5 END AS dbid FROM information_schema.SCHEMATA s) sysdatabases"),
+            // db.INFORMATION_SCHEMA.TABLES / COLUMNS: that database's rows, its name as TABLE_CATALOG
+            (new Regex(@"(?<![\w$#`.])`?(\w+)`?\.INFORMATION_SCHEMA\.TABLES\b", Options),
+                "(SELECT t.TABLE_SCHEMA AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, t.TABLE_NAME, t.TABLE_TYPE " +
+                "FROM information_schema.TABLES t WHERE t.TABLE_SCHEMA = '$1') `TABLES`"),
+            (new Regex(@"(?<![\w$#`.])`?(\w+)`?\.INFORMATION_SCHEMA\.COLUMNS\b", Options),
+                "(SELECT c.TABLE_SCHEMA AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, c.TABLE_NAME, c.COLUMN_NAME, c.ORDINAL_POSITION, " +
+                "c.COLUMN_DEFAULT, c.IS_NULLABLE, c.DATA_TYPE, c.CHARACTER_MAXIMUM_LENGTH " +
+                "FROM information_schema.COLUMNS c WHERE c.TABLE_SCHEMA = '$1') `COLUMNS`"),
+            (new Regex(@"\bDATEADD\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPADD($1,"),   // same argument order
+            (new Regex(@"\bDATEDIFF\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPDIFF($1,"), // end - start
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);
@@ -34,18 +48,30 @@ namespace SqlServerStandIn
             string code = SetAside(tsql, setAside);
 
             foreach (var (pattern, replacement) in Rules) code = pattern.Replace(code, replacement);
+            code = ConcatColumns(code);
+            code = ConcatStrings(code, setAside);
 
             changesDatabase = false;
             string[] statements = code.Split(';');
             for (int i = 0; i < statements.Length; i++)
             {
-                statements[i] = SubqueryTopToLimit(statements[i]);
-                statements[i] = TopToLimit(statements[i]);
+                statements[i] = TopToLimit(NestedTopToLimit(statements[i]));
                 changesDatabase |= Use.IsMatch(statements[i]);
             }
             code = string.Join(";", statements);
 
             return Placeholder.Replace(code, m => setAside[int.Parse(m.Groups[1].Value)]);
+        }
+
+        // 'text' + name and name + 'text' (string concatenation) → CONCAT('text', name).
+        private static readonly Regex Concat = new Regex($@"(\u0001\d+\u0002)\s*\+\s*({Name}(?:\.{Name})?)|(?<![\w$#@`.])({Name}(?:\.{Name})?)\s*\+\s*(\u0001\d+\u0002)", Options);
+
+        private static string ConcatStrings(string code, List<string> setAside)
+        {
+            bool IsText(string marker) => setAside[int.Parse(marker.Trim('\u0001', '\u0002'))].StartsWith("'");
+            return Concat.Replace(code, m => m.Groups[1].Success
+                ? (IsText(m.Groups[1].Value) ? "CONCAT(" + m.Groups[1].Value + ", " + m.Groups[2].Value + ")" : m.Value)
+                : (IsText(m.Groups[4].Value) ? "CONCAT(" + m.Groups[3].Value + ", " + m.Groups[4].Value + ")" : m.Value));
         }
 
         // SELECT TOP n ... → SELECT ... LIMIT n, when the SELECT is not inside parentheses.
@@ -67,22 +93,33 @@ namespace SqlServerStandIn
             return body + " LIMIT " + count + rewritten.Substring(body.Length);
         }
 
-        // (SELECT TOP n ...) → (SELECT ... LIMIT n): a TOP in a parenthesised subquery.
-        private static readonly Regex SubqueryTop = new Regex(@"\(\s*SELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);
+        // (a + b + c) of column names: T-SQL joins strings with +, so the sum becomes CONCAT when the
+        // first column holds text (MariaDB gives a number's charset as binary).
+        private static readonly Regex ColumnSum = new Regex(
+            $@"\(\s*((?<![\w$#`.@]){Name}(?:\.{Name})?(?:\s*\+\s*{Name}(?:\.{Name})?)+)\s*\)", Options);
 
-        private static string SubqueryTopToLimit(string statement)
+        private static string ConcatColumns(string code)
         {
-            for (Match match = SubqueryTop.Match(statement); match.Success; match = SubqueryTop.Match(statement))
+            return ColumnSum.Replace(code, m =>
             {
-                int depth = 0, end = match.Index;
-                for (; end < statement.Length; end++)
-                    if (statement[end] == '(') depth++;
-                    else if (statement[end] == ')' && --depth == 0) break;
-                if (end == statement.Length) break;
+                string[] parts = Regex.Split(m.Groups[1].Value, @"\s*\+\s*");
+                return "(IF(CHARSET(" + parts[0] + ") = 'binary', " + string.Join(" + ", parts) + ", CONCAT(" + string.Join(", ", parts) + ")))";
+            });
+        }
+
+        // (SELECT TOP n ... ) in a subquery → (SELECT ... LIMIT n), the LIMIT before the closing parenthesis.
+        private static string NestedTopToLimit(string statement)
+        {
+            for (Match match = Top.Match(statement); match.Success; match = Top.Match(statement, match.Index + 1))
+            {
+                int depth = 0, end = match.Index + match.Length;
+                for (int i = 0; i < match.Index; i++) depth += statement[i] == '(' ? 1 : statement[i] == ')' ? -1 : 0;
+                if (depth == 0) continue;
+                for (depth = 0; end < statement.Length && (statement[end] != ')' || depth > 0); end++)
+                    depth += statement[end] == '(' ? 1 : statement[end] == ')' ? -1 : 0;
                 string count = match.Groups[2].Success ? match.Groups[2].Value : match.Groups[3].Value;
-                int rest = match.Index + match.Length;
-                statement = statement.Substring(0, match.Index) + "(SELECT" + match.Groups[1].Value + " "
-                    + statement.Substring(rest, end - rest) + " LIMIT " + count + statement.Substring(end);
+                statement = statement.Substring(0, match.Index) + "SELECT" + match.Groups[1].Value + " "
+                    + statement.Substring(match.Index + match.Length, end - match.Index - match.Length) + " LIMIT " + count + statement.Substring(end);
             }
             return statement;
         }

@@ -178,10 +178,9 @@ namespace AdminPanelAPI.Tests
                 "Tender Date: 07/07/2025", "Tax: 2400", "Surcharge: 0", "Cess: 0", "Interest: 0", "Penalty: 0", "Fee under section 234E: 0", "Total Amount: 2400",
                 "Total in Words: Two Thousand Four Hundred Only"));
             System.IO.File.WriteAllText(scanned, Pdf());
-            Db.Scalar("INSURANCE", "INSERT INTO approvals VALUES (@a, 'TDS', @c, 'GOVT PAYMENT', '2025-07-07', ''), (@b, 'TDS', @c, 'GOVT PAYMENT', '2025-07-06', '')",
-                ("@a", "A" + tag), ("@b", "B" + tag), ("@c", company));
-            Db.Scalar("INSURANCE", "INSERT INTO approval_pdf (app_id, type, FileLink) VALUES (@a, 'CHALLAN', @fa), (@b, 'CHALLAN', @fb)",
-                ("@a", "A" + tag), ("@b", "B" + tag), ("@fa", new Uri(readable).AbsoluteUri), ("@fb", new Uri(scanned).AbsoluteUri));
+            Db.Scalar("INSURANCE", "INSERT INTO approvals (company, account_of, payment_type, due_date) VALUES ('TDS', @c, 'GOVT PAYMENT', '2025-07-07'), ('TDS', @c, 'GOVT PAYMENT', '2025-07-06')", ("@c", company));
+            Db.Scalar("INSURANCE", "INSERT INTO approval_pdf (app_id, type, FileLink) SELECT a.app_id, 'CHALLAN', IF(a.due_date = '2025-07-07', @fa, @fb) FROM approvals a WHERE a.account_of = @c",
+                ("@c", company), ("@fa", new Uri(readable).AbsoluteUri), ("@fb", new Uri(scanned).AbsoluteUri));
 
             var (status, text) = await Site.Call(System.Net.Http.HttpMethod.Get, "processtds?Company=" + Uri.EscapeDataString(company));
             Assert.Equal(HttpStatusCode.Created, status);
