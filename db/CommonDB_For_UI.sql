@@ -887,6 +887,16 @@ CREATE TABLE TableWidths (
     Userid VARCHAR(100) NOT NULL,
     IsDisplay BOOLEAN NOT NULL DEFAULT 1,
     UpdateDate DATETIME NOT NULL,
+    Islink BOOLEAN NOT NULL DEFAULT 0,
+    height VARCHAR(20) NOT NULL DEFAULT '',
+    ColWidth VARCHAR(20) NOT NULL DEFAULT '',
+    Fieldname VARCHAR(100) NOT NULL DEFAULT '',
+    FieldType VARCHAR(50) NOT NULL DEFAULT '',
+    ReadServerName VARCHAR(100) NOT NULL DEFAULT '',
+    ReadDBName VARCHAR(100) NOT NULL DEFAULT '',
+    ReadtableName VARCHAR(100) NOT NULL DEFAULT '',
+    ReadcolumnName VARCHAR(100) NOT NULL DEFAULT '',
+    LinkOpencolumn VARCHAR(100) NOT NULL DEFAULT '',
     PRIMARY KEY (ModuleID, ButtonID, Colname)
 );
 
@@ -1197,8 +1207,9 @@ END //
 
 DELIMITER ;
 
--- TDS challan extraction (`processtds`): Updatechallandata keeps the details the AI read from a challan.
-CREATE TABLE TDSChallanData (
+-- TDS challan extraction (`processtds`): Updatechallandata keeps the details the AI read from a challan
+-- in TDSData, where the TDS summary (PostDynamic 80/3090) finds the challan of each deposit.
+CREATE TABLE TDSData (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
     Enquiryno VARCHAR(50), Sectioncode VARCHAR(50), tax INT, surcharge INT, cess INT, Highedu VARCHAR(10), interest INT,
     penalty INT, FeeAmount INT, totalamount INT, total_in_words VARCHAR(300), bsrcode VARCHAR(20), taxdepdate DATE,
@@ -1230,10 +1241,116 @@ CREATE PROCEDURE Updatechallandata(IN Enquiryno VARCHAR(50), IN Sectioncode VARC
     IN amount_in_rupees INT, IN amount_in_words VARCHAR(300), IN cin VARCHAR(50), IN mode_of_payment VARCHAR(50),
     IN tender_date VARCHAR(30))
 BEGIN
-    INSERT INTO TDSChallanData VALUES (NULL, Enquiryno, Sectioncode, tax, surcharge, cess, Highedu, interest, penalty, FeeAmount,
+    INSERT INTO TDSData VALUES (NULL, Enquiryno, Sectioncode, tax, surcharge, cess, Highedu, interest, penalty, FeeAmount,
         totalamount, total_in_words, bsrcode, taxdepdate, challanno, MajorHead, Minorhead, Createdon, Createdby, Company, Dbname,
         BankName, Bankrefno, tan, payer_name, assessment_year, financial_year, nature_of_payment, amount_in_rupees,
         amount_in_words, cin, mode_of_payment, tender_date);
+END //
+
+DELIMITER ;
+
+-- PostDynamic's answer (the TDS jobs below): the request log, the column widths of a button's table
+-- (TableWidths above, a row per column the first time), the PDF header and footer rows and the
+-- table style of a module's button.
+CREATE TABLE IPLogsData (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    UserID VARCHAR(100), Type VARCHAR(100), IPAddress VARCHAR(100), EntryDate DATETIME, Remarks MEDIUMTEXT, Recordno VARCHAR(50)
+);
+
+CREATE TABLE PDFHeaderFooter (
+    ModuleID INT NOT NULL, ButtonID INT NOT NULL, IsFooter BOOLEAN NOT NULL DEFAULT 0, rowindex INT NOT NULL,
+    Align VARCHAR(20), Background VARCHAR(20), bgcolor VARCHAR(20), Bordercolor VARCHAR(20), FontColor VARCHAR(20),
+    FontName VARCHAR(50), FontSize VARCHAR(10), ImgHeight VARCHAR(10), IMGUrl VARCHAR(300), ImgWidth VARCHAR(10),
+    InsideBorder BOOLEAN, IsBold BOOLEAN, IsDisplay BOOLEAN, IsItallic BOOLEAN, IsUnderline BOOLEAN, Value VARCHAR(300),
+    OutsideBorder BOOLEAN, Padbottom VARCHAR(10), Padleft VARCHAR(10), Padright VARCHAR(10), Padtop VARCHAR(10), Position VARCHAR(10)
+);
+
+CREATE TABLE TableStyle (
+    ModuleID INT NOT NULL, ButtonID VARCHAR(20) NOT NULL, Align VARCHAR(20), bgcolor VARCHAR(20), FontColor VARCHAR(20),
+    FontName VARCHAR(50), FontSize VARCHAR(10), IsBold BOOLEAN, IsItallic BOOLEAN, IsUnderline BOOLEAN, Clsicon VARCHAR(50),
+    Clsiconcolor VARCHAR(20), RowHeight VARCHAR(10), PRIMARY KEY (ModuleID, ButtonID)
+);
+
+DELIMITER //
+
+CREATE PROCEDURE InsertIPLogsData(IN UserID VARCHAR(100), IN Type VARCHAR(100), IN IPAddress VARCHAR(100),
+    IN EntryDate DATETIME, IN Remarks MEDIUMTEXT, IN Recordno VARCHAR(50))
+BEGIN
+    INSERT INTO IPLogsData (UserID, Type, IPAddress, EntryDate, Remarks, Recordno) VALUES (UserID, Type, IPAddress, EntryDate, Remarks, Recordno);
+END //
+
+CREATE PROCEDURE InsertTableWidth(IN Moduleid INT, IN colname VARCHAR(100), IN ButtonID INT, IN Userid VARCHAR(100))
+BEGIN
+    INSERT IGNORE INTO TableWidths (ModuleID, ButtonID, Colname, Userid, UpdateDate, ColWidth, Fieldname)
+    VALUES (Moduleid, ButtonID, colname, Userid, NOW(), '150', colname);
+END //
+
+CREATE PROCEDURE GetPDFHeaderFooter(IN ModuleID INT, IN ButtonID INT)
+BEGIN
+    SELECT h.* FROM PDFHeaderFooter h WHERE h.ModuleID = ModuleID AND h.ButtonID = ButtonID AND h.IsFooter = 0 ORDER BY h.rowindex;
+    SELECT h.* FROM PDFHeaderFooter h WHERE h.ModuleID = ModuleID AND h.ButtonID = ButtonID AND h.IsFooter = 1 ORDER BY h.rowindex;
+END //
+
+CREATE PROCEDURE GetTableWidth(IN ModuleID INT, IN buttonid VARCHAR(20), IN Fieldid INT)
+BEGIN
+    SELECT w.Colname, w.ColWidth FROM TableWidths w WHERE w.ModuleID = ModuleID AND w.ButtonID = buttonid;
+    SELECT t.* FROM TableStyle t WHERE t.ModuleID = ModuleID AND t.ButtonID = buttonid;
+END //
+
+DELIMITER ;
+
+-- TDS return (PostDynamic module 80): the TDS deducted from a company's payments (GetTDSData, 80/2887 and
+-- the section-wise summary 80/3090, whose challans come from TDSData and count as added once in
+-- temptdsreports), and the sandbox TXT and FVU jobs of a return (80/3089 and 80/3092) in
+-- TDS_TXTReportstatus, whose csiurl is the challan status file the user uploads for the job.
+CREATE TABLE TDSDeduction (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Company VARCHAR(100) NOT NULL, PartyName VARCHAR(200), PAN VARCHAR(10), SectionCode VARCHAR(10),
+    TDSDate DATETIME NOT NULL, TDSON DECIMAL(18,2), Rate DECIMAL(5,2), StoredTDS DECIMAL(18,2)
+);
+
+CREATE TABLE temptdsreports (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    challanno VARCHAR(20), bsrcode VARCHAR(20), Chlamt DECIMAL(18,2)
+);
+
+CREATE TABLE TDS_TXTReportstatus (
+    job_id VARCHAR(60) NOT NULL PRIMARY KEY,
+    Transactionid VARCHAR(60), created_at BIGINT, tannum VARCHAR(10), form VARCHAR(10), quarter VARCHAR(5),
+    financial_year VARCHAR(20), status VARCHAR(20), txtjson_url_upload VARCHAR(500), txt_url VARCHAR(500),
+    updated_at BIGINT, validation_url VARCHAR(500), csiurl VARCHAR(500), fvu_job_id VARCHAR(60),
+    fvu_status VARCHAR(20), txtuploadurl VARCHAR(500), csiuploadurl VARCHAR(500), filing_type VARCHAR(20)
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetTDSData(IN Company VARCHAR(100), IN FromDate VARCHAR(30), IN ToDate VARCHAR(30), IN DbName VARCHAR(100))
+BEGIN
+    SELECT d.PartyName, d.PAN, d.SectionCode, d.TDSDate, d.TDSON, d.StoredTDS, ROUND(d.TDSON * d.Rate / 100, 2) AS CalcTDS
+    FROM TDSDeduction d
+    WHERE d.Company = Company AND d.TDSDate BETWEEN FromDate AND ToDate
+    ORDER BY d.TDSDate, d.Recnumber;
+END //
+
+CREATE PROCEDURE updatetxtuploadurl(IN Transactionid VARCHAR(60), IN job_id VARCHAR(60), IN created_at BIGINT,
+    IN tannum VARCHAR(10), IN form VARCHAR(10), IN quarter VARCHAR(5), IN financial_year VARCHAR(20), IN status VARCHAR(20),
+    IN txtjson_url_upload VARCHAR(500), IN txt_url VARCHAR(500), IN updated_at BIGINT, IN validation_url VARCHAR(500))
+BEGIN
+    INSERT INTO TDS_TXTReportstatus (job_id, Transactionid, created_at, tannum, form, quarter, financial_year, status,
+        txtjson_url_upload, txt_url, updated_at, validation_url)
+    VALUES (job_id, Transactionid, created_at, tannum, form, quarter, financial_year, status, txtjson_url_upload, txt_url,
+        updated_at, validation_url)
+    ON DUPLICATE KEY UPDATE TDS_TXTReportstatus.status = VALUES(status), TDS_TXTReportstatus.txt_url = VALUES(txt_url),
+        TDS_TXTReportstatus.updated_at = VALUES(updated_at), TDS_TXTReportstatus.validation_url = VALUES(validation_url);
+END //
+
+CREATE PROCEDURE updatefvuurl(IN Transactionid VARCHAR(60), IN job_id VARCHAR(60), IN created_at BIGINT, IN status VARCHAR(20),
+    IN txtuploadurl VARCHAR(500), IN csiuploadurl VARCHAR(500), IN filing_type VARCHAR(20), IN NewJobid VARCHAR(60))
+BEGIN
+    UPDATE TDS_TXTReportstatus r SET r.fvu_job_id = NewJobid, r.fvu_status = status, r.txtuploadurl = txtuploadurl,
+        r.csiuploadurl = csiuploadurl, r.filing_type = filing_type
+    WHERE r.job_id = job_id;
+    SELECT r.txt_url, r.csiurl FROM TDS_TXTReportstatus r WHERE r.job_id = job_id;
 END //
 
 DELIMITER ;

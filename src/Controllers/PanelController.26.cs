@@ -567,7 +567,7 @@ namespace AdminPanelAPI.Controllers
                             }
                         }
                     }
-                    dt1.Reset();
+                    dt1 = new DataTable();
                     dt1 = aa7.GetBlivseries(cc);
                     myresp.TableWidth = new List<tabwidarray>();
                     for (int i = 0; i < dt1.Rows.Count; i++)

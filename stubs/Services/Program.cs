@@ -41,6 +41,7 @@ namespace ServicesStandIn
             GstPortal.Map(app);
             Einvoice.Map(app);
             AiExtraction.Map(app);
+            TdsReturns.Map(app);
             app.Run();
         }
 

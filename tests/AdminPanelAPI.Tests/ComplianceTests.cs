@@ -187,8 +187,8 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("\"Success\"", text);
             Assert.Equal("Done,Done", Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(fname) FROM approvals WHERE account_of = @c", ("@c", company)));
             Assert.Equal("20417|0510308|2025-07-07|2400|194C|DELA12345B", Db.Scalar("CommonDB_For_UI",
-                "SELECT CONCAT_WS('|', challanno, bsrcode, taxdepdate, totalamount, Sectioncode, tan) FROM TDSChallanData WHERE payer_name = @c", ("@c", company)));
-            Assert.Equal(1, Convert.ToInt32(Db.Scalar("CommonDB_For_UI", "SELECT COUNT(*) FROM TDSChallanData WHERE payer_name = @c", ("@c", company))));
+                "SELECT CONCAT_WS('|', challanno, bsrcode, taxdepdate, totalamount, Sectioncode, tan) FROM TDSData WHERE payer_name = @c", ("@c", company)));
+            Assert.Equal(1, Convert.ToInt32(Db.Scalar("CommonDB_For_UI", "SELECT COUNT(*) FROM TDSData WHERE payer_name = @c", ("@c", company))));
         }
 
         [Fact]
@@ -209,6 +209,50 @@ namespace AdminPanelAPI.Tests
             }
             Assert.Equal("resp-" + tag + "|Plan 1|1|premium,cover,|brochure,|Benefits,;resp-" + tag + "|Plan 2|2|premium,cover,|brochure,|Benefits,", Db.Scalar("CommonDB_For_UI",
                 "SELECT GROUP_CONCAT(CONCAT_WS('|', EnquiryNo, product_name, page_count, key_entities, tags, section_headers_sample) ORDER BY url SEPARATOR ';') FROM URLDATA WHERE company_name = @c", ("@c", "Insurer " + tag)));
+        }
+
+        private static Task<(HttpStatusCode Status, JToken Body)> Button(string userid, string token, string button, params (string Field, string Value)[] fields) =>
+            Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = "80", ButtonID = button, PostedJson = fields.Select(f => new { FieldID = f.Field, FieldValue = f.Value }) }, token);
+
+        [Fact]
+        public async Task TheTdsReturnScreenListsTheDeductionsMatchesChallansAndFilesTheTxtAndFvu()
+        {
+            var (userid, token) = await SignIn();
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6).ToUpper(), company = "Deductor " + tag, tan = "DEL" + tag.Substring(0, 1) + Random.Next(10000, 99999) + "B";
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO TDSDeduction (Company, PartyName, PAN, SectionCode, TDSDate, TDSON, Rate, StoredTDS) VALUES " +
+                "(@c, 'Kapoor Builders', 'ABKPS1234Q', '194C', '2025-07-05', 100000, 2, 2000), (@c, 'Rao Movers', 'ABRPM4321K', '194C', '2025-07-05', 20000, 2, 300), (@c, 'Old', 'ABOPX1111A', '194C', '2024-01-05', 500, 2, 10)", ("@c", company));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO TDSData (Company, tax, taxdepdate, challanno, bsrcode) VALUES (@c, 2300, '2025-07-05', @n, '0510308')", ("@c", company), ("@n", tag));
+            var period = new[] { ("2884", "2025-07-01"), ("2885", "2025-07-31"), ("2886", company), ("2894", "LEDGERDB") };
+
+            var (status, list) = await Button(userid, token, "2887", period);
+            Assert.Equal(HttpStatusCode.Created, status);
+            Assert.Equal(2888, (int)list["FieldID"]);
+            Assert.Equal(new[] { 2000m, 400m }, list["Table"].Select(r => (decimal)r["CalcTDS"]));
+            var (_, summary) = await Button(userid, token, "3090", period);
+            var row = summary["Table"].Single();
+            Assert.Equal((2300m, 2400m), ((decimal)row["StoredTDS"], (decimal)row["CalcTDS"]));
+            Assert.Equal("194C|" + tag + "|0510308|PENDING", string.Join("|", row["SectionCode"], row["Challanno"], row["bsrcode"], row["Status"]));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO temptdsreports (challanno, bsrcode, Chlamt) VALUES (@n, '0510308', 2300)", ("@n", tag));
+            Assert.Equal("ADDED", (string)(await Button(userid, token, "3090", period)).Body["Table"][0]["Status"]);
+
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO TDSCompany (Company, TAN, pan, TDSPersonName) VALUES (@c, @t, 'AAACD1234K', 'R Mehta')", ("@c", company), ("@t", tan));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO TDSChallan (Company, Type, ChallanNo, BSRCode, DepositDate, TDS) VALUES (@c, 'NON', @n, '0510308', '2025-07-05', 2300)", ("@c", company), ("@n", tag));
+            var (_, created) = await Button(userid, token, "3089", ("2886", company));
+            Assert.Equal("created", (string)created["Message"]);
+            var (_, done) = await Button(userid, token, "3089", ("2886", company));
+            Assert.Equal("succeeded", (string)done["Message"]);
+            string job = (string)done["fields"].Single()["Value"];
+            Assert.Equal(tan, Db.Scalar("CommonDB_For_UI", "SELECT tannum FROM TDS_TXTReportstatus WHERE job_id = @j AND status = 'succeeded' AND txt_url LIKE '%return.txt'", ("@j", job)));
+
+            Assert.Equal("Upload CSI File with name jobid", (string)(await Button(userid, token, "3092", ("2886", company), ("3093", job))).Body["Message"]);
+            string csi = System.IO.Path.Combine(Site.Root, ".run", "Hosting", "AdminPanel", "LIVETDS", tag + ".csi");
+            System.IO.File.WriteAllText(csi, "TAN:" + tan + "\r\nCHALLANNO:" + tag + "\r\n");
+            Db.Scalar("CommonDB_For_UI", "UPDATE TDS_TXTReportstatus SET csiurl = @u WHERE job_id = @j", ("@u", new Uri(csi).AbsoluteUri), ("@j", job));
+            Assert.Equal("Uploaded", (string)(await Button(userid, token, "3092", ("2886", company), ("3093", job))).Body["Message"]);
+            string txt = System.IO.File.ReadAllText(System.IO.Path.Combine(Site.Root, ".run", "Hosting", "AdminPanel", "LIVETDS", job + "_txtfile.txt"));
+            Assert.Contains("^CD^1^" + tag + "^0510308^", txt);
+            string fvu = (string)Db.Scalar("CommonDB_For_UI", "SELECT fvu_job_id FROM TDS_TXTReportstatus WHERE job_id = @j AND txtuploadurl LIKE '%return.txt'", ("@j", job));
+            Assert.NotNull(await Services.LogLine("PUT /tds/files/" + fvu + "/challans.csi"));
         }
     }
 }
