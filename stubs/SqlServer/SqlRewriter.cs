@@ -87,7 +87,7 @@ namespace SqlServerStandIn
             }
             if (depth != 0) return statement;
             string count = match.Groups[2].Success ? match.Groups[2].Value : match.Groups[3].Value;
-            string rewritten = statement.Substring(0, match.Index) + "SELECT" + match.Groups[1].Value
+            string rewritten = statement.Substring(0, match.Index) + "SELECT" + match.Groups[1].Value + " "
                 + statement.Substring(match.Index + match.Length);
             string body = rewritten.TrimEnd();
             return body + " LIMIT " + count + rewritten.Substring(body.Length);

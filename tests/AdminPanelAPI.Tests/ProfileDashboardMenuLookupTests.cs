@@ -110,7 +110,7 @@ namespace AdminPanelAPI.Tests
             Db.Scalar("FENLELIX", "INSERT INTO Reconcile_Data (Ticket_Type, Transaction_date, STATUS) VALUES ('TKT', CURDATE(), 'PENDING'), ('RFD', CURDATE(), 'PENDING')");
             Db.Scalar("INSURANCE", "INSERT INTO agent (fname, status, reference_by, creationdate) VALUES ('Pos', 'pending', @u, NOW())", ("@u", userid));
             Db.Scalar("INSURANCE", "INSERT INTO reminder_details (entry_by, reminder_date) VALUES (@j, CURDATE()), (@u, CURDATE() + INTERVAL 1 DAY)", ("@u", userid), ("@j", junior));
-            Db.Scalar("INSURANCE", "INSERT INTO approvals (person_id, status) VALUES (@u, 'NA'), ('someone@else', 'NA')", ("@u", userid));
+            Db.Scalar("INSURANCE", "INSERT INTO approvals (person_id, status, due_date) VALUES (@u, 'NA', CURDATE()), ('someone@else', 'NA', CURDATE())", ("@u", userid));
             string token = await Site.Token(userid, "Pw-dash-1");
 
             var (status, body) = await Site.PostJson("api/Login/GetDashBoard", new { Userid = userid, IpAddress = "10.1.2.3" }, token);
