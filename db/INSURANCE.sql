@@ -197,7 +197,9 @@ CREATE TABLE products (
     APIDashBoardCategory VARCHAR(50) NULL,
     APIDashBoardCategorySeq INT NULL,
     company_name VARCHAR(200) NOT NULL DEFAULT '',
-    aldevex_name VARCHAR(100) NOT NULL DEFAULT ''
+    aldevex_name VARCHAR(100) NOT NULL DEFAULT '',
+    Gstnumber VARCHAR(15) NULL,
+    GstPanelID VARCHAR(100) NULL
 );
 
 -- What the dashboard's boxes count.
@@ -1071,4 +1073,11 @@ CREATE TABLE approval_pdf (
     app_id INT NOT NULL,
     type VARCHAR(30) NOT NULL,
     FileLink VARCHAR(500) NOT NULL
+);
+
+-- GST returns screen (PostDynamic 324/1614 and 324/1613): a company's GSTIN and portal user are on
+-- products (Gstnumber, GstPanelID above); the names of the parties' GSTINs shown in its reports.
+CREATE TABLE other_gst_number_data (
+    gst_number VARCHAR(15) NOT NULL PRIMARY KEY,
+    gst_name VARCHAR(200) NOT NULL
 );

@@ -254,5 +254,65 @@ namespace AdminPanelAPI.Tests
             string fvu = (string)Db.Scalar("CommonDB_For_UI", "SELECT fvu_job_id FROM TDS_TXTReportstatus WHERE job_id = @j AND txtuploadurl LIKE '%return.txt'", ("@j", job));
             Assert.NotNull(await Services.LogLine("PUT /tds/files/" + fvu + "/challans.csi"));
         }
+
+        [Fact]
+        public async Task TheGstReturnsScreenAsksForAnOtpImportsTheMonthAndShowsItsPurchases()
+        {
+            var (userid, token) = await SignIn();
+            string gstin = NewGstin(), company = "GST Co " + gstin;
+            Db.Scalar("INSURANCE", "INSERT INTO products (ProductName, company_name, Gstnumber, GstPanelID) VALUES ('GST', @c, @g, @u)", ("@c", company), ("@g", gstin), ("@u", "user" + gstin));
+            Task<(HttpStatusCode Status, JToken Body)> Press(string button, string otp = "") => Site.PostJson("api/Login/PostDynamic", new
+            {
+                Userid = userid, ModuleID = "324", ButtonID = button,
+                PostedJson = new[] { new { FieldID = "1608", FieldValue = "2025-07-01" }, new { FieldID = "1609", FieldValue = "2025-07-31" }, new { FieldID = "1610", FieldValue = company },
+                    new { FieldID = "1611", FieldValue = "GSTR2" }, new { FieldID = "1612", FieldValue = otp } },
+            }, token);
+
+            var (_, asked) = await Press("1614");
+            Assert.Equal("OTP Generated", (string)asked["Message"]);
+            Assert.True((bool)asked["fields"][0]["Visibility"]);
+            var (_, wrong) = await Press("1613", "000000");
+            Assert.Contains("Invalid OTP", (string)wrong["Message"]);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM GSTR_2_Report_API WHERE GstNumber = @g", gstin));
+            Assert.Equal("OTP Generated", (string)(await Press("1614")).Body["Message"]);
+
+            string line = await Services.LogLine("GST OTP for " + gstin);
+            var (_, verified) = await Press("1613", line.Substring(line.Length - 6));
+            Assert.Contains("access_token", (string)verified["Message"]);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM GSTR_1_Report_API WHERE GstNumber = @g AND FyPeriod = '072025' AND InvoiceType = 'B2B' AND IsActive = 1", gstin));
+            string party = (string)Db.Scalar("INSURANCE", "SELECT PartyGSTNumber FROM GSTR_2_Report_API WHERE GstNumber = @g AND FyPeriod = '072025' AND InvoiceType = 'B2B'", ("@g", gstin));
+            Db.Scalar("INSURANCE", "INSERT INTO other_gst_number_data VALUES (@p, 'Supplier Traders') ON DUPLICATE KEY UPDATE gst_name = gst_name", ("@p", party));
+
+            var (_, report) = await Press("1614");
+            Assert.Equal("Report Generated", (string)report["Message"]);
+            var purchase = report["Table"].Single(r => (string)r["Invoice Type"] == "B2B");
+            Assert.StartsWith("PI072025-", (string)purchase["Invoice Number"]);
+            Assert.Equal(party + "|Supplier Traders|072025", purchase["GSTIN/UIN of Recipient"] + "|" + purchase["Receiver Name"] + "|" + purchase["ReturnPeriod"]);
+            Assert.Equal(3, report["Table"].Count(r => (string)r["Invoice Number"] == "No Transaction"));
+        }
+
+        [Fact]
+        public async Task TheGstr1ReportFetchesTheMonthFromTheGstPortalByOtpThenReadsItBack()
+        {
+            var (userid, token) = await SignIn();
+            string gstin = NewGstin(), company = "GSTR1 Co " + gstin;
+            Db.Scalar("INSURANCE", "INSERT INTO products (ProductName, company_name, Gstnumber, GstPanelID) VALUES ('GST', @c, @g, @u)", ("@c", company), ("@g", gstin), ("@u", "user" + gstin));
+            Task<(HttpStatusCode Status, JToken Body)> Report(string fetch, string otp) => Site.PostJson("api/Login/PostDynamic", new
+            {
+                Userid = userid, ModuleID = "336", ButtonID = "2000",
+                PostedJson = new[] { new { FieldName = "From", FieldValue = "2025-07-01" }, new { FieldName = "To", FieldValue = "2025-08-01" }, new { FieldName = "Company", FieldValue = company + "|" },
+                    new { FieldName = "ReportType", FieldValue = "GSTR1" }, new { FieldName = "Fetch Report From GST", FieldValue = fetch }, new { FieldName = "otp", FieldValue = otp } },
+            }, token);
+
+            var (_, asked) = await Report("YES", "");
+            Assert.Equal("2001|True", asked["fields"][0]["FieldID"] + "|" + asked["fields"][0]["Visibility"]);
+            Assert.Empty(asked["Table"]);
+            string line = await Services.LogLine("GST OTP for " + gstin);
+            var (_, fetched) = await Report("YES", line.Substring(line.Length - 6));
+            Assert.Equal("3 Record(s) Found..", (string)fetched["Message"]);
+            Assert.Equal("B2B,B2BA,CDNR", string.Join(",", fetched["Table"].Select(r => (string)r["InvoiceType"]).OrderBy(t => t)));
+            var (_, stored) = await Report("NO", "");
+            Assert.Equal(fetched["Table"].ToString(), stored["Table"].ToString());
+        }
     }
 }
