@@ -1081,3 +1081,26 @@ CREATE TABLE other_gst_number_data (
     gst_number VARCHAR(15) NOT NULL PRIMARY KEY,
     gst_name VARCHAR(200) NOT NULL
 );
+
+-- GSTR-2 difference report (PostDynamic 324/1614, report type DIFF): the bills with GST input put
+-- through approvals, matched against the GSTR-2A lines by bill number and supplier GSTIN; CreateDatefy
+-- moves a bill's FilePeriodFrom/FilePeriodTo to the month the supplier filed it in.
+CREATE TABLE ApprovalsGST (
+    app_id INT AUTO_INCREMENT PRIMARY KEY,
+    account_of VARCHAR(200) NOT NULL DEFAULT '',
+    billno VARCHAR(100) NOT NULL DEFAULT '',
+    billdate DATE NULL,
+    mainbillno VARCHAR(100) NOT NULL DEFAULT '',
+    vengstnumber VARCHAR(15) NOT NULL DEFAULT '',
+    report_type VARCHAR(20) NOT NULL DEFAULT 'GSTR-2',
+    gst_input VARCHAR(10) NOT NULL DEFAULT 'yes',
+    gst_frm VARCHAR(20) NULL,
+    gst_on DECIMAL(18,2) NOT NULL DEFAULT 0,
+    gst_rate DECIMAL(9,2) NOT NULL DEFAULT 0,
+    CGST DECIMAL(18,2) NOT NULL DEFAULT 0,
+    SGST DECIMAL(18,2) NOT NULL DEFAULT 0,
+    IGST DECIMAL(18,2) NOT NULL DEFAULT 0,
+    bill_amount DECIMAL(18,2) NOT NULL DEFAULT 0,
+    FilePeriodFrom DATE NULL,
+    FilePeriodTo DATE NULL
+);

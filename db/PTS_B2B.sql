@@ -150,3 +150,41 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- GSTR-2 difference report (PostDynamic 324/1614, report type DIFF): the purchase invoices booked in
+-- the back office (GSTR-2P entries, whose InvPeriodFrom/InvPeriodTo CreateDatefy moves to the filed
+-- month), hotel bookings and flight invoices that a GSTR-2A line may stand for, and the party names
+-- (INSURANCE's other_gst_number_data, read here under the same name).
+CREATE TABLE agent_gst_entry (
+    invoice_id INT AUTO_INCREMENT PRIMARY KEY,
+    companyname VARCHAR(200) NOT NULL DEFAULT '',
+    report_type VARCHAR(20) NOT NULL DEFAULT 'GSTR-2P',
+    GTInvoiceType VARCHAR(10) NOT NULL DEFAULT 'B2B',
+    invoice_no VARCHAR(100) NOT NULL DEFAULT '',
+    invoice_date DATE NULL,
+    gst_number VARCHAR(15) NOT NULL DEFAULT '',
+    place_of_supply VARCHAR(10) NOT NULL DEFAULT '',
+    gst_on DECIMAL(18,2) NOT NULL DEFAULT 0,
+    gst_rate DECIMAL(9,2) NOT NULL DEFAULT 0,
+    CGST DECIMAL(18,2) NOT NULL DEFAULT 0,
+    SGST DECIMAL(18,2) NOT NULL DEFAULT 0,
+    IGST DECIMAL(18,2) NOT NULL DEFAULT 0,
+    totalgst DECIMAL(18,2) NOT NULL DEFAULT 0,
+    InvPeriodFrom DATE NULL,
+    InvPeriodTo DATE NULL
+);
+
+CREATE TABLE HotelBookings (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    BookingRefno VARCHAR(50), VenBlivno VARCHAR(100), BillDate DATE, Vengstnumber VARCHAR(15), AldevexBlivNo VARCHAR(50),
+    VenSchg DECIMAL(18,2), vencgstper DECIMAL(9,2), vensgstper DECIMAL(9,2), venigstper DECIMAL(9,2),
+    VenCGST DECIMAL(18,2), VenSGST DECIMAL(18,2), VenschgGst DECIMAL(18,2)
+);
+
+CREATE TABLE T_FLT_InvGST (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    InvGstinvno VARCHAR(100), Company VARCHAR(200), Flt_header VARCHAR(50), InvGston DECIMAL(18,2),
+    InvGSTRate DECIMAL(9,2), invcgst DECIMAL(18,2), invsgst DECIMAL(18,2), invigst DECIMAL(18,2)
+);
+
+CREATE VIEW other_gst_number_data AS SELECT o.gst_number, o.gst_name FROM INSURANCE.other_gst_number_data o;

@@ -35,6 +35,8 @@ namespace SqlServerStandIn
                 "FROM information_schema.COLUMNS c WHERE c.TABLE_SCHEMA = '$1') `COLUMNS`"),
             (new Regex(@"\bDATEADD\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPADD($1,"),   // same argument order
             (new Regex(@"\bDATEDIFF\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPDIFF($1,"), // end - start
+            (new Regex(@"\bLEN\s*\(", Options), "CHAR_LENGTH("),
+            (new Regex($@",\s*\*\s*(FROM\s+{Name}(?:\.{Name})*\s+(?:AS\s+)?(?!(?:WHERE|JOIN|LEFT|INNER|ON)\b)({Name}))", Options), ", $2.* $1"), // x, * FROM t a → x, a.* FROM t a
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);

@@ -261,11 +261,11 @@ namespace AdminPanelAPI.Tests
             var (userid, token) = await SignIn();
             string gstin = NewGstin(), company = "GST Co " + gstin;
             Db.Scalar("INSURANCE", "INSERT INTO products (ProductName, company_name, Gstnumber, GstPanelID) VALUES ('GST', @c, @g, @u)", ("@c", company), ("@g", gstin), ("@u", "user" + gstin));
-            Task<(HttpStatusCode Status, JToken Body)> Press(string button, string otp = "") => Site.PostJson("api/Login/PostDynamic", new
+            Task<(HttpStatusCode Status, JToken Body)> Press(string button, string otp = "", string report = "GSTR2") => Site.PostJson("api/Login/PostDynamic", new
             {
                 Userid = userid, ModuleID = "324", ButtonID = button,
                 PostedJson = new[] { new { FieldID = "1608", FieldValue = "2025-07-01" }, new { FieldID = "1609", FieldValue = "2025-07-31" }, new { FieldID = "1610", FieldValue = company },
-                    new { FieldID = "1611", FieldValue = "GSTR2" }, new { FieldID = "1612", FieldValue = otp } },
+                    new { FieldID = "1611", FieldValue = report }, new { FieldID = "1612", FieldValue = otp } },
             }, token);
 
             var (_, asked) = await Press("1614");
@@ -289,6 +289,22 @@ namespace AdminPanelAPI.Tests
             Assert.StartsWith("PI072025-", (string)purchase["Invoice Number"]);
             Assert.Equal(party + "|Supplier Traders|072025", purchase["GSTIN/UIN of Recipient"] + "|" + purchase["Receiver Name"] + "|" + purchase["ReturnPeriod"]);
             Assert.Equal(3, report["Table"].Count(r => (string)r["Invoice Number"] == "No Transaction"));
+
+            int id = Random.Next(100000, 999999);
+            Db.Scalar("PTS_B2B", "INSERT INTO agent_gst_entry (invoice_id, companyname, invoice_no, invoice_date, gst_number, gst_on, gst_rate, InvPeriodFrom, InvPeriodTo) " +
+                "SELECT @id, @c, a.InvNumber, a.InvDate, a.PartyGSTNumber, a.gston, 18, '2025-06-01', '2025-06-30' FROM INSURANCE.GSTR_2_Report_API a WHERE a.GstNumber = @g AND a.InvoiceType = 'B2B' AND a.FyPeriod = '072025'",
+                ("@id", id), ("@c", company), ("@g", gstin));
+            Db.Scalar("PTS_B2B", "INSERT INTO agent_gst_entry (invoice_id, companyname, invoice_no, invoice_date, gst_number, gst_on, gst_rate, InvPeriodFrom) VALUES (@id, @c, @n, '2025-07-10', @p, 500, 18, '2025-07-10')",
+                ("@id", id + 1), ("@c", company), ("@n", "GT-" + id), ("@p", party));
+            Db.Scalar("INSURANCE", "INSERT INTO ApprovalsGST (account_of, billno, billdate, vengstnumber, gst_on, gst_rate, FilePeriodFrom, FilePeriodTo) VALUES (@c, @n, '2025-07-05', @p, 700, 18, '2025-07-05', '2025-07-31')",
+                ("@c", company), ("@n", "AP-" + id), ("@p", party));
+            var (_, diff) = await Press("1614", "", "DIFF");
+            Assert.Equal("Report Generated", (string)diff["Message"]);
+            string Message(string number) => (string)diff["Table"].First(r => (string)r["Invoice Number"] == "'" + number)["Message"];
+            Assert.Equal("File in Another Period by Client", Message((string)purchase["Invoice Number"]));
+            Assert.Equal("Not found In GSTR-2 API", Message("GT-" + id));
+            Assert.Equal("Not found In GSTR-2 API", Message("AP-" + id));
+            Assert.Equal("2025-07-01|2025-07-31", Db.Scalar("PTS_B2B", "SELECT CONCAT(InvPeriodFrom, '|', InvPeriodTo) FROM agent_gst_entry WHERE invoice_id = @id", ("@id", id)));
         }
 
         [Fact]
