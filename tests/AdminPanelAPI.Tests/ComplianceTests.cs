@@ -59,6 +59,7 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(1, Count("SELECT COUNT(*) FROM GSTR_1_Summary WHERE gstin = @g AND IsActive = 1", gstin));
 
             await Site.PostJson("api/Login/GetCompleteGST2A", period, token);
+            Assert.Equal("", (string)(await Site.PostJson("api/Login/SaveGSTR1", period, token)).Body);
             Assert.Equal(1, Count("SELECT COUNT(*) FROM GSTR_2_Report_API WHERE GstNumber = @g AND InvoiceType = 'B2B' AND InvNumber LIKE 'PI042025-%' AND IsActive = 1", gstin));
         }
 
