@@ -8,7 +8,7 @@ set -uo pipefail
 ROOT=$(cd "$(dirname "$0")" && pwd)
 RUN="$ROOT/.run"
 SITE=http://127.0.0.1:18080
-export MONO_IOMAP=all
+export MONO_IOMAP=all MONO_MANAGED_WATCHER=disabled
 export DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
 
 MARIADB_PORT=13306
@@ -34,6 +34,21 @@ make_folders() {
     cp -r "$ROOT/files/." "$RUN/"
 }
 
+# The mail servers: dovecot (IMAP, 127.0.0.1:10143) under conf/dovecot.conf and the SMTP server
+# stubs/Mail/smtpd.py (127.0.0.1:10025), both on the Maildirs of .run/mail.
+start_mail() {
+    rm -rf "$RUN/mail" "$RUN/dovecot"
+    mkdir -p "$RUN/mail" "$RUN/dovecot/state"
+    touch "$RUN/mail/users"
+    local uid
+    uid=$(id -u); [ "$uid" -eq 0 ] && uid=$(id -u mail) && chown "$uid:$uid" "$RUN/mail"
+    sed "s|@RUN@|$RUN|g; s|@UID@|$uid|g" "$ROOT/conf/dovecot.conf" >"$RUN/dovecot.conf"
+    (exec dovecot -F -c "$RUN/dovecot.conf" >>"$RUN/dovecot.log" 2>&1) &
+    echo $! >"$RUN/dovecot.pid"
+    (exec /usr/bin/python3 "$ROOT/stubs/Mail/smtpd.py" "$RUN/mail" 10025 "$uid" >"$RUN/smtp.log" 2>&1) &
+    echo $! >"$RUN/smtp.pid"
+}
+
 # A fresh MariaDB with one database per db/<Database>.sql.
 start_mariadb() {
     rm -rf "$RUN/mariadb"
@@ -57,7 +72,7 @@ start_mariadb() {
 
 stop() {
     local name pid i
-    for name in nginx mono services tds mariadb; do
+    for name in nginx mono services tds mariadb dovecot smtp; do
         [ -f "$RUN/$name.pid" ] || continue
         pid=$(cat "$RUN/$name.pid")
         kill "$pid" 2>/dev/null
@@ -86,6 +101,7 @@ start() {
     local i
     for ((i = 0; i < 60; i++)); do (echo >/dev/tcp/127.0.0.1/$TDS_PORT) 2>/dev/null && break; sleep 0.5; done
     make_folders
+    start_mail
     (exec dotnet "$ROOT/stubs/Services/bin/Debug/net10.0/ServicesStandIn.dll" --port 18090 >"$RUN/services.log" 2>&1) &
     echo $! >"$RUN/services.pid"
     for ((i = 0; i < 60; i++)); do (echo >/dev/tcp/127.0.0.1/18090) 2>/dev/null && break; sleep 0.5; done

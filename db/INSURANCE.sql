@@ -142,3 +142,30 @@ CREATE TABLE agent (
 CREATE TABLE testtable (
     col1 VARCHAR(100) NOT NULL
 );
+
+-- Mailbox (issue 14): each user's mailbox: its inbox and sent tables in EmailHtml, its password on the
+-- mail server and the server kind (MailType 0 Smarter, 1 Gmail); permission names the users whose mails
+-- are marked read when opened.
+CREATE TABLE EmailList (
+    userid VARCHAR(200) NOT NULL PRIMARY KEY,
+    EmailPass VARCHAR(200) NOT NULL DEFAULT '',
+    InboxTable VARCHAR(128) NOT NULL,
+    SentTable VARCHAR(128) NOT NULL DEFAULT '',
+    MailType VARCHAR(5) NOT NULL DEFAULT '0'
+);
+
+CREATE TABLE permission (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    MailReadonOpen VARCHAR(200) NOT NULL
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetUseridEmailCredentials(IN Userid VARCHAR(200))
+BEGIN
+    SELECT e.InboxTable AS inboxtable, e.EmailPass, e.SentTable, e.MailType, e.userid AS Userid
+    FROM EmailList e
+    WHERE e.userid = Userid;
+END //
+
+DELIMITER ;

@@ -153,7 +153,7 @@ namespace AdminPanelAPI
         public DataSet GetMailReadLogs(string Msgnum, string Foldername)
         {
             string constr = ConfigurationManager.ConnectionStrings["CommonDB_For_UI"].ConnectionString;
-            string query = "Select ip_address as IPAddress,UserID,FolderName,Remarks,EntryDate,Msgnum,EmailID from ip_Log_Report where msgnum=@msgnum and foldername=@foldername order by EntryDate desc";
+            string query = "Select ip_address as IPAddress,UserID,FolderName,Remarks,EntryDate,Msgnum,EmailID from ip_Log_ReportMail where msgnum=@msgnum and foldername=@foldername order by EntryDate desc";
             DataSet ds = new DataSet();
             using (SqlConnection conn = new SqlConnection(constr))
             {

@@ -260,7 +260,7 @@ namespace AdminPanelAPI.Controllers
                     EmailID = myclass.EmailID;
                 }
 
-                string threadfilepath = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\Req_Resp\UpdateMailTagBulk\" + DateTime.Now.ToString("dd-MM-yyyy") + "\\";
+                string threadfilepath = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + (@"AdminPanelAPI\Req_Resp\UpdateMailTagBulk\" + DateTime.Now.ToString("dd-MM-yyyy") + "\\").Replace('\\', Path.DirectorySeparatorChar);
                 if (!Directory.Exists(threadfilepath))
                     Directory.CreateDirectory(threadfilepath);
                 Random random = new Random();
@@ -354,7 +354,7 @@ namespace AdminPanelAPI.Controllers
                     EmailID = myclass.EmailID;
                 }
 
-                string threadfilepath = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\Req_Resp\UpdateMailTagBulkCondition\" + DateTime.Now.ToString("dd-MM-yyyy") + "\\";
+                string threadfilepath = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + (@"AdminPanelAPI\Req_Resp\UpdateMailTagBulkCondition\" + DateTime.Now.ToString("dd-MM-yyyy") + "\\").Replace('\\', Path.DirectorySeparatorChar);
                 if (!Directory.Exists(threadfilepath))
                     Directory.CreateDirectory(threadfilepath);
                 Random random = new Random();

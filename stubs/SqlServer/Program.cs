@@ -34,6 +34,7 @@ namespace SqlServerStandIn
                 DefaultCommandTimeout = 0,
             };
 
+            Builtins.Install(settings.ConnectionString);
             var listener = new TcpListener(IPAddress.Loopback, portNumber);
             listener.Start();
             Console.WriteLine($"SQL Server stand-in listening on 127.0.0.1:{portNumber} (MariaDB at {settings.Server})");

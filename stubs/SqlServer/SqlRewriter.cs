@@ -21,6 +21,11 @@ namespace SqlServerStandIn
             (new Regex($@"(?<![\w$#`.@])(?:dbo|`dbo`)\.(?={Name})", Options), ""),               // dbo.t → t
             (new Regex(@"\bISNULL\s*\(", Options), "IFNULL("),
             (new Regex(@"\bGETDATE\s*\(\s*\)", Options), "NOW()"),
+            (new Regex(@"\bOFFSET\s+(\S+?)\s+ROWS?\s+FETCH\s+(?:NEXT|FIRST)\s+(\S+?)\s+ROWS?\s+ONLY\b", Options), "LIMIT $2 OFFSET $1"),
+            (new Regex(@"\bLEN\s*\(", Options), "CHAR_LENGTH("),
+            (new Regex(@"^\s*;", Options), ""),                                                   // ;WITH → WITH
+            (new Regex(@"\bDECOMPRESS\s*\(", Options), "sqlserver.gzip_decompress("),           // stubs/SqlServer/Builtins.cs
+            (new Regex(@"\bCOMPRESS\s*\(", Options), "sqlserver.gzip_compress("),
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);
@@ -33,7 +38,11 @@ namespace SqlServerStandIn
             var setAside = new List<string>();
             string code = SetAside(tsql, setAside);
 
+            code = OuterApply(code);
             foreach (var (pattern, replacement) in Rules) code = pattern.Replace(code, replacement);
+            code = ConvertText(code);
+            code = Contains(code);
+            code = Concat(code, setAside);
 
             changesDatabase = false;
             string[] statements = code.Split(';');
@@ -64,6 +73,130 @@ namespace SqlServerStandIn
                 + statement.Substring(match.Index + match.Length);
             string body = rewritten.TrimEnd();
             return body + " LIMIT " + count + rewritten.Substring(body.Length);
+        }
+
+        private static readonly Regex ConvertHead = new Regex(@"\bCONVERT\s*\(\s*(N?VARCHAR|VARBINARY)\s*\(\s*(?:MAX|\d+)\s*\)\s*,", Options);
+
+        // CONVERT(NVARCHAR(MAX), bytes) reads the bytes as UTF-16 text and CONVERT(VARBINARY(MAX), text)
+        // gives the text's UTF-16 bytes, as SQL Server does for NVARCHAR.
+        private static string ConvertText(string code)
+        {
+            Match m;
+            while ((m = ConvertHead.Match(code)).Success)
+            {
+                int close = Close(code, m.Index + m.Value.IndexOf('('));
+                if (close < 0) break;
+                string arg = code.Substring(m.Index + m.Length, close - m.Index - m.Length);
+                string text = m.Groups[1].Value.ToUpperInvariant() == "VARBINARY"
+                    ? $"CAST(CONVERT({arg} USING utf16le) AS BINARY)" : $"CONVERT({arg} USING utf16le)";
+                code = code.Substring(0, m.Index) + text + code.Substring(close + 1);
+            }
+            return code;
+        }
+
+        private static readonly Regex ContainsHead = new Regex(@"\bCONTAINS\s*\(", Options);
+
+        // Full-text CONTAINS(column, words) or CONTAINS((c1, c2), words) → the columns holding the words.
+        private static string Contains(string code)
+        {
+            Match m;
+            while ((m = ContainsHead.Match(code)).Success)
+            {
+                int close = Close(code, m.Index + m.Length - 1);
+                if (close < 0) break;
+                List<string> args = TopLevelSplit(code.Substring(m.Index + m.Length, close - m.Index - m.Length));
+                if (args.Count != 2) break;
+                string columns = args[0].Trim();
+                if (columns.StartsWith("(")) columns = columns.Substring(1, columns.Length - 2);
+                var tests = new List<string>();
+                foreach (string column in TopLevelSplit(columns)) tests.Add($"{column.Trim()} LIKE CONCAT('%', {args[1].Trim()}, '%')");
+                code = code.Substring(0, m.Index) + "(" + string.Join(" OR ", tests) + ")" + code.Substring(close + 1);
+            }
+            return code;
+        }
+
+        private const string Operand = @"(?:\u0001\d+\u0002|@\w+|(?:[A-Za-z_][\w$#]*\.)?[A-Za-z_][\w$#]*)";
+        private static readonly Regex PlusChain = new Regex($@"{Operand}(?:\s*\+\s*{Operand})+", Options);
+
+        // a + b on strings (one of them a string literal) → CONCAT(a, b).
+        private static string Concat(string code, List<string> setAside)
+        {
+            return PlusChain.Replace(code, m =>
+            {
+                string[] parts = m.Value.Split('+');
+                bool text = false;
+                foreach (string part in parts)
+                {
+                    Match p = Placeholder.Match(part.Trim());
+                    if (p.Success && setAside[int.Parse(p.Groups[1].Value)].StartsWith("'")) text = true;
+                }
+                if (!text) return m.Value;
+                for (int i = 0; i < parts.Length; i++) parts[i] = parts[i].Trim();
+                return "CONCAT(" + string.Join(", ", parts) + ")";
+            });
+        }
+
+        private static readonly Regex OuterApplyHead = new Regex(@"\bOUTER\s+APPLY\s*\(", Options);
+        private static readonly Regex ApplyBody = new Regex(@"^\s*SELECT\s+(?<cols>.*?)\s+FROM\s+(?<from>.*?)\s+WHERE\s+(?<where>.*?)\s+ORDER\s+BY\s+(?<order>.*?)\s+OFFSET\s+(?<o>\S+)\s+ROWS?\s+FETCH\s+(?:NEXT|FIRST)\s+(?<n>\S+)\s+ROWS?\s+ONLY\s*$", Options | RegexOptions.Singleline);
+        private static readonly Regex ApplyAlias = new Regex(@"^\s*(?:AS\s+)?([A-Za-z_]\w*)", Options);
+        private static readonly Regex Equality = new Regex(@"\b(\w+)\.(\w+)\s*=\s*(\w+)\.(\w+)", Options);
+
+        // A OUTER APPLY (SELECT ... FROM t a WHERE a.k = A.k ... ORDER BY o OFFSET x ROWS FETCH NEXT y ROWS ONLY) X
+        // → A LEFT JOIN (the same rows of every k, numbered in the order o within each k) X on k and the numbers.
+        private static string OuterApply(string code)
+        {
+            Match m = OuterApplyHead.Match(code);
+            if (!m.Success) return code;
+            int close = Close(code, m.Index + m.Length - 1);
+            Match body = close < 0 ? Match.Empty : ApplyBody.Match(code.Substring(m.Index + m.Length, close - m.Index - m.Length));
+            Match alias = ApplyAlias.Match(code.Substring(close + 1));
+            if (!body.Success || !alias.Success) return code;
+            string inner = body.Groups["from"].Value.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries)[^1];
+            string where = body.Groups["where"].Value, key = null, outerKey = null;
+            foreach (Match eq in Equality.Matches(where))
+            {
+                bool left = eq.Groups[1].Value.Equals(inner, StringComparison.OrdinalIgnoreCase);
+                if (left == eq.Groups[3].Value.Equals(inner, StringComparison.OrdinalIgnoreCase)) continue;
+                key = left ? $"{eq.Groups[1].Value}.{eq.Groups[2].Value}" : $"{eq.Groups[3].Value}.{eq.Groups[4].Value}";
+                outerKey = left ? $"{eq.Groups[3].Value}.{eq.Groups[4].Value}" : $"{eq.Groups[1].Value}.{eq.Groups[2].Value}";
+                where = where.Substring(0, eq.Index) + "1 = 1" + where.Substring(eq.Index + eq.Length);
+                break;
+            }
+            if (key == null) return code;
+            string x = alias.Groups[1].Value, o = body.Groups["o"].Value, n = body.Groups["n"].Value;
+            string joined = $"LEFT JOIN (SELECT {body.Groups["cols"].Value}, {key} AS apply_key, ROW_NUMBER() OVER (PARTITION BY {key} ORDER BY {body.Groups["order"].Value}) AS apply_row"
+                + $" FROM {body.Groups["from"].Value} WHERE {where}) {x} ON {x}.apply_key = {outerKey} AND {x}.apply_row > {o} AND {x}.apply_row <= {o} + {n}";
+            return OuterApply(code.Substring(0, m.Index) + joined + code.Substring(close + 1 + alias.Length));
+        }
+
+        // The index of the parenthesis closing the one at open, or -1.
+        private static int Close(string code, int open)
+        {
+            int depth = 0;
+            for (int i = open; i < code.Length; i++)
+            {
+                if (code[i] == '(') depth++;
+                else if (code[i] == ')' && --depth == 0) return i;
+            }
+            return -1;
+        }
+
+        private static List<string> TopLevelSplit(string text)
+        {
+            var parts = new List<string>();
+            int depth = 0, start = 0;
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (text[i] == '(') depth++;
+                else if (text[i] == ')') depth--;
+                else if (text[i] == ',' && depth == 0)
+                {
+                    parts.Add(text.Substring(start, i - start));
+                    start = i + 1;
+                }
+            }
+            parts.Add(text.Substring(start));
+            return parts;
         }
 
         // Replaces literals, comments and quoted names by \u0001n\u0002 markers (kept in setAside);

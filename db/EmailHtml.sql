@@ -1,0 +1,160 @@
+-- EmailHtml (connection strings CLOUD2, MappedEmails, EmailCon): the mail lists.
+-- Procedure parameters carry the names the C# passes; columns are always qualified by a table alias.
+
+-- Mailbox (issue 14). Each mailbox has its own inbox table, named by INSURANCE's EmailList, and a
+-- <table>_files table of its attachments; Inbox and Inbox_files are their shape (CREATE TABLE ... LIKE).
+-- HTMLBODY_BIN holds the HTML body through COMPRESS; HTMLBODY a body kept as text (drafts) or the path
+-- of a stored body file (MAILHTMLBODY...).
+CREATE TABLE Inbox (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    MSGNUM INT NOT NULL,
+    FolderPath VARCHAR(300) NOT NULL,
+    SUBJECT VARCHAR(1000) NOT NULL DEFAULT '',
+    FROMMAIL VARCHAR(1000) NOT NULL DEFAULT '',
+    TOMAIL VARCHAR(2000) NOT NULL DEFAULT '',
+    CC VARCHAR(2000) NOT NULL DEFAULT '',
+    BCC VARCHAR(2000) NOT NULL DEFAULT '',
+    MAILDATE DATETIME NOT NULL,
+    Groupcnt INT NOT NULL DEFAULT 1,
+    Groupnum VARCHAR(50) NOT NULL DEFAULT '',
+    mailread BOOLEAN NOT NULL DEFAULT 0,
+    IsStarred BOOLEAN NOT NULL DEFAULT 0,
+    IsAttachment BOOLEAN NOT NULL DEFAULT 0,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    TEXTBODY TEXT,
+    HTMLBODY MEDIUMTEXT,
+    HTMLBODY_BIN MEDIUMBLOB,
+    VendorName VARCHAR(200),
+    VendorTag VARCHAR(200),
+    MappingType VARCHAR(100),
+    RecordID VARCHAR(50),
+    TaskID VARCHAR(50),
+    createdon DATETIME
+);
+
+CREATE TABLE Inbox_files (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    MSGNUM INT NOT NULL,
+    FolderPath VARCHAR(300) NOT NULL,
+    filename VARCHAR(500) NOT NULL,
+    FILEPATH VARCHAR(1000) NOT NULL,
+    FileSize VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+-- Mails handed from one user to another as tasks.
+CREATE TABLE TransferEmails (
+    TaskID INT AUTO_INCREMENT PRIMARY KEY,
+    SenderID VARCHAR(200) NOT NULL,
+    RecEmail VARCHAR(200) NOT NULL,
+    Priority VARCHAR(50) NOT NULL DEFAULT '',
+    SUBJECT VARCHAR(1000) NOT NULL DEFAULT '',
+    CC VARCHAR(2000) NOT NULL DEFAULT '',
+    BCC VARCHAR(2000) NOT NULL DEFAULT '',
+    TEXTBODY TEXT,
+    HTMLBODY MEDIUMTEXT,
+    MAILDATE DATETIME NOT NULL,
+    TransferTime DATETIME NOT NULL,
+    EndTime DATETIME NOT NULL,
+    ismailread BOOLEAN NOT NULL DEFAULT 0,
+    status VARCHAR(50) NOT NULL DEFAULT '',
+    UpdateBy VARCHAR(200) NOT NULL DEFAULT '',
+    UpdateTime VARCHAR(30) NOT NULL DEFAULT '',
+    IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE TransferEmail_Files (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    TaskID INT NOT NULL,
+    SenderID VARCHAR(200) NOT NULL,
+    RecEmail VARCHAR(200) NOT NULL,
+    filename VARCHAR(500) NOT NULL,
+    FILEPATH VARCHAR(1000) NOT NULL,
+    FileSize VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE MailFolderPath (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    FolderPath VARCHAR(300) NOT NULL,
+    Userid VARCHAR(200) NOT NULL,
+    IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+
+-- The tags a mailbox shows as tabs of its own (FilterEmailsENCv2*).
+CREATE TABLE EmailViewTagsMapping (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Userid VARCHAR(200) NOT NULL,
+    TagName VARCHAR(200) NOT NULL,
+    IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+
+-- Tagged mails of every mailbox in one place.
+CREATE TABLE MappedEmails (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    IsActive BOOLEAN NOT NULL DEFAULT 1,
+    CreatedOn DATETIME,
+    UserID VARCHAR(200),
+    CC VARCHAR(2000),
+    TOMAIL VARCHAR(2000),
+    BCC VARCHAR(2000),
+    SUBJECT VARCHAR(1000),
+    HTMLBODY MEDIUMTEXT,
+    FROMMAIL VARCHAR(1000),
+    MAILDATE DATETIME,
+    MSGNUM VARCHAR(50),
+    TEXTBODY TEXT,
+    FOLDERPATH VARCHAR(300),
+    VendorName VARCHAR(200),
+    VendorTag VARCHAR(200),
+    RECORDID VARCHAR(50),
+    MappingType VARCHAR(100)
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetEmailFolderList(IN userid VARCHAR(200))
+BEGIN
+    SELECT f.FolderPath AS FolderName FROM MailFolderPath f
+    WHERE f.Userid = userid AND f.IsActive = 1 ORDER BY f.Recnumber;
+END //
+
+CREATE PROCEDURE CreateMailFolder(IN userid VARCHAR(200), IN MailFolderName VARCHAR(300))
+BEGIN
+    INSERT INTO MailFolderPath (FolderPath, Userid, IsActive) VALUES (MailFolderName, userid, 1);
+END //
+
+CREATE PROCEDURE MoveMailFolder(IN userid VARCHAR(200), IN oldfolderpath VARCHAR(300), IN newfolderpath VARCHAR(300))
+BEGIN
+    UPDATE MailFolderPath f SET f.FolderPath = newfolderpath WHERE f.Userid = userid AND f.FolderPath = oldfolderpath;
+END //
+
+CREATE PROCEDURE DeleteMailFolder(IN userid VARCHAR(200), IN MailFolderName VARCHAR(300))
+BEGIN
+    UPDATE MailFolderPath f SET f.IsActive = 0 WHERE f.Userid = userid AND f.FolderPath = MailFolderName;
+END //
+
+CREATE PROCEDURE GetEmailViewTagsMapping(IN Userid VARCHAR(200))
+BEGIN
+    SELECT t.TagName FROM EmailViewTagsMapping t WHERE t.Userid = Userid AND t.IsActive = 1 ORDER BY t.Recnumber;
+END //
+
+-- Re-tags a mail already in MappedEmails; cnt 0 tells the caller to copy it in.
+CREATE PROCEDURE Insert_UpdateCommonVendorTag(IN msgnum VARCHAR(50), IN folderpath VARCHAR(300), IN Userid VARCHAR(200),
+    IN VendorName VARCHAR(200), IN VendorTag VARCHAR(200), IN MappingType VARCHAR(100))
+BEGIN
+    UPDATE MappedEmails m SET m.VendorName = VendorName, m.VendorTag = VendorTag, m.MappingType = MappingType
+    WHERE m.MSGNUM = msgnum AND m.FOLDERPATH = folderpath AND m.UserID = Userid;
+    SELECT ROW_COUNT() AS cnt;
+END //
+
+CREATE PROCEDURE InsertMappedEmails(IN Createdon VARCHAR(30), IN UserID VARCHAR(200), IN CC VARCHAR(2000), IN `To` VARCHAR(2000),
+    IN BCC VARCHAR(2000), IN subject VARCHAR(1000), IN htmlbody MEDIUMTEXT, IN `From` VARCHAR(1000), IN Maildate VARCHAR(30),
+    IN Msgnum VARCHAR(50), IN TextBody TEXT, IN Mailfoldername VARCHAR(300), IN Vendorname VARCHAR(200), IN Vendortag VARCHAR(200),
+    IN RecordID VARCHAR(50), IN MappingType VARCHAR(100))
+BEGIN
+    INSERT INTO MappedEmails (IsActive, CreatedOn, UserID, CC, TOMAIL, BCC, SUBJECT, HTMLBODY, FROMMAIL, MAILDATE, MSGNUM,
+        TEXTBODY, FOLDERPATH, VendorName, VendorTag, RECORDID, MappingType)
+    VALUES (1, Createdon, UserID, CC, `To`, BCC, subject, htmlbody, `From`, Maildate, Msgnum, TextBody, Mailfoldername,
+        Vendorname, Vendortag, RecordID, MappingType);
+END //
+
+DELIMITER ;
