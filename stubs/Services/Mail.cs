@@ -1,7 +1,8 @@
 // Stand-in for the mail services: the mail-sync service (/mailsync, api/proposal/ReadEmails, which
 // reads a mailbox into its inbox table; here it counts the syncs asked of each mailbox and answers
 // that count) and the mail file store (/files: PUT /files/<path> stores a file, as the mail sync
-// does with mail bodies; api/proposal/DownloadFilesfromDropbox answers a stored file in base64).
+// does with mail bodies and attachments, GET /files/<path> answers it (DownloadLink); and
+// api/proposal/DownloadFilesfromDropbox answers a stored file in base64).
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -34,6 +35,8 @@ namespace ServicesStandIn
                 Files[path] = body.ToArray();
                 return Results.Ok(new { FilePath = path, Size = body.Length });
             });
+            app.MapGet("/files/{**path}", (string path) =>
+                Files.TryGetValue(path, out byte[] file) ? Results.Bytes(file) : Results.NotFound());
             app.MapPost("/files/api/proposal/DownloadFilesfromDropbox", async (HttpRequest request) =>
             {
                 string path = JsonDocument.Parse(await Program.ReadBody(request)).RootElement.GetProperty("Filepath").GetString() ?? "";

@@ -36,12 +36,12 @@ namespace AdminPanelAPI.Tests
 
         // A mail as the mail sync stores it, its HTML body through the stand-in's COMPRESS.
         public void Mail(int msgnum, string folder, string subject, string text, string date = "2026-03-01 10:00", string from = "Ann <ann@vendor.example>",
-            bool starred = false, string group = "", string tag = null)
+            bool starred = false, string group = "", string tag = null, string html = null)
         {
             Db.Scalar("EmailHtml", $"INSERT INTO {Table} (MSGNUM, FolderPath, SUBJECT, FROMMAIL, TOMAIL, MAILDATE, TEXTBODY, IsStarred, Groupnum, VendorTag, HTMLBODY_BIN) " +
                 "VALUES (@n, @f, @s, @from, @to, @d, @t, @star, @g, @tag, sqlserver.gzip_compress(CAST(CONVERT(@html USING utf16le) AS BINARY)))",
                 ("@n", msgnum), ("@f", folder), ("@s", subject), ("@from", from), ("@to", User), ("@d", date), ("@t", text), ("@star", starred),
-                ("@g", group), ("@tag", tag), ("@html", "<p>" + text + "</p>"));
+                ("@g", group), ("@tag", tag), ("@html", html ?? "<p>" + text + "</p>"));
         }
 
         public object Column(string column, int msgnum) => Db.Scalar("EmailHtml", $"SELECT {column} FROM {Table} WHERE MSGNUM = @n", ("@n", msgnum));
@@ -76,7 +76,7 @@ namespace AdminPanelAPI.Tests
 
             JToken opened = await box.Post("GetMessageDetails", new { Userid = box.User, FolderName = "Inbox", Msgnum = "1" });
             Assert.Equal("<p>quarterly invoice attached</p>", (string)opened["HtmlBodyPath"]);
-            Assert.Equal("http://127.0.0.1:18080/files/att/fares.pdf", (string)opened["Attachments"][0]["DownloadURL"]);
+            Assert.Equal("http://127.0.0.1:18090/files/att/fares.pdf", (string)opened["Attachments"][0]["DownloadURL"]);
             Assert.Equal(true, box.Column("mailread", 1));
             JToken thread = await box.Post("GetMessageDetailsConversation", new { Userid = box.User, FolderName = "Inbox", Msgnum = "2", Subject = "Re: Fares for March", GroupNum = "g1" });
             Assert.Equal(new[] { "2", "1" }, thread["MessageResponses"].Select(m => (string)m["Msgnum"]));
@@ -98,9 +98,13 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(new[] { "Inbox", "Airline" }, folders["mailfoldername"].Select(f => (string)f["FolderName"]));
             Assert.NotNull(await Services.LogLine("mailsync: " + box.User));
 
-            await new System.Net.Http.HttpClient().PutAsync("http://127.0.0.1:18090/files/bodies/" + box.Table + ".html", new System.Net.Http.StringContent("<h1>Stored</h1>"));
-            JToken body = await box.Post("ViewhtmlBody", new { Userid = box.User, Filepath = "bodies/" + box.Table + ".html" });
+            string stored = "MAILHTMLBODY/" + box.Table + ".html";
+            await new System.Net.Http.HttpClient().PutAsync("http://127.0.0.1:18090/files/" + stored, new System.Net.Http.StringContent("<h1>Stored</h1>"));
+            JToken body = await box.Post("ViewhtmlBody", new { Userid = box.User, Filepath = stored });
             Assert.Equal("<h1>Stored</h1>", (string)body["HtmlString"]);
+            box.Mail(4, "Inbox", "Long mail", "long", html: stored);
+            Assert.Equal("http://127.0.0.1:18090/files/" + stored, (string)(await box.Post("GetMessageDetails", new { Userid = box.User, FolderName = "Inbox", Msgnum = "4" }))["HtmlBodyPath"]);
+            Assert.Equal("<h1>Stored</h1>", (string)(await box.Post("GetMessageDetails", new { Userid = box.User, FolderName = "Inbox", Msgnum = "4" }))["HtmlBodyPath"]);
         }
 
         [Fact]
@@ -229,6 +233,20 @@ namespace AdminPanelAPI.Tests
             JToken attachment = thread["MessageResponses"].Single()["Attachments"].Single();
             Assert.Equal("https://logpanel.example/FILES/" + file, (string)attachment["DownloadLink2"]);
             Assert.Equal("balance 42", File.ReadAllText(Path.Combine(Site.Root, ".run", "Hosting", "AdminPanelAPI", "FILES", file)));
+        }
+
+        [Fact]
+        public async Task TransferredMailsAreListedAndOpenedFromTransferEmails()
+        {
+            var box = await Mailbox.New();
+            object task = Db.Scalar("EmailHtml", "INSERT INTO TransferEmails (SenderID, RecEmail, Priority, SUBJECT, TEXTBODY, HTMLBODY, MAILDATE, TransferTime, EndTime) " +
+                "VALUES ('lead@firm.example', @u, 'High', 'Check fares', 'please check', '<p>please check</p>', '2026-03-01', '2026-03-02 09:00', '2026-03-05 18:00'); SELECT LAST_INSERT_ID()", ("@u", box.User));
+            Db.Scalar("EmailHtml", "INSERT INTO TransferEmail_Files (TaskID, SenderID, RecEmail, filename, FILEPATH) VALUES (@t, 'lead@firm.example', @u, 'brief.pdf', 'tasks/brief.pdf')", ("@t", task), ("@u", box.User));
+            JToken list = await box.Post("GetMailList", new { Userid = box.User, MailboxType = "Inbox", IsTransfer = true, Priority = "High" });
+            Assert.Equal("2026-03-05 18:00:00", (string)list["emailLists"].Single()["Endtime"]);
+            JToken opened = await box.Post("GetMessageDetails", new { Userid = box.User, FolderName = "High", Msgnum = task.ToString(), IsTransfer = true });
+            Assert.Equal("<p>please check</p>", (string)opened["HtmlBodyPath"]);
+            Assert.Equal("brief.pdf", (string)opened["Attachments"].Single()["Filename"]);
         }
     }
 }
