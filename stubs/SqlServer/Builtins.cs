@@ -1,7 +1,8 @@
 // Stand-in for Microsoft SQL Server over MariaDB: SQL Server's built-in functions that MariaDB lacks,
 // as stored functions in the database `sqlserver`, made once at start. COMPRESS and DECOMPRESS speak
 // gzip as SQL Server's do (a client may gunzip what COMPRESS stored); the deflate data is written in
-// stored (uncompressed) blocks, and DECOMPRESS reads such blocks.
+// stored (uncompressed) blocks, and DECOMPRESS reads such blocks. fulltext_contains(text, words) answers
+// full-text CONTAINS for words joined by AND ("word", word*), without an index.
 using MySqlConnector;
 
 namespace SqlServerStandIn
@@ -42,6 +43,20 @@ BEGIN
         SET pos = pos + 5 + n;
         IF head & 1 THEN RETURN result; END IF;
     END LOOP;
+END",
+            @"CREATE OR REPLACE FUNCTION sqlserver.fulltext_contains(t LONGTEXT, words TEXT) RETURNS BOOLEAN DETERMINISTIC
+BEGIN
+    DECLARE rest TEXT DEFAULT CONCAT(TRIM(words), ' AND ');
+    DECLARE word TEXT;
+    DECLARE cut INT;
+    IF t IS NULL OR words IS NULL THEN RETURN NULL; END IF;
+    WHILE TRIM(rest) <> '' DO
+        SET cut = LOCATE(' AND ', rest);
+        SET word = TRIM(BOTH '*' FROM TRIM(BOTH '""' FROM TRIM(LEFT(rest, cut - 1))));
+        SET rest = SUBSTRING(rest, cut + 5);
+        IF word <> '' AND LOCATE(word, t) = 0 THEN RETURN FALSE; END IF;
+    END WHILE;
+    RETURN TRUE;
 END",
         };
 

@@ -96,7 +96,8 @@ namespace SqlServerStandIn
 
         private static readonly Regex ContainsHead = new Regex(@"\bCONTAINS\s*\(", Options);
 
-        // Full-text CONTAINS(column, words) or CONTAINS((c1, c2), words) → the columns holding the words.
+        // Full-text CONTAINS(column, words) or CONTAINS((c1, c2), words) → any of the columns holding the words
+        // (stubs/SqlServer/Builtins.cs).
         private static string Contains(string code)
         {
             Match m;
@@ -109,7 +110,7 @@ namespace SqlServerStandIn
                 string columns = args[0].Trim();
                 if (columns.StartsWith("(")) columns = columns.Substring(1, columns.Length - 2);
                 var tests = new List<string>();
-                foreach (string column in TopLevelSplit(columns)) tests.Add($"{column.Trim()} LIKE CONCAT('%', {args[1].Trim()}, '%')");
+                foreach (string column in TopLevelSplit(columns)) tests.Add($"sqlserver.fulltext_contains({column.Trim()}, {args[1].Trim()})");
                 code = code.Substring(0, m.Index) + "(" + string.Join(" OR ", tests) + ")" + code.Substring(close + 1);
             }
             return code;

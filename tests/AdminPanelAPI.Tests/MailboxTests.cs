@@ -135,11 +135,15 @@ namespace AdminPanelAPI.Tests
         public async Task AGmailMailboxDeletesToItsOwnTrash()
         {
             var box = await Mailbox.New();
-            string gmail = "drararel" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@gmail.example";
+            string gmail = "drararels" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@gmail.example";
             Mailbox.AddMailbox(gmail, box.Table, "1");
             box.Mail(1, "Inbox", "Hello", "hi");
             await box.Post("DeleteEmail", new { userid = box.User, EmailID = gmail, delEmailLists = new[] { new { Msgnum = "1", MailFolderName = "Inbox" } } });
             Assert.Equal("[Gmail]/Trash", box.Column("FolderPath", 1));
+            await box.Post("ShiftEmail", new { userid = box.User, EmailID = gmail, shiftmaillist = new[] { new { Msgnum = "1", OldMailFolderName = "Deleted Items", NewMailFolderName = "Receipts" } } });
+            Assert.Equal("Receipts", box.Column("FolderPath", 1));
+            await box.Post("DeleteMailFolder", new { userid = box.User, EmailID = gmail, Folderpath = "Receipts" });
+            Assert.Equal("Trash", box.Column("FolderPath", 1));
             box.Mail(2, "Inbox", "Hello again", "hi");
             await box.Post("DeleteEmail", new { userid = box.User, delEmailLists = new[] { new { Msgnum = "2", MailFolderName = "Inbox" } } });
             Assert.Equal("Deleted Items", box.Column("FolderPath", 2));
@@ -198,7 +202,7 @@ namespace AdminPanelAPI.Tests
 
             JToken dated = await box.Post("FilterEmails", box.Filter("Inbox", start: "2026-02-10", end: "2026-02-13"));
             Assert.Equal(new[] { "12", "11", "10" }, dated["emailLists"].Select(m => (string)m["MSGNUM"]));
-            JToken words = await box.Post("FilterEmails", box.Filter("Inbox", "invoice", "2026-02-01", "2026-02-28"));
+            JToken words = await box.Post("FilterEmails", box.Filter("Inbox", "invoice due", "2026-02-01", "2026-02-28"));
             Assert.Equal(9, (int)words["MailCount"]);
             JToken stars = await box.Post("FilterEmails", box.Filter("Inbox", starred: true));
             Assert.Equal(new[] { "27", "18", "9" }, stars["emailLists"].Select(m => (string)m["MSGNUM"]));
