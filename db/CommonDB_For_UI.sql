@@ -1830,3 +1830,37 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Mailbox (issue 14): the mail-open log that GetMailReadLog reads and
+-- the last mail sync of each mailbox (Getmailsync answers 1 when a sync is due, at most every 5 minutes).
+CREATE TABLE ip_Log_ReportMail (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    ip_address VARCHAR(100),
+    ip_address2 VARCHAR(100),
+    userid VARCHAR(200),
+    Foldername VARCHAR(300),
+    remarks VARCHAR(500),
+    EntryDate DATETIME,
+    msgnum VARCHAR(50),
+    EmailID VARCHAR(200)
+);
+
+CREATE TABLE MailSync (
+    EmailID VARCHAR(200) NOT NULL PRIMARY KEY,
+    UpdateTime DATETIME NOT NULL
+);
+
+DELIMITER //
+
+CREATE PROCEDURE Getmailsync(IN EmailID VARCHAR(200), IN UpdateTime VARCHAR(30))
+BEGIN
+    DECLARE due INT;
+    SELECT COUNT(*) = 0 INTO due FROM MailSync m
+    WHERE m.EmailID = EmailID AND m.UpdateTime > UpdateTime - INTERVAL 5 MINUTE;
+    IF due THEN
+        REPLACE INTO MailSync (EmailID, UpdateTime) VALUES (EmailID, UpdateTime);
+    END IF;
+    SELECT due AS Cnt;
+END //
+
+DELIMITER ;

@@ -42,6 +42,7 @@ namespace ServicesStandIn
             Einvoice.Map(app);
             AiExtraction.Map(app);
             TdsReturns.Map(app);
+            Mail.Map(app);
             app.Run();
         }
 
