@@ -924,6 +924,16 @@ CREATE TABLE TableWidths (
     Userid VARCHAR(100) NOT NULL,
     IsDisplay BOOLEAN NOT NULL DEFAULT 1,
     UpdateDate DATETIME NOT NULL,
+    Islink BOOLEAN NOT NULL DEFAULT 0,
+    height VARCHAR(20) NOT NULL DEFAULT '',
+    ColWidth VARCHAR(20) NOT NULL DEFAULT '',
+    Fieldname VARCHAR(100) NOT NULL DEFAULT '',
+    FieldType VARCHAR(50) NOT NULL DEFAULT '',
+    ReadServerName VARCHAR(100) NOT NULL DEFAULT '',
+    ReadDBName VARCHAR(100) NOT NULL DEFAULT '',
+    ReadtableName VARCHAR(100) NOT NULL DEFAULT '',
+    ReadcolumnName VARCHAR(100) NOT NULL DEFAULT '',
+    LinkOpencolumn VARCHAR(100) NOT NULL DEFAULT '',
     PRIMARY KEY (ModuleID, ButtonID, Colname)
 );
 
@@ -1646,6 +1656,246 @@ BEGIN
     SELECT t.FieldTabname FROM ModuleTabStructure t GROUP BY t.FieldTabname ORDER BY MIN(t.Seqno), t.FieldTabname;
     SELECT t.FieldTabname AS fieldtabname, t.FieldName, t.ValueType, t.ReadServername, t.ReadDbname, t.ReadTabname, t.Readcolname
     FROM ModuleTabStructure t ORDER BY t.Seqno, t.RecID;
+END //
+
+DELIMITER ;
+
+
+
+-- TDS return workbook (CreateTDSSheet): Get_Data_TDSSheet answers the payer (the company's TDS
+-- details), the column headers of the payee, challan, payment and salary-detail sheets, then the
+-- company's deductees, challans and payments of the return type asked for (SALARY for 24Q, else 26Q).
+CREATE TABLE TDSCompany (
+    Company VARCHAR(100) NOT NULL PRIMARY KEY,
+    TAN VARCHAR(10), pan VARCHAR(10), branch VARCHAR(100), gstnumber VARCHAR(15), street VARCHAR(200),
+    area VARCHAR(100), city VARCHAR(100), state VARCHAR(50), pincode VARCHAR(6), email VARCHAR(100),
+    mobile VARCHAR(15), TDSPersonName VARCHAR(100)
+);
+
+CREATE TABLE TDSSheetColumns (
+    Sheet VARCHAR(20) NOT NULL,
+    Seq INT NOT NULL,
+    Colname VARCHAR(100) NOT NULL,
+    PRIMARY KEY (Sheet, Seq)
+);
+
+CREATE TABLE TDSDeductee (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Company VARCHAR(100) NOT NULL, Type VARCHAR(20) NOT NULL,
+    PAN VARCHAR(10), Name VARCHAR(100), Category VARCHAR(20)
+);
+
+CREATE TABLE TDSChallan (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Company VARCHAR(100) NOT NULL, Type VARCHAR(20) NOT NULL,
+    ChallanNo VARCHAR(10), BSRCode VARCHAR(10), DepositDate DATE, TDS DECIMAL(18,2)
+);
+
+CREATE TABLE TDSPayment (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Company VARCHAR(100) NOT NULL, Type VARCHAR(20) NOT NULL,
+    ChallanNo VARCHAR(10), PAN VARCHAR(10), Section VARCHAR(10), Amount DECIMAL(18,2), TDS DECIMAL(18,2), PaidOn DATE
+);
+
+DELIMITER //
+
+CREATE PROCEDURE Get_Data_TDSSheet(IN Type VARCHAR(20), IN Company VARCHAR(100))
+BEGIN
+    SELECT c.Company, c.TAN, c.pan, c.branch, c.gstnumber, c.street, c.area, c.city, c.state, c.pincode, c.email,
+        c.mobile, c.TDSPersonName
+    FROM TDSCompany c WHERE c.Company = Company;
+    SELECT h.Colname FROM TDSSheetColumns h WHERE h.Sheet = 'payee' ORDER BY h.Seq;
+    SELECT h.Colname FROM TDSSheetColumns h WHERE h.Sheet = 'challan' ORDER BY h.Seq;
+    SELECT h.Colname FROM TDSSheetColumns h WHERE h.Sheet = 'payment' ORDER BY h.Seq;
+    SELECT h.Colname FROM TDSSheetColumns h WHERE h.Sheet = 'salary_detail' ORDER BY h.Seq;
+    SELECT ROW_NUMBER() OVER (ORDER BY d.Recnumber) AS SNo, d.PAN, d.Name, d.Category
+    FROM TDSDeductee d WHERE d.Company = Company AND d.Type = Type;
+    SELECT ROW_NUMBER() OVER (ORDER BY ch.Recnumber) AS SNo, ch.ChallanNo, ch.BSRCode, ch.DepositDate, ch.TDS
+    FROM TDSChallan ch WHERE ch.Company = Company AND ch.Type = Type;
+    SELECT ROW_NUMBER() OVER (ORDER BY p.Recnumber) AS SNo, p.ChallanNo, p.PAN, p.Section, p.Amount, p.TDS, p.PaidOn
+    FROM TDSPayment p WHERE p.Company = Company AND p.Type = Type;
+END //
+
+DELIMITER ;
+
+-- TDS challan extraction (`processtds`): Updatechallandata keeps the details the AI read from a challan
+-- in TDSData, where the TDS summary (PostDynamic 80/3090) finds the challan of each deposit.
+CREATE TABLE TDSData (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Enquiryno VARCHAR(50), Sectioncode VARCHAR(50), tax INT, surcharge INT, cess INT, Highedu VARCHAR(10), interest INT,
+    penalty INT, FeeAmount INT, totalamount INT, total_in_words VARCHAR(300), bsrcode VARCHAR(20), taxdepdate DATE,
+    challanno VARCHAR(20), MajorHead VARCHAR(100), Minorhead VARCHAR(100), Createdon DATETIME, Createdby VARCHAR(100),
+    Company VARCHAR(200), Dbname VARCHAR(100), BankName VARCHAR(200), Bankrefno VARCHAR(50), tan VARCHAR(10),
+    payer_name VARCHAR(200), assessment_year VARCHAR(20), financial_year VARCHAR(20), nature_of_payment VARCHAR(50),
+    amount_in_rupees INT, amount_in_words VARCHAR(300), cin VARCHAR(50), mode_of_payment VARCHAR(50), tender_date VARCHAR(30)
+);
+
+-- AI URL import (`api/Login/saveurls`): the document URLs and what the AI read about each.
+CREATE TABLE URLDATA (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    EnquiryNo VARCHAR(100), url VARCHAR(700), company_name VARCHAR(200), product_name VARCHAR(200),
+    product_type VARCHAR(100), file_type VARCHAR(50), languagedoc VARCHAR(50), document_version_or_date VARCHAR(100),
+    base_document_type VARCHAR(100), official_document_title VARCHAR(300), form_no VARCHAR(100), page_count VARCHAR(10),
+    upload_year VARCHAR(10), upload_month VARCHAR(20), url_status VARCHAR(50), key_entities TEXT, tags TEXT,
+    readability_score VARCHAR(10), related_docs TEXT, section_headers_sample TEXT, file_name VARCHAR(300),
+    status VARCHAR(50), error TEXT
+);
+
+DELIMITER //
+
+CREATE PROCEDURE Updatechallandata(IN Enquiryno VARCHAR(50), IN Sectioncode VARCHAR(50), IN tax INT, IN surcharge INT,
+    IN cess INT, IN Highedu VARCHAR(10), IN interest INT, IN penalty INT, IN FeeAmount INT, IN totalamount INT,
+    IN total_in_words VARCHAR(300), IN bsrcode VARCHAR(20), IN taxdepdate DATE, IN challanno VARCHAR(20),
+    IN MajorHead VARCHAR(100), IN Minorhead VARCHAR(100), IN Createdon DATETIME, IN Createdby VARCHAR(100),
+    IN Company VARCHAR(200), IN Dbname VARCHAR(100), IN BankName VARCHAR(200), IN Bankrefno VARCHAR(50), IN tan VARCHAR(10),
+    IN payer_name VARCHAR(200), IN assessment_year VARCHAR(20), IN financial_year VARCHAR(20), IN nature_of_payment VARCHAR(50),
+    IN amount_in_rupees INT, IN amount_in_words VARCHAR(300), IN cin VARCHAR(50), IN mode_of_payment VARCHAR(50),
+    IN tender_date VARCHAR(30))
+BEGIN
+    INSERT INTO TDSData VALUES (NULL, Enquiryno, Sectioncode, tax, surcharge, cess, Highedu, interest, penalty, FeeAmount,
+        totalamount, total_in_words, bsrcode, taxdepdate, challanno, MajorHead, Minorhead, Createdon, Createdby, Company, Dbname,
+        BankName, Bankrefno, tan, payer_name, assessment_year, financial_year, nature_of_payment, amount_in_rupees,
+        amount_in_words, cin, mode_of_payment, tender_date);
+END //
+
+DELIMITER ;
+
+-- PostDynamic's answer (the TDS jobs below): the request log, the column widths of a button's table
+-- (TableWidths above, a row per column the first time), the PDF header and footer rows and the
+-- table style of a module's button.
+CREATE TABLE IPLogsData (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    UserID VARCHAR(100), Type VARCHAR(100), IPAddress VARCHAR(100), EntryDate DATETIME, Remarks MEDIUMTEXT, Recordno VARCHAR(50)
+);
+
+CREATE TABLE PDFHeaderFooter (
+    ModuleID INT NOT NULL, ButtonID INT NOT NULL, IsFooter BOOLEAN NOT NULL DEFAULT 0, rowindex INT NOT NULL,
+    Align VARCHAR(20), Background VARCHAR(20), bgcolor VARCHAR(20), Bordercolor VARCHAR(20), FontColor VARCHAR(20),
+    FontName VARCHAR(50), FontSize VARCHAR(10), ImgHeight VARCHAR(10), IMGUrl VARCHAR(300), ImgWidth VARCHAR(10),
+    InsideBorder BOOLEAN, IsBold BOOLEAN, IsDisplay BOOLEAN, IsItallic BOOLEAN, IsUnderline BOOLEAN, Value VARCHAR(300),
+    OutsideBorder BOOLEAN, Padbottom VARCHAR(10), Padleft VARCHAR(10), Padright VARCHAR(10), Padtop VARCHAR(10), Position VARCHAR(10)
+);
+
+CREATE TABLE TableStyle (
+    ModuleID INT NOT NULL, ButtonID VARCHAR(20) NOT NULL, Align VARCHAR(20), bgcolor VARCHAR(20), FontColor VARCHAR(20),
+    FontName VARCHAR(50), FontSize VARCHAR(10), IsBold BOOLEAN, IsItallic BOOLEAN, IsUnderline BOOLEAN, Clsicon VARCHAR(50),
+    Clsiconcolor VARCHAR(20), RowHeight VARCHAR(10), PRIMARY KEY (ModuleID, ButtonID)
+);
+
+DELIMITER //
+
+CREATE PROCEDURE InsertIPLogsData(IN UserID VARCHAR(100), IN Type VARCHAR(100), IN IPAddress VARCHAR(100),
+    IN EntryDate DATETIME, IN Remarks MEDIUMTEXT, IN Recordno VARCHAR(50))
+BEGIN
+    INSERT INTO IPLogsData (UserID, Type, IPAddress, EntryDate, Remarks, Recordno) VALUES (UserID, Type, IPAddress, EntryDate, Remarks, Recordno);
+END //
+
+CREATE PROCEDURE InsertTableWidth(IN Moduleid INT, IN colname VARCHAR(100), IN ButtonID INT, IN Userid VARCHAR(100))
+BEGIN
+    INSERT IGNORE INTO TableWidths (ModuleID, ButtonID, Colname, Userid, UpdateDate, ColWidth, Fieldname)
+    VALUES (Moduleid, ButtonID, colname, Userid, NOW(), '150', colname);
+END //
+
+CREATE PROCEDURE GetPDFHeaderFooter(IN ModuleID INT, IN ButtonID INT)
+BEGIN
+    SELECT h.* FROM PDFHeaderFooter h WHERE h.ModuleID = ModuleID AND h.ButtonID = ButtonID AND h.IsFooter = 0 ORDER BY h.rowindex;
+    SELECT h.* FROM PDFHeaderFooter h WHERE h.ModuleID = ModuleID AND h.ButtonID = ButtonID AND h.IsFooter = 1 ORDER BY h.rowindex;
+END //
+
+CREATE PROCEDURE GetTableWidth(IN ModuleID INT, IN buttonid VARCHAR(20), IN Fieldid INT)
+BEGIN
+    SELECT w.Colname, w.ColWidth FROM TableWidths w WHERE w.ModuleID = ModuleID AND w.ButtonID = buttonid;
+    SELECT t.* FROM TableStyle t WHERE t.ModuleID = ModuleID AND t.ButtonID = buttonid;
+END //
+
+DELIMITER ;
+
+-- TDS return (PostDynamic module 80): the TDS deducted from a company's payments (GetTDSData, 80/2887 and
+-- the section-wise summary 80/3090, whose challans come from TDSData and count as added once in
+-- temptdsreports), and the sandbox TXT and FVU jobs of a return (80/3089 and 80/3092) in
+-- TDS_TXTReportstatus, whose csiurl is the challan status file the user uploads for the job.
+CREATE TABLE TDSDeduction (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Company VARCHAR(100) NOT NULL, PartyName VARCHAR(200), PAN VARCHAR(10), SectionCode VARCHAR(10),
+    TDSDate DATETIME NOT NULL, TDSON DECIMAL(18,2), Rate DECIMAL(5,2), StoredTDS DECIMAL(18,2)
+);
+
+CREATE TABLE temptdsreports (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    challanno VARCHAR(20), bsrcode VARCHAR(20), Chlamt DECIMAL(18,2)
+);
+
+CREATE TABLE TDS_TXTReportstatus (
+    job_id VARCHAR(60) NOT NULL PRIMARY KEY,
+    Transactionid VARCHAR(60), created_at BIGINT, tannum VARCHAR(10), form VARCHAR(10), quarter VARCHAR(5),
+    financial_year VARCHAR(20), status VARCHAR(20), txtjson_url_upload VARCHAR(500), txt_url VARCHAR(500),
+    updated_at BIGINT, validation_url VARCHAR(500), csiurl VARCHAR(500), fvu_job_id VARCHAR(60),
+    fvu_status VARCHAR(20), txtuploadurl VARCHAR(500), csiuploadurl VARCHAR(500), filing_type VARCHAR(20)
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetTDSData(IN Company VARCHAR(100), IN FromDate VARCHAR(30), IN ToDate VARCHAR(30), IN DbName VARCHAR(100))
+BEGIN
+    SELECT d.PartyName, d.PAN, d.SectionCode, d.TDSDate, d.TDSON, d.StoredTDS, ROUND(d.TDSON * d.Rate / 100, 2) AS CalcTDS
+    FROM TDSDeduction d
+    WHERE d.Company = Company AND d.TDSDate BETWEEN FromDate AND ToDate
+    ORDER BY d.TDSDate, d.Recnumber;
+END //
+
+CREATE PROCEDURE updatetxtuploadurl(IN Transactionid VARCHAR(60), IN job_id VARCHAR(60), IN created_at BIGINT,
+    IN tannum VARCHAR(10), IN form VARCHAR(10), IN quarter VARCHAR(5), IN financial_year VARCHAR(20), IN status VARCHAR(20),
+    IN txtjson_url_upload VARCHAR(500), IN txt_url VARCHAR(500), IN updated_at BIGINT, IN validation_url VARCHAR(500))
+BEGIN
+    INSERT INTO TDS_TXTReportstatus (job_id, Transactionid, created_at, tannum, form, quarter, financial_year, status,
+        txtjson_url_upload, txt_url, updated_at, validation_url)
+    VALUES (job_id, Transactionid, created_at, tannum, form, quarter, financial_year, status, txtjson_url_upload, txt_url,
+        updated_at, validation_url)
+    ON DUPLICATE KEY UPDATE TDS_TXTReportstatus.status = VALUES(status), TDS_TXTReportstatus.txt_url = VALUES(txt_url),
+        TDS_TXTReportstatus.updated_at = VALUES(updated_at), TDS_TXTReportstatus.validation_url = VALUES(validation_url);
+END //
+
+CREATE PROCEDURE updatefvuurl(IN Transactionid VARCHAR(60), IN job_id VARCHAR(60), IN created_at BIGINT, IN status VARCHAR(20),
+    IN txtuploadurl VARCHAR(500), IN csiuploadurl VARCHAR(500), IN filing_type VARCHAR(20), IN NewJobid VARCHAR(60))
+BEGIN
+    UPDATE TDS_TXTReportstatus r SET r.fvu_job_id = NewJobid, r.fvu_status = status, r.txtuploadurl = txtuploadurl,
+        r.csiuploadurl = csiuploadurl, r.filing_type = filing_type
+    WHERE r.job_id = job_id;
+    SELECT r.txt_url, r.csiurl FROM TDS_TXTReportstatus r WHERE r.job_id = job_id;
+END //
+
+DELIMITER ;
+
+-- Mailbox (issue 14): the mail-open log that GetMailReadLog reads and
+-- the last mail sync of each mailbox (Getmailsync answers 1 when a sync is due, at most every 5 minutes).
+CREATE TABLE ip_Log_ReportMail (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    ip_address VARCHAR(100),
+    ip_address2 VARCHAR(100),
+    userid VARCHAR(200),
+    Foldername VARCHAR(300),
+    remarks VARCHAR(500),
+    EntryDate DATETIME,
+    msgnum VARCHAR(50),
+    EmailID VARCHAR(200)
+);
+
+CREATE TABLE MailSync (
+    EmailID VARCHAR(200) NOT NULL PRIMARY KEY,
+    UpdateTime DATETIME NOT NULL
+);
+
+DELIMITER //
+
+CREATE PROCEDURE Getmailsync(IN EmailID VARCHAR(200), IN UpdateTime VARCHAR(30))
+BEGIN
+    DECLARE due INT;
+    SELECT COUNT(*) = 0 INTO due FROM MailSync m
+    WHERE m.EmailID = EmailID AND m.UpdateTime > UpdateTime - INTERVAL 5 MINUTE;
+    IF due THEN
+        REPLACE INTO MailSync (EmailID, UpdateTime) VALUES (EmailID, UpdateTime);
+    END IF;
+    SELECT due AS Cnt;
 END //
 
 DELIMITER ;

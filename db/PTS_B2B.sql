@@ -84,3 +84,107 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- GST e-invoicing (Listgsteinvbills, Generategsteinvbills): the MIS invoices and credit notes of a
+-- period, the parties on file, and the IRNs registered. GetDataForGstEinvoice answers the period's
+-- invoices not yet e-invoiced, its credit notes, and the parties; InsertEinvoiceData keeps an IRN.
+CREATE TABLE MISInvoice (
+    INVNO VARCHAR(30) NOT NULL PRIMARY KEY,
+    INVDATE DATE NOT NULL,
+    TK_CUS_COD VARCHAR(30) NOT NULL,
+    GSTno VARCHAR(15) NOT NULL DEFAULT '',
+    GSTON DECIMAL(18,2) NOT NULL DEFAULT 0,
+    GST DECIMAL(18,2) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE MISCreditNote (
+    CRNO VARCHAR(30) NOT NULL PRIMARY KEY,
+    CRDATE DATE NOT NULL,
+    INVNO VARCHAR(30) NOT NULL,
+    TK_CUS_COD VARCHAR(30) NOT NULL,
+    GSTno VARCHAR(15) NOT NULL DEFAULT '',
+    GSTON DECIMAL(18,2) NOT NULL DEFAULT 0,
+    GST DECIMAL(18,2) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE PartyGST (
+    AldevexCode VARCHAR(30) NOT NULL PRIMARY KEY,
+    GstNumber VARCHAR(15) NOT NULL,
+    LegalName VARCHAR(200) NOT NULL,
+    TradeName VARCHAR(200) NOT NULL DEFAULT '',
+    Add1 VARCHAR(200) NOT NULL DEFAULT '',
+    Add2 VARCHAR(200) NOT NULL DEFAULT '',
+    Location VARCHAR(100) NOT NULL DEFAULT '',
+    cddesc VARCHAR(100) NOT NULL DEFAULT '',
+    pincode VARCHAR(6) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE EinvoiceData (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Billno VARCHAR(30), IRNnumber VARCHAR(100), Status VARCHAR(10), QrCode TEXT, createdon DATETIME,
+    Ackno VARCHAR(30), AckDate DATETIME, invdata MEDIUMTEXT, respstatus VARCHAR(10), Company VARCHAR(100),
+    createdby VARCHAR(100), Enqno VARCHAR(30)
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetDataForGstEinvoice(IN Periodfrom VARCHAR(30), IN Periodto VARCHAR(30))
+BEGIN
+    SELECT i.INVNO, i.INVDATE, i.TK_CUS_COD, i.GSTno, i.GSTON, i.GST
+    FROM MISInvoice i
+    WHERE i.INVDATE BETWEEN Periodfrom AND Periodto
+      AND NOT EXISTS (SELECT 1 FROM EinvoiceData e WHERE e.Billno = i.INVNO AND e.Status = 'ACT')
+    ORDER BY i.INVDATE, i.INVNO;
+    SELECT c.CRNO, c.CRDATE, c.INVNO, c.TK_CUS_COD, c.GSTno, c.GSTON, c.GST
+    FROM MISCreditNote c WHERE c.CRDATE BETWEEN Periodfrom AND Periodto ORDER BY c.CRDATE, c.CRNO;
+    SELECT p.AldevexCode, p.GstNumber, p.LegalName, p.TradeName, p.Add1, p.Add2, p.Location, p.cddesc, p.pincode
+    FROM PartyGST p;
+END //
+
+CREATE PROCEDURE InsertEinvoiceData(IN Billno VARCHAR(30), IN IRNnumber VARCHAR(100), IN Status VARCHAR(10), IN QrCode TEXT,
+    IN createdon DATETIME, IN Ackno VARCHAR(30), IN AckDate DATETIME, IN invdata MEDIUMTEXT, IN respstatus VARCHAR(10),
+    IN Company VARCHAR(100), IN createdby VARCHAR(100), IN Enqno VARCHAR(30))
+BEGIN
+    INSERT INTO EinvoiceData (Billno, IRNnumber, Status, QrCode, createdon, Ackno, AckDate, invdata, respstatus, Company, createdby, Enqno)
+    VALUES (Billno, IRNnumber, Status, QrCode, createdon, Ackno, AckDate, invdata, respstatus, Company, createdby, Enqno);
+END //
+
+DELIMITER ;
+
+-- GSTR-2 difference report (PostDynamic 324/1614, report type DIFF): the purchase invoices booked in
+-- the back office (GSTR-2P entries, whose InvPeriodFrom/InvPeriodTo CreateDatefy moves to the filed
+-- month), hotel bookings and flight invoices that a GSTR-2A line may stand for, and the party names
+-- (INSURANCE's other_gst_number_data, read here under the same name).
+CREATE TABLE agent_gst_entry (
+    invoice_id INT AUTO_INCREMENT PRIMARY KEY,
+    companyname VARCHAR(200) NOT NULL DEFAULT '',
+    report_type VARCHAR(20) NOT NULL DEFAULT 'GSTR-2P',
+    GTInvoiceType VARCHAR(10) NOT NULL DEFAULT 'B2B',
+    invoice_no VARCHAR(100) NOT NULL DEFAULT '',
+    invoice_date DATE NULL,
+    gst_number VARCHAR(15) NOT NULL DEFAULT '',
+    place_of_supply VARCHAR(10) NOT NULL DEFAULT '',
+    gst_on DECIMAL(18,2) NOT NULL DEFAULT 0,
+    gst_rate DECIMAL(9,2) NOT NULL DEFAULT 0,
+    CGST DECIMAL(18,2) NOT NULL DEFAULT 0,
+    SGST DECIMAL(18,2) NOT NULL DEFAULT 0,
+    IGST DECIMAL(18,2) NOT NULL DEFAULT 0,
+    totalgst DECIMAL(18,2) NOT NULL DEFAULT 0,
+    InvPeriodFrom DATE NULL,
+    InvPeriodTo DATE NULL
+);
+
+CREATE TABLE HotelBookings (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    BookingRefno VARCHAR(50), VenBlivno VARCHAR(100), BillDate DATE, Vengstnumber VARCHAR(15), AldevexBlivNo VARCHAR(50),
+    VenSchg DECIMAL(18,2), vencgstper DECIMAL(9,2), vensgstper DECIMAL(9,2), venigstper DECIMAL(9,2),
+    VenCGST DECIMAL(18,2), VenSGST DECIMAL(18,2), VenschgGst DECIMAL(18,2)
+);
+
+CREATE TABLE T_FLT_InvGST (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    InvGstinvno VARCHAR(100), Company VARCHAR(200), Flt_header VARCHAR(50), InvGston DECIMAL(18,2),
+    InvGSTRate DECIMAL(9,2), invcgst DECIMAL(18,2), invsgst DECIMAL(18,2), invigst DECIMAL(18,2)
+);
+
+CREATE VIEW other_gst_number_data AS SELECT o.gst_number, o.gst_name FROM INSURANCE.other_gst_number_data o;

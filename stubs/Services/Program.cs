@@ -38,6 +38,11 @@ namespace ServicesStandIn
             WhatsApp.Map(app);
             ViciDial.Map(app);
             GiftCards.Map(app);
+            GstPortal.Map(app);
+            Einvoice.Map(app);
+            AiExtraction.Map(app);
+            TdsReturns.Map(app);
+            Mail.Map(app);
             app.Run();
         }
 
