@@ -1384,3 +1384,51 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Issue 13, document upload (api/Login/UploadFile, UploadFile1): the files uploaded to a record of a module.
+CREATE TABLE UploadFiles (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Userid VARCHAR(100) NOT NULL,
+    FileType VARCHAR(100),
+    Filename VARCHAR(300) NOT NULL,
+    RecordID VARCHAR(100) NOT NULL,
+    DataPath VARCHAR(1000) NOT NULL,
+    FileLink VARCHAR(1000) NOT NULL,
+    ModuleId INT NOT NULL,
+    EntryTime DATETIME NOT NULL
+);
+
+-- Issue 13, bank statement import (api/Login/UploadTransactions): the columns the system expects of an
+-- upload type (for BANKING, of the account number's bank when it has its own list).
+CREATE TABLE ExcelUploadColumns (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    UploadType VARCHAR(50) NOT NULL,
+    Accountno VARCHAR(50) NOT NULL DEFAULT '',
+    ourcolname VARCHAR(100) NOT NULL,
+    IsMandatory BOOLEAN NOT NULL DEFAULT 0
+);
+
+DELIMITER //
+
+CREATE PROCEDURE InsertUploadFile(IN Userid VARCHAR(100), IN FileType VARCHAR(100), IN EntryTime VARCHAR(30),
+    IN RecordID VARCHAR(100), IN Filename VARCHAR(300), IN DataPath VARCHAR(1000), IN FileLink VARCHAR(1000), IN ModuleId INT)
+BEGIN
+    INSERT INTO UploadFiles (Userid, FileType, Filename, RecordID, DataPath, FileLink, ModuleId, EntryTime)
+    VALUES (Userid, FileType, Filename, RecordID, DataPath, FileLink, ModuleId, EntryTime);
+END //
+
+CREATE PROCEDURE GetUploadFiles(IN Recordid VARCHAR(100), IN Moduleid INT)
+BEGIN
+    SELECT u.FileLink AS Filelink, u.Filename, u.FileType AS Type, u.Userid AS UploadedBy, u.EntryTime AS Uploadedon
+    FROM UploadFiles u WHERE u.RecordID = Recordid AND u.ModuleId = Moduleid ORDER BY u.Recnumber;
+END //
+
+CREATE PROCEDURE GetExcelColumn(IN uploadtype VARCHAR(50), IN Value VARCHAR(50))
+BEGIN
+    SELECT c.ourcolname, c.IsMandatory FROM ExcelUploadColumns c
+    WHERE c.UploadType = uploadtype
+      AND c.Accountno = IF(EXISTS (SELECT 1 FROM ExcelUploadColumns b WHERE b.UploadType = uploadtype AND b.Accountno = Value), Value, '')
+    ORDER BY c.Recnumber;
+END //
+
+DELIMITER ;

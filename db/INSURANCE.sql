@@ -889,3 +889,19 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Issue 13, document upload (api/Login/GetFileType): the document types allowed for an upload category.
+CREATE TABLE DocumentTypes (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    InputType VARCHAR(50) NOT NULL,
+    DocumentType VARCHAR(100) NOT NULL
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetFileTypes(IN InputType VARCHAR(50))
+BEGIN
+    SELECT d.DocumentType FROM DocumentTypes d WHERE d.InputType = InputType ORDER BY d.Recnumber;
+END //
+
+DELIMITER ;

@@ -38,6 +38,7 @@ namespace ServicesStandIn
             WhatsApp.Map(app);
             ViciDial.Map(app);
             GiftCards.Map(app);
+            Files.Map(app);
             app.Run();
         }
 
