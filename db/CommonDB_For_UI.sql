@@ -1432,3 +1432,78 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Issue 13, bank statement import (api/Login/UploadTransWithMapping): the column mapping saved per bank.
+CREATE TABLE EXCELMAPPEDCOLUMNS (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    ourcolname VARCHAR(100) NOT NULL,
+    ExcelColumn VARCHAR(100) NOT NULL,
+    MappingType VARCHAR(50) NOT NULL,
+    Bankname VARCHAR(100) NOT NULL
+);
+
+DELIMITER //
+
+-- How many mapped columns the account's bank has for the upload type, and the bank's name; the route
+-- passes the account number as uploadtype and the upload type as Value.
+CREATE PROCEDURE CheckExcelMappinginDB(IN uploadtype VARCHAR(50), IN Value VARCHAR(50))
+BEGIN
+    SELECT (SELECT COUNT(*) FROM EXCELMAPPEDCOLUMNS m WHERE m.MappingType = Value AND m.Bankname = b.Bank) AS cnt, b.Bank AS Bankname
+    FROM (SELECT IFNULL((SELECT a.Bank FROM INSURANCE.BankAccounts a WHERE a.AccountNumber = uploadtype), '') AS Bank) b;
+END //
+
+DELIMITER ;
+
+-- Issue 13, bank statement import (api/Login/UploadTransWithMapping): the vouchers a statement line posted
+-- (one row per side) and their bank reconciliation.
+CREATE TABLE B2BVoucher (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    payid VARCHAR(30) NOT NULL, Userid VARCHAR(100) NOT NULL, type VARCHAR(10) NOT NULL, amt VARCHAR(30) NOT NULL,
+    date VARCHAR(30) NOT NULL, vouchno VARCHAR(20) NOT NULL, narration VARCHAR(500) NOT NULL DEFAULT '',
+    entrydate VARCHAR(30) NOT NULL, status VARCHAR(20) NOT NULL, appid VARCHAR(50) NOT NULL DEFAULT '',
+    subledcode VARCHAR(20) NOT NULL DEFAULT '', headcode VARCHAR(20) NOT NULL DEFAULT '', vcdrcr VARCHAR(2) NOT NULL,
+    company VARCHAR(200) NOT NULL DEFAULT '', transid VARCHAR(100) NOT NULL DEFAULT '', headname VARCHAR(200) NOT NULL DEFAULT '',
+    subledname VARCHAR(200) NOT NULL DEFAULT '', verifystatus VARCHAR(20) NOT NULL
+);
+
+CREATE TABLE B2BVoucherReconcile (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    bank_name VARCHAR(100) NOT NULL DEFAULT '', acc_no VARCHAR(50) NOT NULL, company VARCHAR(200) NOT NULL DEFAULT '',
+    bank_date VARCHAR(30) NOT NULL, bank_dr_cr VARCHAR(2) NOT NULL, bank_amt VARCHAR(30) NOT NULL,
+    aldevex_date VARCHAR(30) NOT NULL, aldevex_amt VARCHAR(30) NOT NULL, aldevex_vouchno VARCHAR(20) NOT NULL,
+    aldevex_vc_type VARCHAR(10) NOT NULL, portal_date VARCHAR(30) NOT NULL, portal_vouchno VARCHAR(20) NOT NULL,
+    portal_amt VARCHAR(30) NOT NULL, portal_vc_type VARCHAR(10) NOT NULL, vouchno_diff VARCHAR(20) NOT NULL DEFAULT '',
+    date_diff VARCHAR(30) NOT NULL DEFAULT '', amount_diff VARCHAR(30) NOT NULL DEFAULT '', type_diff VARCHAR(10) NOT NULL DEFAULT '',
+    status VARCHAR(20) NOT NULL, entry_date VARCHAR(30) NOT NULL, entry_by VARCHAR(100) NOT NULL,
+    transid VARCHAR(100) NOT NULL DEFAULT '', descrip VARCHAR(500) NOT NULL DEFAULT '', yatraname VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+DELIMITER //
+
+CREATE PROCEDURE InsertB2BVoucher(IN payid VARCHAR(30), IN Userid VARCHAR(100), IN type VARCHAR(10), IN amt VARCHAR(30),
+    IN date VARCHAR(30), IN vouchno VARCHAR(20), IN narration VARCHAR(500), IN entrydate VARCHAR(30), IN status VARCHAR(20),
+    IN appid VARCHAR(50), IN subledcode VARCHAR(20), IN headcode VARCHAR(20), IN vcdrcr VARCHAR(2), IN company VARCHAR(200),
+    IN transid VARCHAR(100), IN headname VARCHAR(200), IN subledname VARCHAR(200), IN verifystatus VARCHAR(20))
+BEGIN
+    INSERT INTO B2BVoucher (payid, Userid, type, amt, date, vouchno, narration, entrydate, status, appid, subledcode, headcode,
+        vcdrcr, company, transid, headname, subledname, verifystatus)
+    VALUES (payid, Userid, type, amt, date, vouchno, narration, entrydate, status, appid, subledcode, headcode,
+        vcdrcr, company, transid, headname, subledname, verifystatus);
+END //
+
+CREATE PROCEDURE InsertB2BVoucherReconcile(IN bank_name VARCHAR(100), IN acc_no VARCHAR(50), IN company VARCHAR(200),
+    IN bank_date VARCHAR(30), IN bank_dr_cr VARCHAR(2), IN bank_amt VARCHAR(30), IN aldevex_date VARCHAR(30),
+    IN aldevex_amt VARCHAR(30), IN aldevex_vouchno VARCHAR(20), IN aldevex_vc_type VARCHAR(10), IN portal_date VARCHAR(30),
+    IN portal_vouchno VARCHAR(20), IN portal_amt VARCHAR(30), IN portal_vc_type VARCHAR(10), IN vouchno_diff VARCHAR(20),
+    IN date_diff VARCHAR(30), IN amount_diff VARCHAR(30), IN type_diff VARCHAR(10), IN status VARCHAR(20),
+    IN entry_date VARCHAR(30), IN entry_by VARCHAR(100), IN transid VARCHAR(100), IN descrip VARCHAR(500), IN yatraname VARCHAR(50))
+BEGIN
+    INSERT INTO B2BVoucherReconcile (bank_name, acc_no, company, bank_date, bank_dr_cr, bank_amt, aldevex_date, aldevex_amt,
+        aldevex_vouchno, aldevex_vc_type, portal_date, portal_vouchno, portal_amt, portal_vc_type, vouchno_diff, date_diff,
+        amount_diff, type_diff, status, entry_date, entry_by, transid, descrip, yatraname)
+    VALUES (bank_name, acc_no, company, bank_date, bank_dr_cr, bank_amt, aldevex_date, aldevex_amt,
+        aldevex_vouchno, aldevex_vc_type, portal_date, portal_vouchno, portal_amt, portal_vc_type, vouchno_diff, date_diff,
+        amount_diff, type_diff, status, entry_date, entry_by, transid, descrip, yatraname);
+END //
+
+DELIMITER ;

@@ -905,3 +905,27 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Issue 13, bank statement import (api/Login/UploadTransWithMapping): the ledger (Aldevex master name) and
+-- head of a bank account, and the approvals that a statement line may pay (same amount, due within a week
+-- either side of the line's date; the approval id named in the narration first when there is one).
+DELIMITER //
+
+CREATE PROCEDURE GetAldevexCode(IN Type VARCHAR(20), IN Number VARCHAR(50))
+BEGIN
+    SELECT c.AldevexName AS Aldevex, b.AldevexCode
+    FROM BankAccounts b JOIN Companies c ON c.Company = b.Company
+    WHERE b.AccountNumber = Number;
+END //
+
+CREATE PROCEDURE CheckPaymentRecord(IN stdate VARCHAR(10), IN enddate VARCHAR(10), IN amount VARCHAR(20),
+    IN descrip VARCHAR(500), IN transdate VARCHAR(10), IN apid VARCHAR(50))
+BEGIN
+    SELECT a.app_id AS App_id, IFNULL(a.AldevexCode, '') AS vccode, IFNULL(a.sub_drpdwn, '') AS Subled
+    FROM approvals a
+    WHERE a.amount = amount AND a.due_date BETWEEN stdate AND enddate
+      AND (apid = '' OR CAST(a.app_id AS CHAR) = apid)
+    ORDER BY a.app_id;
+END //
+
+DELIMITER ;

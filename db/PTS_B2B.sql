@@ -84,3 +84,35 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Issue 13, bank statement import (api/Login/UploadTransWithMapping): the bank reconciliation lines.
+CREATE TABLE BankingRecoData (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Accno VARCHAR(50) NOT NULL,
+    Bankdate DATETIME NOT NULL,
+    EntryDate DATETIME NOT NULL,
+    drcr VARCHAR(5) NOT NULL DEFAULT '',
+    status VARCHAR(20) NOT NULL,
+    Entryby VARCHAR(100) NOT NULL,
+    bank_amt VARCHAR(30) NOT NULL,
+    Transid VARCHAR(100) NOT NULL DEFAULT '',
+    Vouchno VARCHAR(20) NOT NULL DEFAULT '',
+    vctype VARCHAR(10) NOT NULL DEFAULT '',
+    Descrip VARCHAR(500) NOT NULL DEFAULT '',
+    yatraname VARCHAR(20) NOT NULL DEFAULT '',
+    RefId VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+DELIMITER //
+
+CREATE PROCEDURE InsertBankingRecoData(IN Accno VARCHAR(50), IN Bankdate VARCHAR(30), IN EntryDate VARCHAR(30),
+    IN drcr VARCHAR(5), IN status VARCHAR(20), IN Entryby VARCHAR(100), IN bank_amt VARCHAR(30), IN Transid VARCHAR(100),
+    IN Vouchno VARCHAR(20), IN vctype VARCHAR(10), IN Descrip VARCHAR(500), IN yatraname VARCHAR(20), IN RefId VARCHAR(50))
+BEGIN
+    INSERT INTO BankingRecoData (Accno, Bankdate, EntryDate, drcr, status, Entryby, bank_amt, Transid, Vouchno, vctype,
+        Descrip, yatraname, RefId)
+    VALUES (Accno, Bankdate, EntryDate, drcr, status, Entryby, bank_amt, Transid, Vouchno, vctype,
+        Descrip, yatraname, RefId);
+END //
+
+DELIMITER ;

@@ -31,7 +31,12 @@ namespace AdminPanelAPI.Tests
                 var ws = workbook.Worksheets.Add(sheet);
                 for (int c = 0; c < header.Length; c++) ws.Cell(1, c + 1).Value = header[c];
                 for (int r = 0; r < rows.Length; r++)
-                    for (int c = 0; c < rows[r].Length; c++) ws.Cell(r + 2, c + 1).Value = rows[r][c];
+                    for (int c = 0; c < rows[r].Length; c++)
+                    {
+                        var cell = ws.Cell(r + 2, c + 1);
+                        if (rows[r][c] is string) cell.Style.NumberFormat.Format = "@"; // text, as a bank's export writes dates
+                        cell.Value = rows[r][c];
+                    }
                 using (var stream = new MemoryStream())
                 {
                     workbook.SaveAs(stream);
@@ -65,6 +70,61 @@ namespace AdminPanelAPI.Tests
             var answer = await Post("UploadTransactions", token, new { Userid = userid, InputType = "BANKING", Base64string = book });
 
             Assert.Equal("Accountno Column Missing", (string)answer["ErrorMessage"]);
+        }
+
+        private static object[] StatementMapping() => new[]
+        {
+            new { OurColumn = "AccountCode", excelcolname = "Account" }, new { OurColumn = "TransDate", excelcolname = "Txn Date" },
+            new { OurColumn = "Amount", excelcolname = "Value" }, new { OurColumn = "CRDR", excelcolname = "Dr/Cr" },
+            new { OurColumn = "DESCRIPTION", excelcolname = "Narration" }, new { OurColumn = "Transid", excelcolname = "Ref" },
+            new { OurColumn = "Msgnum", excelcolname = "Msg" }
+        };
+
+        [Fact]
+        public async Task AMappedStatementIsImportedAndALineMatchingAnApprovalPostsAReceiptVoucher()
+        {
+            var (userid, token) = await Admin();
+            var (company, aldevex) = Ledgers.NewCompany(userid, 2024);
+            Ledgers.List(company, aldevex);
+            Ledgers.Sql($"CREATE TABLE {aldevex}2024.hpparam LIKE Aldevex.hpparam");
+            Ledgers.Sql($"INSERT INTO {aldevex}2024.hpparam (PAR_TYPE, Par_ID, PAR_RM_TOT) VALUES ('FA', 'BRV', 41)");
+            string account = Unique("AC"), bank = Unique("Bank ");
+            Ledgers.Sql("INSERT INTO BankAccounts (AccountNumber, Company, InputType, Bank, AldevexName, AldevexCode) VALUES (@a, @c, 'BANK', @b, @y, '110020')",
+                ("@a", account), ("@c", company), ("@b", bank), ("@y", aldevex + "2024"));
+            long appId = Convert.ToInt64(Db.Scalar("INSURANCE", "INSERT INTO approvals (amount, due_date, company, AldevexCode, sub_drpdwn) " +
+                "VALUES (8123.37, '2024-04-15', @c, 'V2001', '250010') RETURNING app_id", ("@c", company)));
+            string book = Workbook("Statement", new[] { "Account", "Txn Date", "Value", "Dr/Cr", "Narration", "Ref", "Msg" },
+                new object[] { account, "10/04/2024", 91234.57, "DR", "NEFT/VENDOR PAYMENT", "T1", "M1" },
+                new object[] { account, "12/04/2024", 8123.37, "CR", "REFUND FROM VENDOR", "T2", "M2" });
+
+            var (_, rows) = await Site.PostJson("api/Login/UploadTransWithMapping", new { Userid = userid, InputType = "BANKING", Base64string = book, MappedCols = StatementMapping() }, token);
+
+            Assert.Equal(new[] { "T1", "T2" }, rows.Select(r => (string)r["Transid"]));
+            Assert.Equal(new[] { "", appId.ToString() }, rows.Select(r => (string)r["AppID"] ?? ""));
+            Assert.Equal("2024-04-10 00:00:00|PENDING||110020", Db.Scalar("EmailHtml", "SELECT CONCAT(DATE_FORMAT(TransDate, '%Y-%m-%d %H:%i:%s'), '|', Status, '|', Vouchno, '|', vccodecr) " +
+                "FROM EmailTransaction WHERE AccountCode = @a AND Transid = 'T1' AND MailboxType = 'EXCELUPLOAD'", ("@a", account)));
+            Assert.Equal("DONE|000042|" + appId, Db.Scalar("EmailHtml", "SELECT CONCAT(Status, '|', Vouchno, '|', appid) FROM EmailTransaction WHERE AccountCode = @a AND Transid = 'T2'", ("@a", account)));
+            Assert.Equal("PENDING|91234.57||" + userid, Db.Scalar("PTS_B2B", "SELECT CONCAT(status, '|', bank_amt, '|', vctype, '|', Entryby) FROM BankingRecoData WHERE Accno = @a AND Transid = 'T1'", ("@a", account)));
+            Assert.Equal("DONE|BRV|000042", Db.Scalar("PTS_B2B", "SELECT CONCAT(status, '|', vctype, '|', Vouchno) FROM BankingRecoData WHERE Accno = @a AND Transid = 'T2'", ("@a", account)));
+            Assert.Equal("D 110020  8123.37 001;C 250010 V2001 -8123.37 002", Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(CONCAT_WS(' ', VC_DR_CR, VC_CODE, VC_SUB_LED, VC_AMOUNT, VC_SRNO) ORDER BY VC_SRNO SEPARATOR ';') " +
+                $"FROM {aldevex}2024.Voucher WHERE VC_TYPE = 'BRV' AND VC_VOUCHNO = '000042' AND VC_VOUCHDT = '2024-04-12'"));
+            Assert.Equal(42m, Convert.ToDecimal(Db.Scalar("INSURANCE", $"SELECT PAR_RM_TOT FROM {aldevex}2024.hpparam WHERE Par_ID = 'BRV'")));
+            Assert.Equal("8123.37,-8123.37", Db.Scalar("CommonDB_For_UI", "SELECT GROUP_CONCAT(amt ORDER BY Recnumber) FROM B2BVoucher WHERE payid = 'BRV000042' AND transid = 'T2' AND appid = @p", ("@p", appId.ToString())));
+            Assert.Equal("DONE|C", Db.Scalar("CommonDB_For_UI", "SELECT CONCAT(status, '|', bank_dr_cr) FROM B2BVoucherReconcile WHERE acc_no = @a", ("@a", account)));
+            Assert.Equal(7L, Convert.ToInt64(Db.Scalar("CommonDB_For_UI", "SELECT COUNT(*) FROM EXCELMAPPEDCOLUMNS WHERE Bankname = @b AND MappingType = 'BANKING'", ("@b", bank))));
+        }
+
+        [Fact]
+        public async Task AStatementWhoseColumnsDoNotMatchTheMappingImportsNothing()
+        {
+            var (userid, token) = await Admin();
+            string account = Unique("AC");
+            string book = Workbook("Statement", new[] { "Acct No", "Date", "Amt" }, new object[] { account, "10/04/2024", 55 });
+
+            var (status, _) = await Site.PostJson("api/Login/UploadTransWithMapping", new { Userid = userid, InputType = "BANKING", Base64string = book, MappedCols = StatementMapping() }, token);
+
+            Assert.Equal(System.Net.HttpStatusCode.InternalServerError, status);
+            Assert.Equal(0L, Convert.ToInt64(Db.Scalar("EmailHtml", "SELECT COUNT(*) FROM EmailTransaction WHERE AccountCode = @a", ("@a", account))));
         }
 
         [Fact]
