@@ -21,7 +21,14 @@ CREATE TABLE staff (
     DeviceToken VARCHAR(500) NOT NULL DEFAULT '',
     ProfileImgURL VARCHAR(500) NOT NULL DEFAULT '',
     ProfileStatus VARCHAR(500) NOT NULL DEFAULT '',
-    StatusUpdateDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+    StatusUpdateDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    nameonbank VARCHAR(200) NOT NULL DEFAULT '', basic DECIMAL(18,2) NOT NULL DEFAULT 0, hra DECIMAL(18,2) NOT NULL DEFAULT 0,
+    conv DECIMAL(18,2) NOT NULL DEFAULT 0, gross DECIMAL(18,2) NOT NULL DEFAULT 0, accountno VARCHAR(50) NOT NULL DEFAULT '',
+    bankname VARCHAR(100) NOT NULL DEFAULT '', branchname VARCHAR(100) NOT NULL DEFAULT '', ifsccode VARCHAR(20) NOT NULL DEFAULT '',
+    Salarytype VARCHAR(20) NOT NULL DEFAULT '', Weeklyoff VARCHAR(20) NOT NULL DEFAULT '', Fortnightoff VARCHAR(20) NOT NULL DEFAULT '',
+    Monthlyoff VARCHAR(20) NOT NULL DEFAULT '', Weekday VARCHAR(20) NOT NULL DEFAULT '', company VARCHAR(200) NOT NULL DEFAULT '',
+    TotalCL DECIMAL(6,1) NOT NULL DEFAULT 0, BalanceLeaves DECIMAL(6,1) NOT NULL DEFAULT 0, EmpPFShare DECIMAL(6,2) NOT NULL DEFAULT 0,
+    StaffPfShare DECIMAL(6,2) NOT NULL DEFAULT 0, ESIShare DECIMAL(6,2) NOT NULL DEFAULT 0
 );
 
 CREATE TABLE StaffFiles (
@@ -203,7 +210,8 @@ CREATE TABLE ip_Log_Report (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
     recordno INT NOT NULL,
     remarks VARCHAR(200) NOT NULL DEFAULT '',
-    entrydate DATETIME NOT NULL
+    entrydate DATETIME NOT NULL,
+    userid VARCHAR(100) NOT NULL DEFAULT ''
 );
 
 CREATE TABLE agent_query (
@@ -926,6 +934,135 @@ BEGIN
     WHERE a.amount = amount AND a.due_date BETWEEN stdate AND enddate
       AND (apid = '' OR CAST(a.app_id AS CHAR) = apid)
     ORDER BY a.app_id;
+END //
+
+DELIMITER ;
+
+-- Issue 13, the monthly salary run (salaryreport): holidays, TDS deducted, working days and bonus set for a
+-- period, approved misc timings, the attendance (login time per day) and each company's office start time;
+-- the salary sheet it saves, the IR entries and the approvals (with their sheets) it creates.
+CREATE TABLE holidays (
+    holidaydate DATE NOT NULL PRIMARY KEY,
+    description VARCHAR(200) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE stafftdsdeductions (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    userid VARCHAR(100) NOT NULL,
+    tdsamount DECIMAL(18,2) NOT NULL,
+    tdsdate DATE NOT NULL
+);
+
+CREATE TABLE Staff_Working_Days (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    userid VARCHAR(100) NOT NULL,
+    period_frm DATE NOT NULL,
+    period_to DATE NOT NULL,
+    wdays DECIMAL(6,1) NOT NULL DEFAULT 0,
+    bonus DECIMAL(18,2) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE StaffMiscTimings (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    userid VARCHAR(100) NOT NULL,
+    meetdate DATE NOT NULL,
+    hours INT NOT NULL DEFAULT 0,
+    mins INT NOT NULL DEFAULT 0,
+    status VARCHAR(2) NOT NULL DEFAULT 'N'
+);
+
+CREATE TABLE StaffAttendance (
+    userid VARCHAR(100) NOT NULL,
+    LoginDate DATE NOT NULL,
+    LoginTime TIME NOT NULL,
+    PRIMARY KEY (userid, LoginDate)
+);
+
+CREATE TABLE OfficeTimings (
+    Company VARCHAR(200) NOT NULL PRIMARY KEY,
+    LoginTime TIME NOT NULL
+);
+
+CREATE TABLE SalarySheet (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Employeename VARCHAR(200) NOT NULL, SalaryType VARCHAR(20) NOT NULL, Days DECIMAL(6,1) NOT NULL, WDays DECIMAL(6,1) NOT NULL,
+    LoginDays INT NOT NULL, LateEntryDays INT NOT NULL, LoginTime VARCHAR(20) NOT NULL, MiscTime VARCHAR(20) NOT NULL,
+    Gross DECIMAL(18,2) NOT NULL, Basic DECIMAL(18,2) NOT NULL, HRA DECIMAL(18,2) NOT NULL, Conv DECIMAL(18,2) NOT NULL,
+    Advance DECIMAL(18,2) NOT NULL, bonus DECIMAL(18,2) NOT NULL, Payable DECIMAL(18,2) NOT NULL, Userid VARCHAR(100) NOT NULL,
+    Accountno VARCHAR(50) NOT NULL, Bank VARCHAR(100) NOT NULL, Branch VARCHAR(100) NOT NULL, IFSCCode VARCHAR(20) NOT NULL,
+    Company VARCHAR(200) NOT NULL, Period DATE NOT NULL, Createdby VARCHAR(100) NOT NULL, Createdon DATETIME NOT NULL,
+    TDS DECIMAL(18,2) NOT NULL, ESI DECIMAL(18,2) NOT NULL, PF DECIMAL(18,2) NOT NULL, IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IRDetails (
+    ComID VARCHAR(50) NOT NULL PRIMARY KEY,
+    party VARCHAR(100) NOT NULL, com_type VARCHAR(20) NOT NULL, basic DECIMAL(18,2) NOT NULL, Total DECIMAL(18,2) NOT NULL,
+    st_date DATE NOT NULL, end_date DATE NOT NULL, party_tds DECIMAL(18,2) NOT NULL, final_com_amt DECIMAL(18,2) NOT NULL,
+    TDS_PER VARCHAR(10) NOT NULL, SectionCode VARCHAR(10) NOT NULL
+);
+
+CREATE TABLE approval_pdf (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    app_id INT NOT NULL,
+    type VARCHAR(50) NOT NULL,
+    filename VARCHAR(300) NOT NULL,
+    contenttype VARCHAR(100) NOT NULL,
+    DataPath VARCHAR(1000) NOT NULL,
+    FileLink VARCHAR(1000) NOT NULL
+);
+
+DELIMITER //
+
+CREATE PROCEDURE UpdateStaffCL(IN Userid VARCHAR(100), IN ClDate VARCHAR(10), IN stdate VARCHAR(10), IN enddate VARCHAR(10))
+BEGIN
+    UPDATE staff s SET s.BalanceLeaves = s.BalanceLeaves - 1 WHERE s.userid = Userid AND s.BalanceLeaves > 0;
+END //
+
+CREATE PROCEDURE DisableSalary(IN Period VARCHAR(10))
+BEGIN
+    UPDATE SalarySheet s SET s.IsActive = 0 WHERE s.Period = Period;
+END //
+
+CREATE PROCEDURE SaveSalarySheet(IN Employeename VARCHAR(200), IN SalaryType VARCHAR(20), IN Days VARCHAR(10), IN WDays VARCHAR(10),
+    IN LoginDays VARCHAR(10), IN LateEntryDays VARCHAR(10), IN LoginTime VARCHAR(20), IN MiscTime VARCHAR(20), IN Gross VARCHAR(20),
+    IN Basic VARCHAR(20), IN HRA VARCHAR(20), IN Conv VARCHAR(20), IN Advance VARCHAR(20), IN bonus VARCHAR(20), IN Payable VARCHAR(20),
+    IN Userid VARCHAR(100), IN Accountno VARCHAR(50), IN Bank VARCHAR(100), IN Branch VARCHAR(100), IN IFSCCode VARCHAR(20),
+    IN Company VARCHAR(200), IN Period VARCHAR(10), IN Createdby VARCHAR(100), IN Createdon VARCHAR(30), IN TDS VARCHAR(20),
+    IN ESI VARCHAR(20), IN PF VARCHAR(20))
+BEGIN
+    INSERT INTO SalarySheet (Employeename, SalaryType, Days, WDays, LoginDays, LateEntryDays, LoginTime, MiscTime, Gross, Basic, HRA,
+        Conv, Advance, bonus, Payable, Userid, Accountno, Bank, Branch, IFSCCode, Company, Period, Createdby, Createdon, TDS, ESI, PF)
+    VALUES (Employeename, SalaryType, Days, WDays, LoginDays, LateEntryDays, LoginTime, MiscTime, Gross, Basic, HRA,
+        Conv, Advance, bonus, Payable, Userid, Accountno, Bank, Branch, IFSCCode, Company, Period, Createdby, Createdon, TDS, ESI, PF);
+END //
+
+CREATE PROCEDURE CreateIR(IN ComID VARCHAR(50), IN party VARCHAR(100), IN com_type VARCHAR(20), IN basic VARCHAR(20), IN Total VARCHAR(20),
+    IN st_date VARCHAR(10), IN end_date VARCHAR(10), IN party_tds VARCHAR(20), IN final_com_amt VARCHAR(20), IN TDS_PER VARCHAR(10),
+    IN SectionCode VARCHAR(10))
+BEGIN
+    INSERT INTO IRDetails (ComID, party, com_type, basic, Total, st_date, end_date, party_tds, final_com_amt, TDS_PER, SectionCode)
+    VALUES (ComID, party, com_type, basic, Total, st_date, end_date, party_tds, final_com_amt, TDS_PER, SectionCode);
+END //
+
+-- The user's login time on each day of the period, then the office start time of the user's company.
+CREATE PROCEDURE Getattendancedata(IN Userid VARCHAR(100), IN periodfrm VARCHAR(10), IN periodto VARCHAR(10))
+BEGIN
+    SELECT a.LoginDate, DATE_FORMAT(a.LoginTime, '%H:%i:%s') AS LoginTime FROM StaffAttendance a
+    WHERE a.userid = Userid AND a.LoginDate BETWEEN periodfrm AND periodto ORDER BY a.LoginDate;
+    SELECT DATE_FORMAT(o.LoginTime, '%H:%i:%s') AS LoginTime FROM OfficeTimings o JOIN staff s ON s.company = o.Company WHERE s.userid = Userid;
+END //
+
+CREATE PROCEDURE CreateAPSalary(IN checker VARCHAR(100), IN payment_type VARCHAR(100), IN amount VARCHAR(20), IN date VARCHAR(30),
+    IN due_date VARCHAR(10), IN company VARCHAR(200), IN status VARCHAR(30), IN account_of VARCHAR(200), IN person_id VARCHAR(100),
+    IN period_frm VARCHAR(10), IN period_to VARCHAR(10), IN gst_input VARCHAR(50), IN Bank_chg_apply VARCHAR(50),
+    IN Month_chg_apply VARCHAR(50), IN gst_frm VARCHAR(50), IN gst_to VARCHAR(50), IN gst_verify VARCHAR(50), IN report_type VARCHAR(100),
+    IN gst_rate VARCHAR(50), IN AldevexCode VARCHAR(100), IN FilePeriodFrom VARCHAR(50), IN FilePeriodTo VARCHAR(50))
+BEGIN
+    INSERT INTO approvals (checker, payment_type, amount, due_date, company, status, account_of, person_id, period_frm, period_to,
+        gst_input, Bank_chg_apply, Month_chg_apply, gst_frm, gst_to, gst_verify, report_type, gst_rate, AldevexCode, FilePeriodFrom, FilePeriodTo)
+    VALUES (checker, payment_type, amount, due_date, company, status, account_of, person_id, period_frm, period_to,
+        gst_input, Bank_chg_apply, Month_chg_apply, gst_frm, gst_to, gst_verify, report_type, gst_rate, AldevexCode, FilePeriodFrom, FilePeriodTo);
+    SELECT LAST_INSERT_ID() AS APPID;
 END //
 
 DELIMITER ;

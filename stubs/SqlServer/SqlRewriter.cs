@@ -35,6 +35,9 @@ namespace SqlServerStandIn
                 "FROM information_schema.COLUMNS c WHERE c.TABLE_SCHEMA = '$1') `COLUMNS`"),
             (new Regex(@"\bDATEADD\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPADD($1,"),   // same argument order
             (new Regex(@"\bDATEDIFF\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPDIFF($1,"), // end - start
+            (new Regex(@"\bCONCAT\s*\(", Options), "CONCAT_WS('', "),   // T-SQL's CONCAT takes NULL as ''
+            // CONVERT(varchar, x, 23): the date as yyyy-mm-dd
+            (new Regex(@"\bCONVERT\s*\(\s*n?varchar(?:\s*\(\s*\d+\s*\))?\s*,\s*([^,()]+?)\s*,\s*23\s*\)", Options), "DATE_FORMAT($1, '%Y-%m-%d')"),
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);

@@ -128,6 +128,44 @@ namespace AdminPanelAPI.Tests
         }
 
         [Fact]
+        public async Task TheSalaryRunSavesTheSheetRaisesIrEntriesAndApprovalsWithTheirWorkbooks()
+        {
+            string id = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string staff = Db.NewStaff("Pw-salary-1", "STAFF"), company = "Acme " + id + " LTD", name = "Ravi " + id;
+            Db.Scalar("INSURANCE", "UPDATE staff SET nameonbank = @n, basic = 30000, hra = 5000, conv = 1000, Salarytype = 'FIXED', company = @c, " +
+                "accountno = '5550001', bankname = 'HDFC', branchname = 'Fort', ifsccode = 'HDFC0000001', EmpPFShare = 12, StaffPfShare = 12, ESIShare = 0.75 WHERE userid = @u",
+                ("@n", name), ("@c", company), ("@u", staff));
+            Db.Scalar("INSURANCE", "INSERT INTO OfficeTimings (Company, LoginTime) VALUES (@c, '10:00:00')", ("@c", company));
+            for (int day = 1; day <= 20; day++)
+                Db.Scalar("INSURANCE", "INSERT INTO StaffAttendance (userid, LoginDate, LoginTime) VALUES (@u, @d, @t)",
+                    ("@u", staff), ("@d", new DateTime(2025, 11, day)), ("@t", day <= 4 ? "10:30:00" : "09:55:00"));
+            Db.Scalar("INSURANCE", "INSERT IGNORE INTO holidays (holidaydate) VALUES ('2025-11-14')");
+            Db.Scalar("INSURANCE", "INSERT INTO stafftdsdeductions (userid, tdsamount, tdsdate) VALUES (@u, 1000, '2025-11-30')", ("@u", staff));
+
+            var (_, text) = await Site.Call(HttpMethod.Get, "salaryreport?frmtext=2025-11-01&totxt=2025-11-30");
+
+            Assert.Equal("\"OK\"", text);
+            // 20 days present, 3 more for 18 or more, 1 holiday, less 1 for 4 late days: 23 of 30 days of 30000.
+            Assert.Equal("23.0|4|23000.00|1000.00|173.00|5520.00|16307.00", Db.Scalar("INSURANCE",
+                "SELECT CONCAT_WS('|', WDays, LateEntryDays, Gross, TDS, ESI, PF, Payable) FROM SalarySheet WHERE Userid = @u AND Period = '2025-11-01' AND IsActive = 1", ("@u", staff)));
+            Assert.Equal("ESI 16134.00;PF 10787.00;SALARY 15307.00", Db.Scalar("INSURANCE",
+                "SELECT GROUP_CONCAT(CONCAT(com_type, ' ', Total) ORDER BY com_type SEPARATOR ';') FROM IRDetails WHERE party = @u", ("@u", staff)));
+            var approvals = Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(CONCAT_WS('|', a.payment_type, a.amount, a.company, a.due_date) ORDER BY a.amount SEPARATOR ';') " +
+                "FROM approvals a WHERE a.account_of = @c", ("@c", company));
+            Assert.Equal($"Govt. Tax|173.00|{name}|2025-11-10;Govt. Tax|5520.00|{name}|2025-11-10;Salary Expense|23000.00|SALARY LTD|2025-11-10", approvals);
+            string path = (string)Db.Scalar("INSURANCE", "SELECT f.DataPath FROM approval_pdf f JOIN approvals a ON a.app_id = f.app_id WHERE a.account_of = @c AND a.payment_type = 'Salary Expense'", ("@c", company));
+            // The sheet went to the file server (the /files stand-in) under the approval's path.
+            byte[] uploaded = await new HttpClient().GetByteArrayAsync("http://127.0.0.1:18090/files/api/proposal/GetFile?FilePath=" + Uri.EscapeDataString(path));
+            using (var workbook = new XLWorkbook(new MemoryStream(uploaded)))
+            {
+                var ws = workbook.Worksheet("SalaryData");
+                Assert.Equal("EmployeeName", ws.Cell(1, 2).GetString());
+                Assert.Equal(name, ws.Cell(2, 2).GetString());
+                Assert.Equal("16307", ws.Cell(2, 19).GetString());
+            }
+        }
+
+        [Fact]
         public async Task DocumentsUploadedToARecordAreStoredAndListedAndTheirTypesRead()
         {
             var (userid, token) = await Admin();
