@@ -36,6 +36,27 @@ namespace SqlServerStandIn
             (new Regex(@"\bDATEADD\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPADD($1,"),   // same argument order
             (new Regex(@"\bDATEDIFF\s*\(\s*(YEAR|QUARTER|MONTH|WEEK|DAY|HOUR|MINUTE|SECOND)\s*,", Options), "TIMESTAMPDIFF($1,"), // end - start
             (new Regex(@"\bCONCAT\s*\(", Options), "CONCAT_WS('', "),   // T-SQL's CONCAT takes NULL as ''
+            // sys.databases / tables / columns / key_constraints / indexes of the current database; an object's id is its name
+            (new Regex(@"(?<![\w$#`.])(?:master\.)?sys\.databases\b", Options), "(SELECT s.SCHEMA_NAME AS name FROM information_schema.SCHEMATA s) `databases`"),
+            (new Regex(@"(?<![\w$#`.])sys\.tables\b", Options),
+                "(SELECT t.TABLE_NAME AS name, t.TABLE_NAME AS object_id FROM information_schema.TABLES t WHERE t.TABLE_SCHEMA = DATABASE()) `tables`"),
+            (new Regex(@"(?<![\w$#`.])sys\.columns\b", Options),
+                "(SELECT c.COLUMN_NAME AS name, c.TABLE_NAME AS object_id FROM information_schema.COLUMNS c WHERE c.TABLE_SCHEMA = DATABASE()) `columns`"),
+            (new Regex(@"(?<![\w$#`.])sys\.key_constraints\b", Options),
+                "(SELECT 'PK' AS type, k.CONSTRAINT_NAME AS name, k.TABLE_NAME AS parent_object_id FROM information_schema.TABLE_CONSTRAINTS k " +
+                "WHERE k.TABLE_SCHEMA = DATABASE() AND k.CONSTRAINT_TYPE = 'PRIMARY KEY') `key_constraints`"),
+            (new Regex(@"(?<![\w$#`.])sys\.indexes\b", Options),
+                "(SELECT DISTINCT x.INDEX_NAME AS name, x.TABLE_NAME AS object_id FROM information_schema.STATISTICS x WHERE x.TABLE_SCHEMA = DATABASE()) `indexes`"),
+            (new Regex(@"\bOBJECT_ID\s*\(\s*([^()]*?)\s*\)", Options), "$1"),
+            (new Regex(@"\bDB_ID\s*\(\s*([^()]*?)\s*\)", Options), "(SELECT s.SCHEMA_NAME FROM information_schema.SCHEMATA s WHERE s.SCHEMA_NAME = $1)"),
+            // CREATE DATABASE x ON (FILENAME ...) LOG ON (...) WITH ...: MariaDB keeps its own files
+            (new Regex($@"\bCREATE\s+DATABASE\s+({Name})[^;]*", Options), "CREATE DATABASE $1"),
+            // full-text and ALTER DATABASE ... SET options: nothing to do in MariaDB
+            (new Regex(@"\bFULLTEXTSERVICEPROPERTY\s*\([^()]*\)", Options), "0"),
+            (new Regex(@"\bEXEC(?:UTE)?\s+[^;]*?\bsp_fulltext_database\b[^;]*", Options), "DO 0"),
+            (new Regex(@"\bALTER\s+DATABASE\s+[^;]*?\bSET\b[^;]*", Options), "DO 0"),
+            (new Regex($@"\bCONSTRAINT\s+{Name}\s+DEFAULT\b", Options), "DEFAULT"),             // a named column default
+            (new Regex(@"\b(?:NON)?CLUSTERED\s+INDEX\b", Options), "INDEX"),
             // CONVERT(varchar, x, 23): the date as yyyy-mm-dd
             (new Regex(@"\bCONVERT\s*\(\s*n?varchar(?:\s*\(\s*\d+\s*\))?\s*,\s*([^,()]+?)\s*,\s*23\s*\)", Options), "DATE_FORMAT($1, '%Y-%m-%d')"),
         };
@@ -51,6 +72,7 @@ namespace SqlServerStandIn
             string code = SetAside(tsql, setAside);
 
             foreach (var (pattern, replacement) in Rules) code = pattern.Replace(code, replacement);
+            code = IfBlocks(code);
             code = ConcatColumns(code);
             code = ConcatStrings(code, setAside);
 
@@ -64,6 +86,16 @@ namespace SqlServerStandIn
             code = string.Join(";", statements);
 
             return Placeholder.Replace(code, m => setAside[int.Parse(m.Groups[1].Value)]);
+        }
+
+        // IF cond BEGIN ... END (a batch's control flow) → BEGIN NOT ATOMIC IF cond THEN ...; END IF; END;
+        private static readonly Regex IfBlock = new Regex(
+            @"(?<![\w$#@`.])IF\s+(?<cond>(?:(?!\bBEGIN\b)[^;])+?)\s*\bBEGIN\b(?<body>.*?)\bEND\b(?:\s*;)?", Options | RegexOptions.Singleline);
+
+        private static string IfBlocks(string code)
+        {
+            return IfBlock.Replace(code, m => "BEGIN NOT ATOMIC IF " + m.Groups["cond"].Value + " THEN " +
+                m.Groups["body"].Value.Trim().TrimEnd(';') + "; END IF; END;");
         }
 
         // 'text' + name and name + 'text' (string concatenation) → CONCAT('text', name).

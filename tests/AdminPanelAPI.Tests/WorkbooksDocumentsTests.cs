@@ -165,6 +165,54 @@ namespace AdminPanelAPI.Tests
             }
         }
 
+        // The structure workbook, which CreateStructure reads from the FenravelPath folder.
+        private static void StructureWorkbook(string database, params string[][] columns)
+        {
+            var header = new[] { "Servername", "database_name", "table_name", "column_name", "data_type", "length_precision", "allow_nulls", "is_identity",
+                "default_value", "IsComputed", "Formula", "IsCompressed", "IsEncrypted", "is_pk", "indexname", "FieldName" };
+            var rows = columns.Select(c => new object[] { "CLOUD", database, "Leads" }.Concat(c).Concat(Enumerable.Repeat("", header.Length - 3 - c.Length)).ToArray()).ToArray();
+            File.WriteAllBytes(Path.Combine(Site.Root, ".run", "Fenravel", "structure.xlsx"), Convert.FromBase64String(Workbook("Structure", header, rows)));
+        }
+
+        private static string Columns(string database) => (string)Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(CONCAT_WS(' ', COLUMN_NAME, COLUMN_TYPE, IS_NULLABLE, COLUMN_KEY, IFNULL(COLUMN_DEFAULT, '-')) " +
+            "ORDER BY ORDINAL_POSITION SEPARATOR ', ') FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = @d AND TABLE_NAME = 'leads'", ("@d", database));
+
+        [Fact]
+        public async Task TheStructureWorkbookCreatesItsDatabaseTableColumnsKeyAndIndex()
+        {
+            var (userid, token) = await Admin();
+            string database = Unique("mod");
+            StructureWorkbook(database,
+                new[] { "LeadID", "INT", "", "NO", "", "", "", "", "", "", "PK" },
+                new[] { "CustName", "NVARCHAR", "100", "", "", "", "", "", "", "", "", "IX_Leads_Cust" },
+                new[] { "Amount", "DECIMAL", "18,2", "NO", "", "0" });
+
+            var answer = await Post("CreateStructure", token, new { Userid = userid });
+
+            Assert.True((bool)answer["Issuccess"]);
+            Assert.Equal("LeadID int(11) NO PRI -, CustName varchar(100) YES MUL NULL, Amount decimal(18,2) NO  0.00", Columns(database));
+            Assert.Equal("IX_Leads_Cust", Db.Scalar("INSURANCE", "SELECT INDEX_NAME FROM information_schema.STATISTICS WHERE TABLE_SCHEMA = @d AND COLUMN_NAME = 'CustName'", ("@d", database)));
+        }
+
+        [Fact]
+        public async Task AStructureWorkbookNamingATableThatExistsAddsOnlyItsMissingColumns()
+        {
+            var (userid, token) = await Admin();
+            string database = Unique("mod");
+            Db.Scalar("INSURANCE", $"CREATE DATABASE {database}");
+            Db.Scalar("INSURANCE", $"CREATE TABLE {database}.Leads (LeadID INT NOT NULL, Notes VARCHAR(20) NULL)");
+            Db.Scalar("INSURANCE", $"INSERT INTO {database}.Leads (LeadID, Notes) VALUES (7, 'kept')");
+            StructureWorkbook(database,
+                new[] { "LeadID", "BIGINT", "", "NO", "", "", "", "", "", "", "PK" },
+                new[] { "Source", "NVARCHAR", "30" });
+
+            var answer = await Post("CreateStructure", token, new { Userid = userid });
+
+            Assert.True((bool)answer["Issuccess"]);
+            Assert.Equal("LeadID int(11) NO PRI -, Notes varchar(20) YES  NULL, Source varchar(30) YES  NULL", Columns(database));
+            Assert.Equal("7 kept", Db.Scalar("INSURANCE", $"SELECT CONCAT_WS(' ', LeadID, Notes) FROM {database}.Leads"));
+        }
+
         [Fact]
         public async Task DocumentsUploadedToARecordAreStoredAndListedAndTheirTypesRead()
         {
