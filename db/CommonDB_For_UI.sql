@@ -688,6 +688,19 @@ CREATE TABLE TabViewFields (
     CardRowspan VARCHAR(20) NOT NULL DEFAULT '',
     CardColspan VARCHAR(20) NOT NULL DEFAULT '',
     UpdatedBy VARCHAR(100) NOT NULL DEFAULT '',
+    GroupName VARCHAR(100) NOT NULL DEFAULT '',
+    NestedTab VARCHAR(100) NOT NULL DEFAULT '',
+    IsMainCol BOOLEAN NOT NULL DEFAULT 0,
+    ValueType VARCHAR(50) NOT NULL DEFAULT '',
+    ReadServername VARCHAR(200) NOT NULL DEFAULT '',
+    ReadDbname VARCHAR(200) NOT NULL DEFAULT '',
+    ReadTabname VARCHAR(200) NOT NULL DEFAULT '',
+    ReadColname VARCHAR(200) NOT NULL DEFAULT '',
+    IsFormulaApply BOOLEAN NOT NULL DEFAULT 0,
+    Formula VARCHAR(1000) NOT NULL DEFAULT '',
+    IsEncrypted BOOLEAN NOT NULL DEFAULT 0,
+    IsAPICall BOOLEAN NOT NULL DEFAULT 0,
+    APIURL VARCHAR(1000) NOT NULL DEFAULT '',
     PRIMARY KEY (FieldID, ModuleID)
 );
 
@@ -1507,3 +1520,13 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Issue 13, a module from the structure workbook (api/Login/CreateStructure): the dropdown values that its
+-- Dropdownvalue sheet gives the module's fields.
+CREATE TABLE DropdownMaster (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    ReadColnameType VARCHAR(100) NOT NULL,
+    FieldValue VARCHAR(200) NOT NULL DEFAULT '',
+    FieldValue1 VARCHAR(200) NOT NULL DEFAULT '',
+    FieldValue2 VARCHAR(200) NOT NULL DEFAULT ''
+);

@@ -28,20 +28,30 @@ namespace AdminPanelAPI.Tests
         {
             using (var workbook = new XLWorkbook())
             {
-                var ws = workbook.Worksheets.Add(sheet);
-                for (int c = 0; c < header.Length; c++) ws.Cell(1, c + 1).Value = header[c];
-                for (int r = 0; r < rows.Length; r++)
-                    for (int c = 0; c < rows[r].Length; c++)
-                    {
-                        var cell = ws.Cell(r + 2, c + 1);
-                        if (rows[r][c] is string) cell.Style.NumberFormat.Format = "@"; // text, as a bank's export writes dates
-                        cell.Value = rows[r][c];
-                    }
-                using (var stream = new MemoryStream())
+                AddSheet(workbook, sheet, header, rows);
+                return Convert.ToBase64String(Bytes(workbook));
+            }
+        }
+
+        private static void AddSheet(XLWorkbook workbook, string sheet, string[] header, object[][] rows)
+        {
+            var ws = workbook.Worksheets.Add(sheet);
+            for (int c = 0; c < header.Length; c++) ws.Cell(1, c + 1).Value = header[c];
+            for (int r = 0; r < rows.Length; r++)
+                for (int c = 0; c < rows[r].Length; c++)
                 {
-                    workbook.SaveAs(stream);
-                    return Convert.ToBase64String(stream.ToArray());
+                    var cell = ws.Cell(r + 2, c + 1);
+                    if (rows[r][c] is string) cell.Style.NumberFormat.Format = "@"; // text, as a bank's export writes dates
+                    cell.Value = rows[r][c];
                 }
+        }
+
+        private static byte[] Bytes(XLWorkbook workbook)
+        {
+            using (var stream = new MemoryStream())
+            {
+                workbook.SaveAs(stream);
+                return stream.ToArray();
             }
         }
 
@@ -166,23 +176,29 @@ namespace AdminPanelAPI.Tests
         }
 
         // The structure workbook, which CreateStructure reads from the FenravelPath folder.
-        private static void StructureWorkbook(string database, params string[][] columns)
+        private static void StructureWorkbook(string database, string table, object[][] dropdownValues, params string[][] columns)
         {
             var header = new[] { "Servername", "database_name", "table_name", "column_name", "data_type", "length_precision", "allow_nulls", "is_identity",
-                "default_value", "IsComputed", "Formula", "IsCompressed", "IsEncrypted", "is_pk", "indexname", "FieldName" };
-            var rows = columns.Select(c => new object[] { "CLOUD", database, "Leads" }.Concat(c).Concat(Enumerable.Repeat("", header.Length - 3 - c.Length)).ToArray()).ToArray();
-            File.WriteAllBytes(Path.Combine(Site.Root, ".run", "Fenravel", "structure.xlsx"), Convert.FromBase64String(Workbook("Structure", header, rows)));
+                "default_value", "IsComputed", "Formula", "IsCompressed", "IsEncrypted", "is_pk", "indexname", "FieldName", "FieldType", "ModuleID",
+                "GroupName", "NestedTab", "ValueType", "ReadServername", "ReadDbname", "ReadTabname", "ReadColname", "IsAPICall", "APIURL" };
+            var rows = columns.Select(c => new object[] { "CLOUD", database, table }.Concat(c).Concat(Enumerable.Repeat("", header.Length - 3 - c.Length)).ToArray()).ToArray();
+            using (var workbook = new XLWorkbook())
+            {
+                AddSheet(workbook, "Structure", header, rows);
+                AddSheet(workbook, "Dropdownvalue", new[] { "Moduleid", "table_name", "column_name", "ReadColnameType", "FieldValue1", "FieldValue2", "FieldValue3" }, dropdownValues);
+                File.WriteAllBytes(Path.Combine(Site.Root, ".run", "Fenravel", "structure.xlsx"), Bytes(workbook));
+            }
         }
 
-        private static string Columns(string database) => (string)Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(CONCAT_WS(' ', COLUMN_NAME, COLUMN_TYPE, IS_NULLABLE, COLUMN_KEY, IFNULL(COLUMN_DEFAULT, '-')) " +
-            "ORDER BY ORDINAL_POSITION SEPARATOR ', ') FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = @d AND TABLE_NAME = 'leads'", ("@d", database));
+        private static string Columns(string database, string table) => (string)Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(CONCAT_WS(' ', COLUMN_NAME, COLUMN_TYPE, IS_NULLABLE, COLUMN_KEY, IFNULL(COLUMN_DEFAULT, '-')) " +
+            "ORDER BY ORDINAL_POSITION SEPARATOR ', ') FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = @d AND TABLE_NAME = @t", ("@d", database), ("@t", table.ToLowerInvariant()));
 
         [Fact]
         public async Task TheStructureWorkbookCreatesItsDatabaseTableColumnsKeyAndIndex()
         {
             var (userid, token) = await Admin();
             string database = Unique("mod");
-            StructureWorkbook(database,
+            StructureWorkbook(database, "Leads", new object[0][],
                 new[] { "LeadID", "INT", "", "NO", "", "", "", "", "", "", "PK" },
                 new[] { "CustName", "NVARCHAR", "100", "", "", "", "", "", "", "", "", "IX_Leads_Cust" },
                 new[] { "Amount", "DECIMAL", "18,2", "NO", "", "0" });
@@ -190,27 +206,34 @@ namespace AdminPanelAPI.Tests
             var answer = await Post("CreateStructure", token, new { Userid = userid });
 
             Assert.True((bool)answer["Issuccess"]);
-            Assert.Equal("LeadID int(11) NO PRI -, CustName varchar(100) YES MUL NULL, Amount decimal(18,2) NO  0.00", Columns(database));
+            Assert.Equal("LeadID int(11) NO PRI -, CustName varchar(100) YES MUL NULL, Amount decimal(18,2) NO  0.00", Columns(database, "Leads"));
             Assert.Equal("IX_Leads_Cust", Db.Scalar("INSURANCE", "SELECT INDEX_NAME FROM information_schema.STATISTICS WHERE TABLE_SCHEMA = @d AND COLUMN_NAME = 'CustName'", ("@d", database)));
         }
 
         [Fact]
-        public async Task AStructureWorkbookNamingATableThatExistsAddsOnlyItsMissingColumns()
+        public async Task AStructureWorkbookNamingATableThatExistsAddsOnlyItsMissingColumnsAndRegistersItsFields()
         {
             var (userid, token) = await Admin();
-            string database = Unique("mod");
-            Db.Scalar("INSURANCE", $"CREATE DATABASE {database}");
-            Db.Scalar("INSURANCE", $"CREATE TABLE {database}.Leads (LeadID INT NOT NULL, Notes VARCHAR(20) NULL)");
-            Db.Scalar("INSURANCE", $"INSERT INTO {database}.Leads (LeadID, Notes) VALUES (7, 'kept')");
-            StructureWorkbook(database,
-                new[] { "LeadID", "BIGINT", "", "NO", "", "", "", "", "", "", "PK" },
-                new[] { "Source", "NVARCHAR", "30" });
+            string table = Unique("Leads"), module = new Random().Next(700000, 799999).ToString();
+            Db.Scalar("CommonDB_For_UI", $"CREATE TABLE {table} (LeadID INT NOT NULL, Notes VARCHAR(20) NULL)");
+            Db.Scalar("CommonDB_For_UI", $"INSERT INTO {table} (LeadID, Notes) VALUES (7, 'kept')");
+            StructureWorkbook("CommonDB_For_UI", table, new[] { new object[] { module, table, "Source", "LEADSOURCE", "WEB", "Website", "1" },
+                    new object[] { module, table, "Source", "LEADSOURCE", "REF", "Referral", "2" }, new object[] { module, table, "Notes", "NOTES", "X", "", "" } },
+                new[] { "LeadID", "BIGINT", "", "NO", "", "", "", "", "", "", "PK", "", "Lead ID", "TEXTBOX", module, "Lead", "Main", "NUMBER" },
+                new[] { "Source", "NVARCHAR", "30", "", "", "", "", "", "", "", "", "", "Source", "DROPDOWN", module, "Lead", "Main", "TEXT" });
 
             var answer = await Post("CreateStructure", token, new { Userid = userid });
 
             Assert.True((bool)answer["Issuccess"]);
-            Assert.Equal("LeadID int(11) NO PRI -, Notes varchar(20) YES  NULL, Source varchar(30) YES  NULL", Columns(database));
-            Assert.Equal("7 kept", Db.Scalar("INSURANCE", $"SELECT CONCAT_WS(' ', LeadID, Notes) FROM {database}.Leads"));
+            Assert.Equal("LeadID int(11) NO PRI -, Notes varchar(20) YES  NULL, Source varchar(30) YES  NULL", Columns("CommonDB_For_UI", table));
+            Assert.Equal("7 kept", Db.Scalar("CommonDB_For_UI", $"SELECT CONCAT_WS(' ', LeadID, Notes) FROM {table}"));
+            Assert.Equal($"LeadID Lead ID TEXTBOX 1 NUMBER;Source Source DROPDOWN 0 TEXT", Db.Scalar("CommonDB_For_UI",
+                "SELECT GROUP_CONCAT(CONCAT_WS(' ', Colname, FieldName, FieldType, IsMainCol, ValueType) ORDER BY FieldID SEPARATOR ';') FROM TabViewFields WHERE ModuleID = @m AND Tabname = @t",
+                ("@m", module), ("@t", table)));
+            // The dropdown values of registered fields only (Notes has no field).
+            Assert.Equal("WEB Website 1;REF Referral 2", Db.Scalar("CommonDB_For_UI",
+                "SELECT GROUP_CONCAT(CONCAT_WS(' ', FieldValue, FieldValue1, FieldValue2) ORDER BY Recnumber SEPARATOR ';') FROM DropdownMaster WHERE ReadColnameType = 'LEADSOURCE' AND FieldValue2 IN ('1', '2')"));
+            Assert.Equal(0L, Convert.ToInt64(Db.Scalar("CommonDB_For_UI", "SELECT COUNT(*) FROM DropdownMaster WHERE ReadColnameType = 'NOTES'")));
         }
 
         [Fact]
