@@ -2,7 +2,7 @@
 // reads a mailbox into its inbox table; here it counts the syncs asked of each mailbox and answers
 // that count) and the mail file store (/files: PUT /files/<path> stores a file, as the mail sync
 // does with mail bodies and attachments, GET /files/<path> answers it (DownloadLink); and
-// api/proposal/DownloadFilesfromDropbox answers a stored file in base64).
+// api/proposal/DownloadFilesfromDropbox answers a stored file in base64), over the store of Files.cs.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -15,7 +15,6 @@ namespace ServicesStandIn
     public static class Mail
     {
         private static readonly ConcurrentDictionary<string, int> Syncs = new ConcurrentDictionary<string, int>(StringComparer.OrdinalIgnoreCase);
-        private static readonly ConcurrentDictionary<string, byte[]> Files = new ConcurrentDictionary<string, byte[]>();
 
         public static void Map(WebApplication app)
         {
@@ -32,15 +31,15 @@ namespace ServicesStandIn
             {
                 var body = new MemoryStream();
                 await request.Body.CopyToAsync(body);
-                Files[path] = body.ToArray();
+                Files.Stored[path] = body.ToArray();
                 return Results.Ok(new { FilePath = path, Size = body.Length });
             });
             app.MapGet("/files/{**path}", (string path) =>
-                Files.TryGetValue(path, out byte[] file) ? Results.Bytes(file) : Results.NotFound());
+                Files.Stored.TryGetValue(path, out byte[] file) ? Results.Bytes(file) : Results.NotFound());
             app.MapPost("/files/api/proposal/DownloadFilesfromDropbox", async (HttpRequest request) =>
             {
                 string path = JsonDocument.Parse(await Program.ReadBody(request)).RootElement.GetProperty("Filepath").GetString() ?? "";
-                return Files.TryGetValue(path.TrimStart('/'), out byte[] file)
+                return Files.Stored.TryGetValue(path.TrimStart('/'), out byte[] file)
                     ? Results.Ok(new { base64string = Convert.ToBase64String(file) })
                     : Results.NotFound(new { base64string = (string)null });
             });
