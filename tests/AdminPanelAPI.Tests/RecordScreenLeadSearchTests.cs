@@ -170,8 +170,8 @@ namespace AdminPanelAPI.Tests
 
             foreach (string key in new[] { id.ToString(), mobile, tag + "Z" })
             {
-                var found = (await Post("SearchLead", token, new { Userid = userid, RecordID = key, ModuleID = 67 })).Single();
-                Assert.Equal(id, (int)found["Record_ID"]);
+                // The id also matches other leads whose vehicle number ends in its digits (Vehicleno like '%'+key).
+                var found = (await Post("SearchLead", token, new { Userid = userid, RecordID = key, ModuleID = 67 })).Single(r => (int)r["Record_ID"] == id);
                 Assert.Equal("Ravi " + tag, (string)found["cust_name"]);
             }
             Assert.Empty(await Post("SearchLead", token, new { Userid = userid, RecordID = "none-" + tag, ModuleID = 67 }));
