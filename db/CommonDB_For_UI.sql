@@ -1864,3 +1864,20 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Transfer workflow (issue 15): the priorities a mail can be transferred under.
+CREATE TABLE MailPriorities (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    PriorityName VARCHAR(50) NOT NULL,
+    IsActive BOOLEAN NOT NULL DEFAULT 1
+);
+
+DELIMITER //
+
+CREATE PROCEDURE PriorityListProc(IN Priorname VARCHAR(50))
+BEGIN
+    SELECT p.PriorityName FROM MailPriorities p
+    WHERE p.IsActive = 1 AND (IFNULL(Priorname, '') = '' OR p.PriorityName = Priorname) ORDER BY p.Recnumber;
+END //
+
+DELIMITER ;

@@ -200,3 +200,55 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Compose and the transfer workflow (issue 15): To/CC suggestions from the addresses of a mailbox's
+-- mails (its inbox table named by INSURANCE's EmailList); a transferred mail's comments, its status and
+-- priority, the staff each user has transferred mails to (unread ones counted), and its removal by the sender.
+CREATE TABLE TransferCommentsLogs (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    TaskID VARCHAR(50) NOT NULL,
+    TransferComments TEXT,
+    CommentDate DATETIME NOT NULL,
+    UserID VARCHAR(200) NOT NULL
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetAutoFillData(IN userid VARCHAR(200), IN SearchKeyWord VARCHAR(200))
+BEGIN
+    DECLARE inbox VARCHAR(128);
+    SELECT e.InboxTable INTO inbox FROM INSURANCE.EmailList e WHERE e.userid = userid;
+    SET @q = CONCAT('SELECT m.FROMMAIL AS SearchItem FROM `', inbox, '` m WHERE m.FROMMAIL LIKE ?',
+        ' UNION SELECT m.TOMAIL FROM `', inbox, '` m WHERE m.TOMAIL LIKE ?',
+        ' UNION SELECT m.CC FROM `', inbox, '` m WHERE m.CC LIKE ? ORDER BY 1');
+    SET @word = CONCAT('%', SearchKeyWord, '%');
+    PREPARE suggest FROM @q;
+    EXECUTE suggest USING @word, @word, @word;
+    DEALLOCATE PREPARE suggest;
+END //
+
+CREATE PROCEDURE UpdateTransferMail(IN EmailID VARCHAR(200), IN Msgnum VARCHAR(50), IN Status VARCHAR(50),
+    IN Priority VARCHAR(50), IN UpdateDate VARCHAR(30), IN UserID VARCHAR(200))
+BEGIN
+    UPDATE TransferEmails t SET t.status = Status, t.Priority = Priority, t.UpdateBy = UserID, t.UpdateTime = UpdateDate
+    WHERE CAST(t.TaskID AS CHAR) = Msgnum AND (t.RecEmail = EmailID OR t.SenderID = EmailID);
+END //
+
+CREATE PROCEDURE InsertTranferComments(IN UserID VARCHAR(200), IN Comments TEXT, IN TaskID VARCHAR(50), IN CommentDate DATETIME)
+BEGIN
+    INSERT INTO TransferCommentsLogs (TaskID, TransferComments, CommentDate, UserID) VALUES (TaskID, Comments, CommentDate, UserID);
+END //
+
+CREATE PROCEDURE PriorityListStafwise(IN Userid VARCHAR(200))
+BEGIN
+    SELECT t.RecEmail, t.Priority, SUM(t.ismailread = 0) AS cnt FROM TransferEmails t
+    WHERE t.SenderID = Userid AND t.IsActive = 1 GROUP BY t.RecEmail, t.Priority ORDER BY t.RecEmail;
+END //
+
+CREATE PROCEDURE DelTransferMail(IN EmailID VARCHAR(200), IN TaskID VARCHAR(50))
+BEGIN
+    UPDATE TransferEmails t SET t.IsActive = 0 WHERE CAST(t.TaskID AS CHAR) = TaskID AND t.SenderID = EmailID AND t.IsActive = 1;
+    SELECT IF(ROW_COUNT() > 0, 'Deleted', 'No such task of yours') AS RespMsg;
+END //
+
+DELIMITER ;

@@ -225,7 +225,26 @@ CREATE TABLE reminder_details (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
     entry_by VARCHAR(100) NOT NULL DEFAULT '',
     reminder_date DATE NOT NULL,
-    status VARCHAR(20) NULL
+    status VARCHAR(20) NULL,
+    remind_id VARCHAR(30) NULL,
+    company VARCHAR(200) NULL,
+    Task_date DATE NULL,
+    Details TEXT NULL,
+    Entry_date DATETIME NULL,
+    Reminder_Type VARCHAR(20) NULL,
+    Rem_Time VARCHAR(10) NULL,
+    Freq VARCHAR(10) NULL,
+    Subject VARCHAR(500) NULL,
+    TaskFor VARCHAR(200) NULL,
+    remindercount VARCHAR(10) NULL,
+    dailyfreq VARCHAR(10) NULL,
+    Comments TEXT NULL,
+    stopdate DATE NULL,
+    Referid VARCHAR(30) NULL,
+    Leadid VARCHAR(30) NULL,
+    SendFrom VARCHAR(200) NULL,
+    EntryType VARCHAR(20) NULL,
+    InputType VARCHAR(20) NULL
 );
 
 CREATE TABLE policy_record_manual (
@@ -1142,6 +1161,75 @@ BEGIN
     SELECT e.InboxTable AS inboxtable, e.EmailPass, e.SentTable, e.MailType, e.userid AS Userid
     FROM EmailList e
     WHERE e.userid = Userid;
+END //
+
+DELIMITER ;
+
+-- Reminders, quotes and composition aids (issue 15): the counters behind RM/QT numbers (GenerateID),
+-- a reminder's contact persons, mail signatures and the insurance suppliers with their branches,
+-- contact persons and products (GetSuppliers).
+CREATE TABLE IDCounters (
+    InputType VARCHAR(50) NOT NULL PRIMARY KEY,
+    cnt INT NOT NULL
+);
+
+CREATE TABLE reminder_person (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    remind_id VARCHAR(30) NOT NULL,
+    name VARCHAR(200) NULL,
+    mobile VARCHAR(20) NULL,
+    email VARCHAR(200) NULL,
+    person_type VARCHAR(20) NULL
+);
+
+CREATE TABLE EmailSignature (
+    UserID VARCHAR(200) NOT NULL PRIMARY KEY,
+    Signature TEXT NOT NULL
+);
+
+CREATE TABLE insurance_suppliers (
+    supid VARCHAR(30) NOT NULL PRIMARY KEY,
+    supname VARCHAR(200) NOT NULL,
+    supbranch VARCHAR(200) NOT NULL DEFAULT '',
+    productname VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE supplier_persons (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    supid VARCHAR(30) NOT NULL,
+    department VARCHAR(100) NOT NULL DEFAULT '',
+    personemail VARCHAR(200) NOT NULL DEFAULT '',
+    personname VARCHAR(200) NOT NULL DEFAULT '',
+    EmailSentType VARCHAR(10) NOT NULL DEFAULT 'TO',
+    PersonPhone VARCHAR(20) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE insurance_products (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    producttype VARCHAR(100) NOT NULL,
+    productname VARCHAR(200) NOT NULL
+);
+
+DELIMITER //
+
+-- The next number of a counter (1 the first time).
+CREATE PROCEDURE GenerateID(IN InputType VARCHAR(50))
+BEGIN
+    INSERT INTO IDCounters (InputType, cnt) VALUES (InputType, 1)
+        ON DUPLICATE KEY UPDATE cnt = IDCounters.cnt + 1;
+    SELECT c.cnt FROM IDCounters c WHERE c.InputType = InputType;
+END //
+
+CREATE PROCEDURE GetSignature(IN UserID VARCHAR(200))
+BEGIN
+    SELECT s.UserID, s.Signature FROM EmailSignature s WHERE s.UserID = UserID;
+END //
+
+CREATE PROCEDURE GetSuppliers()
+BEGIN
+    SELECT s.productname AS Productname, s.supname, s.supid, s.supbranch FROM insurance_suppliers s ORDER BY s.productname, s.supname, s.supid;
+    SELECT p.supid AS Supid, p.department, p.personemail, p.personname, p.EmailSentType, p.PersonPhone FROM supplier_persons p ORDER BY p.Recnumber;
+    SELECT i.producttype, i.productname FROM insurance_products i ORDER BY i.Recnumber;
 END //
 
 DELIMITER ;

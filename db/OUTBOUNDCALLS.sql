@@ -27,3 +27,22 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Reminders, quotes and the lead template (issue 15): a reminder or quote number (INSURANCE's
+-- reminder_details) with the status of its lead, and a lead's data for a mail.
+DELIMITER //
+
+CREATE PROCEDURE CheckQuoteID(IN RecordID VARCHAR(30), IN TagType VARCHAR(20))
+BEGIN
+    SELECT r.remind_id, r.InputType, r.Subject, r.company, r.Leadid, IFNULL(r.status, 'OPEN') AS status, c.status AS LeadStatus
+    FROM INSURANCE.reminder_details r LEFT JOIN call_data c ON CAST(c.record_id AS CHAR) = r.Leadid
+    WHERE r.remind_id = RecordID AND (TagType = '' OR r.InputType = TagType);
+END //
+
+CREATE PROCEDURE LeadTemplate(IN RecordID VARCHAR(30))
+BEGIN
+    SELECT c.record_id AS `Lead ID`, c.cust_name AS `Name`, c.phone1 AS `Phone`, c.lead_type AS `Lead Type`, c.status AS `Status`
+    FROM call_data c WHERE CAST(c.record_id AS CHAR) = RecordID;
+END //
+
+DELIMITER ;

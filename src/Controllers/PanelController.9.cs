@@ -207,7 +207,7 @@ namespace AdminPanelAPI.Controllers
                 DataSet dataSet = new DataSet();
 
                 UserAuthentication userAuthentication = new UserAuthentication();
-                dataSet = userAuthentication.DelTransferMail(myclass.TaskID, myclass.EmailID);
+                dataSet = userAuthentication.DelTransferMail(myclass.TaskID, UserEmail);
                 result.ErrorMessage = "";
                 result.Resp = dataSet.Tables[0].Rows[0]["RespMsg"].ToString();
             }
