@@ -35,17 +35,21 @@ make_folders() {
 }
 
 # The mail servers: dovecot (IMAP, 127.0.0.1:10143) under conf/dovecot.conf and the SMTP server
-# stubs/Mail/smtpd.py (127.0.0.1:10025), both on the Maildirs of .run/mail.
+# stubs/Mail/smtpd.py (127.0.0.1:10025), both on the Maildirs of .run/mail. The SMTP server's STARTTLS
+# certificate (127.0.0.1, self-signed) is trusted by the site's Mono through its own store (.run/config).
 start_mail() {
-    rm -rf "$RUN/mail" "$RUN/dovecot"
-    mkdir -p "$RUN/mail" "$RUN/dovecot/state"
+    rm -rf "$RUN/mail" "$RUN/dovecot" "$RUN/config"
+    mkdir -p "$RUN/mail" "$RUN/dovecot/state" "$RUN/config/.mono/new-certs/Trust"
+    openssl req -x509 -newkey rsa:2048 -nodes -keyout "$RUN/smtp.key" -out "$RUN/smtp.pem" -days 30 -subj "/CN=127.0.0.1" \
+        -addext "subjectAltName=IP:127.0.0.1,DNS:127.0.0.1" >/dev/null 2>&1
+    cp "$RUN/smtp.pem" "$RUN/config/.mono/new-certs/Trust/$(openssl x509 -hash -noout -in "$RUN/smtp.pem").0"
     touch "$RUN/mail/users"
     local uid
     uid=$(id -u); [ "$uid" -eq 0 ] && uid=$(id -u mail) && chown "$uid:$uid" "$RUN/mail"
     sed "s|@RUN@|$RUN|g; s|@UID@|$uid|g" "$ROOT/conf/dovecot.conf" >"$RUN/dovecot.conf"
     (exec dovecot -F -c "$RUN/dovecot.conf" >>"$RUN/dovecot.log" 2>&1) &
     echo $! >"$RUN/dovecot.pid"
-    (exec /usr/bin/python3 "$ROOT/stubs/Mail/smtpd.py" "$RUN/mail" 10025 "$uid" >"$RUN/smtp.log" 2>&1) &
+    (exec /usr/bin/python3 "$ROOT/stubs/Mail/smtpd.py" "$RUN/mail" 10025 "$uid" "$RUN/smtp.pem" "$RUN/smtp.key" >"$RUN/smtp.log" 2>&1) &
     echo $! >"$RUN/smtp.pid"
 }
 
@@ -105,7 +109,7 @@ start() {
     (exec dotnet "$ROOT/stubs/Services/bin/Debug/net10.0/ServicesStandIn.dll" --port 18090 >"$RUN/services.log" 2>&1) &
     echo $! >"$RUN/services.pid"
     for ((i = 0; i < 60; i++)); do (echo >/dev/tcp/127.0.0.1/18090) 2>/dev/null && break; sleep 0.5; done
-    (cd "$ROOT" && exec fastcgi-mono-server4 /applications=/:"$ROOT" /socket=tcp:127.0.0.1:18081 >"$RUN/mono.log" 2>&1) &
+    (cd "$ROOT" && XDG_CONFIG_HOME="$RUN/config" exec fastcgi-mono-server4 /applications=/:"$ROOT" /socket=tcp:127.0.0.1:18081 >"$RUN/mono.log" 2>&1) &
     echo $! >"$RUN/mono.pid"
     (cd "$ROOT" && exec nginx -p "$ROOT/" -c conf/nginx.conf -g 'daemon off;' >"$RUN/nginx.log" 2>&1) &
     echo $! >"$RUN/nginx.pid"

@@ -68,6 +68,20 @@ namespace AdminPanelAPI.Tests
         }
 
         [Fact]
+        public async Task AGmailAccountSendsOverTlsWithoutASentItemsCopy()
+        {
+            var box = await Mailbox.New(mailType: "1");
+            box.Mail(2, "Drafts", "Visa papers", "draft");
+            string to = Unique("g") + "@example.net";
+            Assert.Equal("Sent", (string)await box.Post("SendEmail", new { Userid = box.User, To = to, CC = "", BCC = "", Subject = "Visa papers", BodyText = "<p>attached</p>", Draftmsgnum = "2" }));
+            Assert.Contains("Subject: Visa papers", (await MaildirFiles(Path.Combine(Site.Root, ".run", "mail", to, "new"), 1)).Single());
+            for (int i = 0; i < 50 && box.Column("COUNT(*)", 2).ToString() != "0"; i++)
+                await Task.Delay(100);
+            Assert.Equal(0L, box.Column("COUNT(*)", 2));
+            Assert.False(Directory.Exists(Path.Combine(Site.Root, ".run", "mail", box.User, ".Sent Items")));
+        }
+
+        [Fact]
         public async Task TransferMailsByPriorityCommentAndDelete()
         {
             string lead = Db.NewStaff("Pw-tr-1"), staffA = Db.NewStaff("Pw-tr-1"), staffB = Db.NewStaff("Pw-tr-1");
