@@ -44,6 +44,7 @@ namespace ServicesStandIn
             TdsReturns.Map(app);
             Mail.Map(app);
             Files.Map(app);
+            AiTestData.Map(app);
             app.Run();
         }
 

@@ -7,6 +7,9 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
+// The tests share one site and one MariaDB: run one at a time, as separate clients would not race.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace AdminPanelAPI.Tests
 {
     // The running site, as a client calls it (run.sh starts it before the tests).
