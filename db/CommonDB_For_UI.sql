@@ -2350,3 +2350,68 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Corporate booking (issue 21): each user's booking limit per product, the requests to book beyond it,
+-- and the OTPs that let a user act for (emulate) another, good for a minute and used once.
+CREATE TABLE BookingLimits (
+    Userid VARCHAR(100) NOT NULL,
+    Product VARCHAR(50) NOT NULL,
+    BookingLimit DECIMAL(18,2) NOT NULL,
+    PRIMARY KEY (Userid, Product)
+);
+
+CREATE TABLE BookingLimitRequests (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Userid VARCHAR(100) NOT NULL, Product VARCHAR(50) NOT NULL, BookAmount DECIMAL(18,2) NOT NULL,
+    Diffamt DECIMAL(18,2) NOT NULL, CreationTime DATETIME NOT NULL, Status VARCHAR(20) NOT NULL DEFAULT 'PENDING'
+);
+
+CREATE TABLE EmulationOTP (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Userid VARCHAR(100) NOT NULL, OTPSent VARCHAR(10) NOT NULL, Product VARCHAR(50) NOT NULL,
+    CreationTime DATETIME NOT NULL, Createdby VARCHAR(100) NOT NULL, VerifyTime DATETIME NULL
+);
+
+DELIMITER //
+
+-- The amount against the user's limit for the product (no limit set: 0); DiffAmount is what it exceeds by.
+CREATE PROCEDURE CheckBookingLimit(IN userid VARCHAR(100), IN Type VARCHAR(50), IN Amount DECIMAL(18,2))
+BEGIN
+    DECLARE lim DECIMAL(18,2);
+    SELECT IFNULL(MAX(b.BookingLimit), 0) INTO lim FROM BookingLimits b WHERE b.Userid = userid AND b.Product = Type;
+    SELECT userid AS Userid, Type AS Product, lim AS BookingLimit, Amount,
+        IF(Amount > lim, 1, 0) AS ErrorCode, IF(Amount > lim, 'Booking Limit Exceeded', 'Within Booking Limit') AS Message,
+        GREATEST(Amount - lim, 0) AS DiffAmount;
+END //
+
+CREATE PROCEDURE RequestBookingLimit(IN Userid VARCHAR(100), IN BookAmount DECIMAL(18,2), IN Product VARCHAR(50),
+    IN CreationTime VARCHAR(30), IN Diffamt DECIMAL(18,2))
+BEGIN
+    INSERT INTO BookingLimitRequests (Userid, Product, BookAmount, Diffamt, CreationTime)
+    VALUES (Userid, Product, BookAmount, Diffamt, CreationTime);
+END //
+
+CREATE PROCEDURE SaveOTP(IN Userid VARCHAR(100), IN OTPSent VARCHAR(10), IN Product VARCHAR(50), IN CreationTime VARCHAR(30),
+    IN Createdby VARCHAR(100))
+BEGIN
+    INSERT INTO EmulationOTP (Userid, OTPSent, Product, CreationTime, Createdby)
+    VALUES (Userid, OTPSent, Product, CreationTime, Createdby);
+END //
+
+-- An unused OTP that EmulateBy asked for the user and product since VerifyTimestart: marked used, then
+-- the emulation granted (Permissions) and the user's booking limits. No result set otherwise.
+CREATE PROCEDURE VerifyOTP_LoadData(IN Userid VARCHAR(100), IN Product VARCHAR(50), IN OTP VARCHAR(10), IN EmulateBy VARCHAR(100),
+    IN VerifyTime VARCHAR(30), IN VerifyTimestart VARCHAR(30))
+BEGIN
+    DECLARE rec INT;
+    SELECT MAX(o.Recnumber) INTO rec FROM EmulationOTP o
+    WHERE o.Userid = Userid AND o.Product = Product AND o.OTPSent = OTP AND o.Createdby = EmulateBy
+        AND o.VerifyTime IS NULL AND o.CreationTime >= VerifyTimestart;
+    IF rec IS NOT NULL THEN
+        UPDATE EmulationOTP o SET o.VerifyTime = VerifyTime WHERE o.Recnumber = rec;
+        SELECT o.Userid, o.Product, o.Createdby AS EmulateBy, o.VerifyTime FROM EmulationOTP o WHERE o.Recnumber = rec;
+        SELECT b.Product, b.BookingLimit FROM BookingLimits b WHERE b.Userid = Userid ORDER BY b.Product;
+    END IF;
+END //
+
+DELIMITER ;

@@ -28,7 +28,8 @@ CREATE TABLE staff (
     Salarytype VARCHAR(20) NOT NULL DEFAULT '', Weeklyoff VARCHAR(20) NOT NULL DEFAULT '', Fortnightoff VARCHAR(20) NOT NULL DEFAULT '',
     Monthlyoff VARCHAR(20) NOT NULL DEFAULT '', Weekday VARCHAR(20) NOT NULL DEFAULT '', company VARCHAR(200) NOT NULL DEFAULT '',
     TotalCL DECIMAL(6,1) NOT NULL DEFAULT 0, BalanceLeaves DECIMAL(6,1) NOT NULL DEFAULT 0, EmpPFShare DECIMAL(6,2) NOT NULL DEFAULT 0,
-    StaffPfShare DECIMAL(6,2) NOT NULL DEFAULT 0, ESIShare DECIMAL(6,2) NOT NULL DEFAULT 0
+    StaffPfShare DECIMAL(6,2) NOT NULL DEFAULT 0, ESIShare DECIMAL(6,2) NOT NULL DEFAULT 0,
+    OTP VARCHAR(10) NULL, OTPTime DATETIME NULL, TrainingToken VARCHAR(50) NULL
 );
 
 CREATE TABLE StaffFiles (
@@ -1446,6 +1447,136 @@ BEGIN
     SELECT s.productname AS Productname, s.supname, s.supid, s.supbranch FROM insurance_suppliers s ORDER BY s.productname, s.supname, s.supid;
     SELECT p.supid AS Supid, p.department, p.personemail, p.personname, p.EmailSentType, p.PersonPhone FROM supplier_persons p ORDER BY p.Recnumber;
     SELECT i.producttype, i.productname FROM insurance_products i ORDER BY i.Recnumber;
+END //
+
+DELIMITER ;
+
+-- POS training and exams (issue 21): the training modules, their slides (one topic each) and who they
+-- are shared with; the time spent on each slide; the exams shared with a POS and their question bank,
+-- the questions drawn for each exam, the answers kept and their marks (result); the activity logs.
+CREATE TABLE POS_TrainingModules (
+    ModuleID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleCode VARCHAR(50) NOT NULL,
+    ModuleName VARCHAR(200) NOT NULL,
+    Duration INT NOT NULL
+);
+
+CREATE TABLE POS_TrainingModuleTopics (
+    moduleid INT NOT NULL,
+    slideno INT NOT NULL,
+    TopicName VARCHAR(200) NOT NULL,
+    Isvideo BOOLEAN NOT NULL DEFAULT 0,
+    SlidePath VARCHAR(500) NOT NULL DEFAULT '',
+    SlideData LONGBLOB NULL,
+    PRIMARY KEY (moduleid, slideno)
+);
+
+CREATE TABLE TrainingsSharedWithPOS (
+    userid VARCHAR(100) NOT NULL,
+    ModuleID INT NOT NULL,
+    PRIMARY KEY (userid, ModuleID)
+);
+
+CREATE TABLE POS_TrainingsLogs (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Userid VARCHAR(100) NOT NULL, ModuleID INT NOT NULL, TopicName VARCHAR(200) NOT NULL DEFAULT '',
+    StartTime DATETIME NOT NULL, CreationTime DATETIME NOT NULL, SlideNo INT NOT NULL,
+    SessionKey VARCHAR(50) NOT NULL DEFAULT '', IPAddress VARCHAR(100) NOT NULL DEFAULT '',
+    hours INT NOT NULL DEFAULT 0, min INT NOT NULL DEFAULT 0, sec INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE POS_ActivityLogs (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    userid VARCHAR(100) NOT NULL, CreationDate DATE NOT NULL, DateTimeStamp DATETIME NOT NULL,
+    IPAddress VARCHAR(100) NOT NULL DEFAULT '', Remarks VARCHAR(500) NOT NULL DEFAULT '',
+    ActivityType VARCHAR(100) NOT NULL DEFAULT '', TrainingSession VARCHAR(100) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE Exam_ActivityLogs (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    userid VARCHAR(100) NOT NULL, CreationDate DATE NOT NULL, DateTimeStamp DATETIME NOT NULL,
+    IPAddress VARCHAR(100) NOT NULL DEFAULT '', Remarks VARCHAR(500) NOT NULL DEFAULT '',
+    ActivityType VARCHAR(100) NOT NULL DEFAULT '', SessionToken VARCHAR(100) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE ExamsSharedWithPOS (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    userid VARCHAR(100) NOT NULL, ExamRefCode VARCHAR(50) NOT NULL, ModuleCode VARCHAR(50) NOT NULL,
+    ExamDate DATE NOT NULL, ExamTime TIME NOT NULL, EndTime TIME NOT NULL, Duration INT NOT NULL,
+    TotalQuestions INT NOT NULL, examstatus VARCHAR(20) NOT NULL DEFAULT 'PENDING',
+    MarksObtained VARCHAR(10) NULL, Result VARCHAR(20) NULL
+);
+
+CREATE TABLE ExamQuestions (
+    recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    sno INT NOT NULL, ModuleCode VARCHAR(50) NOT NULL, Question VARCHAR(1000) NOT NULL,
+    optionA VARCHAR(300) NOT NULL, optionB VARCHAR(300) NOT NULL, optionC VARCHAR(300) NOT NULL, optionD VARCHAR(300) NOT NULL,
+    CorrectAns VARCHAR(10) NOT NULL, QuestionType VARCHAR(20) NOT NULL DEFAULT 'OBJECTIVE', ActualAns VARCHAR(300) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE ExamQuestionsAssigned (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    sno INT NOT NULL, ModuleCode VARCHAR(50) NOT NULL, Question VARCHAR(1000) NOT NULL,
+    OptionA VARCHAR(300) NOT NULL, OptionB VARCHAR(300) NOT NULL, OptionC VARCHAR(300) NOT NULL, OptionD VARCHAR(300) NOT NULL,
+    CorrectAns VARCHAR(10) NOT NULL, CreationDate DATETIME NOT NULL, RecnumQues INT NOT NULL,
+    QuestionType VARCHAR(20) NOT NULL, ActualAns VARCHAR(300) NOT NULL, Userid VARCHAR(100) NOT NULL,
+    ExamDate DATE NOT NULL, examrefcode VARCHAR(50) NOT NULL
+);
+
+CREATE TABLE ExamLogs (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    ExamRefCode VARCHAR(50) NOT NULL, QuestionType VARCHAR(20) NOT NULL, QuestionRefno VARCHAR(20) NOT NULL,
+    AnswerSelected VARCHAR(10) NOT NULL, SelectionTime DATETIME NOT NULL, userid VARCHAR(100) NOT NULL,
+    CorrectAns VARCHAR(10) NOT NULL, result INT NOT NULL DEFAULT 0
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetStaffInfoByUseridPass(IN Userid VARCHAR(100))
+BEGIN
+    SELECT s.userid, s.Firstname, s.LastName, s.Mobile, s.EmailID FROM staff s WHERE s.userid = Userid;
+END //
+
+-- The modules shared with the user (ModuleID 0: all of them) and the time spent on each.
+CREATE PROCEDURE GetTrainingStatus(IN Userid VARCHAR(100), IN ModuleID INT)
+BEGIN
+    SELECT m.ModuleID, m.ModuleCode, m.ModuleName AS modulename, m.Duration AS duration,
+        IFNULL(SUM(l.hours * 3600 + l.min * 60 + l.sec), 0) DIV 3600 AS HoursDone,
+        MOD(IFNULL(SUM(l.hours * 3600 + l.min * 60 + l.sec), 0), 3600) DIV 60 AS MinutesDone,
+        MOD(IFNULL(SUM(l.hours * 3600 + l.min * 60 + l.sec), 0), 60) DIV 1 AS SecondsDone
+    FROM TrainingsSharedWithPOS a JOIN POS_TrainingModules m ON m.ModuleID = a.ModuleID
+    LEFT JOIN POS_TrainingsLogs l ON l.Userid = a.userid AND l.ModuleID = a.ModuleID
+    WHERE a.userid = Userid AND (ModuleID = 0 OR a.ModuleID = ModuleID)
+    GROUP BY m.ModuleID, m.ModuleCode, m.ModuleName, m.Duration ORDER BY m.ModuleID;
+END //
+
+-- A module's slide count and code, the topics viewed (time spent) and pending, the furthest slide
+-- viewed, and the slide asked for (0: the furthest viewed, else the first).
+CREATE PROCEDURE GetTrainingData(IN Userid VARCHAR(100), IN ModuleID INT, IN SlideNumber INT)
+BEGIN
+    DECLARE lastslide INT;
+    SELECT MAX(l.SlideNo) INTO lastslide FROM POS_TrainingsLogs l WHERE l.Userid = Userid AND l.ModuleID = ModuleID;
+    SELECT MAX(t.slideno) AS slideno, m.ModuleCode FROM POS_TrainingModules m
+        JOIN POS_TrainingModuleTopics t ON t.moduleid = m.ModuleID WHERE m.ModuleID = ModuleID GROUP BY m.ModuleCode;
+    SELECT l.TopicName AS topicname, SUM(l.hours * 3600 + l.min * 60 + l.sec) DIV 3600 AS Hours,
+        MOD(SUM(l.hours * 3600 + l.min * 60 + l.sec), 3600) DIV 60 AS Mins
+    FROM POS_TrainingsLogs l WHERE l.Userid = Userid AND l.ModuleID = ModuleID GROUP BY l.TopicName ORDER BY MIN(l.SlideNo);
+    SELECT t.TopicName AS PendingTopicName FROM POS_TrainingModuleTopics t
+    WHERE t.moduleid = ModuleID AND NOT EXISTS (SELECT 1 FROM POS_TrainingsLogs l
+        WHERE l.Userid = Userid AND l.ModuleID = ModuleID AND l.TopicName = t.TopicName) ORDER BY t.slideno;
+    SELECT lastslide AS LastSlideViewed FROM DUAL WHERE lastslide IS NOT NULL;
+    SELECT t.Isvideo, t.SlidePath, t.SlideData FROM POS_TrainingModuleTopics t
+    WHERE t.moduleid = ModuleID AND t.slideno = IF(SlideNumber > 0, SlideNumber, IFNULL(lastslide, 1));
+END //
+
+-- The exams shared with the user; an empty Examrefcode or ModuleCode takes any.
+CREATE PROCEDURE GetExamList(IN Userid VARCHAR(100), IN Examrefcode VARCHAR(50), IN ModuleCode VARCHAR(50))
+BEGIN
+    SELECT e.ExamRefCode, e.ModuleCode, e.ExamDate AS examdate, e.ExamTime, e.EndTime, e.Duration AS duration,
+        e.TotalQuestions, e.examstatus, e.MarksObtained, e.Result
+    FROM ExamsSharedWithPOS e
+    WHERE e.userid = Userid AND (IFNULL(Examrefcode, '') = '' OR e.ExamRefCode = Examrefcode)
+        AND (IFNULL(ModuleCode, '') = '' OR e.ModuleCode = ModuleCode) ORDER BY e.ExamDate, e.ExamTime;
 END //
 
 DELIMITER ;

@@ -220,3 +220,24 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Corporate booking (issue 21): a corporate user's staff who travel on its account.
+CREATE TABLE CorporateStaff (
+    RecordID INT AUTO_INCREMENT PRIMARY KEY,
+    Userid VARCHAR(100) NOT NULL,
+    StaffName VARCHAR(200) NOT NULL,
+    EmailID VARCHAR(200) NOT NULL DEFAULT '',
+    Mobile VARCHAR(20) NOT NULL DEFAULT '',
+    Designation VARCHAR(100) NOT NULL DEFAULT ''
+);
+
+DELIMITER //
+
+-- The user's staff, or the one whose RecordID is given.
+CREATE PROCEDURE GetCorpStaff(IN userid VARCHAR(100), IN recordid VARCHAR(20))
+BEGIN
+    SELECT c.RecordID, c.StaffName, c.EmailID, c.Mobile, c.Designation FROM CorporateStaff c
+    WHERE c.Userid = userid AND (IFNULL(recordid, '') = '' OR c.RecordID = recordid) ORDER BY c.RecordID;
+END //
+
+DELIMITER ;

@@ -801,7 +801,7 @@ namespace AdminPanelAPI.Controllers
             try
             {
                 string sql;
-                sql = "select TrainingToken as tokenno from agent where userid='" + Userid.Replace("'", "''") + "'";
+                sql = "select TrainingToken as tokenno from staff where userid='" + Userid.Replace("'", "''") + "'";
                 DataTable dt1 = new DataTable();
                 dt1.Reset();
                 UserAuthentication dbhandler = new UserAuthentication();
