@@ -427,7 +427,9 @@ CREATE TABLE DynamicModuleDependentFields (
     SubcolID INT NOT NULL,
     FieldVisible BOOLEAN NOT NULL DEFAULT 1,
     IsActive BOOLEAN NOT NULL DEFAULT 1,
-    CreatedOn DATETIME NULL
+    CreatedOn DATETIME NULL,
+    SubFieldName VARCHAR(200) NOT NULL DEFAULT '',
+    Updateby VARCHAR(100) NOT NULL DEFAULT ''
 );
 
 CREATE TABLE DynamicModuleSections (
@@ -1779,7 +1781,7 @@ CREATE TABLE PDFHeaderFooter (
 CREATE TABLE TableStyle (
     ModuleID INT NOT NULL, ButtonID VARCHAR(20) NOT NULL, Align VARCHAR(20), bgcolor VARCHAR(20), FontColor VARCHAR(20),
     FontName VARCHAR(50), FontSize VARCHAR(10), IsBold BOOLEAN, IsItallic BOOLEAN, IsUnderline BOOLEAN, Clsicon VARCHAR(50),
-    Clsiconcolor VARCHAR(20), RowHeight VARCHAR(10), PRIMARY KEY (ModuleID, ButtonID)
+    Clsiconcolor VARCHAR(20), RowHeight VARCHAR(10), IsCheckboxreq BOOLEAN, PRIMARY KEY (ModuleID, ButtonID)
 );
 
 DELIMITER //
@@ -2032,7 +2034,8 @@ CREATE TABLE RecordBarButtons (
     PopupHeight VARCHAR(20) NOT NULL DEFAULT '', PopupWidth VARCHAR(20) NOT NULL DEFAULT '',
     Bgcolor VARCHAR(20) NOT NULL DEFAULT '', FontColor VARCHAR(20) NOT NULL DEFAULT '',
     FontName VARCHAR(100) NOT NULL DEFAULT '', FontSize VARCHAR(20) NOT NULL DEFAULT '', Valuetype VARCHAR(50) NOT NULL DEFAULT '',
-    IsBold BOOLEAN NOT NULL DEFAULT 0, IsItalic BOOLEAN NOT NULL DEFAULT 0, IsUnderline BOOLEAN NOT NULL DEFAULT 0
+    IsBold BOOLEAN NOT NULL DEFAULT 0, IsItalic BOOLEAN NOT NULL DEFAULT 0, IsUnderline BOOLEAN NOT NULL DEFAULT 0,
+    Seqno INT NOT NULL DEFAULT 0
 );
 
 CREATE TABLE RecordTableButtons (
@@ -2350,3 +2353,70 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Issue 13, a module from the structure workbook (api/Login/CreateStructure): its other sheets under the names
+-- the controller writes. Field dependencies (DEPENDENT) are the designer's, bar buttons (BarbuttonMaster) the
+-- record screen's and table formatting (TableFormatting, by the TABLE field's id) PostDynamic's table style;
+-- TABVISIBILITY, DROPDOWNSPLIT and ButtonFields write TabVisibility, FieldsSplitPrint and ButtonFields above.
+CREATE VIEW DynamicModuleDependfields AS
+    SELECT d.MainFieldID, d.MainColValue, d.ModuleID, d.SubcolID, d.SubFieldName, d.IsActive, d.Updateby,
+        d.CreatedOn AS UpdateDate, d.FieldVisible FROM DynamicModuleDependentFields d;
+CREATE VIEW BarButtonsMaster AS
+    SELECT b.ModuleID, b.ButtonID, b.buttontext AS ButtonText, b.iconclass AS Iconclass, b.APIURL AS ApiURL, b.Valuetype AS ValueType,
+        b.Seqno, b.PopupHeight, b.PopupWidth, b.FontSize, b.FontName, b.Bgcolor, b.FontColor, b.IsBold, b.IsUnderline, b.IsItalic
+    FROM RecordBarButtons b;
+CREATE VIEW TableFormatting AS
+    SELECT t.ButtonID AS FieldID, t.ModuleID AS Moduleid, t.FontSize AS fontsize, t.Align, t.IsBold, t.IsItallic, t.IsUnderline AS IsUnderLine,
+        t.FontName, t.bgcolor, t.FontColor AS fontcolor, t.Clsicon, t.Clsiconcolor, t.RowHeight, t.IsCheckboxreq FROM TableStyle t;
+
+-- A field's parent field (PARENTFIELDS) and the column of a button's answer that fills a field (ButtonResponseFields).
+CREATE TABLE DynamicParentFields (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    FieldID INT NOT NULL,
+    ParentID INT NOT NULL,
+    ParentColname VARCHAR(100) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE ButtonResponseFields (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    buttonID INT NOT NULL,
+    FieldID INT NOT NULL,
+    readcolindexindt VARCHAR(20) NOT NULL DEFAULT '',
+    Fieldname VARCHAR(200) NOT NULL DEFAULT ''
+);
+
+-- The module's tabs (TABS): an outer tab (group) and its nested tab, with their styles; TabID numbers them.
+CREATE TABLE TabViewSequence (
+    TabID INT NOT NULL PRIMARY KEY,
+    ModuleID INT NOT NULL,
+    GroupName VARCHAR(100) NOT NULL, GroupSeq VARCHAR(20) NOT NULL DEFAULT '',
+    NestedTab VARCHAR(100) NOT NULL, NestedSeq VARCHAR(20) NOT NULL DEFAULT '',
+    Bgcolor VARCHAR(20), fontcolor VARCHAR(20), FontSize VARCHAR(20), ClsIcon VARCHAR(100), Nest_Bgcolor VARCHAR(20),
+    Nest_fontcolor VARCHAR(20), Nest_FontSize VARCHAR(20), Nest_ClsIcon VARCHAR(100), IsShowYearlyBalance VARCHAR(10),
+    IsAddMore VARCHAR(10), IsAccordion VARCHAR(10), IsStepper VARCHAR(10), IsUpdateTabWise VARCHAR(10), IsTableDisplay VARCHAR(10),
+    IsTimeLine VARCHAR(10), Height VARCHAR(20), Width VARCHAR(20), SubMenuHeight VARCHAR(20), SubMenuWidth VARCHAR(20),
+    IsFileUpload VARCHAR(10), IsReport VARCHAR(10), LinkedFieldID VARCHAR(20), IsAPICall VARCHAR(10), APIUrl VARCHAR(500),
+    TabType VARCHAR(50), Activecolor VARCHAR(20), InActivecolor VARCHAR(20), OuterActiveColor VARCHAR(20), OuterInactiveColor VARCHAR(20),
+    outertabtype VARCHAR(50), Fontname VARCHAR(100), Nest_fontname VARCHAR(100), Isbold VARCHAR(10), IsItalic VARCHAR(10),
+    IsUnderline VARCHAR(10), Nest_Isbold VARCHAR(10), Nest_IsItalic VARCHAR(10), Nest_IsUnderline VARCHAR(10), Hovercolor VARCHAR(20),
+    Nest_Hovercolor VARCHAR(20), nestdtabsecbgcolor VARCHAR(20)
+);
+
+-- A report's columns (ReportStructure): where each is read from and joined, filtered, calculated, charted and
+-- aggregated; Seq numbers them.
+CREATE TABLE Reports_Structure (
+    Seq INT NOT NULL PRIMARY KEY,
+    Moduleid INT NOT NULL,
+    Reportname VARCHAR(200) NOT NULL, Dbname VARCHAR(100) NOT NULL, Tablename VARCHAR(100) NOT NULL, Colname VARCHAR(100) NOT NULL,
+    JoinFormula VARCHAR(1000), JoinName VARCHAR(100), Tabseq VARCHAR(20), Formfields VARCHAR(500), IsBaseTable VARCHAR(10),
+    Alias VARCHAR(100), IsFilterCondition VARCHAR(10), IsUseDefaultValueFilter VARCHAR(10), DefaultValueFilter VARCHAR(500),
+    FieldID VARCHAR(20), OperationPerform VARCHAR(100), IsCalcApply VARCHAR(10), CalcField VARCHAR(100), CalcApplyType VARCHAR(50),
+    CalcRangefrom VARCHAR(50), CalcRangeto VARCHAR(50), Remarks VARCHAR(500), IsChartColumn VARCHAR(10), IsLegend VARCHAR(10),
+    ChartColumnname VARCHAR(100), ChartColor VARCHAR(20), Servername VARCHAR(50), button_tbid VARCHAR(20), IsorderBy VARCHAR(10),
+    IsDescending VARCHAR(10), IsDbnameDynamic VARCHAR(10), DbnameFieldId VARCHAR(20), IsYearaddinDb VARCHAR(10), IsDBYearisFin VARCHAR(10),
+    PeriodFieldforDb VARCHAR(100), IsAggFuncApply VARCHAR(10), IsSum VARCHAR(10), IsMax VARCHAR(10), IsMin VARCHAR(10), IsAvg VARCHAR(10),
+    IsCount VARCHAR(10), IsCaseApply VARCHAR(10), CaseApplied VARCHAR(500), Casediffcolname VARCHAR(100), IsStaticcol VARCHAR(10),
+    IsNestedQuery VARCHAR(10)
+);

@@ -68,6 +68,19 @@ namespace SqlServerStandIn
             (new Regex(@"\bALTER\s+DATABASE\s+[^;]*?\bSET\b[^;]*", Options), "DO 0"),
             (new Regex($@"\bCONSTRAINT\s+{Name}\s+DEFAULT\b", Options), "DEFAULT"),             // a named column default
             (new Regex(@"\b(?:NON)?CLUSTERED\s+INDEX\b", Options), "INDEX"),
+            // table lock hints WITH (UPDLOCK, HOLDLOCK ...): MariaDB's transaction does the locking
+            (new Regex(@"\s*\bWITH\s*\(\s*(?:UPDLOCK|HOLDLOCK|ROWLOCK|XLOCK)(?:\s*,\s*(?:UPDLOCK|HOLDLOCK|ROWLOCK|XLOCK))*\s*\)", Options), ""),
+            (new Regex(@"\bBEGIN\s+TRAN(?:SACTION)?\b", Options), "START TRANSACTION"),
+            (new Regex(@"\b(COMMIT|ROLLBACK)\s+TRAN(?:SACTION)?\b", Options), "$1"),
+            // a batch's DECLARE @v type; and SELECT @v = expr FROM ...: a user variable set from the query
+            (new Regex(@"\bDECLARE\s+@\w+\s+\w+(?:\s*\([^()]*\))?\s*;", Options), ""),
+            (new Regex(@"\bSELECT\s+(@\w+)\s*=\s*([^;]*?)\s+(FROM\b[^;]*)", Options), "SET $1 = (SELECT $2 $3)"),
+            // column types: IDENTITY (MariaDB's AUTO_INCREMENT needs a key), (MAX) sizes, a computed
+            // column (MariaDB needs its type: the value kept as text)
+            (new Regex(@"\bIDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)", Options), "AUTO_INCREMENT UNIQUE"),
+            (new Regex(@"(?<!(?:\bAS|\bCONVERT\s*\()\s*)\bN?VARCHAR\s*\(\s*MAX\s*\)", Options), "LONGTEXT"),
+            (new Regex(@"(?<!(?:\bAS|\bCONVERT\s*\()\s*)\bVARBINARY\s*\(\s*MAX\s*\)", Options), "LONGBLOB"),
+            (new Regex($@"\b(ADD\s+{Name})\s+AS\s*\(", Options), "$1 LONGTEXT AS ("),
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);

@@ -13,7 +13,7 @@ namespace AdminPanelAPI.Tests
     // record: workbooks and files made here, sent through the routes, answers and rows read back.
     public class WorkbooksDocumentsTests
     {
-        private static async Task<(string Userid, string Token)> Admin()
+        internal static async Task<(string Userid, string Token)> Admin()
         {
             string userid = Db.NewStaff("Pw-books-1");
             return (userid, await Site.Token(userid, "Pw-books-1"));
@@ -33,7 +33,7 @@ namespace AdminPanelAPI.Tests
             }
         }
 
-        private static void AddSheet(XLWorkbook workbook, string sheet, string[] header, object[][] rows)
+        internal static void AddSheet(XLWorkbook workbook, string sheet, string[] header, object[][] rows)
         {
             var ws = workbook.Worksheets.Add(sheet);
             for (int c = 0; c < header.Length; c++) ws.Cell(1, c + 1).Value = header[c];
@@ -46,7 +46,7 @@ namespace AdminPanelAPI.Tests
                 }
         }
 
-        private static byte[] Bytes(XLWorkbook workbook)
+        internal static byte[] Bytes(XLWorkbook workbook)
         {
             using (var stream = new MemoryStream())
             {
@@ -190,7 +190,7 @@ namespace AdminPanelAPI.Tests
             }
         }
 
-        private static string Columns(string database, string table) => (string)Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(CONCAT_WS(' ', COLUMN_NAME, COLUMN_TYPE, IS_NULLABLE, COLUMN_KEY, IFNULL(COLUMN_DEFAULT, '-')) " +
+        internal static string Columns(string database, string table) => (string)Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(CONCAT_WS(' ', COLUMN_NAME, COLUMN_TYPE, IS_NULLABLE, COLUMN_KEY, IFNULL(COLUMN_DEFAULT, '-')) " +
             "ORDER BY ORDINAL_POSITION SEPARATOR ', ') FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = @d AND TABLE_NAME = @t", ("@d", database), ("@t", table.ToLowerInvariant()));
 
         [Fact]
