@@ -725,6 +725,8 @@ CREATE TABLE TabViewFields (
     DefaultVisibility BOOLEAN NOT NULL DEFAULT 1,
     IsUseforDynamicPrint INT NOT NULL DEFAULT 0,
     ParentFieldID INT NOT NULL DEFAULT 0,
+    Seqno INT NOT NULL DEFAULT 0, LeftPos VARCHAR(20) NOT NULL DEFAULT '0', TopPos VARCHAR(20) NOT NULL DEFAULT '0',
+    IsDependent BOOLEAN NOT NULL DEFAULT 0, ParentID VARCHAR(20) NOT NULL DEFAULT '0',
     PRIMARY KEY (FieldID, ModuleID)
 );
 
@@ -913,7 +915,9 @@ CREATE TABLE ModuleFieldID_New (
     ReadTabname VARCHAR(100) NOT NULL DEFAULT '',
     ReadColname VARCHAR(100) NOT NULL DEFAULT '',
     IsExcelUpload BOOLEAN NOT NULL DEFAULT 0,
-    IsAutoGenerateCol BOOLEAN NOT NULL DEFAULT 0
+    IsAutoGenerateCol BOOLEAN NOT NULL DEFAULT 0,
+    Formula TEXT NULL, IsFormulaApply BOOLEAN NOT NULL DEFAULT 0, IsFieldNamePrint BOOLEAN NOT NULL DEFAULT 0,
+    IsWatermarkPrint BOOLEAN NOT NULL DEFAULT 0, WatermarkText TEXT NULL
 );
 
 -- Which columns of a module's (and button's) table are shown.
@@ -2199,4 +2203,137 @@ BEGIN
     SELECT n.Groupname, n.NestedTab, n.tabid AS Groupid FROM RecordNestedTabs n WHERE n.ModuleID = linked AND n.Subtabname = '' ORDER BY n.tabid;
 END //
 
+DELIMITER ;
+
+-- Job: saving a record (UpdateDynamicFieldsValuesNew): the tables a module's record screen (TabViewFields)
+-- saves into, its fields with their columns and main column, its add-more fields (rows in Tables[3] make a
+-- save go only to the add-more group's table that the client names).
+DELIMITER //
+CREATE PROCEDURE GetFieldsInfo(IN ModuleID INT)
+BEGIN
+    SELECT DISTINCT t.Dbname AS dbname, t.Tabname AS TabName, t.ServerName AS Servername, '' AS Autocol, 0 AS Skipcnt
+    FROM TabViewFields t WHERE t.ModuleID = ModuleID AND t.IsActive = 1 AND t.Tabname <> '';
+    SELECT t.FieldID AS Fieldid, t.Dbname AS dbname, t.Tabname AS TabName, t.Colname AS colname, t.FieldType,
+        CAST(t.IsMaincol AS SIGNED) AS IsMainCol, t.FieldName
+    FROM TabViewFields t WHERE t.ModuleID = ModuleID AND t.IsActive = 1 ORDER BY t.FieldID;
+    SELECT t.FieldID, t.Colname FROM TabViewFields t WHERE t.ModuleID = ModuleID AND t.IsMaincol = 1 AND t.IsActive = 1;
+    SELECT t.FieldID, t.Addmoregrpname FROM TabViewFields t WHERE t.ModuleID = ModuleID AND t.IsAddMore = 1 AND t.IsActive = 1;
+END //
+DELIMITER ;
+
+-- Job: bulk save (UpdateDynamicFieldBulk): the table a module's fields (ModuleFieldID_New) save into and its
+-- auto-numbered column (IsAutoGenerateCol), which a save leaves out.
+DELIMITER //
+CREATE PROCEDURE GetFieldsNewStatusNew(IN ModuleID INT)
+BEGIN
+    SELECT f.Dbname, f.TabName, f.ServerName,
+        IFNULL((SELECT MIN(a.Colname) FROM ModuleFieldID_New a WHERE a.ModuleID = f.ModuleID AND a.IsAutoGenerateCol = 1), '') AS AutoCol
+    FROM ModuleFieldID_New f WHERE f.ModuleID = ModuleID AND f.IsActive = 1 AND f.TabName <> '' ORDER BY f.IsMainCol DESC, f.FieldID LIMIT 1;
+END //
+DELIMITER ;
+
+-- Job: PostDynamic's report builder (TEMPDATA): a button's report is defined by rows of DynamicReportParts,
+-- each in one part of the definition that ProcessReport hands back, one result set per part, in this order:
+-- FROM (the base tables), JOIN (the left-joined tables), ON (their join conditions), SELECT (the columns read;
+-- the first row also says aggregate/case/nested and the server), WHERE (the filters on posted fields), CALC,
+-- CHARTNAME, CHART, PRINT, QUERYFILTER, ORDER, ORDERBY, FORMMAP, AGGFUNC, LINK, CASE.
+CREATE TABLE DynamicReportParts (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID VARCHAR(20) NOT NULL,
+    ButtonID VARCHAR(20) NOT NULL,
+    Part VARCHAR(20) NOT NULL,
+    seq VARCHAR(20) NOT NULL DEFAULT '',
+    Alias VARCHAR(50) NOT NULL DEFAULT '',
+    dbname VARCHAR(100) NOT NULL DEFAULT '',
+    tablename VARCHAR(100) NOT NULL DEFAULT '',
+    Colname VARCHAR(100) NOT NULL DEFAULT '',
+    Fieldid VARCHAR(100) NOT NULL DEFAULT '',
+    Fieldname VARCHAR(100) NOT NULL DEFAULT '',
+    Servername VARCHAR(50) NOT NULL DEFAULT '',
+    OperationPerform VARCHAR(20) NOT NULL DEFAULT '',
+    Joinformula VARCHAR(20) NOT NULL DEFAULT '',
+    formfields VARCHAR(20) NOT NULL DEFAULT '',
+    IsUseDefaultValueFilter BOOLEAN NOT NULL DEFAULT 0,
+    DefaultValueFilter VARCHAR(500) NOT NULL DEFAULT '',
+    Isstaticcol BOOLEAN NOT NULL DEFAULT 0,
+    IsDescending BOOLEAN NOT NULL DEFAULT 0,
+    IsAggFuncApply BOOLEAN NOT NULL DEFAULT 0,
+    Iscaseapply BOOLEAN NOT NULL DEFAULT 0,
+    IsNestedQuery BOOLEAN NOT NULL DEFAULT 0,
+    isbasetable BOOLEAN NOT NULL DEFAULT 0,
+    isfiltercondition BOOLEAN NOT NULL DEFAULT 0,
+    IsDbnameDynamic BOOLEAN NOT NULL DEFAULT 0,
+    DbnameFieldId VARCHAR(20) NOT NULL DEFAULT '',
+    IsYearaddinDb BOOLEAN NOT NULL DEFAULT 0,
+    IsDBYearisFin BOOLEAN NOT NULL DEFAULT 0,
+    PeriodFieldforDb VARCHAR(20) NOT NULL DEFAULT '',
+    CalcApplyType VARCHAR(20) NOT NULL DEFAULT '',
+    CalcField VARCHAR(20) NOT NULL DEFAULT '',
+    remarks VARCHAR(200) NOT NULL DEFAULT '',
+    calcrangefrom VARCHAR(20) NOT NULL DEFAULT '',
+    calcrangeto VARCHAR(20) NOT NULL DEFAULT '',
+    ChartColumnname VARCHAR(100) NOT NULL DEFAULT '',
+    Chartcolor VARCHAR(20) NOT NULL DEFAULT '',
+    linktableid VARCHAR(20) NOT NULL DEFAULT '0',
+    readcolindexindt VARCHAR(20) NOT NULL DEFAULT '0',
+    Jsonkeyname VARCHAR(50) NOT NULL DEFAULT '',
+    funname VARCHAR(20) NOT NULL DEFAULT '',
+    Casediffcolname VARCHAR(100) NOT NULL DEFAULT ''
+);
+
+DELIMITER //
+CREATE PROCEDURE ProcessReport(IN Userid VARCHAR(100), IN Moduleid VARCHAR(20), IN ButtonID VARCHAR(20))
+BEGIN
+    DECLARE i INT DEFAULT 1;
+    WHILE i <= 16 DO
+        SELECT p.* FROM DynamicReportParts p WHERE p.ModuleID = Moduleid AND p.ButtonID = ButtonID
+            AND p.Part = ELT(i, 'FROM', 'JOIN', 'ON', 'SELECT', 'WHERE', 'CALC', 'CHARTNAME', 'CHART', 'PRINT',
+                'QUERYFILTER', 'ORDER', 'ORDERBY', 'FORMMAP', 'AGGFUNC', 'LINK', 'CASE') ORDER BY p.RecID;
+        SET i = i + 1;
+    END WHILE;
+END //
+DELIMITER ;
+
+-- Job: saving a record's side effects: the accounting entry a module's save (289, 290, 296) or a forex bill
+-- registers (InsertInAldevex), and the mail or SMS a module's save sends to the number or address held in
+-- one of its fields (Email_SMSFields: FieldID, Type EMAIL or SMS, TemplateType naming the MailCredentials
+-- row or the SMSSettings gateway).
+CREATE TABLE AldevexEntries (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    ModuleID VARCHAR(20) NOT NULL,
+    MainID VARCHAR(100) NOT NULL,
+    Type VARCHAR(20) NOT NULL DEFAULT '',
+    Billno VARCHAR(100) NOT NULL DEFAULT '',
+    Dbname VARCHAR(100) NOT NULL DEFAULT '',
+    Userid VARCHAR(100) NOT NULL DEFAULT '',
+    UpdateDate DATETIME NULL
+);
+
+CREATE TABLE Email_SMSFields (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    Moduleid INT NOT NULL,
+    FieldID INT NOT NULL,
+    Type VARCHAR(10) NOT NULL,
+    TemplateType VARCHAR(50) NOT NULL
+);
+
+CREATE TABLE MailCredentials (
+    Type VARCHAR(50) NOT NULL PRIMARY KEY,
+    EmailTemplate TEXT NOT NULL,
+    Subject VARCHAR(300) NOT NULL DEFAULT '',
+    sender VARCHAR(200) NOT NULL,
+    pass VARCHAR(200) NOT NULL DEFAULT '',
+    ccmail VARCHAR(200) NOT NULL DEFAULT '',
+    smtpserver VARCHAR(200) NOT NULL,
+    smtpport VARCHAR(10) NOT NULL,
+    isssl BOOLEAN NOT NULL DEFAULT 0
+);
+
+DELIMITER //
+CREATE PROCEDURE InsertInAldevex(IN ModuleID VARCHAR(20), IN MainID VARCHAR(100), IN Type VARCHAR(20), IN Billno VARCHAR(100),
+    IN Dbname VARCHAR(100), IN Userid VARCHAR(100), IN UpdateDate VARCHAR(30))
+BEGIN
+    INSERT INTO AldevexEntries (ModuleID, MainID, Type, Billno, Dbname, Userid, UpdateDate)
+    VALUES (ModuleID, MainID, IFNULL(Type, ''), IFNULL(Billno, ''), IFNULL(Dbname, ''), Userid, UpdateDate);
+END //
 DELIMITER ;

@@ -43,6 +43,7 @@ namespace ServicesStandIn
             AiExtraction.Map(app);
             TdsReturns.Map(app);
             Mail.Map(app);
+            Travel.Map(app);
             app.Run();
         }
 
