@@ -2337,3 +2337,37 @@ BEGIN
     VALUES (ModuleID, MainID, IFNULL(Type, ''), IFNULL(Billno, ''), IFNULL(Dbname, ''), Userid, UpdateDate);
 END //
 DELIMITER ;
+
+-- Job: PostDynamic's fixed views: the firewall's allowed IPs (351/2352), the software price list (369/3700,
+-- GetPricing) and the directors' table whose columns make the directors workbook (ButtonID 3337).
+CREATE TABLE FirewallIPs (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    IPAddress VARCHAR(50) NOT NULL,
+    UserID VARCHAR(100) NOT NULL,
+    Createdon DATETIME NULL
+);
+
+CREATE TABLE SoftwareProducts (
+    recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    ProductCode VARCHAR(50) NOT NULL,
+    Module VARCHAR(100) NOT NULL DEFAULT '',
+    Productname VARCHAR(200) NOT NULL,
+    Description VARCHAR(1000) NOT NULL DEFAULT '',
+    Price DECIMAL(18,2) NOT NULL DEFAULT 0,
+    PriceDetail VARCHAR(200) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE DirectorDetails (
+    DirectorName VARCHAR(200) NULL,
+    DIN VARCHAR(20) NULL,
+    PAN VARCHAR(20) NULL,
+    Designation VARCHAR(100) NULL,
+    AppointmentDate DATE NULL
+);
+
+DELIMITER //
+CREATE PROCEDURE UpdteFirewallIP(IN UserID VARCHAR(100), IN Createdon VARCHAR(30), IN IPAddress VARCHAR(50))
+BEGIN
+    INSERT INTO FirewallIPs (IPAddress, UserID, Createdon) VALUES (IPAddress, UserID, Createdon);
+END //
+DELIMITER ;

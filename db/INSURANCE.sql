@@ -1191,3 +1191,44 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Job: PostDynamic's data views by a posted party, vendor or user code: a party's insurance commissions
+-- (Getpartycomentries), phones assigned to a user (Getutilityassigned), a POS agent's training modules
+-- (GetTrainings) and exams (GetExams), an agent's insurance commissions (GetCom, with PTS_B2B's).
+CREATE TABLE insurance_agent_comm (
+    com_id INT AUTO_INCREMENT PRIMARY KEY,
+    party VARCHAR(50) NOT NULL, com_type VARCHAR(20) NULL, basic DECIMAL(18,2) NULL, tp DECIMAL(18,2) NULL,
+    tax DECIMAL(18,2) NULL, Total DECIMAL(18,2) NULL, status VARCHAR(10) NULL, st_date DATE NULL, end_date DATE NULL,
+    party_tds DECIMAL(18,2) NULL, TDS_PER DECIMAL(9,2) NULL, final_com_amt DECIMAL(18,2) NULL
+);
+
+CREATE TABLE phone (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    number VARCHAR(20) NOT NULL, connection VARCHAR(50) NULL, utilitytype VARCHAR(50) NULL, company VARCHAR(100) NULL,
+    assignto VARCHAR(100) NULL
+);
+
+CREATE TABLE POS_ModulesAssigned (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    UserID VARCHAR(100) NOT NULL, ModuleName VARCHAR(200) NOT NULL, Duration VARCHAR(20) NULL,
+    Completed_Hours INT NOT NULL DEFAULT 0, Completed_Mins INT NOT NULL DEFAULT 0, Completed_Secs INT NOT NULL DEFAULT 0,
+    Status VARCHAR(20) NULL
+);
+
+CREATE TABLE ExamLists (
+    ExamRefCode VARCHAR(50) NOT NULL PRIMARY KEY,
+    ExamName VARCHAR(200) NULL, ExamDate DATE NULL, ExamTime VARCHAR(10) NULL, Duration VARCHAR(20) NULL, EndTime VARCHAR(10) NULL
+);
+
+CREATE TABLE ExamsSharedWithPOS (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    ExamRefCode VARCHAR(50) NOT NULL, Userid VARCHAR(100) NOT NULL, Status VARCHAR(20) NULL
+);
+
+CREATE TABLE agentwisecomm (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    userid VARCHAR(100) NOT NULL, product VARCHAR(50) NULL, company VARCHAR(100) NULL, code VARCHAR(50) NULL,
+    stdate DATE NULL, enddate DATE NULL, com_type VARCHAR(20) NULL, basic_per DECIMAL(9,2) NULL, tp_per DECIMAL(9,2) NULL,
+    flat_com DECIMAL(18,2) NULL, sc_type VARCHAR(20) NULL, basic_per_sc DECIMAL(9,2) NULL, tp_per_sc DECIMAL(9,2) NULL,
+    flat_sc DECIMAL(18,2) NULL, status VARCHAR(5) NULL
+);

@@ -188,3 +188,12 @@ CREATE TABLE T_FLT_InvGST (
 );
 
 CREATE VIEW other_gst_number_data AS SELECT o.gst_number, o.gst_name FROM INSURANCE.other_gst_number_data o;
+
+-- Job: PostDynamic's agent commission view (GetCom): an agent's airline commissions.
+CREATE TABLE PTS_Agent_comm_per (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    userid VARCHAR(100) NOT NULL, Product VARCHAR(50) NULL, airlinecode VARCHAR(10) NULL, trip VARCHAR(50) NULL,
+    startdate DATE NULL, enddate DATE NULL, commissiontype VARCHAR(20) NULL, basic DECIMAL(9,2) NULL, yq DECIMAL(9,2) NULL,
+    com_flat DECIMAL(18,2) NULL, service_charge DECIMAL(18,2) NULL, sc_type VARCHAR(20) NULL, sc_basic DECIMAL(9,2) NULL,
+    sc_yq DECIMAL(9,2) NULL, sc_flat DECIMAL(18,2) NULL, status VARCHAR(5) NULL
+);

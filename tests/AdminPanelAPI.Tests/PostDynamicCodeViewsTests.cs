@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace AdminPanelAPI.Tests
+{
+    // PostDynamic's data views that list the rows of the party, vendor or user whose code is the first posted value.
+    public class PostDynamicCodeViewsTests
+    {
+        [Fact]
+        public async Task EachViewListsTheRowsOfThePostedCodeOnly()
+        {
+            string userid = Db.NewStaff("Pw-codes-1"), token = await Site.Token(userid, "Pw-codes-1");
+            string code = "C" + Guid.NewGuid().ToString("N").Substring(0, 9);
+            foreach (var c in new[] { code, "other" + code })
+            {
+                Db.Scalar("VISA", "INSERT INTO VisaTypes (vendorcode, Country, VisaType) VALUES (@c, 'Japan', 'Tourist')", ("@c", c));
+                Db.Scalar("TRAVELSAPI", "INSERT INTO FixedDepartures (VendorSource, Sector) VALUES (@c, 'DEL-DXB')", ("@c", c));
+                Db.Scalar("INSURANCE", "INSERT INTO insurance_agent_comm (party, basic, st_date) VALUES (@c, 12.5, '2025-04-01')", ("@c", c));
+                Db.Scalar("INSURANCE", "INSERT INTO phone (number, company, assignto) VALUES ('9800000001', 'Airtel', @c)", ("@c", c));
+                Db.Scalar("INSURANCE", "INSERT INTO POS_ModulesAssigned (UserID, ModuleName, Status) VALUES (@c, 'Motor basics', 'DONE')", ("@c", c));
+                Db.Scalar("INSURANCE", "INSERT INTO ExamsSharedWithPOS (ExamRefCode, Userid) VALUES (@c, @c)", ("@c", c));
+                Db.Scalar("INSURANCE", "INSERT INTO ExamLists (ExamRefCode, ExamDate, ExamTime) VALUES (@c, '2025-05-02', '10:00')", ("@c", c));
+                Db.Scalar("INSURANCE", "INSERT INTO agentwisecomm (userid, company, status) VALUES (@c, 'HDFC Ergo', 'y')", ("@c", c));
+                Db.Scalar("PTS_B2B", "INSERT INTO PTS_Agent_comm_per (userid, airlinecode, status) VALUES (@c, 'AI', 'y')", ("@c", c));
+            }
+
+            foreach (var (module, button, field, column, value) in new[] { ("309", "2815", 2816, "Country", "Japan"), ("309", "2803", 2804, "Sector", "DEL-DXB"),
+                ("354", "2830", 2831, "party", code), ("354", "2840", 2839, "company", "Airtel"), ("354", "2842", 2841, "ModuleName", "Motor basics"),
+                ("354", "2844", 2843, "ExamTime", "10:00") })
+            {
+                var (_, body) = await Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = module, ButtonID = button,
+                    PostedJson = new[] { new { FieldID = "1", FieldName = "Code", FieldValue = code } } }, token);
+                Assert.Equal(field, (int)body["FieldID"]);
+                Assert.Equal(value, (string)body["Table"].Single()[column]);
+            }
+
+            var (_, com) = await Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = "354", ButtonID = "2828",
+                PostedJson = new[] { new { FieldID = "1", FieldName = "Code", FieldValue = code } } }, token);
+            Assert.Equal(new[] { "AI", "HDFC Ergo" }, com["Table"].Select(r => (string)r["Company"]).ToArray());
+        }
+    }
+}
