@@ -29,7 +29,8 @@ CREATE TABLE Voucher (
     VC_DR_CR VARCHAR(2) NOT NULL DEFAULT '',
     VC_AMOUNT DECIMAL(18,2) NOT NULL DEFAULT 0,
     VC_PAY_TO VARCHAR(200) NOT NULL DEFAULT '',
-    del_ind BOOLEAN NULL
+    del_ind BOOLEAN NULL,
+    VC_CHEQ_NO VARCHAR(30) NOT NULL DEFAULT ''
 );
 
 -- Parties (customers), grouped by territory.

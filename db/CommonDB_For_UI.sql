@@ -2371,3 +2371,14 @@ BEGIN
     INSERT INTO FirewallIPs (IPAddress, UserID, Createdon) VALUES (IPAddress, UserID, Createdon);
 END //
 DELIMITER ;
+
+-- Job: PostDynamic's uploaded files view (343/2663, GetUploadedFiles through the Dalvitro connection): the
+-- files uploaded against a utility.
+CREATE TABLE UtilityFiles (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    UtilityID VARCHAR(50) NOT NULL,
+    FileName VARCHAR(300) NOT NULL,
+    FileLink VARCHAR(500) NOT NULL DEFAULT '',
+    UploadedBy VARCHAR(100) NOT NULL DEFAULT '',
+    UploadedOn DATETIME NULL
+);

@@ -61,6 +61,7 @@ namespace SqlServerStandIn
             code = OuterApply(code);
             foreach (var (pattern, replacement) in Rules) code = pattern.Replace(code, replacement);
             code = ConvertText(code);
+            code = FormatDates(code, setAside);
             code = Contains(code);
             code = JoinStrings(code, setAside);
             code = ConcatColumns(code);
@@ -261,6 +262,20 @@ namespace SqlServerStandIn
 
         // Replaces literals, comments and quoted names by \u0001n\u0002 markers (kept in setAside);
         // [name] is written as `name` and the N of N'text' is dropped.
+        private static readonly Regex FormatDate = new Regex(@"\bFORMAT\s*\(\s*([^,()]+?)\s*,\s*\u0001(\d+)\u0002\s*\)", Options);
+
+        // FORMAT(d, 'dd/MM/yyyy'): a .NET date pattern becomes DATE_FORMAT's (a number's FORMAT is left alone).
+        private static string FormatDates(string code, List<string> setAside)
+        {
+            return FormatDate.Replace(code, m =>
+            {
+                string pattern = setAside[int.Parse(m.Groups[2].Value)];
+                if (!Regex.IsMatch(pattern, "dd|MM|yyyy")) return m.Value;
+                setAside.Add(pattern.Replace("yyyy", "%Y").Replace("MM", "%m").Replace("dd", "%d").Replace("HH", "%H").Replace("mm", "%i").Replace("ss", "%s"));
+                return "DATE_FORMAT(" + m.Groups[1].Value + ", \u0001" + (setAside.Count - 1) + "\u0002)";
+            });
+        }
+
         private static string SetAside(string sql, List<string> setAside)
         {
             var code = new StringBuilder();

@@ -1,0 +1,47 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace AdminPanelAPI.Tests
+{
+    // PostDynamic's ledger-side views: a party's ledger of a financial year's vouchers (LedgerDownload), the forex
+    // stock per currency (GetStock) and the files uploaded against a utility (GetUploadedFiles).
+    public class PostDynamicLedgerViewsTests
+    {
+        private static async Task<JToken> Post(string userid, string token, string module, string button, params (string Id, string Name, string Value)[] fields) =>
+            (await Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = module, ButtonID = button,
+                PostedJson = fields.Select(f => new { FieldID = f.Id, FieldName = f.Name, FieldValue = f.Value }).ToArray() }, token)).Body;
+
+        [Fact]
+        public async Task LedgerStockAndFileViewsAnswerFromTheirTables()
+        {
+            string userid = Db.NewStaff("Pw-ledger-1"), token = await Site.Token(userid, "Pw-ledger-1");
+            string party = "L" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Db.Scalar("Aldevex", "CREATE DATABASE IF NOT EXISTS VELTAZA2031");
+            Db.Scalar("Aldevex", "CREATE TABLE IF NOT EXISTS VELTAZA2031.Voucher LIKE Aldevex.Voucher");
+            foreach (var (type, no, date, drcr, amount) in new[] { ("AIR", "A1", "2031-05-02", "D", 900m), ("BRV", "R1", "2031-05-09", "C", 400m), ("AIR", "A2", "2032-05-01", "D", 50m) })
+                Db.Scalar("Aldevex", "INSERT INTO VELTAZA2031.Voucher (VC_TYPE, VC_VOUCHNO, VC_VOUCHDT, VC_CODE, VC_SUB_LED, VC_DR_CR, VC_AMOUNT) VALUES (@t, @n, @d, 'P', @p, @c, @a)",
+                    ("@t", type), ("@n", no), ("@d", date), ("@p", party), ("@c", drcr), ("@a", amount));
+
+            var body = await Post(userid, token, "316", "1", ("1", "Code", party), ("2", "PeriodFrom", "2031-04-01"), ("3", "PeriodTo", "2032-03-31"), ("4", "OrderBy", "voucherdate"));
+            Assert.Equal(new[] { "A1|02/05/2031|900.00|", "R1|09/05/2031||400.00" }, body["Table"].Select(r => r["Vouchno"] + "|" + r["Date"] + "|" + r["DR"] + "|" + r["CR"]).ToArray());
+            body = await Post(userid, token, "316", "1", ("1", "Code", party), ("2", "PeriodFrom", "2031-04-01"), ("3", "PeriodTo", "2032-03-31"), ("4", "BRV", "NO"), ("5", "HideVoucherNo", "YES"));
+            Assert.Equal("AIR", (string)body["Table"].Single()["Type"]);
+            Assert.Null(body["Table"].Single()["Vouchno"]);
+
+            string currency = "X" + Guid.NewGuid().ToString("N").Substring(0, 5);
+            foreach (var (kind, amount) in new[] { ("P", 1000m), ("S", 300m), ("P", 50m) })
+                Db.Scalar("PINKIAIRSERVICES", "INSERT INTO FLM_TRAN (FT_CURENCY, FT_PUR_SOL, FT_AMOUNT) VALUES (@c, @k, @a)", ("@c", currency), ("@k", kind), ("@a", amount));
+            body = await Post(userid, token, "340", "2310", ("2028", "Enquiry", ""));
+            Assert.Equal(750m, (decimal)body["Table"].Single(r => (string)r["Currency"] == currency)["Opening"]);
+
+            string utility = "U" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO UtilityFiles (UtilityID, FileName) VALUES (@u, 'bill-may.pdf')", ("@u", utility));
+            body = await Post(userid, token, "343", "2663", ("2174", "Utility", utility));
+            Assert.Equal(2251, (int)body["FieldID"]);
+            Assert.Equal("bill-may.pdf", (string)body["Table"].Single()["FileName"]);
+        }
+    }
+}
