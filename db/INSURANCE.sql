@@ -1232,3 +1232,13 @@ CREATE TABLE agentwisecomm (
     flat_com DECIMAL(18,2) NULL, sc_type VARCHAR(20) NULL, basic_per_sc DECIMAL(9,2) NULL, tp_per_sc DECIMAL(9,2) NULL,
     flat_sc DECIMAL(18,2) NULL, status VARCHAR(5) NULL
 );
+
+-- Job: PostDynamic's supplier contacts view (309/2761, getsupperson): a supplier's contact persons.
+CREATE TABLE supplierpersons (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    supid VARCHAR(50) NOT NULL,
+    PersonName VARCHAR(200) NULL,
+    Designation VARCHAR(100) NULL,
+    Mobile VARCHAR(20) NULL,
+    Email VARCHAR(200) NULL
+);

@@ -37,6 +37,11 @@ namespace AdminPanelAPI.Tests
                 Assert.Equal(value, (string)body["Table"].Single()[column]);
             }
 
+            Db.Scalar("INSURANCE", "INSERT INTO supplierpersons (supid, PersonName) VALUES (@c, 'Meera Iyer')", ("@c", code));
+            var (_, sup) = await Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = "309", ButtonID = "2761",
+                PostedJson = new[] { new { FieldID = "1122", FieldName = "Supplier", FieldValue = code } } }, token);
+            Assert.Equal("Meera Iyer", (string)sup["Table"].Single()["PersonName"]);
+
             var (_, com) = await Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = "354", ButtonID = "2828",
                 PostedJson = new[] { new { FieldID = "1", FieldName = "Code", FieldValue = code } } }, token);
             Assert.Equal(new[] { "AI", "HDFC Ergo" }, com["Table"].Select(r => (string)r["Company"]).ToArray());

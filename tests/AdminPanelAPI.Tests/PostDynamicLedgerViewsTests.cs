@@ -6,7 +6,8 @@ using Xunit;
 
 namespace AdminPanelAPI.Tests
 {
-    // PostDynamic's ledger-side views: a party's ledger of a financial year's vouchers (LedgerDownload), the forex
+    // PostDynamic's ledger-side views: a party's ledger of a financial year's vouchers (LedgerDownload, and getledger
+    // with the party's name and a totals row), the forex
     // stock per currency (GetStock) and the files uploaded against a utility (GetUploadedFiles).
     public class PostDynamicLedgerViewsTests
     {
@@ -30,6 +31,17 @@ namespace AdminPanelAPI.Tests
             body = await Post(userid, token, "316", "1", ("1", "Code", party), ("2", "PeriodFrom", "2031-04-01"), ("3", "PeriodTo", "2032-03-31"), ("4", "BRV", "NO"), ("5", "HideVoucherNo", "YES"));
             Assert.Equal("AIR", (string)body["Table"].Single()["Type"]);
             Assert.Null(body["Table"].Single()["Vouchno"]);
+
+            Db.Scalar("Aldevex", "CREATE DATABASE IF NOT EXISTS VELTAZA");
+            foreach (var table in new[] { "PARTY", "VENDOR" })
+                Db.Scalar("Aldevex", "CREATE TABLE IF NOT EXISTS VELTAZA." + table + " LIKE Aldevex." + table);
+            Db.Scalar("Aldevex", "CREATE TABLE IF NOT EXISTS VELTAZA2031.GLMST LIKE Aldevex.GLMST");
+            Db.Scalar("Aldevex", "INSERT INTO VELTAZA.PARTY (CODE, NAME) VALUES (@p, 'Sunrise Travels')", ("@p", party));
+            Db.Scalar("Aldevex", "UPDATE VELTAZA2031.Voucher SET VC_CODE = '162010' WHERE VC_SUB_LED = @p", ("@p", party));
+            body = await Post(userid, token, "354", "2814", ("2817", "Code", party), ("2811", "From", "2031-04-01"), ("2812", "To", "2032-03-31"));
+            Assert.Equal(2813, (int)body["FieldID"]);
+            Assert.Equal(new[] { "|Total |900.00|-400.00", "A1|Sunrise Travels|900.00|", "R1|Sunrise Travels||-400.00" },
+                body["Table"].Select(r => r["Vouchno"] + "|" + (r["Head"] + "" == "" ? r["Descrip"] : r["Head"]) + "|" + r["DR"] + "|" + r["CR"]).ToArray());
 
             string currency = "X" + Guid.NewGuid().ToString("N").Substring(0, 5);
             foreach (var (kind, amount) in new[] { ("P", 1000m), ("S", 300m), ("P", 50m) })

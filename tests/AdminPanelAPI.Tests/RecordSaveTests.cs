@@ -64,20 +64,22 @@ namespace AdminPanelAPI.Tests
             var (userid, token) = await SignIn();
             int module = NewModule();
             Db.Scalar("CommonDB_For_UI", "INSERT INTO ModuleFieldID_New (ModuleID, FieldName, Dbname, TabName, Colname, IsMainCol, Createdon) VALUES " +
-                "(@m, 'No', 'INSURANCE', 'leads', 'RecID', 1, NOW()), (@m, 'Name', 'INSURANCE', 'leads', 'CustomerName', 0, NOW())", ("@m", module));
+                "(@m, 'No', 'CommonDB_For_UI', 'AldevexEntries', 'RecID', 1, NOW()), (@m, 'Entry', 'CommonDB_For_UI', 'AldevexEntries', 'MainID', 0, NOW()), " +
+                "(@m, 'Module', 'CommonDB_For_UI', 'AldevexEntries', 'ModuleID', 0, NOW())", ("@m", module));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO AldevexEntries (ModuleID, MainID) VALUES ('0', 'seed')");
             string name = "Bulk " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            object Record(string id, string value) => new { fieldsDatanew = new[] { Field(0, "RecID", id, true), Field(0, "CustomerName", value) } };
+            object Record(string id, string value) => new { fieldsDatanew = new[] { Field(0, "RecID", id, true), Field(0, "MainID", value), Field(0, "ModuleID", module.ToString()) } };
+            int last = Convert.ToInt32(Db.Scalar("CommonDB_For_UI", "SELECT MAX(RecID) FROM AldevexEntries"));
 
             var (_, body) = await Site.PostJson("api/Login/UpdateDynamicFieldBulk", new { Userid = userid, ModuleID = module, Operation = "INSERT",
                 recordsbulk = new[] { Record("", name + " A"), Record("", name + " B") } }, token);
             Assert.Equal("Success", (string)body);
-            int first = Convert.ToInt32(Db.Scalar("INSURANCE", "SELECT RecID FROM leads WHERE CustomerName = @n", ("@n", name + " A")));
-            Assert.Equal(first + 1, Convert.ToInt32(Db.Scalar("INSURANCE", "SELECT RecID FROM leads WHERE CustomerName = @n", ("@n", name + " B"))));
+            Assert.Equal(name + " A|" + name + " B", Db.Scalar("CommonDB_For_UI", "SELECT GROUP_CONCAT(MainID ORDER BY RecID SEPARATOR '|') FROM AldevexEntries WHERE RecID IN (@a, @b)", ("@a", last + 1), ("@b", last + 2)));
 
             (_, body) = await Site.PostJson("api/Login/UpdateDynamicFieldBulk", new { Userid = userid, ModuleID = module, Operation = "UPDATE",
-                recordsbulk = new[] { Record(first.ToString(), name + " C") } }, token);
+                recordsbulk = new[] { Record((last + 1).ToString(), name + " C") } }, token);
             Assert.Equal("Success", (string)body);
-            Assert.Equal(name + " C", Db.Scalar("INSURANCE", "SELECT CustomerName FROM leads WHERE RecID = @r", ("@r", first)));
+            Assert.Equal(name + " C", Db.Scalar("CommonDB_For_UI", "SELECT MainID FROM AldevexEntries WHERE RecID = @r", ("@r", last + 1)));
         }
 
         [Fact]
