@@ -2382,3 +2382,21 @@ CREATE TABLE UtilityFiles (
     UploadedBy VARCHAR(100) NOT NULL DEFAULT '',
     UploadedOn DATETIME NULL
 );
+
+-- Job: PostDynamic's auxiliary plans view (309/2786, GetAuxplans through the AUX connection): the plans of a
+-- company in a policy category (Getplans).
+CREATE TABLE AuxPlans (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    companyid VARCHAR(50) NOT NULL,
+    policycateg VARCHAR(50) NOT NULL,
+    PlanName VARCHAR(200) NOT NULL,
+    Premium DECIMAL(18,2) NOT NULL DEFAULT 0
+);
+
+DELIMITER //
+CREATE PROCEDURE Getplans(IN companyid VARCHAR(50), IN policycateg VARCHAR(50))
+BEGIN
+    SELECT p.PlanName, p.Premium, p.companyid, p.policycateg FROM AuxPlans p
+    WHERE p.companyid = companyid AND p.policycateg = policycateg ORDER BY p.PlanName;
+END //
+DELIMITER ;

@@ -101,7 +101,7 @@ namespace AdminPanelAPI.Controllers
 
                 DataTable dt = new DataTable();
                 UserAuthentication userAuthentication = new UserAuthentication();
-                dt = userAuthentication.GetAuxPlans(type, company);
+                dt = userAuthentication.GetAuxPlans(company, type);
 
                 resp.remarks = "Success";
                 resp.Table = dt;

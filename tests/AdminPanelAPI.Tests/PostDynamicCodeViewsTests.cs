@@ -42,6 +42,13 @@ namespace AdminPanelAPI.Tests
                 PostedJson = new[] { new { FieldID = "1122", FieldName = "Supplier", FieldValue = code } } }, token);
             Assert.Equal("Meera Iyer", (string)sup["Table"].Single()["PersonName"]);
 
+            // Aux plans of the posted company (2789) in the posted policy type (2785).
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO AuxPlans (companyid, policycateg, PlanName) VALUES (@c, 'HEALTH', 'Family floater'), ('HEALTH', @c, 'Senior care')", ("@c", code));
+            var (_, plans) = await Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = "309", ButtonID = "2786",
+                PostedJson = new[] { new { FieldID = "2785", FieldName = "Type", FieldValue = "HEALTH" }, new { FieldID = "2789", FieldName = "Company", FieldValue = code } } }, token);
+            Assert.Equal(2787, (int)plans["FieldID"]);
+            Assert.Equal("Family floater", (string)plans["Table"].Single()["PlanName"]);
+
             var (_, com) = await Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = "354", ButtonID = "2828",
                 PostedJson = new[] { new { FieldID = "1", FieldName = "Code", FieldValue = code } } }, token);
             Assert.Equal(new[] { "AI", "HDFC Ergo" }, com["Table"].Select(r => (string)r["Company"]).ToArray());

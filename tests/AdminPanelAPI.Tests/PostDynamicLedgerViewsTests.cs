@@ -7,7 +7,7 @@ using Xunit;
 namespace AdminPanelAPI.Tests
 {
     // PostDynamic's ledger-side views: a party's ledger of a financial year's vouchers (LedgerDownload, and getledger
-    // with the party's name and a totals row), the forex
+    // with the party's name and a totals row; getyearwise's six years' totals), the forex
     // stock per currency (GetStock) and the files uploaded against a utility (GetUploadedFiles).
     public class PostDynamicLedgerViewsTests
     {
@@ -42,6 +42,18 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(2813, (int)body["FieldID"]);
             Assert.Equal(new[] { "|Total |900.00|-400.00", "A1|Sunrise Travels|900.00|", "R1|Sunrise Travels||-400.00" },
                 body["Table"].Select(r => r["Vouchno"] + "|" + (r["Head"] + "" == "" ? r["Descrip"] : r["Head"]) + "|" + r["DR"] + "|" + r["CR"]).ToArray());
+
+            int year = DateTime.Now.Month < 4 ? DateTime.Now.Year - 1 : DateTime.Now.Year;
+            for (int y = year - 5; y <= year; y++)
+            {
+                Db.Scalar("Aldevex", "CREATE DATABASE IF NOT EXISTS ORVANE" + y);
+                Db.Scalar("Aldevex", "CREATE TABLE IF NOT EXISTS ORVANE" + y + ".Voucher LIKE Aldevex.Voucher");
+                Db.Scalar("Aldevex", "INSERT INTO ORVANE" + y + ".Voucher (VC_TYPE, VC_VOUCHNO, VC_VOUCHDT, VC_CODE, VC_SUB_LED, VC_AMOUNT) VALUES ('AIR', 'Y1', NOW(), '162010', @p, @a)",
+                    ("@p", party), ("@a", y - 2000));
+            }
+            body = await Post(userid, token, "354", "2821", ("2817", "Code", party));
+            Assert.Equal(2820, (int)body["FieldID"]);
+            Assert.Equal((year - 2000) + ".00|" + (year - 2005) + ".00", body["Table"].Single()[year.ToString()] + "|" + body["Table"].Single()[(year - 5).ToString()]);
 
             string currency = "X" + Guid.NewGuid().ToString("N").Substring(0, 5);
             foreach (var (kind, amount) in new[] { ("P", 1000m), ("S", 300m), ("P", 50m) })
