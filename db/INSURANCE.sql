@@ -1086,7 +1086,8 @@ CREATE TABLE approval_pdf (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
     app_id INT NOT NULL,
     type VARCHAR(30) NOT NULL,
-    FileLink VARCHAR(500) NOT NULL
+    FileLink VARCHAR(500) NOT NULL,
+    Filename VARCHAR(300) NOT NULL DEFAULT ''
 );
 
 -- GST returns screen (PostDynamic 324/1614 and 324/1613): a company's GSTIN and portal user are on
@@ -1241,4 +1242,14 @@ CREATE TABLE supplierpersons (
     Designation VARCHAR(100) NULL,
     Mobile VARCHAR(20) NULL,
     Email VARCHAR(200) NULL
+);
+
+-- Job: PostDynamic's correspondence view (309/2795, 354/2833, GetCorres): agreements and letters with a party
+-- (yatracode), their letter and other files in approval_pdf.
+CREATE TABLE correspondance (
+    app_id INT AUTO_INCREMENT PRIMARY KEY,
+    yatracode VARCHAR(50) NOT NULL,
+    checker VARCHAR(100) NULL, payment_type VARCHAR(50) NULL, Amount DECIMAL(18,2) NULL, date DATE NULL,
+    due_date DATE NULL, company VARCHAR(100) NULL, account_of VARCHAR(200) NULL, Subject VARCHAR(300) NULL,
+    first_party VARCHAR(200) NULL, second_party VARCHAR(200) NULL
 );

@@ -46,6 +46,7 @@ namespace SqlServerStandIn
             (new Regex(@"\bCONVERT\s*\(\s*N?VARCHAR(?:\s*\(\s*(?:\d+|MAX)\s*\))?\s*,\s*([^,()]+?)\s*,\s*23\s*\)", Options),
                 "DATE_FORMAT($1, '%Y-%m-%d')"),                                                     // CONVERT(varchar, d, 23): yyyy-mm-dd
             (new Regex(@"\bCHARINDEX\s*\(", Options), "LOCATE("),                                   // same argument order
+            (new Regex(@"\bSTRING_AGG\s*\(\s*([^,()]+?)\s*,\s*(\u0001\d+\u0002)\s*\)", Options), "GROUP_CONCAT($1 SEPARATOR $2)"),   // STRING_AGG(x, ',')
             (new Regex(@"\bCONVERT\s*\(\s*DATE\s*,\s*([^,()]+?)\s*(?:,\s*\d+\s*)?\)", Options), "CAST($1 AS DATE)"),   // CONVERT(date, d, 103)
         };
 

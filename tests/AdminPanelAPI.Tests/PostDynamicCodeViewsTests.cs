@@ -49,6 +49,12 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(2787, (int)plans["FieldID"]);
             Assert.Equal("Family floater", (string)plans["Table"].Single()["PlanName"]);
 
+            int corres = Convert.ToInt32(Db.Scalar("INSURANCE", "INSERT INTO correspondance (yatracode, Subject, due_date) VALUES (@c, 'Rent agreement', '2025-07-01'); SELECT LAST_INSERT_ID()", ("@c", code)));
+            Db.Scalar("INSURANCE", "INSERT INTO approval_pdf (app_id, type, FileLink, Filename) VALUES (@a, 'Letter', '', 'l1.pdf'), (@a, 'Letter', '', 'l2.pdf'), (@a, 'Annexure', '', 'x.pdf')", ("@a", corres));
+            var (_, letters) = await Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = "354", ButtonID = "2833",
+                PostedJson = new[] { new { FieldID = "2817", FieldName = "Code", FieldValue = code } } }, token);
+            Assert.Equal("Rent agreement|l1.pdf,l2.pdf|x.pdf", string.Join("|", new[] { "Subject", "Letter", "Others" }.Select(c => (string)letters["Table"].Single()[c])));
+
             var (_, com) = await Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = "354", ButtonID = "2828",
                 PostedJson = new[] { new { FieldID = "1", FieldName = "Code", FieldValue = code } } }, token);
             Assert.Equal(new[] { "AI", "HDFC Ergo" }, com["Table"].Select(r => (string)r["Company"]).ToArray());

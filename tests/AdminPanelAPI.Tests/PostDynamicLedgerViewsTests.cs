@@ -7,7 +7,7 @@ using Xunit;
 namespace AdminPanelAPI.Tests
 {
     // PostDynamic's ledger-side views: a party's ledger of a financial year's vouchers (LedgerDownload, and getledger
-    // with the party's name and a totals row; getyearwise's six years' totals), the forex
+    // with the party's name and a totals row; getyearwise's six years' totals; the 350/2345 voucher list), the forex
     // stock per currency (GetStock) and the files uploaded against a utility (GetUploadedFiles).
     public class PostDynamicLedgerViewsTests
     {
@@ -54,6 +54,14 @@ namespace AdminPanelAPI.Tests
             body = await Post(userid, token, "354", "2821", ("2817", "Code", party));
             Assert.Equal(2820, (int)body["FieldID"]);
             Assert.Equal((year - 2000) + ".00|" + (year - 2005) + ".00", body["Table"].Single()[year.ToString()] + "|" + body["Table"].Single()[(year - 5).ToString()]);
+
+            Db.Scalar("Aldevex", "CREATE DATABASE IF NOT EXISTS sampledb2025");
+            Db.Scalar("Aldevex", "CREATE TABLE IF NOT EXISTS sampledb2025.voucher LIKE Aldevex.Voucher");
+            Db.Scalar("Aldevex", "INSERT INTO sampledb2025.voucher (VC_TYPE, VC_VOUCHNO, VC_VOUCHDT, VC_CODE, VC_AMOUNT) VALUES ('JUR', @n, '2025-06-01', '162010', 75)", ("@n", party));
+            body = await Post(userid, token, "350", "2345");
+            Assert.Equal(2343, (int)body["FieldID"]);
+            Assert.Contains(party, body["Table"].Select(r => (string)r["VC_VOUCHNO"]));
+            Assert.Equal(body["Table"].Count(), body["tableproperty"].Count());
 
             string currency = "X" + Guid.NewGuid().ToString("N").Substring(0, 5);
             foreach (var (kind, amount) in new[] { ("P", 1000m), ("S", 300m), ("P", 50m) })
