@@ -1580,3 +1580,59 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Job: PostDynamic's data views by a posted party, vendor or user code: a party's insurance commissions
+-- (Getpartycomentries), phones assigned to a user (Getutilityassigned), a POS agent's training modules
+-- (GetTrainings) and exams (GetExams), an agent's insurance commissions (GetCom, with PTS_B2B's).
+CREATE TABLE insurance_agent_comm (
+    com_id INT AUTO_INCREMENT PRIMARY KEY,
+    party VARCHAR(50) NOT NULL, com_type VARCHAR(20) NULL, basic DECIMAL(18,2) NULL, tp DECIMAL(18,2) NULL,
+    tax DECIMAL(18,2) NULL, Total DECIMAL(18,2) NULL, status VARCHAR(10) NULL, st_date DATE NULL, end_date DATE NULL,
+    party_tds DECIMAL(18,2) NULL, TDS_PER DECIMAL(9,2) NULL, final_com_amt DECIMAL(18,2) NULL
+);
+
+CREATE TABLE phone (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    number VARCHAR(20) NOT NULL, connection VARCHAR(50) NULL, utilitytype VARCHAR(50) NULL, company VARCHAR(100) NULL,
+    assignto VARCHAR(100) NULL
+);
+
+CREATE TABLE POS_ModulesAssigned (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    UserID VARCHAR(100) NOT NULL, ModuleName VARCHAR(200) NOT NULL, Duration VARCHAR(20) NULL,
+    Completed_Hours INT NOT NULL DEFAULT 0, Completed_Mins INT NOT NULL DEFAULT 0, Completed_Secs INT NOT NULL DEFAULT 0,
+    Status VARCHAR(20) NULL
+);
+
+CREATE TABLE ExamLists (
+    ExamRefCode VARCHAR(50) NOT NULL PRIMARY KEY,
+    ExamName VARCHAR(200) NULL, ExamDate DATE NULL, ExamTime VARCHAR(10) NULL, Duration VARCHAR(20) NULL, EndTime VARCHAR(10) NULL
+);
+
+CREATE TABLE agentwisecomm (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    userid VARCHAR(100) NOT NULL, product VARCHAR(50) NULL, company VARCHAR(100) NULL, code VARCHAR(50) NULL,
+    stdate DATE NULL, enddate DATE NULL, com_type VARCHAR(20) NULL, basic_per DECIMAL(9,2) NULL, tp_per DECIMAL(9,2) NULL,
+    flat_com DECIMAL(18,2) NULL, sc_type VARCHAR(20) NULL, basic_per_sc DECIMAL(9,2) NULL, tp_per_sc DECIMAL(9,2) NULL,
+    flat_sc DECIMAL(18,2) NULL, status VARCHAR(5) NULL
+);
+
+-- Job: PostDynamic's supplier contacts view (309/2761, getsupperson): a supplier's contact persons.
+CREATE TABLE supplierpersons (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    supid VARCHAR(50) NOT NULL,
+    PersonName VARCHAR(200) NULL,
+    Designation VARCHAR(100) NULL,
+    Mobile VARCHAR(20) NULL,
+    Email VARCHAR(200) NULL
+);
+
+-- Job: PostDynamic's correspondence view (309/2795, 354/2833, GetCorres): agreements and letters with a party
+-- (yatracode), their letter and other files in approval_pdf.
+CREATE TABLE correspondance (
+    app_id INT AUTO_INCREMENT PRIMARY KEY,
+    yatracode VARCHAR(50) NOT NULL,
+    checker VARCHAR(100) NULL, payment_type VARCHAR(50) NULL, Amount DECIMAL(18,2) NULL, date DATE NULL,
+    due_date DATE NULL, company VARCHAR(100) NULL, account_of VARCHAR(200) NULL, Subject VARCHAR(300) NULL,
+    first_party VARCHAR(200) NULL, second_party VARCHAR(200) NULL
+);

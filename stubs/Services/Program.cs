@@ -45,6 +45,7 @@ namespace ServicesStandIn
             Mail.Map(app);
             Files.Map(app);
             AiTestData.Map(app);
+            Travel.Map(app);
             app.Run();
         }
 

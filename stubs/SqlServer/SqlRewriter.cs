@@ -81,6 +81,8 @@ namespace SqlServerStandIn
             (new Regex(@"(?<!(?:\bAS|\bCONVERT\s*\()\s*)\bN?VARCHAR\s*\(\s*MAX\s*\)", Options), "LONGTEXT"),
             (new Regex(@"(?<!(?:\bAS|\bCONVERT\s*\()\s*)\bVARBINARY\s*\(\s*MAX\s*\)", Options), "LONGBLOB"),
             (new Regex($@"\b(ADD\s+{Name})\s+AS\s*\(", Options), "$1 LONGTEXT AS ("),
+            (new Regex(@"\bSTRING_AGG\s*\(\s*([^,()]+?)\s*,\s*(\u0001\d+\u0002)\s*\)", Options), "GROUP_CONCAT($1 SEPARATOR $2)"),   // STRING_AGG(x, ',')
+            (new Regex(@"\bCONVERT\s*\(\s*DATE\s*,\s*([^,()]+?)\s*(?:,\s*\d+\s*)?\)", Options), "CAST($1 AS DATE)"),   // CONVERT(date, d, 103)
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);
@@ -96,6 +98,7 @@ namespace SqlServerStandIn
             code = OuterApply(code);
             foreach (var (pattern, replacement) in Rules) code = pattern.Replace(code, replacement);
             code = ConvertText(code);
+            code = FormatDates(code, setAside);
             code = Contains(code);
             code = JoinStrings(code, setAside);
             code = IfBlocks(code);
@@ -307,6 +310,20 @@ namespace SqlServerStandIn
 
         // Replaces literals, comments and quoted names by \u0001n\u0002 markers (kept in setAside);
         // [name] is written as `name` and the N of N'text' is dropped.
+        private static readonly Regex FormatDate = new Regex(@"\bFORMAT\s*\(\s*([^,()]+?)\s*,\s*\u0001(\d+)\u0002\s*\)", Options);
+
+        // FORMAT(d, 'dd/MM/yyyy'): a .NET date pattern becomes DATE_FORMAT's (a number's FORMAT is left alone).
+        private static string FormatDates(string code, List<string> setAside)
+        {
+            return FormatDate.Replace(code, m =>
+            {
+                string pattern = setAside[int.Parse(m.Groups[2].Value)];
+                if (!Regex.IsMatch(pattern, "dd|MM|yyyy")) return m.Value;
+                setAside.Add(pattern.Replace("yyyy", "%Y").Replace("MM", "%m").Replace("dd", "%d").Replace("HH", "%H").Replace("mm", "%i").Replace("ss", "%s"));
+                return "DATE_FORMAT(" + m.Groups[1].Value + ", \u0001" + (setAside.Count - 1) + "\u0002)";
+            });
+        }
+
         private static string SetAside(string sql, List<string> setAside)
         {
             var code = new StringBuilder();
