@@ -178,7 +178,8 @@ CREATE TABLE HotelBookings (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
     BookingRefno VARCHAR(50), VenBlivno VARCHAR(100), BillDate DATE, Vengstnumber VARCHAR(15), AldevexBlivNo VARCHAR(50),
     VenSchg DECIMAL(18,2), vencgstper DECIMAL(9,2), vensgstper DECIMAL(9,2), venigstper DECIMAL(9,2),
-    VenCGST DECIMAL(18,2), VenSGST DECIMAL(18,2), VenschgGst DECIMAL(18,2)
+    VenCGST DECIMAL(18,2), VenSGST DECIMAL(18,2), VenschgGst DECIMAL(18,2),
+    Type VARCHAR(20) NULL
 );
 
 CREATE TABLE T_FLT_InvGST (
@@ -250,3 +251,30 @@ CREATE TABLE PTS_Agent_comm_per (
     com_flat DECIMAL(18,2) NULL, service_charge DECIMAL(18,2) NULL, sc_type VARCHAR(20) NULL, sc_basic DECIMAL(9,2) NULL,
     sc_yq DECIMAL(9,2) NULL, sc_flat DECIMAL(18,2) NULL, status VARCHAR(5) NULL
 );
+
+-- Job: lead search (SearchLead, SearchLead2) on the flight billing modules (292, 298), and AutoCall on 292 that
+-- opens a flight by its 8-character bill number: the flight bills.
+CREATE TABLE T_FLT_Header (
+    FLT_HeaderPK INT AUTO_INCREMENT PRIMARY KEY,
+    FLT_HeaderID VARCHAR(50) NOT NULL, BookingRefno VARCHAR(50) NULL, Bill_Date DATE NULL,
+    bill_no VARCHAR(50) NULL, LtdBlivNo VARCHAR(50) NULL
+);
+
+-- Job: tagging a mail's vendor (UpdateMailTag, UpdateMailTagBulk) as a future vendor: the sender's domain kept
+-- with the tag and company it maps to, for the mails that come from it later.
+CREATE TABLE FutureSuppliers (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    company VARCHAR(200) NULL, msgnum VARCHAR(50) NULL, TYPE VARCHAR(100) NULL, entry_date DATETIME NOT NULL,
+    entry_by VARCHAR(100) NOT NULL, DomainList VARCHAR(200) NOT NULL, FromMail VARCHAR(300) NULL
+);
+
+DELIMITER //
+
+CREATE PROCEDURE InsertfutureSupplier(IN company VARCHAR(200), IN msgnum VARCHAR(50), IN TYPE VARCHAR(100), IN entry_date VARCHAR(30),
+    IN entry_by VARCHAR(100), IN DomainList VARCHAR(200), IN FromMail VARCHAR(300))
+BEGIN
+    INSERT INTO FutureSuppliers (company, msgnum, TYPE, entry_date, entry_by, DomainList, FromMail)
+    VALUES (company, msgnum, TYPE, entry_date, entry_by, DomainList, FromMail);
+END //
+
+DELIMITER ;

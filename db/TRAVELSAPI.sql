@@ -57,3 +57,23 @@ CREATE TABLE FixedDepartures (
     Seats INT NOT NULL DEFAULT 0,
     Fare DECIMAL(18,2) NOT NULL DEFAULT 0
 );
+
+-- Job: lead search (SearchLead, SearchLead2) on the travel API's bookings (module 301): a booking by its enquiry
+-- number or airline PNR, with its add-ons, fare and passengers.
+CREATE TABLE BookingDetails (
+    EnquiryNo VARCHAR(30) NOT NULL PRIMARY KEY,
+    airlinepnr VARCHAR(20) NULL,
+    BookingDate DATETIME NOT NULL
+);
+
+CREATE TABLE BookingDetailsAddons (
+    EnquiryNo VARCHAR(30) NOT NULL, Addon VARCHAR(100) NULL
+);
+
+CREATE TABLE BookingDetailsFare (
+    EnquiryNo VARCHAR(30) NOT NULL, TotalFare DECIMAL(18,2) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE BookingDetailsPax (
+    EnquiryNo VARCHAR(30) NOT NULL, PaxName VARCHAR(200) NULL
+);

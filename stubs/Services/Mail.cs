@@ -1,7 +1,8 @@
 // Stand-in for the mail services: the mail-sync service (/mailsync, api/proposal/ReadEmails, which
 // reads a mailbox into its inbox table; here it counts the syncs asked of each mailbox and answers
 // that count) and the mail file store (/files: PUT /files/<path> stores a file, as the mail sync
-// does with mail bodies and attachments, GET /files/<path> answers it (DownloadLink); and
+// does with mail bodies and attachments, GET /files/<path> answers it (DownloadLink; a link joined
+// with one slash too many, /files//<path>, names the same file, as a web server takes it); and
 // api/proposal/DownloadFilesfromDropbox answers a stored file in base64), over the store of Files.cs.
 using System;
 using System.Collections.Concurrent;
@@ -35,7 +36,7 @@ namespace ServicesStandIn
                 return Results.Ok(new { FilePath = path, Size = body.Length });
             });
             app.MapGet("/files/{**path}", (string path) =>
-                Files.Stored.TryGetValue(path, out byte[] file) ? Results.Bytes(file) : Results.NotFound());
+                Files.Stored.TryGetValue(path, out byte[] file) || Files.Stored.TryGetValue(path.TrimStart('/'), out file) ? Results.Bytes(file) : Results.NotFound());
             app.MapPost("/files/api/proposal/DownloadFilesfromDropbox", async (HttpRequest request) =>
             {
                 string path = JsonDocument.Parse(await Program.ReadBody(request)).RootElement.GetProperty("Filepath").GetString() ?? "";
