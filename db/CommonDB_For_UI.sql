@@ -2350,3 +2350,49 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Issue 16, travel refunds (PostDynamic 298/853 and 881): the passengers of a flight enquiry.
+CREATE TABLE FlightEnquiryPaxDetail (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    EnquiryNo VARCHAR(50) NOT NULL,
+    PassengerKey VARCHAR(100) NOT NULL DEFAULT ''
+);
+
+-- Issue 16, utility bill fetch (PostDynamic 326): a vendor's biller and the parameters it is asked by.
+CREATE TABLE UtilityBillers (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Vendor VARCHAR(100) NOT NULL,
+    BillerID VARCHAR(100) NOT NULL,
+    Paramname VARCHAR(100) NOT NULL DEFAULT ''
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetUtilityDetails(IN Vendor VARCHAR(100))
+BEGIN
+    SELECT u.BillerID, u.Paramname FROM UtilityBillers u WHERE u.Vendor = Vendor ORDER BY u.Recnumber;
+END //
+
+DELIMITER ;
+
+-- Issue 16, newsletters (PostDynamic 355/2410 and 2411): who subscribed to a product's letters, and each
+-- product's letter with the mail account it goes out from.
+CREATE TABLE SubscribeList (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    emailid VARCHAR(200) NOT NULL,
+    Product VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE MailCredentials (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Type VARCHAR(100) NOT NULL,
+    EmailTemplate TEXT NULL,
+    EmailTemplate2 TEXT NULL,
+    Subject VARCHAR(500) NOT NULL DEFAULT '',
+    ccmail VARCHAR(200) NOT NULL DEFAULT '',
+    sender VARCHAR(200) NOT NULL DEFAULT '',
+    pass VARCHAR(200) NOT NULL DEFAULT '',
+    smtpserver VARCHAR(200) NOT NULL DEFAULT '',
+    smtpport VARCHAR(10) NOT NULL DEFAULT '',
+    isssl BOOLEAN NOT NULL DEFAULT 0
+);

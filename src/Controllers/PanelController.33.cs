@@ -246,7 +246,7 @@ namespace AdminPanelAPI.Controllers
                 string body = "Dear " + WebUtility.HtmlEncode(Customername) + "<br> Please Make Payment of <b>Rs." + WebUtility.HtmlEncode(totalamount) + " For Product: " + WebUtility.HtmlEncode(Product) + "</b> by click on Below Link <br><br>";
 
                 body = body + ls1 + "<br>Regards<br>VELTAZA CAPITAL SERVICES PVT LTD";
-                SendEmail(body, EmailID, "operations@vendor.example", "Payment Link For " + Product, "reminders@mailer.example", "SMTP_APP_PASSWORD", "smtp.gmail.com", "587", true);
+                SendEmail(body, EmailID, "operations@vendor.example", "Payment Link For " + Product, "reminders@mailer.example", "SMTP_APP_PASSWORD", System.Configuration.ConfigurationManager.AppSettings["GmailSentServer"], System.Configuration.ConfigurationManager.AppSettings["GmailSentPort"], true);
                 pst.fields = new List<RespFields>();
                 pst.FieldID = 2394;
                 pst.TabVisibility = true;
@@ -290,7 +290,7 @@ namespace AdminPanelAPI.Controllers
                 string body = "Dear " + WebUtility.HtmlEncode(Customername) + "<br> Please Verify KYC and Upload Document For Product: " + WebUtility.HtmlEncode(Product) + "</b> by click on Below Link <br><br>";
 
                 body = body + "<a href='" + WebUtility.HtmlEncode(ls1) + "'>Click Here</a><br>Regards<br>VELTAZA CAPITAL SERVICES PVT LTD";
-                SendEmail(body, EmailID, "operations@vendor.example", "KYC Link For " + Product, "reminders@mailer.example", "SMTP_APP_PASSWORD", "smtp.gmail.com", "587", true);
+                SendEmail(body, EmailID, "operations@vendor.example", "KYC Link For " + Product, "reminders@mailer.example", "SMTP_APP_PASSWORD", System.Configuration.ConfigurationManager.AppSettings["GmailSentServer"], System.Configuration.ConfigurationManager.AppSettings["GmailSentPort"], true);
                 pst.fields = new List<RespFields>();
                 pst.FieldID = 2394;
                 pst.TabVisibility = true;

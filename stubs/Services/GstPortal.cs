@@ -167,7 +167,7 @@ namespace ServicesStandIn
         }
 
         // The public record of a GSTIN: names and address made from its PAN part and state code.
-        private static JsonObject Taxpayer(string gstin) => new JsonObject
+        internal static JsonObject Taxpayer(string gstin) => new JsonObject
         {
             ["gstin"] = gstin, ["lgnm"] = "PARTY " + (gstin.Length >= 12 ? gstin.Substring(2, 10) : gstin), ["tradeNam"] = "TRADER " + gstin,
             ["pradr"] = new JsonObject { ["ntr"] = "Service Provision", ["addr"] = new JsonObject { ["bno"] = "Block " + gstin.Substring(0, Math.Min(2, gstin.Length)), ["loc"] = "Locality " + gstin.Substring(0, Math.Min(2, gstin.Length)), ["dst"] = "District " + gstin.Substring(0, Math.Min(2, gstin.Length)) } },

@@ -45,6 +45,11 @@ namespace ServicesStandIn
             Mail.Map(app);
             Files.Map(app);
             AiTestData.Map(app);
+            UtilityChecks.Map(app);
+            Travel.Map(app);
+            UtilityBills.Map(app);
+            Wascript.Map(app);
+            MotorInsurance.Map(app);
             app.Run();
         }
 

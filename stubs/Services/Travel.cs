@@ -1,0 +1,45 @@
+// Stand-in for the flight booking API (FlightTravelURL, /travel): a refund check answers, per sector,
+// the booking's amount (made from the enquiry, sector and passengers) and the airline's cancellation
+// charge; a cancellation refunds the amount less that charge, once: a cancelled booking is remembered
+// and a second cancellation refused.
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+
+namespace ServicesStandIn
+{
+    public static class Travel
+    {
+        private static readonly ConcurrentDictionary<string, bool> Cancelled = new ConcurrentDictionary<string, bool>();
+
+        public static void Map(WebApplication app)
+        {
+            app.MapPost("/travel/api/TravelAPI/{action}", async (HttpRequest request, string action) =>
+            {
+                var input = JsonNode.Parse(await Program.ReadBody(request));
+                string enquiry = (string)input?["EnquiryNo"] ?? "";
+                var sectors = (input?["Sectors"] as JsonArray ?? new JsonArray()).Select(s => ((string)s["Sector"], string.Join(",", (s["PaxIds"] as JsonArray ?? new JsonArray()).Select(p => (string)p)))).ToList();
+                var details = new JsonArray();
+                decimal refund = 0;
+                foreach (var (sector, pax) in sectors)
+                {
+                    var seed = SHA256.HashData(Encoding.UTF8.GetBytes(enquiry + "|" + sector + "|" + pax));
+                    decimal booking = 3000 + (seed[0] * 256 + seed[1]) % 9000, cancel = Math.Min(booking, 3500);
+                    refund += booking - cancel;
+                    details.Add(new JsonObject { ["Sector"] = sector, ["BookingAmount"] = booking.ToString(), ["CancelAmount"] = cancel.ToString(), ["TotalAmount"] = (booking - cancel).ToString() });
+                }
+                if (action == "Refund")
+                    return Results.Json(new JsonObject { ["details"] = details });
+                if (action != "Cancel") return Results.NotFound();
+                if (sectors.Count == 0 || !Cancelled.TryAdd(enquiry, true))
+                    return Results.Json(new JsonObject { ["EnquiryNo"] = enquiry, ["RefundAmount"] = "0", ["Error"] = sectors.Count == 0 ? "No sector to cancel" : "Booking already cancelled" });
+                return Results.Json(new JsonObject { ["EnquiryNo"] = enquiry, ["RefundAmount"] = refund.ToString() });
+            });
+        }
+    }
+}
