@@ -2396,3 +2396,18 @@ CREATE TABLE MailCredentials (
     smtpport VARCHAR(10) NOT NULL DEFAULT '',
     isssl BOOLEAN NOT NULL DEFAULT 0
 );
+
+-- Issue 16, motor insurance's vehicle fetch (PostDynamic 357/2535): the fields a button fills (ButtonFields),
+-- with their names, nested tabs and columns (TabViewFields), then the button's database and table.
+DELIMITER //
+
+CREATE PROCEDURE GetFieldsforButtonPost(IN Moduleid INT, IN buttonID INT)
+BEGIN
+    SELECT b.FieldID, t.FieldName AS Fieldname, t.NestedTab AS Nestedtab, IF(b.Colname = '', t.Colname, b.Colname) AS colname, t.IsMaincol AS Ismaincol
+    FROM ButtonFields b JOIN TabViewFields t ON t.FieldID = b.FieldID AND t.ModuleID = b.ModuleID
+    WHERE b.ModuleID = Moduleid AND b.buttonID = buttonID AND b.IsActive = 1 ORDER BY b.RecID;
+    SELECT b.DBname AS dbname, b.Tabname AS tabname FROM ButtonFields b
+    WHERE b.ModuleID = Moduleid AND b.buttonID = buttonID AND b.IsActive = 1 ORDER BY b.RecID LIMIT 1;
+END //
+
+DELIMITER ;

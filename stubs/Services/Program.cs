@@ -50,6 +50,7 @@ namespace ServicesStandIn
             UtilityBills.Map(app);
             Wascript.Map(app);
             MotorInsurance.Map(app);
+            Fino.Map(app);
             app.Run();
         }
 

@@ -58,6 +58,10 @@ BEGIN
     END WHILE;
     RETURN TRUE;
 END",
+            // ENCRYPTBYPASSPHRASE and DECRYPTBYPASSPHRASE, as AES over the passphrase: text is encrypted as its
+            // UTF-16 bytes (NVARCHAR's), the form in which CONVERT(VARCHAR(MAX), bytes) here reads it back.
+            "CREATE OR REPLACE FUNCTION sqlserver.encrypt_by_passphrase(k TEXT, v LONGTEXT) RETURNS LONGBLOB DETERMINISTIC RETURN AES_ENCRYPT(CONVERT(v USING utf16le), k)",
+            "CREATE OR REPLACE FUNCTION sqlserver.decrypt_by_passphrase(k TEXT, b LONGBLOB) RETURNS LONGBLOB DETERMINISTIC RETURN AES_DECRYPT(b, k)",
         };
 
         public static void Install(string connectionString)

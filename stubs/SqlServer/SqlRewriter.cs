@@ -68,6 +68,9 @@ namespace SqlServerStandIn
             (new Regex(@"\bALTER\s+DATABASE\s+[^;]*?\bSET\b[^;]*", Options), "DO 0"),
             (new Regex($@"\bCONSTRAINT\s+{Name}\s+DEFAULT\b", Options), "DEFAULT"),             // a named column default
             (new Regex(@"\b(?:NON)?CLUSTERED\s+INDEX\b", Options), "INDEX"),
+            (new Regex(@"\bENCRYPTBYPASSPHRASE\s*\(", Options), "sqlserver.encrypt_by_passphrase("),  // stubs/SqlServer/Builtins.cs
+            (new Regex(@"\bDECRYPTBYPASSPHRASE\s*\(", Options), "sqlserver.decrypt_by_passphrase("),
+            (new Regex(@"\bAS\s+VARBINARY\s*\(\s*MAX\s*\)", Options), "AS BINARY"),             // CAST(x AS VARBINARY(MAX))
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);

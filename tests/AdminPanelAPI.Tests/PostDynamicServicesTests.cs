@@ -157,5 +157,57 @@ namespace AdminPanelAPI.Tests
             Assert.NotNull(await Services.LogLine("to 919900112233: Dear Kiran " + tag + " Thanks For Showing Interest"));
             Assert.NotNull(await Services.LogLine("enviar-imagem (wascript-token) to 919900112233: VELTAZA CAPITAL SERVICES PVT LTD [image"));
         }
+        [Fact]
+        public async Task FinoPaysOutByNeftAfterTheCustomersOtp()
+        {
+            var press = await SignIn();
+            string client = new Random().Next(1000, 9999).ToString(), url = "http://127.0.0.1:18090/fino/";
+            string Seal(string name) => "sqlserver.encrypt_by_passphrase('YOUR_SQL_PASSPHRASE', " + name + ")";
+            Db.Scalar("Fino", "INSERT INTO Credentials (type, TransOTPURL, NeftURL, FetchbalURL, TokenURL, clientid, password, username, AuthClientID, AuthKey, ReqEncKey, HeaderEncKey) " +
+                "VALUES ('UAT', CONCAT(@u, 'transotp'), CONCAT(@u, 'neft'), CONCAT(@u, 'fetchbalance'), CONCAT(@u, 'token'), " + string.Join(", ", new[] { "@c", "'pw'", "'agent'", "@c", "'auth-key'", "@r", "@h" }.Select(Seal)) + ")",
+                ("@u", url), ("@c", client), ("@r", "req-" + client), ("@h", "hdr-" + client));
+            Assert.Equal("100000", Value(await press("338", "1", new (string, string)[0]), "2006"));
+
+            string transfer = "TR" + Tag();
+            (string, string)[] Payment(string amount, params (string, string)[] more) => new[] { ("2019", "NEFT"), ("2008", transfer + amount), ("2009", "9811122233"), ("2010", "Sunil"),
+                ("2011", "HDFC0001234"), ("2012", "501001234"), ("2013", "Ajay Rao"), ("2014", amount), ("2017", "9800000000"), ("2018", "rent") }.Concat(more).ToArray();
+            async Task<(string Ref, string Otp)> Otp(string amount)
+            {
+                var asked = await press("339", "1", Payment(amount));
+                Assert.Equal("OTP Generated", (string)asked["Message"]);
+                string line = await Services.LogLine("Fino OTP for 9811122233");
+                return (Value(asked, "2015"), line.Substring(line.Length - 6));
+            }
+            var (reference, otp) = await Otp("2500");
+            Assert.Equal(reference, Db.Scalar("Fino", "SELECT CONVERT(sqlserver.decrypt_by_passphrase('YOUR_SQL_PASSPHRASE', OtpRefrenceId) USING utf16le) FROM Transactions WHERE ClientUniqueID = @t", ("@t", transfer + "2500")));
+            var refused = await press("339", "1", Payment("2500", ("2015", reference), ("2016", otp == "111111" ? "222222" : "111111")));
+            Assert.Contains("Invalid OTP", (string)refused["Message"]);
+            var paid = await press("339", "1", Payment("2500", ("2015", reference), ("2016", otp)));
+            Assert.StartsWith("Neft Successful Transaction IDFNO", (string)paid["Message"]);
+            Assert.Equal("0|2505|5", Db.Scalar("Fino", "SELECT CONCAT_WS('|', ActCode, TotalAmount, Charges) FROM Transactions WHERE ClientUniqueID = @t", ("@t", transfer + "2500")));
+            Assert.Equal("97495", Value(await press("338", "1", new (string, string)[0]), "2006"));
+
+            (reference, otp) = await Otp("200000");
+            Assert.Contains("Insufficient balance", (string)(await press("339", "1", Payment("200000", ("2015", reference), ("2016", otp))))["Message"]);
+        }
+
+        [Fact]
+        public async Task MotorInsuranceFetchesTheVehicleAfterTheInsurersLogin()
+        {
+            var press = await SignIn();
+            string enquiry = "MI" + Tag();
+            Assert.StartsWith("Logged in to Future at ", (string)(await press("357", "2620", new (string, string)[0]))["Message"]);
+            Db.Scalar("InsurancePortal", "INSERT INTO VehicleInfo (Enquiryno, Vehicleno, Make, Model) VALUES (@e, 'MH12AB1234', 'Maruti', @m)", ("@e", enquiry), ("@m", "Swift " + enquiry));
+            Db.Scalar("CommonDB_For_UI", "INSERT IGNORE INTO TabViewFields (FieldID, ModuleID, Colname, FieldName, NestedTab) VALUES (2521, 357, 'Make', 'Make', 'Vehicle'), (2522, 357, 'Model', 'Model', 'Vehicle'), (2523, 357, 'Vehicleno', 'Owner', 'Owner')");
+            if (Convert.ToInt32(Db.Scalar("CommonDB_For_UI", "SELECT COUNT(*) FROM ButtonFields b WHERE b.ModuleID = 357 AND b.buttonID = 2535")) == 0)
+                Db.Scalar("CommonDB_For_UI", "INSERT INTO ButtonFields (ModuleID, buttonID, FieldID) VALUES (357, 2535, 2521), (357, 2535, 2522), (357, 2535, 2523)");
+
+            var vehicle = await press("357", "2535", new[] { ("2520", "MH12AB1234"), ("2515", enquiry) });
+            Assert.Equal("SUCCESS", (string)vehicle["Message"]);
+            Assert.Equal("2521 Maruti|2522 Swift " + enquiry, string.Join("|", vehicle["fields"].Select(f => f["FieldID"] + " " + f["Value"])));
+            var wrong = await press("357", "2535", new[] { ("2520", "12-XY"), ("2515", enquiry) });
+            Assert.Equal("Invalid Vehicle Number", (string)wrong["Message"]);
+            Assert.Equal(JTokenType.Null, wrong["fields"].Type);
+        }
     }
 }
