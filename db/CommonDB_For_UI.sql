@@ -2411,3 +2411,11 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Issue 16, the flight bill fetch (PostDynamic 292): charges billed per airline (group) and product.
+CREATE TABLE FetchBillingCharges (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    airlinecode VARCHAR(20) NOT NULL,
+    ProductCode INT NOT NULL,
+    Charges DECIMAL(18, 2) NOT NULL DEFAULT 0
+);

@@ -220,3 +220,51 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Issue 16, the flight bill fetch (PostDynamic 292): a booking's header, flights, passengers and fares, by
+-- its header id.
+CREATE TABLE T_FLT_Header (
+    FLT_HeaderPK INT AUTO_INCREMENT PRIMARY KEY,
+    FLT_HeaderID VARCHAR(50) NOT NULL,
+    BookingRefno VARCHAR(50) NOT NULL DEFAULT '',
+    LtdBlivNo VARCHAR(50) NOT NULL DEFAULT '',
+    bill_no VARCHAR(50) NOT NULL DEFAULT '',
+    Bill_Date DATETIME NULL,
+    PaxLastName VARCHAR(100) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE T_FLT_FlightInfo (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    FLT_HeaderID VARCHAR(50) NOT NULL,
+    AirlineCode VARCHAR(10) NOT NULL DEFAULT '',
+    AirlineName VARCHAR(100) NOT NULL DEFAULT '',
+    FlightNo VARCHAR(20) NOT NULL DEFAULT '',
+    Sector VARCHAR(20) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE T_FLT_PaxInfo (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    FLT_HeaderID VARCHAR(50) NOT NULL,
+    PaxName VARCHAR(200) NOT NULL DEFAULT '',
+    TicketNo VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+CREATE TABLE T_FLT_FareInfo (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    FLT_HeaderID VARCHAR(50) NOT NULL,
+    BaseFare DECIMAL(18, 2) NOT NULL DEFAULT 0,
+    Taxes DECIMAL(18, 2) NOT NULL DEFAULT 0,
+    TotalFare DECIMAL(18, 2) NOT NULL DEFAULT 0
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetBillingDataByEnq(IN Enquiryno VARCHAR(50))
+BEGIN
+    SELECT h.* FROM T_FLT_Header h WHERE h.FLT_HeaderID = Enquiryno;
+    SELECT f.* FROM T_FLT_FlightInfo f WHERE f.FLT_HeaderID = Enquiryno ORDER BY f.RecID;
+    SELECT p.* FROM T_FLT_PaxInfo p WHERE p.FLT_HeaderID = Enquiryno ORDER BY p.RecID;
+    SELECT r.* FROM T_FLT_FareInfo r WHERE r.FLT_HeaderID = Enquiryno ORDER BY r.RecID;
+END //
+
+DELIMITER ;

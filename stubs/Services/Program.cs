@@ -51,6 +51,7 @@ namespace ServicesStandIn
             Wascript.Map(app);
             MotorInsurance.Map(app);
             Fino.Map(app);
+            TravelBilling.Map(app);
             app.Run();
         }
 

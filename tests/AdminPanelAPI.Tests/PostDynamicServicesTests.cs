@@ -74,6 +74,27 @@ namespace AdminPanelAPI.Tests
         }
 
         [Fact]
+        public async Task AFlightBillIsFetchedByPnrAndFillsTheFormFromTheBooking()
+        {
+            var press = await SignIn();
+            string pnr = Tag().Substring(0, 6), header = "FLT" + pnr;
+            Db.Scalar("PTS_B2B", "INSERT INTO T_FLT_Header (FLT_HeaderID, BookingRefno, PaxLastName) VALUES (@h, @p, 'Rao')", ("@h", header), ("@p", pnr));
+            Db.Scalar("PTS_B2B", "INSERT INTO T_FLT_FlightInfo (FLT_HeaderID, AirlineCode, FlightNo, Sector) VALUES (@h, '6E', '6E-201', 'DEL-BOM'), (@h, '6E', '6E-202', 'BOM-DEL')", ("@h", header));
+            if (Convert.ToInt32(Db.Scalar("CommonDB_For_UI", "SELECT COUNT(*) FROM TabViewFields t WHERE t.ModuleID = 292")) == 0)
+                Db.Scalar("CommonDB_For_UI", "INSERT INTO TabViewFields (FieldID, ModuleID, Tabname, Colname, FieldName, IsAddMore) VALUES " +
+                    "(2921, 292, 'T_FLT_Header', 'BookingRefno', 'PNR', 0), (2922, 292, 'T_FLT_FlightInfo', 'FlightNo', 'Flight', 1), (2923, 292, 'T_FLT_FareInfo', 'TotalFare', 'Fare', 0)");
+
+            var bill = await press("292", "1", new[] { ("441", pnr.ToLower()), ("480", "Rao") });
+            Assert.Equal("Success|Bill Fetched Successfully", bill["Message"] + "|" + bill["remarks"]);
+            Assert.Equal(pnr, Value(bill, "2921"));
+            var flights = bill["fields"].Single(f => (string)f["FieldID"] == "2922");
+            Assert.Equal("T_FLT_FlightInfo|1 6E-201|2 6E-202", flights["AddMoreGroup"] + "|" + string.Join("|", flights["addmorevalues"].Select(a => a["ValIndex"] + " " + a["FieldValue"])));
+            Assert.Equal("", Value(bill, "2923"));
+            var unknown = await press("292", "1", new[] { ("441", "AB1"), ("480", "Rao") });
+            Assert.Equal("Fail|Bill Details Not Fetched", unknown["Message"] + "|" + unknown["remarks"]);
+        }
+
+        [Fact]
         public async Task PanGstAndBankChecksFillTheFormOrSayWhatIsWrong()
         {
             var press = await SignIn();
