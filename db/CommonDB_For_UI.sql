@@ -2602,18 +2602,6 @@ CREATE TABLE Email_SMSFields (
     TemplateType VARCHAR(50) NOT NULL
 );
 
-CREATE TABLE MailCredentials (
-    Type VARCHAR(50) NOT NULL PRIMARY KEY,
-    EmailTemplate TEXT NOT NULL,
-    Subject VARCHAR(300) NOT NULL DEFAULT '',
-    sender VARCHAR(200) NOT NULL,
-    pass VARCHAR(200) NOT NULL DEFAULT '',
-    ccmail VARCHAR(200) NOT NULL DEFAULT '',
-    smtpserver VARCHAR(200) NOT NULL,
-    smtpport VARCHAR(10) NOT NULL,
-    isssl BOOLEAN NOT NULL DEFAULT 0
-);
-
 DELIMITER //
 CREATE PROCEDURE InsertInAldevex(IN ModuleID VARCHAR(20), IN MainID VARCHAR(100), IN Type VARCHAR(20), IN Billno VARCHAR(100),
     IN Dbname VARCHAR(100), IN Userid VARCHAR(100), IN UpdateDate VARCHAR(30))
@@ -2685,3 +2673,72 @@ BEGIN
     WHERE p.companyid = companyid AND p.policycateg = policycateg ORDER BY p.PlanName;
 END //
 DELIMITER ;
+
+-- Issue 16, travel refunds (PostDynamic 298/853 and 881): the passengers of a flight enquiry.
+CREATE TABLE FlightEnquiryPaxDetail (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    EnquiryNo VARCHAR(50) NOT NULL,
+    PassengerKey VARCHAR(100) NOT NULL DEFAULT ''
+);
+
+-- Issue 16, utility bill fetch (PostDynamic 326): a vendor's biller and the parameters it is asked by.
+CREATE TABLE UtilityBillers (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Vendor VARCHAR(100) NOT NULL,
+    BillerID VARCHAR(100) NOT NULL,
+    Paramname VARCHAR(100) NOT NULL DEFAULT ''
+);
+
+DELIMITER //
+
+CREATE PROCEDURE GetUtilityDetails(IN Vendor VARCHAR(100))
+BEGIN
+    SELECT u.BillerID, u.Paramname FROM UtilityBillers u WHERE u.Vendor = Vendor ORDER BY u.Recnumber;
+END //
+
+DELIMITER ;
+
+-- Issue 16, newsletters (PostDynamic 355/2410 and 2411): who subscribed to a product's letters, and each
+-- product's letter with the mail account it goes out from.
+CREATE TABLE SubscribeList (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    emailid VARCHAR(200) NOT NULL,
+    Product VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE MailCredentials (
+    Recnumber INT AUTO_INCREMENT PRIMARY KEY,
+    Type VARCHAR(100) NOT NULL,
+    EmailTemplate TEXT NULL,
+    EmailTemplate2 TEXT NULL,
+    Subject VARCHAR(500) NOT NULL DEFAULT '',
+    ccmail VARCHAR(200) NOT NULL DEFAULT '',
+    sender VARCHAR(200) NOT NULL DEFAULT '',
+    pass VARCHAR(200) NOT NULL DEFAULT '',
+    smtpserver VARCHAR(200) NOT NULL DEFAULT '',
+    smtpport VARCHAR(10) NOT NULL DEFAULT '',
+    isssl BOOLEAN NOT NULL DEFAULT 0
+);
+
+-- Issue 16, motor insurance's vehicle fetch (PostDynamic 357/2535): the fields a button fills (ButtonFields),
+-- with their names, nested tabs and columns (TabViewFields), then the button's database and table.
+DELIMITER //
+
+CREATE PROCEDURE GetFieldsforButtonPost(IN Moduleid INT, IN buttonID INT)
+BEGIN
+    SELECT b.FieldID, t.FieldName AS Fieldname, t.NestedTab AS Nestedtab, IF(b.Colname = '', t.Colname, b.Colname) AS colname, t.IsMaincol AS Ismaincol
+    FROM ButtonFields b JOIN TabViewFields t ON t.FieldID = b.FieldID AND t.ModuleID = b.ModuleID
+    WHERE b.ModuleID = Moduleid AND b.buttonID = buttonID AND b.IsActive = 1 ORDER BY b.RecID;
+    SELECT b.DBname AS dbname, b.Tabname AS tabname FROM ButtonFields b
+    WHERE b.ModuleID = Moduleid AND b.buttonID = buttonID AND b.IsActive = 1 ORDER BY b.RecID LIMIT 1;
+END //
+
+DELIMITER ;
+
+-- Issue 16, the flight bill fetch (PostDynamic 292): charges billed per airline (group) and product.
+CREATE TABLE FetchBillingCharges (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    airlinecode VARCHAR(20) NOT NULL,
+    ProductCode INT NOT NULL,
+    Charges DECIMAL(18, 2) NOT NULL DEFAULT 0
+);

@@ -46,6 +46,13 @@ namespace ServicesStandIn
             Files.Map(app);
             AiTestData.Map(app);
             Travel.Map(app);
+            UtilityChecks.Map(app);
+            Flights.Map(app);
+            UtilityBills.Map(app);
+            Wascript.Map(app);
+            MotorInsurance.Map(app);
+            Fino.Map(app);
+            TravelBilling.Map(app);
             app.Run();
         }
 

@@ -83,6 +83,9 @@ namespace SqlServerStandIn
             (new Regex($@"\b(ADD\s+{Name})\s+AS\s*\(", Options), "$1 LONGTEXT AS ("),
             (new Regex(@"\bSTRING_AGG\s*\(\s*([^,()]+?)\s*,\s*(\u0001\d+\u0002)\s*\)", Options), "GROUP_CONCAT($1 SEPARATOR $2)"),   // STRING_AGG(x, ',')
             (new Regex(@"\bCONVERT\s*\(\s*DATE\s*,\s*([^,()]+?)\s*(?:,\s*\d+\s*)?\)", Options), "CAST($1 AS DATE)"),   // CONVERT(date, d, 103)
+            (new Regex(@"\bENCRYPTBYPASSPHRASE\s*\(", Options), "sqlserver.encrypt_by_passphrase("),  // stubs/SqlServer/Builtins.cs
+            (new Regex(@"\bDECRYPTBYPASSPHRASE\s*\(", Options), "sqlserver.decrypt_by_passphrase("),
+            (new Regex(@"\bAS\s+VARBINARY\s*\(\s*MAX\s*\)", Options), "AS BINARY"),             // CAST(x AS VARBINARY(MAX))
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);
