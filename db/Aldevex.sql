@@ -55,7 +55,9 @@ CREATE TABLE PARTY (
 CREATE TABLE VENDOR (
     VN_VEN_COD VARCHAR(20) NOT NULL PRIMARY KEY,
     VN_COMPANY VARCHAR(200) NOT NULL DEFAULT '',
-    VN_GRP_CD VARCHAR(50) NULL
+    VN_GRP_CD VARCHAR(50) NULL,
+    VN_STATUS VARCHAR(2) NULL,
+    VN_CHQ_NAM VARCHAR(200) NULL
 );
 
 -- Issue 13, bank statement import (api/Login/UploadTransWithMapping): a year's voucher counters, the last

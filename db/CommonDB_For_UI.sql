@@ -405,7 +405,8 @@ CREATE TABLE ButtonFields (
     DBname VARCHAR(200) NOT NULL DEFAULT '',
     Tabname VARCHAR(200) NOT NULL DEFAULT '',
     Colname VARCHAR(200) NOT NULL DEFAULT '',
-    msgbox VARCHAR(500) NOT NULL DEFAULT ''
+    msgbox VARCHAR(500) NOT NULL DEFAULT '',
+    Ismaincol BOOLEAN NOT NULL DEFAULT 0
 );
 
 CREATE TABLE DynamicModuleStaticValues (
@@ -2683,5 +2684,17 @@ CREATE PROCEDURE Getplans(IN companyid VARCHAR(50), IN policycateg VARCHAR(50))
 BEGIN
     SELECT p.PlanName, p.Premium, p.companyid, p.policycateg FROM AuxPlans p
     WHERE p.companyid = companyid AND p.policycateg = policycateg ORDER BY p.PlanName;
+END //
+DELIMITER ;
+
+-- Issue 12, PostDynamic's saves by button (SavePostDynamicData, SaveMotorQuotes, SaveMotorDetails): the
+-- button's fields with their columns (Ismaincol marks the key), then the database and table it saves to.
+DELIMITER //
+CREATE PROCEDURE GetFieldsforButtonPost(IN Moduleid INT, IN buttonID INT)
+BEGIN
+    SELECT bf.FieldID, bf.Colname AS colname, bf.Ismaincol FROM ButtonFields bf
+    WHERE bf.ModuleID = Moduleid AND bf.buttonID = buttonID AND bf.IsActive = 1;
+    SELECT bf.DBname AS dbname, bf.Tabname AS tabname FROM ButtonFields bf
+    WHERE bf.ModuleID = Moduleid AND bf.buttonID = buttonID AND bf.IsActive = 1 ORDER BY bf.RecID LIMIT 1;
 END //
 DELIMITER ;

@@ -106,3 +106,46 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Issue 12, leads (PostDynamic 67/2413 SaveLeadCustomerDetails, 67/2418 UpdateLeadComments): a lead's
+-- customer details, kept by mobile; a mobile that no lead has yet becomes a new lead.
+CREATE TABLE LeadCustomerDetails (
+    Mobile VARCHAR(20) NOT NULL PRIMARY KEY, Record_ID INT NOT NULL, Title VARCHAR(20) NULL, Name VARCHAR(200) NULL,
+    Gender VARCHAR(20) NULL, Age VARCHAR(10) NULL, City VARCHAR(100) NULL, Pincode VARCHAR(10) NULL, State VARCHAR(100) NULL,
+    DOB VARCHAR(20) NULL, Email VARCHAR(200) NULL, MCode VARCHAR(50) NULL, Pan_No VARCHAR(20) NULL, Aadhar VARCHAR(20) NULL,
+    Nominee VARCHAR(200) NULL, NomineeRelation VARCHAR(50) NULL, PID VARCHAR(50) NULL, TID VARCHAR(50) NULL,
+    DID VARCHAR(50) NULL, UID VARCHAR(50) NULL, IpAddress VARCHAR(50) NULL, LastUpdate DATETIME NULL, Moduleid VARCHAR(10) NULL
+);
+
+DELIMITER //
+CREATE PROCEDURE SaveLeadCustomerDetails(IN Title VARCHAR(20), IN Name VARCHAR(200), IN Gender VARCHAR(20), IN Age VARCHAR(10),
+    IN City VARCHAR(100), IN Pincode VARCHAR(10), IN State VARCHAR(100), IN DOB VARCHAR(20), IN Mobile VARCHAR(20),
+    IN Email VARCHAR(200), IN MCode VARCHAR(50), IN Pan_No VARCHAR(20), IN Aadhar VARCHAR(20), IN Nominee VARCHAR(200),
+    IN NomineeRelation VARCHAR(50), IN PID VARCHAR(50), IN TID VARCHAR(50), IN DID VARCHAR(50), IN UID VARCHAR(50),
+    IN IpAddress VARCHAR(50), IN LastUpdate VARCHAR(30), IN Moduleid VARCHAR(10))
+BEGIN
+    DECLARE rid INT DEFAULT NULL;
+    SELECT MIN(c.record_id) INTO rid FROM call_data c WHERE c.phone1 = Mobile;
+    IF rid IS NULL THEN
+        INSERT INTO call_data (cust_name, phone1, Email, City, State, Pan_No, pincode, status, lead_type, CreationDate, LASTUPDATEDATE)
+        VALUES (Name, Mobile, Email, City, State, Pan_No, Pincode, 'NEW', 'NEW', LastUpdate, LastUpdate);
+        SET rid = LAST_INSERT_ID();
+    ELSE
+        UPDATE call_data c SET c.cust_name = Name, c.Email = Email, c.City = City, c.State = State, c.Pan_No = Pan_No,
+            c.pincode = Pincode, c.LASTUPDATEDATE = LastUpdate WHERE c.record_id = rid;
+    END IF;
+    REPLACE INTO LeadCustomerDetails (Mobile, Record_ID, Title, Name, Gender, Age, City, Pincode, State, DOB, Email, MCode, Pan_No,
+        Aadhar, Nominee, NomineeRelation, PID, TID, DID, UID, IpAddress, LastUpdate, Moduleid)
+    VALUES (Mobile, rid, Title, Name, Gender, Age, City, Pincode, State, DOB, Email, MCode, Pan_No,
+        Aadhar, Nominee, NomineeRelation, PID, TID, DID, UID, IpAddress, LastUpdate, Moduleid);
+END //
+
+-- A comment on a lead is added to its comments, each line stamped with the time and the agent; all of them are answered.
+CREATE PROCEDURE UpdateLeadcomments(IN Caller_ID VARCHAR(100), IN Record_ID VARCHAR(30), IN LastUpdate VARCHAR(30),
+    IN comments TEXT, IN IpAddress VARCHAR(50), IN Moduleid VARCHAR(10))
+BEGIN
+    UPDATE call_data c SET c.Comments = CONCAT(IFNULL(CONCAT(c.Comments, '\n'), ''), LastUpdate, ' ', Caller_ID, ': ', comments),
+        c.LASTUPDATEDATE = LastUpdate WHERE CAST(c.record_id AS CHAR) = Record_ID;
+    SELECT c.Comments FROM call_data c WHERE CAST(c.record_id AS CHAR) = Record_ID;
+END //
+DELIMITER ;
