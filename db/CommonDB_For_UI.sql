@@ -2698,3 +2698,20 @@ BEGIN
     WHERE bf.ModuleID = Moduleid AND bf.buttonID = buttonID AND bf.IsActive = 1 ORDER BY bf.RecID LIMIT 1;
 END //
 DELIMITER ;
+
+-- Issue 12, forex prepaid cards (PostDynamic 340/2111 AssignPrepaidCard): what each card is loaded with, per
+-- currency; each enquiry row assigned to a card adds its amount.
+CREATE TABLE PrepaidCardLoads (
+    cardno VARCHAR(50) NOT NULL, currencytype VARCHAR(10) NOT NULL, Amount DECIMAL(18,2) NOT NULL DEFAULT 0,
+    RequestDate DATETIME NULL, PRIMARY KEY (cardno, currencytype)
+);
+
+DELIMITER //
+CREATE PROCEDURE UpdatePrepaidCardStatus(IN cardno VARCHAR(50), IN currencytype VARCHAR(10), IN Amount VARCHAR(30),
+    IN RequestDate VARCHAR(30))
+BEGIN
+    INSERT INTO PrepaidCardLoads (cardno, currencytype, Amount, RequestDate) VALUES (cardno, currencytype, Amount, RequestDate)
+    ON DUPLICATE KEY UPDATE Amount = PrepaidCardLoads.Amount + VALUES(Amount), RequestDate = VALUES(RequestDate);
+    SELECT p.cardno, p.currencytype, p.Amount FROM PrepaidCardLoads p WHERE p.cardno = cardno;
+END //
+DELIMITER ;

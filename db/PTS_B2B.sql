@@ -250,3 +250,11 @@ CREATE TABLE PTS_Agent_comm_per (
     com_flat DECIMAL(18,2) NULL, service_charge DECIMAL(18,2) NULL, sc_type VARCHAR(20) NULL, sc_basic DECIMAL(9,2) NULL,
     sc_yq DECIMAL(9,2) NULL, sc_flat DECIMAL(18,2) NULL, status VARCHAR(5) NULL
 );
+
+-- Issue 12, forex GST (PostDynamic 352/2377 Calforexgst): per band of the forex amount (mintrans to maxtrans),
+-- the GST rate on the amount above the band's start, the fixed part and the least GST.
+CREATE TABLE ForexGSTPer (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    mintrans DECIMAL(18,2) NOT NULL, maxtrans DECIMAL(18,2) NOT NULL, gstper DECIMAL(9,4) NOT NULL DEFAULT 0,
+    Fixed DECIMAL(18,2) NOT NULL DEFAULT 0, Mingst DECIMAL(18,2) NOT NULL DEFAULT 0
+);

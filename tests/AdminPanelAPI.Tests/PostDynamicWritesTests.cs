@@ -75,5 +75,49 @@ namespace AdminPanelAPI.Tests
             await Post(userid, token, "356", "2511", ("911", quote), ("912", "Acme General"), ("913", "12450"), ("999", "not a column"));
             Assert.Equal("Acme General|12450", Db.Scalar("InsurancePortal", "SELECT CONCAT(Insurer, '|', TotalPremium) FROM QuoteBreakupDetails WHERE QuoteNo = @q", ("@q", quote)));
         }
+
+        private static string Field(JToken body, string id) => (string)body["fields"].Single(f => (string)f["FieldID"] == id)["Value"];
+
+        [Fact]
+        public async Task ForexStockGstApprovalQueueAndCards()
+        {
+            string userid = Db.NewStaff("Pw-writes-4"), token = await Site.Token(userid, "Pw-writes-4");
+            string cur = "X" + Unique().Substring(0, 5), enq = "FX" + Unique(), card = "C" + Unique();
+
+            // The stock from 1 April of the year holding the date to the date, per side.
+            foreach (var (side, amt, date) in new[] { ("P", 500, "2024-03-31"), ("P", 1000, "2024-04-01"), ("P", 250, "2024-06-01"), ("S", 400, "2024-07-01"), ("S", 99, "2024-09-01") })
+                Db.Scalar("PINKIAIRSERVICES", "INSERT INTO FLM_TRAN (FT_CURENCY, FT_PUR_SOL, FT_AMOUNT, FT_DATE) VALUES (@c, @s, @a, @d)", ("@c", cur), ("@s", side), ("@a", amt), ("@d", date));
+            var body = await Post(userid, token, "340", "2084", ("2034", cur), ("2042", "2024-08-15"));
+            Assert.Equal(1250m, (decimal)body["Table"].Single(r => (string)r["Type"] == "Purchase")["Qty"]);
+            Assert.Equal(400m, (decimal)body["Table"].Single(r => (string)r["Type"] == "Sale")["Qty"]);
+
+            // GST: the band's rate on the amount above its start plus its fixed part, at least its least GST, at 18%.
+            int start = new Random().Next(1, 9000) * 1000000;
+            Db.Scalar("PTS_B2B", "INSERT INTO ForexGSTPer (mintrans, maxtrans, gstper, Fixed, Mingst) VALUES (@m, @m + 100000, 1, 500, 600)", ("@m", start));
+            body = await Post(userid, token, "352", "2377", ("2358", (start + 50001).ToString()), ("2363", "100"), ("2355", "USD"));
+            Assert.Equal(180m, decimal.Parse(Field(body, "2365")));
+            Assert.Equal(start + 50001 + 100 + 180m, decimal.Parse(Field(body, "2364")));
+            body = await Post(userid, token, "352", "2377", ("2358", (start + 1001).ToString()), ("2363", "0"));
+            Assert.Equal(108m, decimal.Parse(Field(body, "2365")));
+
+            // An enquiry waits in the queue until its documents are approved; an unknown one gives no fields.
+            foreach (var (c, amt) in new[] { ("USD", 700), ("EUR", 300) })
+                Db.Scalar("FOREX", "INSERT INTO ForexEnquiry (Enquiryno, CustomerName, CurrencyWant, ForexAmount, createdon) VALUES (@e, 'Meera Iyer', @c, @a, NOW())", ("@e", enq), ("@c", c), ("@a", amt));
+            ButtonField(344, 3440, 3441, "FOREX", "ForexEnquiry", "Enquiryno");
+            body = await Post(userid, token, "344", "3440");
+            Assert.Equal(3441, (int)body["FieldID"]);
+            Assert.Contains(body["Table"], r => (string)r["Enquiryno"] == enq);
+            body = await Post(userid, token, "340", "2181", ("2028", enq));
+            Assert.Equal(userid, Field(body, "2182"));
+            Assert.Equal("APPROVED", Field(body, "2184"));
+            Assert.DoesNotContain((await Post(userid, token, "344", "3440"))["Table"], r => (string)r["Enquiryno"] == enq);
+            Assert.Empty((await Post(userid, token, "340", "2181", ("2028", "NO" + enq)))["fields"]);
+
+            // A card takes each currency of the enquiry; no enquiry fails.
+            body = await Post(userid, token, "340", "2111", ("2028", enq), ("2139", card));
+            Assert.Equal("Success", (string)body["Message"]);
+            Assert.Equal(300m, Convert.ToDecimal(Db.Scalar("CommonDB_For_UI", "SELECT Amount FROM PrepaidCardLoads WHERE cardno = @c AND currencytype = 'EUR'", ("@c", card))));
+            Assert.Equal("Fail", (string)(await Post(userid, token, "340", "2111", ("2139", card)))["Message"]);
+        }
     }
 }

@@ -1,0 +1,33 @@
+-- FOREX (connection strings Forex and FOREX): the forex desk's enquiries.
+-- Procedure parameters carry the names the C# passes; columns are always qualified by a table alias.
+
+-- Issue 12, forex (PostDynamic 340/2181 UpdateForexDocApproveStatus, 344 GetForexQueueReport, 340/2111
+-- AssignPrepaidCard): an enquiry, one row per currency wanted, with its documents' approval.
+CREATE TABLE ForexEnquiry (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    Enquiryno VARCHAR(50) NOT NULL, CustomerName VARCHAR(200) NOT NULL DEFAULT '', Product VARCHAR(50) NULL,
+    CurrencyWant VARCHAR(10) NULL, ForexAmount DECIMAL(18,2) NULL, ConversionAmount DECIMAL(18,4) NULL,
+    INRAmount DECIMAL(18,2) NULL, createdon DATETIME NULL,
+    DocStatus VARCHAR(20) NULL, Approveby VARCHAR(100) NULL, Approvedate DATETIME NULL
+);
+
+DELIMITER //
+-- An enquiry's documents approved: its approval is answered, or no row for an unknown enquiry.
+CREATE PROCEDURE UpdateForexDocStatus(IN Enquiryno VARCHAR(50), IN Approveby VARCHAR(100), IN ApproveDate VARCHAR(30),
+    IN DocStatus VARCHAR(20))
+BEGIN
+    UPDATE ForexEnquiry e SET e.DocStatus = DocStatus, e.Approveby = Approveby, e.Approvedate = ApproveDate
+    WHERE e.Enquiryno = Enquiryno;
+    SELECT e.Approveby, e.Approvedate, e.DocStatus FROM ForexEnquiry e WHERE e.Enquiryno = Enquiryno LIMIT 1;
+END //
+
+-- The queue: enquiries whose documents wait for approval, then the table's field (the button's first field).
+CREATE PROCEDURE GetForexQueueReport(IN Moduleid VARCHAR(20), IN buttonID VARCHAR(20))
+BEGIN
+    SELECT e.Enquiryno, e.CustomerName, e.Product, e.CurrencyWant, e.ForexAmount, e.INRAmount, e.createdon,
+        IFNULL(e.DocStatus, 'PENDING') AS DocStatus
+    FROM ForexEnquiry e WHERE IFNULL(e.DocStatus, '') <> 'APPROVED' ORDER BY e.createdon, e.RecID;
+    SELECT bf.FieldID FROM CommonDB_For_UI.ButtonFields bf
+    WHERE CAST(bf.ModuleID AS CHAR) = Moduleid AND CAST(bf.buttonID AS CHAR) = buttonID ORDER BY bf.RecID LIMIT 1;
+END //
+DELIMITER ;
