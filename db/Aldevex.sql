@@ -66,5 +66,8 @@ CREATE TABLE hpparam (
     PAR_TYPE VARCHAR(5) NOT NULL,
     Par_ID VARCHAR(10) NOT NULL,
     PAR_RM_TOT DECIMAL(18,0) NOT NULL DEFAULT 0,
+    par_passwd VARCHAR(10) NULL,
+    par_dr_cr VARCHAR(5) NULL,
+    par_bak_no VARCHAR(5) NULL,
     PRIMARY KEY (PAR_TYPE, Par_ID)
 );

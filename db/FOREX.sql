@@ -8,7 +8,11 @@ CREATE TABLE ForexEnquiry (
     Enquiryno VARCHAR(50) NOT NULL, CustomerName VARCHAR(200) NOT NULL DEFAULT '', Product VARCHAR(50) NULL,
     CurrencyWant VARCHAR(10) NULL, ForexAmount DECIMAL(18,2) NULL, ConversionAmount DECIMAL(18,4) NULL,
     INRAmount DECIMAL(18,2) NULL, createdon DATETIME NULL,
-    DocStatus VARCHAR(20) NULL, Approveby VARCHAR(100) NULL, Approvedate DATETIME NULL
+    DocStatus VARCHAR(20) NULL, Approveby VARCHAR(100) NULL, Approvedate DATETIME NULL,
+    Passportno VARCHAR(20) NULL, Nationality VARCHAR(50) NULL, Purpose VARCHAR(100) NULL, CitySelected VARCHAR(100) NULL,
+    Ticketno VARCHAR(50) NULL, Address1 VARCHAR(200) NULL, Landmark VARCHAR(200) NULL, State VARCHAR(100) NULL,
+    Phone VARCHAR(20) NULL, TravelStartDate DATE NULL, Travelenddate DATE NULL, GSTAmount DECIMAL(18,2) NULL,
+    Aadharnumber VARCHAR(20) NULL, Transfertocountry VARCHAR(100) NULL
 );
 
 DELIMITER //
@@ -29,5 +33,29 @@ BEGIN
     FROM ForexEnquiry e WHERE IFNULL(e.DocStatus, '') <> 'APPROVED' ORDER BY e.createdon, e.RecID;
     SELECT bf.FieldID FROM CommonDB_For_UI.ButtonFields bf
     WHERE CAST(bf.ModuleID AS CHAR) = Moduleid AND CAST(bf.buttonID AS CHAR) = buttonID ORDER BY bf.RecID LIMIT 1;
+END //
+DELIMITER ;
+
+-- Issue 12, forex bills (PostDynamic 340/2083 CreateForexSaleEntry, 340/2232 CreateForexPurchaseEntry): an
+-- enquiry's documents, and the vendors its currency is bought from.
+CREATE TABLE ForexEnquiryDocs (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, Enquiryno VARCHAR(50) NOT NULL, DOCUMENTNAME VARCHAR(200) NOT NULL
+);
+
+CREATE TABLE ForexVendorEntries (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, Enquiryno VARCHAR(50) NOT NULL, Vendorcode VARCHAR(20) NOT NULL,
+    CurrencyRec VARCHAR(10) NOT NULL, VendorForexQty DECIMAL(18,2) NOT NULL, PurchaseAmount DECIMAL(18,4) NOT NULL
+);
+
+DELIMITER //
+-- An enquiry: its rows (one per currency), its documents, their approval, its vendors' entries.
+CREATE PROCEDURE GetEnquiryData(IN Enquiryno VARCHAR(50))
+BEGIN
+    SELECT e.* FROM ForexEnquiry e WHERE e.Enquiryno = Enquiryno ORDER BY e.RecID;
+    SELECT d.DOCUMENTNAME FROM ForexEnquiryDocs d WHERE d.Enquiryno = Enquiryno ORDER BY d.RecID;
+    SELECT e.Approveby, e.Approvedate, e.DocStatus FROM ForexEnquiry e WHERE e.Enquiryno = Enquiryno LIMIT 1;
+    SELECT COUNT(*) AS Currencies, SUM(e.INRAmount) AS INRAmount FROM ForexEnquiry e WHERE e.Enquiryno = Enquiryno;
+    SELECT v.Vendorcode, v.CurrencyRec, v.VendorForexQty, v.PurchaseAmount FROM ForexVendorEntries v
+    WHERE v.Enquiryno = Enquiryno ORDER BY v.RecID;
 END //
 DELIMITER ;

@@ -496,7 +496,10 @@ CREATE TABLE approvals (
     colorcode VARCHAR(20) NULL,
     Colorname VARCHAR(50) NULL,
     checker VARCHAR(100) NULL,
-    fname VARCHAR(100) NOT NULL DEFAULT ''
+    fname VARCHAR(100) NOT NULL DEFAULT '',
+    subtype VARCHAR(2) NULL,
+    SecondHeadType VARCHAR(50) NULL,
+    SecondAldevexCode VARCHAR(100) NULL
 );
 
 CREATE TABLE ApprovalFiles (
@@ -1636,3 +1639,52 @@ CREATE TABLE correspondance (
     due_date DATE NULL, company VARCHAR(100) NULL, account_of VARCHAR(200) NULL, Subject VARCHAR(300) NULL,
     first_party VARCHAR(200) NULL, second_party VARCHAR(200) NULL
 );
+
+-- Issue 12, raising a vendor's payment (PostDynamic 309/1128 RaisePayment): the portal vendors' due dates by
+-- reference; a payment raised for one becomes a pending approval for this month, in the vendor's account.
+CREATE TABLE vendor_due_date (
+    refno VARCHAR(50) NOT NULL PRIMARY KEY,
+    vendor VARCHAR(200) NOT NULL,
+    due_day INT NULL
+);
+
+DELIMITER //
+CREATE PROCEDURE AddApproval(IN Userid VARCHAR(100), IN Amount VARCHAR(30), IN date VARCHAR(30), IN duedate VARCHAR(30),
+    IN periodfrm VARCHAR(30), IN periodto VARCHAR(30), IN vendor VARCHAR(200))
+BEGIN
+    INSERT INTO approvals (payment_type, paymentfor, amount, due_date, account_of, person_id, period_frm, period_to, status)
+    VALUES ('VENDOR', vendor, Amount, duedate, vendor, Userid, periodfrm, periodto, 'Pending');
+END //
+DELIMITER ;
+
+-- Issue 12, a voucher from an approved payment (PostDynamic 334/2707 CreateVoucherbyap): the approval with its
+-- company's ledger (Companies.AldevexName) and the two heads it books (subtype V or P puts the first head under
+-- vendors or parties, SecondHeadType names the second's kind); then the company's voucher settings (a voucher in
+-- each of two companies when Multivoucher is YES); then the approval's GST input, when it has one. An approval
+-- that is not approved gives no rows.
+CREATE TABLE CompanyVoucherSettings (
+    Company VARCHAR(200) NOT NULL PRIMARY KEY,
+    Multivoucher VARCHAR(5) NOT NULL DEFAULT 'NO', SecondAldevex VARCHAR(100) NULL, SecondAldevexCode VARCHAR(20) NULL,
+    FirstcompanyCode VARCHAR(20) NULL, vccode1 VARCHAR(10) NULL, vccode2 VARCHAR(10) NULL,
+    cgsthead VARCHAR(10) NULL, sgsthead VARCHAR(10) NULL, igsthead VARCHAR(10) NULL
+);
+
+DELIMITER //
+CREATE PROCEDURE GetApprovalDetails_Voucher(IN Appid VARCHAR(50))
+BEGIN
+    SELECT a.app_id, a.remarks, c.AldevexName AS dbname, a.due_date, IFNULL(a.yatravouchno, '') AS yatravouchno,
+        IFNULL(a.subtype, '') AS subtype, IFNULL(a.AldevexCode, '') AS AldevexCode, IFNULL(a.SecondHeadType, '') AS SecondHeadType,
+        IFNULL(a.SecondAldevexCode, '') AS SecondAldevexCode, a.amount AS Amount, IFNULL(a.billdate, '') AS billdate
+    FROM approvals a JOIN Companies c ON c.Company = a.company
+    WHERE CAST(a.app_id AS CHAR) = Appid AND a.status = 'Approved';
+    SELECT IFNULL(s.SecondAldevex, '') AS SecondAldevex, IFNULL(s.SecondAldevexCode, '') AS SecondAldevexCode,
+        IFNULL(s.FirstcompanyCode, '') AS FirstcompanyCode, IFNULL(s.Multivoucher, 'NO') AS Multivoucher,
+        IFNULL(s.vccode1, '') AS vccode1, IFNULL(s.vccode2, '') AS vccode2
+    FROM approvals a LEFT JOIN CompanyVoucherSettings s ON s.Company = a.company
+    WHERE CAST(a.app_id AS CHAR) = Appid AND a.status = 'Approved';
+    SELECT a.gst_input AS gstinput, s.cgsthead, s.sgsthead, s.igsthead, a.CGST AS cgst, a.SGST AS sgst, a.IGST AS igst,
+        a.gst_on AS gston
+    FROM approvals a LEFT JOIN CompanyVoucherSettings s ON s.Company = a.company
+    WHERE CAST(a.app_id AS CHAR) = Appid AND a.status = 'Approved' AND IFNULL(a.gst_input, '') <> '';
+END //
+DELIMITER ;

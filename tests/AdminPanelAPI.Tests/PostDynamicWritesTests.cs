@@ -119,5 +119,66 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(300m, Convert.ToDecimal(Db.Scalar("CommonDB_For_UI", "SELECT Amount FROM PrepaidCardLoads WHERE cardno = @c AND currencytype = 'EUR'", ("@c", card))));
             Assert.Equal("Fail", (string)(await Post(userid, token, "340", "2111", ("2139", card)))["Message"]);
         }
+
+        [Fact]
+        public async Task APaymentRaisedForAVendorIsVoucheredOnceApproved()
+        {
+            string userid = Db.NewStaff("Pw-writes-5"), token = await Site.Token(userid, "Pw-writes-5");
+            string refno = "R" + Unique(), vendor = "Acme Supplies " + refno;
+            Db.Scalar("INSURANCE", "INSERT INTO vendor_due_date (refno, vendor, due_day) VALUES (@r, @v, 10)", ("@r", refno), ("@v", vendor));
+
+            Assert.Equal("Success", (string)(await Post(userid, token, "309", "1128", ("1122", refno), ("2668", "5400")))["Message"]);
+            Assert.Equal("Vendor Not Found", (string)(await Post(userid, token, "309", "1128", ("1122", "NO" + refno), ("2668", "1")))["Message"]);
+            string raised = Db.Scalar("INSURANCE", "SELECT app_id FROM approvals WHERE account_of = @v AND amount = 5400 AND status = 'Pending' AND person_id = @u", ("@v", vendor), ("@u", userid)).ToString();
+
+            // A pending approval makes no voucher; an approved one books its two heads in the year's ledger under the next JUR number.
+            var (company, aldevex) = Ledgers.NewCompany(userid, 2024);
+            Ledgers.List(company, aldevex);
+            Ledgers.Sql($"CREATE TABLE {aldevex}2024.hpparam LIKE Aldevex.hpparam");
+            Ledgers.Sql($"INSERT INTO {aldevex}2024.hpparam (PAR_TYPE, Par_ID, PAR_RM_TOT) VALUES ('FA', 'JUR', 9)");
+            Ledgers.Sql("UPDATE approvals SET company = @c WHERE app_id = @a", ("@c", company), ("@a", raised));
+            Assert.StartsWith("Approval not Create", (string)(await Post(userid, token, "334", "2707", ("1887", raised)))["Message"]);
+
+            string approved = Convert.ToString(Db.Scalar("INSURANCE", "INSERT INTO approvals (amount, due_date, company, remarks, AldevexCode, subtype, SecondHeadType, SecondAldevexCode, status) " +
+                "VALUES (2500.50, '2024-05-20', @c, 'Office rent ', 'V3001', 'V', 'BANK', '110020', 'Approved') RETURNING app_id", ("@c", company)));
+            Assert.Equal("Success", (string)(await Post(userid, token, "334", "2707", ("1887", approved)))["Message"]);
+            Assert.Equal("D 250010 V3001 2500.50 001;C 110020  -2500.50 002", Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(CONCAT_WS(' ', VC_DR_CR, VC_CODE, VC_SUB_LED, VC_AMOUNT, VC_SRNO) ORDER BY VC_SRNO SEPARATOR ';') " +
+                $"FROM {aldevex}2024.Voucher WHERE VC_TYPE = 'JUR' AND VC_VOUCHNO = '000010' AND VC_VOUCHDT = '2024-05-20' AND VC_PAY_TO = @a", ("@a", approved)));
+            Assert.Equal("2500.50,-2500.50", Db.Scalar("CommonDB_For_UI", "SELECT GROUP_CONCAT(amt ORDER BY Recnumber) FROM B2BVoucher WHERE payid = 'JUR000010' AND appid = @a", ("@a", approved)));
+            Assert.Equal("DONE", Db.Scalar("CommonDB_For_UI", "SELECT status FROM B2BVoucherReconcile WHERE portal_vouchno = '000010' AND portal_vc_type = 'JUR' AND entry_by = @u", ("@u", userid)));
+        }
+
+        [Fact]
+        public async Task ForexSaleAndPurchaseBillsAnEnquiryUnderTheNextBillNumbers()
+        {
+            string userid = Db.NewStaff("Pw-writes-6"), token = await Site.Token(userid, "Pw-writes-6");
+            string enq = "FE" + Unique(), bare = "FB" + Unique(), party = "P" + Unique(), vendor = "V" + Unique();
+            int year = new Random().Next(2100, 2900);
+            Db.Scalar("PINKIAIRSERVICES", $"CREATE DATABASE PINKIAIRSERVICES{year}");
+            Db.Scalar("PINKIAIRSERVICES", $"CREATE TABLE PINKIAIRSERVICES{year}.hpparam LIKE Aldevex.hpparam");
+            Db.Scalar("PINKIAIRSERVICES", $"INSERT INTO PINKIAIRSERVICES{year}.hpparam (PAR_TYPE, Par_ID, par_passwd, par_dr_cr, par_bak_no) VALUES ('RT', 'SOL', '41', 'S', 'L'), ('RT', 'DPU', '7', 'P', 'L')");
+            Db.Scalar("PINKIAIRSERVICES", "INSERT INTO PARTY (CODE, NAME, CS_TERITOR) VALUES (@p, 'Dealer', 'FX')", ("@p", party));
+            Db.Scalar("PINKIAIRSERVICES", "INSERT INTO VENDOR (VN_VEN_COD, VN_GRP_CD) VALUES (@v, 'FX')", ("@v", vendor));
+            foreach (var (e, cur, amt, product) in new[] { (enq, "USD", 1000, "Currency Notes"), (enq, "EUR", 200, "Forex Card"), (bare, "GBP", 50, "Currency Notes") })
+                Db.Scalar("FOREX", "INSERT INTO ForexEnquiry (Enquiryno, CustomerName, Product, CurrencyWant, ForexAmount, ConversionAmount, INRAmount, createdon, Purpose, CitySelected, Phone, TravelStartDate, Travelenddate) " +
+                    "VALUES (@e, 'Ravi Kumar Shah', @p, @c, @a, 90, @a * 90, @d, 'Tourism', 'Pune', '9876543210', @s, @t)",
+                    ("@e", e), ("@p", product), ("@c", cur), ("@a", amt), ("@d", $"{year}-05-10 11:00:00"), ("@s", $"{year}-06-01"), ("@t", $"{year}-06-08"));
+            Db.Scalar("FOREX", "INSERT INTO ForexVendorEntries (Enquiryno, Vendorcode, CurrencyRec, VendorForexQty, PurchaseAmount) VALUES (@e, @v, 'USD', 1000, 82.75)", ("@e", enq), ("@v", vendor));
+
+            // A sale to a dealer party (territory FX): a DPS bill with a line per currency, registered under the next SOL bill number.
+            var body = await Post(userid, token, "340", "2083", ("2028", enq), ("2086", party));
+            Assert.Equal("SL00042", Field(body, "2090"));
+            Assert.Equal("Ravi|Kumar|D|DPS|7", Db.Scalar("CommonDB_For_UI", "SELECT CONCAT_WS('|', FM_NAME, FM_SUR_NME, FM_PU_SL_T, FM_VOC_TYP, FM_NO_DAYS) FROM FLM_MAST WHERE FM_SERIAL = @e AND FM_PUR_SOL = 'S'", ("@e", enq)));
+            Assert.Equal("C USD 1000.00;B EUR 200.00", Db.Scalar("CommonDB_For_UI", "SELECT GROUP_CONCAT(CONCAT_WS(' ', FT_TYPE, FT_CURENCY, FT_AMOUNT) ORDER BY RecID SEPARATOR ';') FROM FLM_TRAN WHERE FT_SERIAL = @e AND FT_PUR_SOL = 'S'", ("@e", enq)));
+            Assert.Equal("SALE|SL00042|PINKIAIRSERVICES", Db.Scalar("CommonDB_For_UI", "SELECT CONCAT_WS('|', Type, Billno, Dbname) FROM AldevexEntries WHERE MainID = @e", ("@e", enq)));
+            Assert.Equal("Fail", (string)(await Post(userid, token, "340", "2083", ("2086", party)))["Message"]);
+
+            // The purchase from each vendor entry: a line at the vendor's rate under the next DPU number; none without vendor entries.
+            Assert.Equal("Success", (string)(await Post(userid, token, "340", "2232", ("2028", enq)))["Message"]);
+            Assert.Equal("S|DPS|" + vendor, Db.Scalar("CommonDB_For_UI", "SELECT CONCAT_WS('|', FM_PU_SL_T, FM_VOC_TYP, FM_CUR_COD) FROM FLM_MAST WHERE FM_SERIAL = @e AND FM_PUR_SOL = 'P'", ("@e", enq)));
+            Assert.Equal(82750m, decimal.Parse((string)Db.Scalar("CommonDB_For_UI", "SELECT FT_RS_EQUL FROM FLM_TRAN WHERE FT_SERIAL = @e AND FT_PUR_SOL = 'P' AND FT_CARD_REFNO = @v", ("@e", enq), ("@v", vendor)), System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Equal("PL00008", Db.Scalar("CommonDB_For_UI", "SELECT Billno FROM AldevexEntries WHERE MainID = @e AND Type = 'PURCHASE'", ("@e", enq)));
+            Assert.Equal("Vendor Entries Missing", (string)(await Post(userid, token, "340", "2232", ("2028", bare)))["Message"]);
+        }
     }
 }
