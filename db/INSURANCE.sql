@@ -1688,3 +1688,21 @@ BEGIN
     WHERE CAST(a.app_id AS CHAR) = Appid AND a.status = 'Approved' AND IFNULL(a.gst_input, '') <> '';
 END //
 DELIMITER ;
+
+-- Issue 12, portal vendors (PostDynamic 309/1135 SavePostDynamicData, saved to the table the button's fields
+-- name): a vendor saved on the portal is added to, or updated in, the vendors whose payments are raised
+-- (vendor_due_date).
+CREATE TABLE PortalVendors (
+    RefNo VARCHAR(50) NOT NULL PRIMARY KEY, VendorName VARCHAR(200) NOT NULL DEFAULT '', Mobile VARCHAR(20) NULL,
+    Email VARCHAR(200) NULL, PAN VARCHAR(20) NULL, GSTNo VARCHAR(20) NULL, DueDay INT NULL
+);
+
+DELIMITER //
+CREATE PROCEDURE Add_UpdatePortalVendor(IN refno VARCHAR(50))
+BEGIN
+    INSERT INTO vendor_due_date (refno, vendor, due_day)
+    SELECT v.RefNo, v.VendorName, v.DueDay FROM PortalVendors v WHERE v.RefNo = refno
+    ON DUPLICATE KEY UPDATE vendor = VALUES(vendor), due_day = VALUES(due_day);
+    SELECT d.refno, d.vendor, d.due_day FROM vendor_due_date d WHERE d.refno = refno;
+END //
+DELIMITER ;

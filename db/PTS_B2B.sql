@@ -258,3 +258,21 @@ CREATE TABLE ForexGSTPer (
     mintrans DECIMAL(18,2) NOT NULL, maxtrans DECIMAL(18,2) NOT NULL, gstper DECIMAL(9,4) NOT NULL DEFAULT 0,
     Fixed DECIMAL(18,2) NOT NULL DEFAULT 0, Mingst DECIMAL(18,2) NOT NULL DEFAULT 0
 );
+
+-- Issue 12, portal parties (PostDynamic 354/2074 SavePostDynamicData, saved to the table the button's fields name):
+-- a party saved on the portal, by its user id, is added to, or updated in, the forex desk's parties
+-- (PINKIAIRSERVICES.PARTY).
+CREATE TABLE PortalParties (
+    Userid VARCHAR(50) NOT NULL PRIMARY KEY, PartyName VARCHAR(200) NOT NULL DEFAULT '', Mobile VARCHAR(20) NULL,
+    Email VARCHAR(200) NULL, PAN VARCHAR(20) NULL, GSTNo VARCHAR(20) NULL, Territory VARCHAR(50) NULL
+);
+
+DELIMITER //
+CREATE PROCEDURE Add_UpdatePortalParty(IN Userid VARCHAR(50))
+BEGIN
+    INSERT INTO PINKIAIRSERVICES.PARTY (CODE, NAME, CS_TERITOR, CS_PAN_NO)
+    SELECT p.Userid, p.PartyName, p.Territory, p.PAN FROM PortalParties p WHERE p.Userid = Userid
+    ON DUPLICATE KEY UPDATE NAME = VALUES(NAME), CS_TERITOR = VALUES(CS_TERITOR), CS_PAN_NO = VALUES(CS_PAN_NO);
+    SELECT c.CODE, c.NAME, c.CS_TERITOR FROM PINKIAIRSERVICES.PARTY c WHERE c.CODE = Userid;
+END //
+DELIMITER ;

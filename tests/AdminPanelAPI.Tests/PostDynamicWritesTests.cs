@@ -180,5 +180,55 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("PL00008", Db.Scalar("CommonDB_For_UI", "SELECT Billno FROM AldevexEntries WHERE MainID = @e AND Type = 'PURCHASE'", ("@e", enq)));
             Assert.Equal("Vendor Entries Missing", (string)(await Post(userid, token, "340", "2232", ("2028", bare)))["Message"]);
         }
+
+        [Fact]
+        public async Task Flm8AndBrokerageReportTheDesksBillsInThePeriod()
+        {
+            string userid = Db.NewStaff("Pw-writes-7"), token = await Site.Token(userid, "Pw-writes-7");
+            string cur = "Z" + Unique().Substring(0, 6), bought = "B" + Unique(), sold = "S" + Unique();
+            int year = new Random().Next(5000, 9000);
+            Db.Scalar("PINKIAIRSERVICES", "INSERT INTO FLM_TRAN (FT_CURENCY, FT_PUR_SOL, FT_AMOUNT, FT_DATE) VALUES (@c, 'P', 100, @d)", ("@c", cur), ("@d", $"{year}-01-01"));
+            foreach (var (serial, side, type, amt) in new[] { (bought, "P", "D", 500), (sold, "S", "P", 200) })
+            {
+                Db.Scalar("PINKIAIRSERVICES", "INSERT INTO FLM_MAST (FM_SERIAL, FM_DATE, FM_PUR_SOL, FM_PU_SL_T, FM_COM_GTO, FM_COM_ON, FM_COM_PER, FM_COM_GVN) VALUES (@s, @d, @p, @t, 'BRK1', 'INR', 50, @g)",
+                    ("@s", serial), ("@d", $"{year}-05-05"), ("@p", side), ("@t", type), ("@g", side == "S" ? 150 : 0));
+                Db.Scalar("PINKIAIRSERVICES", "INSERT INTO FLM_TRAN (FT_CURENCY, FT_PUR_SOL, FT_AMOUNT, FT_DATE, FT_SERIAL, FT_TYPE, FT_RATE) VALUES (@c, @p, @a, @d, @s, 'C', 91.5)",
+                    ("@c", cur), ("@p", side), ("@a", amt), ("@d", $"{year}-05-05"), ("@s", serial));
+            }
+
+            // FLM 8: per currency, the opening, each kind of purchase and sale in the period and the closing.
+            var body = await Post(userid, token, "54", "2145", ("2143", $"{year}-05-01"), ("2144", $"{year}-05-31"));
+            Assert.Equal(2146, (int)body["FieldID"]);
+            var rows = body["Table"].ToDictionary(r => (string)r["Description"], r => (string)r[cur]);
+            Assert.Equal(new[] { "100.00", "500.00", "200.00", "400.00" }, new[] { "Opening", "Purchase From Dealer", "Sale to Public", "Closing Balance (Purchase-Sale)" }.Select(d => rows[d]));
+
+            // Brokerage: the sales in the period that gave commission, with their forex and rates.
+            body = await Post(userid, token, "54", "2393", ("2391", $"{year}-05-01"), ("2392", $"{year}-05-31"));
+            var sale = body["Table"].Single();
+            Assert.Equal(sold + "|BRK1|200|" + cur + "|150", string.Join("|", (string)sale["Billno"], (string)sale["PartyCode"], (decimal)sale["ForexAmount"], (string)sale["Currency"], (decimal)sale["CommAmt"]));
+        }
+
+        [Fact]
+        public async Task PortalVendorsAndPartiesSaveToTheButtonsTableAndReachTheirLists()
+        {
+            string userid = Db.NewStaff("Pw-writes-8"), token = await Site.Token(userid, "Pw-writes-8");
+            string vendor = "PV" + Unique(), party = "PP" + Unique();
+            Assert.Equal("Fail", (string)(await Post(userid, token, "354", "2074", ("2724", party)))["Message"]);
+            ButtonField(309, 1135, 1122, "INSURANCE", "PortalVendors", "RefNo", true);
+            ButtonField(309, 1135, 1123, "INSURANCE", "PortalVendors", "VendorName");
+            ButtonField(309, 1135, 1124, "INSURANCE", "PortalVendors", "DueDay");
+            ButtonField(354, 2074, 2724, "PTS_B2B", "PortalParties", "Userid", true);
+            ButtonField(354, 2074, 2725, "PTS_B2B", "PortalParties", "PartyName");
+            ButtonField(354, 2074, 2726, "PTS_B2B", "PortalParties", "Territory");
+
+            // A new vendor is inserted, a known one updated; either way its payments can be raised under its latest name.
+            Assert.Equal("Success", (string)(await Post(userid, token, "309", "1135", ("1122", vendor), ("1123", "Acme Traders"), ("1124", "5")))["Message"]);
+            await Post(userid, token, "309", "1135", ("1122", vendor), ("1123", "Acme Traders Ltd"), ("1124", "7"));
+            Assert.Equal(1L, Convert.ToInt64(Db.Scalar("INSURANCE", "SELECT COUNT(*) FROM PortalVendors WHERE RefNo = @r", ("@r", vendor))));
+            Assert.Equal("Acme Traders Ltd|7", Db.Scalar("INSURANCE", "SELECT CONCAT(vendor, '|', due_day) FROM vendor_due_date WHERE refno = @r", ("@r", vendor)));
+
+            await Post(userid, token, "354", "2074", ("2724", party), ("2725", "Globe Forex"), ("2726", "FX"));
+            Assert.Equal("Globe Forex|FX", Db.Scalar("PINKIAIRSERVICES", "SELECT CONCAT(NAME, '|', CS_TERITOR) FROM PARTY WHERE CODE = @p", ("@p", party)));
+        }
     }
 }
