@@ -2766,3 +2766,23 @@ BEGIN
     VALUES (FT_TYPE, FT_SERIAL, FT_DATE, FT_CURENCY, FT_AMOUNT, FT_RATE, FT_RS_EQUL, FT_PUR_SOL, FT_PU_SL_T, FT_CARD_REFNO);
 END //
 DELIMITER ;
+
+-- Issue 12, brokerage on a forex sale (PostDynamic 340/2390 Updatebrokerforex): the brokerage given on an enquiry's
+-- sale, then the sale's bill (its number from AldevexEntries, its date from FLM_MAST) that the vouchers book it under.
+CREATE TABLE ForexBrokerage (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, Enquiryno VARCHAR(50) NOT NULL, Comamt VARCHAR(30) NULL, Comon VARCHAR(20) NULL,
+    Comper VARCHAR(30) NULL, Pvg VARCHAR(10) NULL, Partycode VARCHAR(20) NULL, Partyname VARCHAR(200) NULL,
+    Comapplyon VARCHAR(50) NULL
+);
+
+DELIMITER //
+CREATE PROCEDURE AddBrokerage(IN Enquiryno VARCHAR(50), IN Comamt VARCHAR(30), IN Comon VARCHAR(20), IN Comper VARCHAR(30),
+    IN Pvg VARCHAR(10), IN Partycode VARCHAR(20), IN Partyname VARCHAR(200), IN Comapplyon VARCHAR(50))
+BEGIN
+    INSERT INTO ForexBrokerage (Enquiryno, Comamt, Comon, Comper, Pvg, Partycode, Partyname, Comapplyon)
+    VALUES (Enquiryno, Comamt, Comon, Comper, Pvg, Partycode, Partyname, Comapplyon);
+    SELECT e.Billno AS Blivno, m.FM_DATE AS Billdate FROM AldevexEntries e
+    JOIN FLM_MAST m ON m.FM_SERIAL = e.MainID AND m.FM_PUR_SOL = 'S'
+    WHERE e.MainID = Enquiryno AND e.Type = 'SALE' ORDER BY e.RecID DESC LIMIT 1;
+END //
+DELIMITER ;

@@ -230,5 +230,29 @@ namespace AdminPanelAPI.Tests
             await Post(userid, token, "354", "2074", ("2724", party), ("2725", "Globe Forex"), ("2726", "FX"));
             Assert.Equal("Globe Forex|FX", Db.Scalar("PINKIAIRSERVICES", "SELECT CONCAT(NAME, '|', CS_TERITOR) FROM PARTY WHERE CODE = @p", ("@p", party)));
         }
+
+        [Fact]
+        public async Task BrokerageOnASaleIsBookedAgainstItsBill()
+        {
+            string userid = Db.NewStaff("Pw-writes-9"), token = await Site.Token(userid, "Pw-writes-9");
+            string enq = "FK" + Unique(), broker = "BR" + Unique().Substring(0, 6);
+            int year = new Random().Next(2100, 2900);
+            Db.Scalar("Aldevex", $"CREATE DATABASE GARNETO{year}");
+            Db.Scalar("Aldevex", $"CREATE TABLE GARNETO{year}.Voucher LIKE Aldevex.Voucher");
+            Db.Scalar("FOREX", "INSERT INTO ForexEnquiry (Enquiryno, CurrencyWant, ForexAmount) VALUES (@e, 'USD', 1000)", ("@e", enq));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO FLM_MAST (FM_SERIAL, FM_DATE, FM_PUR_SOL) VALUES (@e, @d, 'S')", ("@e", enq), ("@d", $"{year}-05-10"));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO AldevexEntries (ModuleID, MainID, Type, Billno) VALUES ('340', @e, 'SALE', 'SL00077')", ("@e", enq));
+            (string, string)[] Brokerage(string amount) => new[] { ("2028", enq), ("1651", amount), ("1653", "INR"), ("1654", "0.5"), ("1663", "P"), ("1652", broker), ("2388", "Globe Brokers"), ("2389", "BILL") };
+            string vouchers = $"SELECT GROUP_CONCAT(CONCAT_WS(' ', VC_DR_CR, VC_CODE, VC_SUB_LED, VC_AMOUNT) ORDER BY VC_SRNO SEPARATOR ';') FROM GARNETO{year}.Voucher WHERE VC_TYPE = 'SOL' AND VC_VOUCHNO = 'SL00077'";
+
+            Assert.Equal("Added Successfully", (string)(await Post(userid, token, "340", "2390", Brokerage("150")))["Message"]);
+            Assert.Equal($"C 162010 {broker} -150.00;D 320080  150.00", Db.Scalar("Aldevex", vouchers));
+            Assert.Equal($"150|{broker}|Globe Brokers|0.5", Db.Scalar("FOREX", "SELECT CONCAT_WS('|', FM_COM_GVN, FM_COM_GTO, brokerpartyname, FM_COM_PER) FROM ForexEnquiry WHERE Enquiryno = @e", ("@e", enq)));
+
+            // A brokerage of nought takes the vouchers back; an enquiry with no sale bill adds nothing.
+            await Post(userid, token, "340", "2390", Brokerage("0"));
+            Assert.Equal(DBNull.Value, Db.Scalar("Aldevex", vouchers));
+            Assert.Equal("Not Added", (string)(await Post(userid, token, "340", "2390", ("2028", "NO" + enq), ("1651", "1"), ("1654", "1")))["Message"]);
+        }
     }
 }
