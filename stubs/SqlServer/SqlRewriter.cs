@@ -45,6 +45,8 @@ namespace SqlServerStandIn
             (new Regex(@"\bCOMPRESS\s*\(", Options), "sqlserver.gzip_compress("),
             (new Regex(@"\bCONVERT\s*\(\s*N?VARCHAR(?:\s*\(\s*(?:\d+|MAX)\s*\))?\s*,\s*([^,()]+?)\s*,\s*23\s*\)", Options),
                 "DATE_FORMAT($1, '%Y-%m-%d')"),                                                     // CONVERT(varchar, d, 23): yyyy-mm-dd
+            (new Regex(@"\bCONVERT\s*\(\s*N?VARCHAR(?:\s*\(\s*\d+\s*\))?\s*,\s*([^,()]+?)\s*,\s*3\s*\)", Options),
+                "DATE_FORMAT($1, '%d/%m/%y')"),                                                     // CONVERT(varchar, d, 3): dd/mm/yy
             (new Regex(@"\bCHARINDEX\s*\(", Options), "LOCATE("),                                   // same argument order
             (new Regex(@"\bCONCAT\s*\(", Options), "CONCAT_WS('', "),   // T-SQL's CONCAT takes NULL as ''
             // sys.databases / tables / columns / key_constraints / indexes of the current database; an object's id is its name

@@ -254,5 +254,39 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(DBNull.Value, Db.Scalar("Aldevex", vouchers));
             Assert.Equal("Not Added", (string)(await Post(userid, token, "340", "2390", ("2028", "NO" + enq), ("1651", "1"), ("1654", "1")))["Message"]);
         }
+
+        [Fact]
+        public async Task FlmReturnsListTheDealersBillsInThePeriod()
+        {
+            string userid = Db.NewStaff("Pw-writes-10"), token = await Site.Token(userid, "Pw-writes-10");
+            string vendor = "GV" + Unique(), party = "GP" + Unique(), bought = "GB" + Unique(), sold = "GS" + Unique();
+            int year = new Random().Next(5000, 9000);
+            Db.Scalar("GARNETO", "INSERT INTO VENDOR (VN_VEN_COD, VN_COMPANY, VN_LOCATION, VN_STREET) VALUES (@v, 'Orbit FX', 'Mumbai', 'Link Road')", ("@v", vendor));
+            Db.Scalar("GARNETO", "INSERT INTO PARTY (CODE, NAME, ADDRESS, CS_STREET) VALUES (@p, 'Globe Money', 'Pune', 'FC Road')", ("@p", party));
+            foreach (var (serial, side, code) in new[] { (bought, "P", vendor), (sold, "S", party) })
+            {
+                Db.Scalar("GARNETO", "INSERT INTO FLM_MAST (FM_SERIAL, FM_DATE, FM_PUR_SOL, FM_PU_SL_T, FM_CB_CODE) VALUES (@s, @d, @p, 'D', @c)", ("@s", serial), ("@d", $"{year}-07-09"), ("@p", side), ("@c", code));
+                foreach (int amt in new[] { 300, 200 })
+                    Db.Scalar("GARNETO", "INSERT INTO FLM_TRAN (FT_SERIAL, FT_DATE, FT_CURENCY, FT_PUR_SOL, FT_AMOUNT, FT_RATE, FT_RS_EQUL) VALUES (@s, @d, 'USD', @p, @a, 83.5, @a * 83.5)",
+                        ("@s", serial), ("@d", $"{year}-07-09"), ("@p", side), ("@a", amt));
+            }
+            (string, string)[] Period(string from, string to) => new[] { (from, $"{year}-07-01"), (to, $"{year}-07-31") };
+
+            // FLM 4: purchases from dealers, with the vendor's name and address; FLM 6 and 7: sales to dealers, with the party's.
+            var body = await Post(userid, token, "54", "2164", Period("2162", "2163"));
+            Assert.Equal(2165, (int)body["FieldID"]);
+            var row = body["Table"].Single();
+            Assert.Equal($"09/07/{year % 100:00}|{bought}|Orbit FX Mumbai Link Road|USD|500|41750", string.Join("|", (string)row["Date"], (string)row["Serial"],
+                (string)row["Name And Address of Authorised Dealer or Authorised Money Changer to Whom Purchase"], (string)row["Currency"], (decimal)row["Amount"], (decimal)row["Rupees Equivalent Recieved"]));
+            row = (await Post(userid, token, "54", "2172", Period("2170", "2171")))["Table"].Single();
+            Assert.Equal($"{sold}|Globe Money Pune FC Road|500", string.Join("|", (string)row["Serial"], (string)row["Name And Address of Authorised Dealer or Authorised Money Changer to Whom Sold"], (decimal)row["Amount"]));
+            body = await Post(userid, token, "54", "2660", Period("2658", "2659"));
+            Assert.Equal(2661, (int)body["FieldID"]);
+            Assert.Equal(41750m, (decimal)body["Table"].Single()["Rupees Equivalent Recieved"]);
+
+            // A period with no sales gives the form's numbered header row.
+            body = await Post(userid, token, "54", "2172", ("2170", $"{year + 1}-07-01"), ("2171", $"{year + 1}-07-31"));
+            Assert.Equal("1", (string)body["Table"].Single()["Date"]);
+        }
     }
 }
