@@ -69,5 +69,6 @@ CREATE TABLE hpparam (
     par_passwd VARCHAR(10) NULL,
     par_dr_cr VARCHAR(5) NULL,
     par_bak_no VARCHAR(5) NULL,
+    PAR_NAME VARCHAR(100) NULL,
     PRIMARY KEY (PAR_TYPE, Par_ID)
 );

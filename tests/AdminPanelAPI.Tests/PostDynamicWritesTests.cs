@@ -6,8 +6,9 @@ using Xunit;
 
 namespace AdminPanelAPI.Tests
 {
-    // PostDynamic's actions that write: a vendor opened in a company's ledger, a lead's customer details
-    // and comments, and the saves that the button's fields map onto columns (motor quotes and details).
+    // PostDynamic's actions that write: vendors, parties and vouchers, forex bills, stock, GST, approvals,
+    // cards and brokerage, the FLM returns, a lead's details and comments, and the saves that a button's
+    // fields map onto columns (motor quotes and details, portal vendors and parties).
     public class PostDynamicWritesTests
     {
         private static async Task<JToken> Post(string userid, string token, string module, string button, params (string Field, string Value)[] fields) =>
@@ -271,6 +272,13 @@ namespace AdminPanelAPI.Tests
                         ("@s", serial), ("@d", $"{year}-07-09"), ("@p", side), ("@a", amt));
             }
             (string, string)[] Period(string from, string to) => new[] { (from, $"{year}-07-01"), (to, $"{year}-07-31") };
+
+            // FLM 1 on the day: per currency, the opening, each kind of purchase and sale (nought where there was none) and the closing.
+            Db.Scalar("GARNETO", "INSERT INTO FLM_TRAN (FT_SERIAL, FT_DATE, FT_CURENCY, FT_PUR_SOL, FT_AMOUNT) VALUES (@s, @d, 'USD', 'P', 120)", ("@s", "GO" + Unique()), ("@d", $"{year}-01-01"));
+            Db.Scalar("GARNETO", $"CREATE DATABASE GARNETO{year}");
+            Db.Scalar("GARNETO", $"CREATE TABLE GARNETO{year}.HPPARAM LIKE Aldevex.hpparam");
+            var flm1 = (await Post(userid, token, "54", "2153", ("2152", $"{year}-07-09")))["Table"].ToDictionary(r => (string)r["Description"], r => (string)r["USD"]);
+            Assert.Equal(new[] { "120.00", "500.00", "0", "500.00", "0", "120.00" }, new[] { "Opening", "Purchase From Dealer", "Purchase From Public", "Sale to Dealer", "Sale to Public", "Closing Balance (Purchase-Sale)" }.Select(d => flm1[d]));
 
             // FLM 4: purchases from dealers, with the vendor's name and address; FLM 6 and 7: sales to dealers, with the party's.
             var body = await Post(userid, token, "54", "2164", Period("2162", "2163"));
