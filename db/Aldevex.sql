@@ -55,7 +55,9 @@ CREATE TABLE PARTY (
 CREATE TABLE VENDOR (
     VN_VEN_COD VARCHAR(20) NOT NULL PRIMARY KEY,
     VN_COMPANY VARCHAR(200) NOT NULL DEFAULT '',
-    VN_GRP_CD VARCHAR(50) NULL
+    VN_GRP_CD VARCHAR(50) NULL,
+    VN_STATUS VARCHAR(2) NULL,
+    VN_CHQ_NAM VARCHAR(200) NULL
 );
 
 -- Issue 13, bank statement import (api/Login/UploadTransWithMapping): a year's voucher counters, the last
@@ -64,5 +66,9 @@ CREATE TABLE hpparam (
     PAR_TYPE VARCHAR(5) NOT NULL,
     Par_ID VARCHAR(10) NOT NULL,
     PAR_RM_TOT DECIMAL(18,0) NOT NULL DEFAULT 0,
+    par_passwd VARCHAR(10) NULL,
+    par_dr_cr VARCHAR(5) NULL,
+    par_bak_no VARCHAR(5) NULL,
+    PAR_NAME VARCHAR(100) NULL,
     PRIMARY KEY (PAR_TYPE, Par_ID)
 );

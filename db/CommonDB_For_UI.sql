@@ -405,7 +405,8 @@ CREATE TABLE ButtonFields (
     DBname VARCHAR(200) NOT NULL DEFAULT '',
     Tabname VARCHAR(200) NOT NULL DEFAULT '',
     Colname VARCHAR(200) NOT NULL DEFAULT '',
-    msgbox VARCHAR(500) NOT NULL DEFAULT ''
+    msgbox VARCHAR(500) NOT NULL DEFAULT '',
+    Ismaincol BOOLEAN NOT NULL DEFAULT 0
 );
 
 CREATE TABLE DynamicModuleStaticValues (
@@ -2726,8 +2727,9 @@ DELIMITER //
 
 CREATE PROCEDURE GetFieldsforButtonPost(IN Moduleid INT, IN buttonID INT)
 BEGIN
-    SELECT b.FieldID, t.FieldName AS Fieldname, t.NestedTab AS Nestedtab, IF(b.Colname = '', t.Colname, b.Colname) AS colname, t.IsMaincol AS Ismaincol
-    FROM ButtonFields b JOIN TabViewFields t ON t.FieldID = b.FieldID AND t.ModuleID = b.ModuleID
+    SELECT b.FieldID, t.FieldName AS Fieldname, t.NestedTab AS Nestedtab, IF(IFNULL(b.Colname, '') = '', t.Colname, b.Colname) AS colname,
+        b.Ismaincol
+    FROM ButtonFields b LEFT JOIN TabViewFields t ON t.FieldID = b.FieldID AND t.ModuleID = b.ModuleID
     WHERE b.ModuleID = Moduleid AND b.buttonID = buttonID AND b.IsActive = 1 ORDER BY b.RecID;
     SELECT b.DBname AS dbname, b.Tabname AS tabname FROM ButtonFields b
     WHERE b.ModuleID = Moduleid AND b.buttonID = buttonID AND b.IsActive = 1 ORDER BY b.RecID LIMIT 1;
@@ -2742,3 +2744,96 @@ CREATE TABLE FetchBillingCharges (
     ProductCode INT NOT NULL,
     Charges DECIMAL(18, 2) NOT NULL DEFAULT 0
 );
+
+-- Issue 12, PostDynamic's saves by button (SavePostDynamicData, SaveMotorQuotes, SaveMotorDetails): the
+-- button's fields with their columns (Ismaincol marks the key), then the database and table it saves to.
+DELIMITER //
+DELIMITER ;
+
+-- Issue 12, forex prepaid cards (PostDynamic 340/2111 AssignPrepaidCard): what each card is loaded with, per
+-- currency; each enquiry row assigned to a card adds its amount.
+CREATE TABLE PrepaidCardLoads (
+    cardno VARCHAR(50) NOT NULL, currencytype VARCHAR(10) NOT NULL, Amount DECIMAL(18,2) NOT NULL DEFAULT 0,
+    RequestDate DATETIME NULL, PRIMARY KEY (cardno, currencytype)
+);
+
+DELIMITER //
+CREATE PROCEDURE UpdatePrepaidCardStatus(IN cardno VARCHAR(50), IN currencytype VARCHAR(10), IN Amount VARCHAR(30),
+    IN RequestDate VARCHAR(30))
+BEGIN
+    INSERT INTO PrepaidCardLoads (cardno, currencytype, Amount, RequestDate) VALUES (cardno, currencytype, Amount, RequestDate)
+    ON DUPLICATE KEY UPDATE Amount = PrepaidCardLoads.Amount + VALUES(Amount), RequestDate = VALUES(RequestDate);
+    SELECT p.cardno, p.currencytype, p.Amount FROM PrepaidCardLoads p WHERE p.cardno = cardno;
+END //
+DELIMITER ;
+
+-- Issue 12, forex bills (PostDynamic 340/2083 CreateForexSaleEntry, 340/2232 CreateForexPurchaseEntry): the
+-- portal's bills made from an enquiry (FM_SERIAL the enquiry number; BILLNO the ledger's bill once given) and
+-- their currency lines (FT_SERIAL), each side (FM_PUR_SOL, FT_PUR_SOL) S for a sale, P for a purchase.
+CREATE TABLE FLM_MAST (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, BILLNO VARCHAR(50) NULL,
+    FM_SERIAL VARCHAR(100) NULL, FM_DATE VARCHAR(100) NULL, FM_NAME VARCHAR(100) NULL, FM_PASSPOR VARCHAR(100) NULL,
+    FM_NATION VARCHAR(100) NULL, FM_PUR_SOL VARCHAR(100) NULL, FM_PU_SL_T VARCHAR(100) NULL,
+    FM_PUR_VIS VARCHAR(100) NULL, FM_MEM_DTE VARCHAR(100) NULL, FM_REMARKS VARCHAR(100) NULL,
+    FM_I_PLACE VARCHAR(100) NULL, FM_DTE_ISU VARCHAR(100) NULL, FM_TKT_NO VARCHAR(100) NULL,
+    FM_ADDRESS VARCHAR(100) NULL, FM_STREET VARCHAR(100) NULL, FM_CITY VARCHAR(100) NULL, FM_STATE VARCHAR(100) NULL,
+    FM_BTQ_LER VARCHAR(100) NULL, FM_PHONE VARCHAR(100) NULL, FM_AIRLINE VARCHAR(100) NULL,
+    FM_TRVL_DT VARCHAR(100) NULL, FM_CSH_BNK VARCHAR(100) NULL, FM_CB_CODE VARCHAR(100) NULL,
+    FM_VOC_TYP VARCHAR(100) NULL, FM_CUR_PVG VARCHAR(100) NULL, FM_CUR_COD VARCHAR(100) NULL,
+    FM_TITLE VARCHAR(100) NULL, FM_SUR_NME VARCHAR(100) NULL, FM_OREF_NO VARCHAR(100) NULL,
+    FM_FILE_NO VARCHAR(100) NULL, FM_PROC_TO VARCHAR(100) NULL, FM_NO_DAYS VARCHAR(100) NULL,
+    FM_STAX_AMT VARCHAR(100) NULL
+);
+
+CREATE TABLE FLM_TRAN (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    FT_TYPE VARCHAR(100) NULL, FT_SERIAL VARCHAR(100) NULL, FT_DATE VARCHAR(100) NULL, FT_CURENCY VARCHAR(100) NULL,
+    FT_AMOUNT VARCHAR(100) NULL, FT_RATE VARCHAR(100) NULL, FT_RS_EQUL VARCHAR(100) NULL,
+    FT_PUR_SOL VARCHAR(100) NULL, FT_PU_SL_T VARCHAR(100) NULL, FT_CARD_REFNO VARCHAR(100) NULL
+);
+
+DELIMITER //
+CREATE PROCEDURE InsertForexMasterbillEntry(
+    IN FM_SERIAL VARCHAR(100), IN FM_DATE VARCHAR(100), IN FM_NAME VARCHAR(100), IN FM_PASSPOR VARCHAR(100),
+    IN FM_NATION VARCHAR(100), IN FM_PUR_SOL VARCHAR(100), IN FM_PU_SL_T VARCHAR(100), IN FM_PUR_VIS VARCHAR(100),
+    IN FM_MEM_DTE VARCHAR(100), IN FM_REMARKS VARCHAR(100), IN FM_I_PLACE VARCHAR(100), IN FM_DTE_ISU VARCHAR(100),
+    IN FM_TKT_NO VARCHAR(100), IN FM_ADDRESS VARCHAR(100), IN FM_STREET VARCHAR(100), IN FM_CITY VARCHAR(100),
+    IN FM_STATE VARCHAR(100), IN FM_BTQ_LER VARCHAR(100), IN FM_PHONE VARCHAR(100), IN FM_AIRLINE VARCHAR(100),
+    IN FM_TRVL_DT VARCHAR(100), IN FM_CSH_BNK VARCHAR(100), IN FM_CB_CODE VARCHAR(100), IN FM_VOC_TYP VARCHAR(100),
+    IN FM_CUR_PVG VARCHAR(100), IN FM_CUR_COD VARCHAR(100), IN FM_TITLE VARCHAR(100), IN FM_SUR_NME VARCHAR(100),
+    IN FM_OREF_NO VARCHAR(100), IN FM_FILE_NO VARCHAR(100), IN FM_PROC_TO VARCHAR(100), IN FM_NO_DAYS VARCHAR(100),
+    IN FM_STAX_AMT VARCHAR(100))
+BEGIN
+    INSERT INTO FLM_MAST (FM_SERIAL, FM_DATE, FM_NAME, FM_PASSPOR, FM_NATION, FM_PUR_SOL, FM_PU_SL_T, FM_PUR_VIS, FM_MEM_DTE, FM_REMARKS, FM_I_PLACE, FM_DTE_ISU, FM_TKT_NO, FM_ADDRESS, FM_STREET, FM_CITY, FM_STATE, FM_BTQ_LER, FM_PHONE, FM_AIRLINE, FM_TRVL_DT, FM_CSH_BNK, FM_CB_CODE, FM_VOC_TYP, FM_CUR_PVG, FM_CUR_COD, FM_TITLE, FM_SUR_NME, FM_OREF_NO, FM_FILE_NO, FM_PROC_TO, FM_NO_DAYS, FM_STAX_AMT)
+    VALUES (FM_SERIAL, FM_DATE, FM_NAME, FM_PASSPOR, FM_NATION, FM_PUR_SOL, FM_PU_SL_T, FM_PUR_VIS, FM_MEM_DTE, FM_REMARKS, FM_I_PLACE, FM_DTE_ISU, FM_TKT_NO, FM_ADDRESS, FM_STREET, FM_CITY, FM_STATE, FM_BTQ_LER, FM_PHONE, FM_AIRLINE, FM_TRVL_DT, FM_CSH_BNK, FM_CB_CODE, FM_VOC_TYP, FM_CUR_PVG, FM_CUR_COD, FM_TITLE, FM_SUR_NME, FM_OREF_NO, FM_FILE_NO, FM_PROC_TO, FM_NO_DAYS, FM_STAX_AMT);
+END //
+
+CREATE PROCEDURE InsertForextransbillEntry(
+    IN FT_TYPE VARCHAR(100), IN FT_SERIAL VARCHAR(100), IN FT_DATE VARCHAR(100), IN FT_CURENCY VARCHAR(100),
+    IN FT_AMOUNT VARCHAR(100), IN FT_RATE VARCHAR(100), IN FT_RS_EQUL VARCHAR(100), IN FT_PUR_SOL VARCHAR(100),
+    IN FT_PU_SL_T VARCHAR(100), IN FT_CARD_REFNO VARCHAR(100))
+BEGIN
+    INSERT INTO FLM_TRAN (FT_TYPE, FT_SERIAL, FT_DATE, FT_CURENCY, FT_AMOUNT, FT_RATE, FT_RS_EQUL, FT_PUR_SOL, FT_PU_SL_T, FT_CARD_REFNO)
+    VALUES (FT_TYPE, FT_SERIAL, FT_DATE, FT_CURENCY, FT_AMOUNT, FT_RATE, FT_RS_EQUL, FT_PUR_SOL, FT_PU_SL_T, FT_CARD_REFNO);
+END //
+DELIMITER ;
+
+-- Issue 12, brokerage on a forex sale (PostDynamic 340/2390 Updatebrokerforex): the brokerage given on an enquiry's
+-- sale, then the sale's bill (its number from AldevexEntries, its date from FLM_MAST) that the vouchers book it under.
+CREATE TABLE ForexBrokerage (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, Enquiryno VARCHAR(50) NOT NULL, Comamt VARCHAR(30) NULL, Comon VARCHAR(20) NULL,
+    Comper VARCHAR(30) NULL, Pvg VARCHAR(10) NULL, Partycode VARCHAR(20) NULL, Partyname VARCHAR(200) NULL,
+    Comapplyon VARCHAR(50) NULL
+);
+
+DELIMITER //
+CREATE PROCEDURE AddBrokerage(IN Enquiryno VARCHAR(50), IN Comamt VARCHAR(30), IN Comon VARCHAR(20), IN Comper VARCHAR(30),
+    IN Pvg VARCHAR(10), IN Partycode VARCHAR(20), IN Partyname VARCHAR(200), IN Comapplyon VARCHAR(50))
+BEGIN
+    INSERT INTO ForexBrokerage (Enquiryno, Comamt, Comon, Comper, Pvg, Partycode, Partyname, Comapplyon)
+    VALUES (Enquiryno, Comamt, Comon, Comper, Pvg, Partycode, Partyname, Comapplyon);
+    SELECT e.Billno AS Blivno, m.FM_DATE AS Billdate FROM AldevexEntries e
+    JOIN FLM_MAST m ON m.FM_SERIAL = e.MainID AND m.FM_PUR_SOL = 'S'
+    WHERE e.MainID = Enquiryno AND e.Type = 'SALE' ORDER BY e.RecID DESC LIMIT 1;
+END //
+DELIMITER ;

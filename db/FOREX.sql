@@ -1,25 +1,67 @@
--- The forex desk's database (connection strings Forex and FOREX).
+-- FOREX (connection strings Forex and FOREX): the forex desk's enquiries.
+-- Procedure parameters carry the names the C# passes; columns are always qualified by a table alias.
 
--- Issue 16, payment and KYC links (PostDynamic 340/2395 and 2402): a forex sale's enquiry with its customer,
--- product and amount; encrenq is the enquiry as the KYC page's link carries it.
-CREATE TABLE ForexSaleEntry (
-    Enquiryno VARCHAR(50) NOT NULL PRIMARY KEY,
-    userid VARCHAR(100) NOT NULL DEFAULT '',
-    Customername VARCHAR(200) NOT NULL DEFAULT '',
-    EmailID VARCHAR(200) NOT NULL DEFAULT '',
-    Phone VARCHAR(20) NOT NULL DEFAULT '',
-    Product VARCHAR(100) NOT NULL DEFAULT '',
-    currencywant VARCHAR(10) NOT NULL DEFAULT '',
-    TotalAmount DECIMAL(18, 2) NOT NULL DEFAULT 0,
-    encrenq VARCHAR(200) NOT NULL DEFAULT ''
+-- Forex (PostDynamic 340/2181 UpdateForexDocApproveStatus, 344 GetForexQueueReport, 340/2111
+-- AssignPrepaidCard, 340/2395 and 2402 payment and KYC links): an enquiry, one row per currency wanted, with its documents' approval.
+CREATE TABLE ForexEnquiry (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    Enquiryno VARCHAR(50) NOT NULL, CustomerName VARCHAR(200) NOT NULL DEFAULT '', Product VARCHAR(50) NULL,
+    CurrencyWant VARCHAR(10) NULL, ForexAmount DECIMAL(18,2) NULL, ConversionAmount DECIMAL(18,4) NULL,
+    INRAmount DECIMAL(18,2) NULL, createdon DATETIME NULL,
+    DocStatus VARCHAR(20) NULL, Approveby VARCHAR(100) NULL, Approvedate DATETIME NULL,
+    Passportno VARCHAR(20) NULL, Nationality VARCHAR(50) NULL, Purpose VARCHAR(100) NULL, CitySelected VARCHAR(100) NULL,
+    Ticketno VARCHAR(50) NULL, Address1 VARCHAR(200) NULL, Landmark VARCHAR(200) NULL, State VARCHAR(100) NULL,
+    Phone VARCHAR(20) NULL, TravelStartDate DATE NULL, Travelenddate DATE NULL, GSTAmount DECIMAL(18,2) NULL,
+    Aadharnumber VARCHAR(20) NULL, Transfertocountry VARCHAR(100) NULL,
+    FM_COM_GVN VARCHAR(30) NULL, FM_COM_GTO VARCHAR(20) NULL, FM_COM_ON VARCHAR(20) NULL, FM_COM_PER VARCHAR(30) NULL,
+    FM_COM_PVG VARCHAR(10) NULL, brokerpartyname VARCHAR(200) NULL, comapplyon VARCHAR(50) NULL,
+    -- the payment and KYC links (PostDynamic 340/2395 and 2402): the agent, the customer's mail, the amount and
+    -- the enquiry as the KYC page's link carries it
+    userid VARCHAR(100) NOT NULL DEFAULT '', EmailID VARCHAR(200) NOT NULL DEFAULT '',
+    TotalAmount DECIMAL(18,2) NOT NULL DEFAULT 0, encrenq VARCHAR(200) NOT NULL DEFAULT ''
 );
 
 DELIMITER //
-
-CREATE PROCEDURE GetEnquiryData(IN Enquiryno VARCHAR(50))
+-- An enquiry's documents approved: its approval is answered, or no row for an unknown enquiry.
+CREATE PROCEDURE UpdateForexDocStatus(IN Enquiryno VARCHAR(50), IN Approveby VARCHAR(100), IN ApproveDate VARCHAR(30),
+    IN DocStatus VARCHAR(20))
 BEGIN
-    SELECT f.Enquiryno, f.userid, f.Customername, f.EmailID, f.Phone, f.Product, f.currencywant, f.TotalAmount, f.encrenq
-    FROM ForexSaleEntry f WHERE f.Enquiryno = Enquiryno;
+    UPDATE ForexEnquiry e SET e.DocStatus = DocStatus, e.Approveby = Approveby, e.Approvedate = ApproveDate
+    WHERE e.Enquiryno = Enquiryno;
+    SELECT e.Approveby, e.Approvedate, e.DocStatus FROM ForexEnquiry e WHERE e.Enquiryno = Enquiryno LIMIT 1;
 END //
 
+-- The queue: enquiries whose documents wait for approval, then the table's field (the button's first field).
+CREATE PROCEDURE GetForexQueueReport(IN Moduleid VARCHAR(20), IN buttonID VARCHAR(20))
+BEGIN
+    SELECT e.Enquiryno, e.CustomerName, e.Product, e.CurrencyWant, e.ForexAmount, e.INRAmount, e.createdon,
+        IFNULL(e.DocStatus, 'PENDING') AS DocStatus
+    FROM ForexEnquiry e WHERE IFNULL(e.DocStatus, '') <> 'APPROVED' ORDER BY e.createdon, e.RecID;
+    SELECT bf.FieldID FROM CommonDB_For_UI.ButtonFields bf
+    WHERE CAST(bf.ModuleID AS CHAR) = Moduleid AND CAST(bf.buttonID AS CHAR) = buttonID ORDER BY bf.RecID LIMIT 1;
+END //
+DELIMITER ;
+
+-- Issue 12, forex bills (PostDynamic 340/2083 CreateForexSaleEntry, 340/2232 CreateForexPurchaseEntry): an
+-- enquiry's documents, and the vendors its currency is bought from.
+CREATE TABLE ForexEnquiryDocs (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, Enquiryno VARCHAR(50) NOT NULL, DOCUMENTNAME VARCHAR(200) NOT NULL
+);
+
+CREATE TABLE ForexVendorEntries (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, Enquiryno VARCHAR(50) NOT NULL, Vendorcode VARCHAR(20) NOT NULL,
+    CurrencyRec VARCHAR(10) NOT NULL, VendorForexQty DECIMAL(18,2) NOT NULL, PurchaseAmount DECIMAL(18,4) NOT NULL
+);
+
+DELIMITER //
+-- An enquiry: its rows (one per currency), its documents, their approval, its vendors' entries.
+CREATE PROCEDURE GetEnquiryData(IN Enquiryno VARCHAR(50))
+BEGIN
+    SELECT e.* FROM ForexEnquiry e WHERE e.Enquiryno = Enquiryno ORDER BY e.RecID;
+    SELECT d.DOCUMENTNAME FROM ForexEnquiryDocs d WHERE d.Enquiryno = Enquiryno ORDER BY d.RecID;
+    SELECT e.Approveby, e.Approvedate, e.DocStatus FROM ForexEnquiry e WHERE e.Enquiryno = Enquiryno LIMIT 1;
+    SELECT COUNT(*) AS Currencies, SUM(e.INRAmount) AS INRAmount FROM ForexEnquiry e WHERE e.Enquiryno = Enquiryno;
+    SELECT v.Vendorcode, v.CurrencyRec, v.VendorForexQty, v.PurchaseAmount FROM ForexVendorEntries v
+    WHERE v.Enquiryno = Enquiryno ORDER BY v.RecID;
+END //
 DELIMITER ;

@@ -148,7 +148,7 @@ namespace AdminPanelAPI.Tests
         {
             var press = await SignIn();
             string tag = Tag(), customer = "c" + tag.ToLower() + "@example.com";
-            Db.Scalar("FOREX", "INSERT INTO ForexSaleEntry (Enquiryno, userid, Customername, EmailID, Phone, Product, currencywant, TotalAmount, encrenq) " +
+            Db.Scalar("FOREX", "INSERT INTO ForexEnquiry (Enquiryno, userid, Customername, EmailID, Phone, Product, currencywant, TotalAmount, encrenq) " +
                 "VALUES (@e, 'agent', 'Meena Iyer', @m, '9812345678', 'Forex Card', 'USD', 50500, @k)", ("@e", "FX" + tag), ("@m", customer), ("@k", "K" + tag));
             Assert.Equal("Success", (string)(await press("340", "2395", new[] { ("2028", "FX" + tag) }))["Message"]);
             Assert.Contains("Please Make Payment of Rs.50500.00 For Product: Forex Card", await Services.LogLine("wascript enviar-texto (YOUR_WASCRIPT_TOKEN) to 9812345678: Dear Meena Iyer"));
