@@ -1595,7 +1595,9 @@ BEGIN
         f.SearchValueDropDown AS mainsearchvalue, f.SearchColumn AS maincolvalue, f.inputtype, f.SearchColumn, f.ConditionalFields,
         f.ConditionalFieldsColumns
     FROM DynamicModuleFields f
-    WHERE f.FieldID <> FieldID AND (f.MainFieldID = FieldID
+    -- the clicked field's own module: field ids of other tables may equal its id
+    WHERE f.FieldID <> FieldID AND f.ModuleID = (SELECT m.ModuleID FROM DynamicModuleFields m WHERE m.FieldID = FieldID)
+        AND (f.MainFieldID = FieldID
         OR f.FieldID IN (SELECT d.SubcolID FROM DynamicModuleDependentFields d WHERE d.MainFieldID = FieldID AND d.IsActive = 1))
     ORDER BY f.FieldID;
     SELECT d.SubcolID AS subcolid, d.MainColValue AS maincolvalue, d.FieldVisible FROM DynamicModuleDependentFields d
