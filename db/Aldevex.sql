@@ -66,3 +66,10 @@ CREATE TABLE hpparam (
     PAR_RM_TOT DECIMAL(18,0) NOT NULL DEFAULT 0,
     PRIMARY KEY (PAR_TYPE, Par_ID)
 );
+
+-- Job: PostDynamic's ticket lists (350/2346, 350/2349): a company's tickets (sampledb.dbo.ticket).
+CREATE TABLE ticket (
+    tk_bliv_no VARCHAR(20) NOT NULL, tk_tkt_no VARCHAR(20) NULL, tk_cus_cod VARCHAR(20) NULL, TK_PASSGER VARCHAR(100) NULL,
+    TK_BLIV_DT DATE NULL, TK_FLG_NO VARCHAR(20) NULL, TK_FARE DECIMAL(18,2) NULL, TK_PS_FEE DECIMAL(18,2) NULL,
+    tk_net_amt DECIMAL(18,2) NULL
+);

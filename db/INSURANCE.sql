@@ -264,7 +264,11 @@ CREATE TABLE policy_record_manual (
 
 CREATE TABLE insurance_vendor_business (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
-    status VARCHAR(20) NULL
+    status VARCHAR(20) NULL,
+    Business_ID VARCHAR(50) NULL, company_name VARCHAR(200) NULL, branch VARCHAR(50) NULL, st_date DATE NULL,
+    basic DECIMAL(18,2) NULL, tp DECIMAL(18,2) NULL, tax DECIMAL(18,2) NULL, Type VARCHAR(50) NULL, com_amt DECIMAL(18,2) NULL,
+    TDS_per DECIMAL(9,2) NULL, tds_amt DECIMAL(18,2) NULL, net_com_amt DECIMAL(18,2) NULL, gst_per DECIMAL(9,2) NULL,
+    Gst_Amt DECIMAL(18,2) NULL, Total_Com DECIMAL(18,2) NULL
 );
 
 CREATE TABLE bank_info (
@@ -1635,4 +1639,20 @@ CREATE TABLE correspondance (
     checker VARCHAR(100) NULL, payment_type VARCHAR(50) NULL, Amount DECIMAL(18,2) NULL, date DATE NULL,
     due_date DATE NULL, company VARCHAR(100) NULL, account_of VARCHAR(200) NULL, Subject VARCHAR(300) NULL,
     first_party VARCHAR(200) NULL, second_party VARCHAR(200) NULL
+);
+
+-- Job: PostDynamic's supplier commission view (309/2790, GetCommissions): an insurance company's commissions.
+CREATE TABLE sup_commission (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    sup_id VARCHAR(50) NULL, company VARCHAR(100) NOT NULL, product VARCHAR(100) NULL, start_date DATE NULL, end_date DATE NULL,
+    basic_per DECIMAL(9,2) NULL, tp_per DECIMAL(9,2) NULL, flat_com DECIMAL(18,2) NULL, com_type VARCHAR(20) NULL,
+    com_rec_type VARCHAR(20) NULL, status VARCHAR(5) NULL
+);
+
+-- Job: PostDynamic's credit card view (309/2824, GetCC): the cards of a party's ledger code.
+CREATE TABLE credit_cards (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    owner VARCHAR(200) NULL, card_no VARCHAR(30) NULL, Bank VARCHAR(100) NULL, Category VARCHAR(50) NULL,
+    `limit` DECIMAL(18,2) NULL, status VARCHAR(20) NULL, ifsc_code VARCHAR(20) NULL, aldevex_code VARCHAR(50) NOT NULL,
+    company_name VARCHAR(200) NULL, Accno VARCHAR(30) NULL, benef VARCHAR(200) NULL
 );

@@ -250,3 +250,17 @@ CREATE TABLE PTS_Agent_comm_per (
     com_flat DECIMAL(18,2) NULL, service_charge DECIMAL(18,2) NULL, sc_type VARCHAR(20) NULL, sc_basic DECIMAL(9,2) NULL,
     sc_yq DECIMAL(9,2) NULL, sc_flat DECIMAL(18,2) NULL, status VARCHAR(5) NULL
 );
+
+-- Job: PostDynamic's supplier views: a supplier's products (309/2775, getvendorproducts) and an airline
+-- vendor's commissions (309/2790, GetCommissions with the type TRAVELS).
+CREATE TABLE supplierproducts (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    supid VARCHAR(50) NOT NULL, ProductName VARCHAR(200) NULL, Category VARCHAR(100) NULL
+);
+
+CREATE TABLE Vendor_AirLineCommission (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    VendorCode VARCHAR(50) NOT NULL, AirlineCode VARCHAR(10) NULL, StartDate DATE NULL, EndDate DATE NULL,
+    BasicPer DECIMAL(9,2) NULL, YQPer DECIMAL(9,2) NULL, Flat DECIMAL(18,2) NULL, CommType VARCHAR(20) NULL,
+    Journey VARCHAR(50) NULL, STATUS VARCHAR(5) NULL
+);

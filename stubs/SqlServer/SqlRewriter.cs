@@ -83,6 +83,7 @@ namespace SqlServerStandIn
             (new Regex($@"\b(ADD\s+{Name})\s+AS\s*\(", Options), "$1 LONGTEXT AS ("),
             (new Regex(@"\bSTRING_AGG\s*\(\s*([^,()]+?)\s*,\s*(\u0001\d+\u0002)\s*\)", Options), "GROUP_CONCAT($1 SEPARATOR $2)"),   // STRING_AGG(x, ',')
             (new Regex(@"\bCONVERT\s*\(\s*DATE\s*,\s*([^,()]+?)\s*(?:,\s*\d+\s*)?\)", Options), "CAST($1 AS DATE)"),   // CONVERT(date, d, 103)
+            (new Regex(@"(?<=,\s*)LIMIT(?=\s*(?:,|\bFROM\b))", Options), "`limit`"),   // a column named limit in a select list
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);
