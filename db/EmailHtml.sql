@@ -29,7 +29,8 @@ CREATE TABLE Inbox (
     MappingType VARCHAR(100),
     RecordID VARCHAR(50),
     TaskID VARCHAR(50),
-    createdon DATETIME
+    createdon DATETIME,
+    emaildomains VARCHAR(200)
 );
 
 CREATE TABLE Inbox_files (
@@ -306,3 +307,22 @@ BEGIN
 END //
 
 DELIMITER ;
+
+-- Job: PostDynamic's mails of a domain or address (309/2783, 354/2827, FetchEmail): the five team inboxes it
+-- searches, and a vendor's mail filter rules with their AI prompt (309/2773, getmappingdata).
+CREATE TABLE alex_gmail_inbox LIKE Inbox;
+CREATE TABLE ben_gmail_inbox LIKE Inbox;
+CREATE TABLE chris_gmail_inbox LIKE Inbox;
+CREATE TABLE dana_gmail_inbox LIKE Inbox;
+CREATE TABLE eve_gmail_inbox LIKE Inbox;
+
+CREATE TABLE EmailFilterRules (
+    RecNumber INT AUTO_INCREMENT PRIMARY KEY,
+    company VARCHAR(100) NOT NULL, mappingtype VARCHAR(50) NULL, Type VARCHAR(50) NULL,
+    FilterColumn VARCHAR(100) NULL, FilterValue VARCHAR(300) NULL
+);
+
+CREATE TABLE FilterPrompts (
+    RecNumber INT AUTO_INCREMENT PRIMARY KEY,
+    mappingtype VARCHAR(50) NULL, Type VARCHAR(50) NULL, AIPrompt TEXT NULL
+);

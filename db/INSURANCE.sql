@@ -1656,3 +1656,15 @@ CREATE TABLE credit_cards (
     `limit` DECIMAL(18,2) NULL, status VARCHAR(20) NULL, ifsc_code VARCHAR(20) NULL, aldevex_code VARCHAR(50) NOT NULL,
     company_name VARCHAR(200) NULL, Accno VARCHAR(30) NULL, benef VARCHAR(200) NULL
 );
+
+DELIMITER //
+
+-- Job: PostDynamic's entries of a record for its voucher (296/2725, entriesbyidforvoucher): the accounting
+-- entries that the record's saves registered (InsertInAldevex).
+CREATE PROCEDURE entriesbyidforvoucher(IN recordid VARCHAR(100))
+BEGIN
+    SELECT a.RecID, a.ModuleID, a.MainID, a.Type, a.Billno, a.Dbname, a.Userid, a.UpdateDate
+    FROM CommonDB_For_UI.AldevexEntries a WHERE a.MainID = recordid ORDER BY a.RecID;
+END //
+
+DELIMITER ;

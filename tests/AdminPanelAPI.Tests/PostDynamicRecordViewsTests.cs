@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace AdminPanelAPI.Tests
+{
+    // PostDynamic's views of one record or party: its account statement of approvals with their files, the GST
+    // entries of an approval and of a company's GSTIN, the accounting entries of a record, a vendor's mail filter
+    // rules, the team's mails from a domain, and the staff's pending compliance work over a period.
+    public class PostDynamicRecordViewsTests
+    {
+        private static async Task<JToken> Post(string userid, string token, string module, string button, params (string Id, string Value)[] fields) =>
+            (await Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = module, ButtonID = button,
+                PostedJson = fields.Select(f => new { FieldID = f.Id, FieldName = "", FieldValue = f.Value }).ToArray() }, token)).Body;
+
+        [Fact]
+        public async Task EachRecordViewListsThePostedRecordsRows()
+        {
+            string userid = Db.NewStaff("Pw-rec-1"), token = await Site.Token(userid, "Pw-rec-1");
+            string code = "R" + Guid.NewGuid().ToString("N").Substring(0, 9);
+
+            // approval_pdf also holds other tables' files by their ids: an id of its own keeps them apart.
+            int app = new Random().Next(70000000, 80000000);
+            Db.Scalar("INSURANCE", "INSERT INTO approvals (app_id, payment_type, due_date, amount, AldevexCode) VALUES (@a, 'Rent', '2025-07-01', 900, @c)", ("@a", app), ("@c", code));
+            Db.Scalar("INSURANCE", "INSERT INTO approval_pdf (app_id, type, FileLink, Filename) VALUES (@a, 'Invoice', 'i.pdf', ''), (@a, 'Our Ledger', 'o.pdf', ''), (@a, 'Note', 'n.pdf', '')", ("@a", app));
+            var body = await Post(userid, token, "309", "2769", ("1134", code));
+            Assert.Equal(2768, (int)body["FieldID"]);
+            Assert.Equal("i.pdf|o.pdf||n.pdf", string.Join("|", new[] { "Invoice", "OurLedger", "VendorLedger", "Others" }.Select(c => (string)body["Table"].Single()[c])));
+
+            int gst = Convert.ToInt32(Db.Scalar("INSURANCE", "INSERT INTO ApprovalsGST (billno, gst_rate) VALUES ('B-7', 18); SELECT LAST_INSERT_ID()"));
+            body = await Post(userid, token, "334", "2777", ("1887", gst.ToString()));
+            Assert.Equal("B-7", (string)body["Table"].Single()["billno"]);
+
+            // The GST entries of a company's GSTIN: its GSTR-2 lines of the period.
+            string gstin = "27" + code.Substring(1, 5).ToUpper() + "1234A1Z5";
+            Db.Scalar("INSURANCE", "INSERT INTO products (ProductName, company_name, Gstnumber, GstPanelID) VALUES ('GST', @c, @g, 'u1')", ("@c", code), ("@g", gstin));
+            Db.Scalar("INSURANCE", "INSERT INTO GSTR_2_Report_API (GstNumber, FyPeriod, InvoiceType, IsActive, InvNumber, PartyGSTNumber) VALUES " +
+                "(@g, '072025', 'B2B', 1, 'INV-9', '29BBBBB1111B1Z5'), (@g, '082025', 'B2B', 1, 'INV-10', '29BBBBB1111B1Z5')", ("@g", gstin));
+            body = await Post(userid, token, "309", "2797", ("2799", "GSTR2"), ("2800", "2025-07-01"), ("2801", "2025-07-31"), ("2669", code));
+            Assert.Equal(2798, (int)body["FieldID"]);
+            Assert.Equal("INV-9|072025", (string)body["Table"].Single()["Invoice Number"] + "|" + body["Table"].Single()["ReturnPeriod"]);
+
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO AldevexEntries (ModuleID, MainID, Billno) VALUES ('296', @c, 'J1'), ('296', @d, 'J2')", ("@c", code), ("@d", "d" + code));
+            body = await Post(userid, token, "296", "2725", ("1", code + ",d" + code));
+            Assert.Equal(2726, (int)body["FieldID"]);
+            Assert.Equal(new[] { "J1", "J2" }, body["Table"].Select(r => (string)r["Billno"]).ToArray());
+
+            Db.Scalar("EmailHtml", "INSERT INTO EmailFilterRules (company, mappingtype, Type, FilterValue) VALUES (@c, 'VENDOR', 'VENDOR', 'invoice'), (@c, 'PARTY', 'VENDOR', 'x')", ("@c", code));
+            Db.Scalar("EmailHtml", "INSERT INTO FilterPrompts (mappingtype, Type, AIPrompt) VALUES ('VENDOR', 'VENDOR', 'Read the bill')");
+            body = await Post(userid, token, "309", "2773", ("1134", code));
+            Assert.Equal("invoice|Read the bill", (string)body["Table"].Single()["FilterValue"] + "|" + body["Table"].Single()["Prompt"]);
+
+            // Mails: the exact domain for module 309, a part of the sender's address for the others.
+            string domain = code.ToLower() + ".example";
+            Db.Scalar("EmailHtml", "INSERT INTO ben_gmail_inbox (MSGNUM, FolderPath, SUBJECT, FROMMAIL, MAILDATE, emaildomains, HTMLBODY_BIN) VALUES " +
+                "(1, 'INBOX', 'Fares', @f, NOW(), @d, sqlserver.gzip_compress(CAST(CONVERT('<p>hi</p>' USING utf16le) AS BINARY)))", ("@f", "desk@" + domain), ("@d", domain));
+            Db.Scalar("EmailHtml", "INSERT INTO eve_gmail_inbox (MSGNUM, FolderPath, SUBJECT, FROMMAIL, MAILDATE, emaildomains) VALUES (2, 'INBOX', 'Visa', @f, NOW(), 'other')", ("@f", "ops@" + domain));
+            body = await Post(userid, token, "309", "2783", ("2759", domain));
+            Assert.Equal(2784, (int)body["FieldID"]);
+            Assert.Equal("ben_gmail_inbox|Fares|<p>hi</p>", string.Join("|", new[] { "EmailTab", "SUBJECT", "HTMLBODY" }.Select(c => (string)body["Table"].Single()[c])));
+            body = await Post(userid, token, "354", "2827", ("2719", "@" + domain));
+            Assert.Equal(new[] { "Fares", "Visa" }, body["Table"].Select(r => (string)r["SUBJECT"]).OrderBy(s => s).ToArray());
+        }
+
+        [Fact]
+        public async Task PendingReportMarksWorkDoneByItsColourAndPendingWithoutAConfiguration()
+        {
+            string userid = Db.NewStaff("Pw-rec-2"), token = await Site.Token(userid, "Pw-rec-2");
+            string company = "C" + Guid.NewGuid().ToString("N").Substring(0, 9);
+            Db.Scalar("CommonDB_For_UI", "INSERT IGNORE INTO CalenderTypes VALUES ('COMPLIANCE', 'R7');" +
+                "INSERT INTO CalenderColors (CalenderType, ColorCode, ColorName, CondName) SELECT 'COMPLIANCE', '#0ea41c', 'GREEN', 'Paid' FROM DUAL " +
+                "WHERE NOT EXISTS (SELECT 1 FROM CalenderColors c WHERE c.CalenderType = 'COMPLIANCE' AND c.ColorCode = '#0ea41c');" +
+                "INSERT INTO CalenderEvents (CalenderType, Type, Subtype, Description, Company_name, Colname, EventDate, dateflag) VALUES " +
+                "('COMPLIANCE', 'TDS', 'TDS Payment', 'TDS deposit', @c, '', '2043-03-07', '2043-03-07'), " +
+                "('COMPLIANCE', 'EPF', 'EPF Payment', 'EPF deposit', @c, '', '2043-03-09', '2043-03-09')", ("@c", company));
+            Db.Scalar("INSURANCE", "INSERT INTO approvals (payment_type, due_date, company, account_of, status) VALUES ('Govt. Tax', '2043-03-07', 'TDS', @c, 'Approved')", ("@c", company));
+
+            var body = await Post(userid, token, "359", "2749", ("2745", "2043-03-01"), ("2746", "2043-03-31"), ("2747", company));
+            Assert.Equal(2748, (int)body["FieldID"]);
+            var rows = body["Table"].Where(r => (string)r["Company_name"] == company).ToList();
+            Assert.Equal("TDS|DONE|Paid", string.Join("|", new[] { "Type", "Status", "WorkRemarks" }.Select(c => (string)rows[0][c])));
+            Assert.Equal("EPF|PENDING|No Configuration", string.Join("|", new[] { "Type", "Status", "WorkRemarks" }.Select(c => (string)rows[1][c])));
+        }
+    }
+}
