@@ -1828,7 +1828,9 @@ CREATE TABLE TDSDeduction (
 
 CREATE TABLE temptdsreports (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
-    challanno VARCHAR(20), bsrcode VARCHAR(20), Chlamt DECIMAL(18,2)
+    challanno VARCHAR(20), bsrcode VARCHAR(20), Chlamt DECIMAL(18,2),
+    sno INT, PAN VARCHAR(10), Name VARCHAR(200), Company VARCHAR(100), Section VARCHAR(10), TDSON DECIMAL(18,2),
+    TDS DECIMAL(18,2), TDSDate DATE
 );
 
 CREATE TABLE TDS_TXTReportstatus (
@@ -1843,7 +1845,8 @@ DELIMITER //
 
 CREATE PROCEDURE GetTDSData(IN Company VARCHAR(100), IN FromDate VARCHAR(30), IN ToDate VARCHAR(30), IN DbName VARCHAR(100))
 BEGIN
-    SELECT d.PartyName, d.PAN, d.SectionCode, d.TDSDate, d.TDSON, d.StoredTDS, ROUND(d.TDSON * d.Rate / 100, 2) AS CalcTDS
+    SELECT d.PartyName, d.PAN, d.SectionCode, d.TDSDate, d.TDSON, d.StoredTDS, ROUND(d.TDSON * d.Rate / 100, 2) AS CalcTDS,
+        d.PartyName AS Nameonpan
     FROM TDSDeduction d
     WHERE d.Company = Company AND d.TDSDate BETWEEN FromDate AND ToDate
     ORDER BY d.TDSDate, d.Recnumber;
@@ -2683,5 +2686,23 @@ CREATE PROCEDURE Getplans(IN companyid VARCHAR(50), IN policycateg VARCHAR(50))
 BEGIN
     SELECT p.PlanName, p.Premium, p.companyid, p.policycateg FROM AuxPlans p
     WHERE p.companyid = companyid AND p.policycateg = policycateg ORDER BY p.PlanName;
+END //
+DELIMITER ;
+
+-- Job: saving a TDS return's challans (module 80's save, grid 3091): each pending challan's deductees of that date
+-- and section recorded with it (Updatetdsrecordwithchallan) in temptdsreports, where the section-wise summary
+-- (80/3090) then finds the challan added; the company named by the return's reference (CompanyProfile).
+CREATE TABLE CompanyProfile (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    refcompany VARCHAR(100) NOT NULL, company VARCHAR(200) NOT NULL, Tan VARCHAR(10) NULL
+);
+
+DELIMITER //
+CREATE PROCEDURE Updatetdsrecordwithchallan(IN sno INT, IN pannum VARCHAR(10), IN name VARCHAR(200), IN company VARCHAR(100),
+    IN Section VARCHAR(10), IN tdson VARCHAR(30), IN tds VARCHAR(30), IN challanno VARCHAR(20), IN bsrcode VARCHAR(20),
+    IN chalamt VARCHAR(30), IN tdsdate VARCHAR(30))
+BEGIN
+    INSERT INTO temptdsreports (challanno, bsrcode, Chlamt, sno, PAN, Name, Company, Section, TDSON, TDS, TDSDate)
+    VALUES (challanno, bsrcode, chalamt, sno, pannum, name, company, Section, tdson, tds, tdsdate);
 END //
 DELIMITER ;

@@ -1668,3 +1668,23 @@ BEGIN
 END //
 
 DELIMITER ;
+
+DELIMITER //
+
+-- Job: saving an approval (module 334) with its GST bills (table 2776): the approval's GST entry, taken as
+-- one row per approval (ApprovalsGST's key), replaced on each save.
+CREATE PROCEDURE updateapprovalsgst(IN app_id VARCHAR(20), IN billno VARCHAR(100), IN billdate VARCHAR(30),
+    IN billamount VARCHAR(30), IN gston VARCHAR(30), IN rate VARCHAR(30), IN cgst VARCHAR(30), IN sgst VARCHAR(30),
+    IN igst VARCHAR(30), IN vengstnumber VARCHAR(15), IN gst_frm VARCHAR(20), IN gst_to VARCHAR(20), IN gst_input VARCHAR(10),
+    IN report_type VARCHAR(20), IN account_of VARCHAR(200), IN fileperiodfrom VARCHAR(30), IN fileperiodto VARCHAR(30),
+    IN mainbillno VARCHAR(100))
+BEGIN
+    REPLACE INTO ApprovalsGST (app_id, account_of, billno, billdate, mainbillno, vengstnumber, report_type, gst_input, gst_frm,
+        gst_on, gst_rate, CGST, SGST, IGST, bill_amount, FilePeriodFrom, FilePeriodTo)
+    VALUES (app_id, IFNULL(account_of, ''), IFNULL(billno, ''), NULLIF(billdate, ''), IFNULL(mainbillno, ''),
+        IFNULL(vengstnumber, ''), IFNULL(NULLIF(report_type, ''), 'GSTR-2'), IFNULL(NULLIF(gst_input, ''), 'yes'), NULLIF(gst_frm, ''),
+        IFNULL(NULLIF(gston, ''), 0), IFNULL(NULLIF(rate, ''), 0), IFNULL(NULLIF(cgst, ''), 0), IFNULL(NULLIF(sgst, ''), 0),
+        IFNULL(NULLIF(igst, ''), 0), IFNULL(NULLIF(billamount, ''), 0), NULLIF(fileperiodfrom, ''), NULLIF(fileperiodto, ''));
+END //
+
+DELIMITER ;

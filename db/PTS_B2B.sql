@@ -254,7 +254,7 @@ CREATE TABLE PTS_Agent_comm_per (
 -- Job: PostDynamic's supplier views: a supplier's products (309/2775, getvendorproducts) and an airline
 -- vendor's commissions (309/2790, GetCommissions with the type TRAVELS).
 CREATE TABLE supplierproducts (
-    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    RecNumber INT AUTO_INCREMENT PRIMARY KEY,
     supid VARCHAR(50) NOT NULL, ProductName VARCHAR(200) NULL, Category VARCHAR(100) NULL
 );
 

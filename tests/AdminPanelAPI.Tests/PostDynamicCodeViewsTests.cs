@@ -49,7 +49,9 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(2787, (int)plans["FieldID"]);
             Assert.Equal("Family floater", (string)plans["Table"].Single()["PlanName"]);
 
-            int corres = Convert.ToInt32(Db.Scalar("INSURANCE", "INSERT INTO correspondance (yatracode, Subject, due_date) VALUES (@c, 'Rent agreement', '2025-07-01'); SELECT LAST_INSERT_ID()", ("@c", code)));
+            // approval_pdf also holds the approvals' files by their ids: an id of its own keeps them apart.
+            int corres = new Random().Next(90000000, 100000000);
+            Db.Scalar("INSURANCE", "INSERT INTO correspondance (app_id, yatracode, Subject, due_date) VALUES (@a, @c, 'Rent agreement', '2025-07-01')", ("@a", corres), ("@c", code));
             Db.Scalar("INSURANCE", "INSERT INTO approval_pdf (app_id, type, FileLink, Filename) VALUES (@a, 'Letter', '', 'l1.pdf'), (@a, 'Letter', '', 'l2.pdf'), (@a, 'Annexure', '', 'x.pdf')", ("@a", corres));
             var (_, letters) = await Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = "354", ButtonID = "2833",
                 PostedJson = new[] { new { FieldID = "2817", FieldName = "Code", FieldValue = code } } }, token);
