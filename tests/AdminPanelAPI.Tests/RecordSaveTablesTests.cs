@@ -9,7 +9,7 @@ namespace AdminPanelAPI.Tests
 {
     // Saving a record with the grid a module's screen posts beside its fields: a vendor's (309) contact persons or
     // products, an approval's (334) GST bill, each read back through the PostDynamic view that lists it; a TDS
-    // return's (80) pending challans, recorded with their deductees.
+    // return's (80) pending challans, recorded with their deductees; a voucher entry's (296) lines.
     public class RecordSaveTablesTests
     {
         private static object Grid(int field, params (string Col, string Value)[] cols) =>
@@ -74,6 +74,36 @@ namespace AdminPanelAPI.Tests
             var (_, summary) = await Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = "80", ButtonID = "3090",
                 PostedJson = period.Select(p => new { FieldID = p.Item1.ToString(), FieldValue = p.Item2 }) }, token);
             Assert.Equal("ADDED", (string)summary["Table"].Single(r => (string)r["SectionCode"] == "194C")["Status"]);
+        }
+
+        [Fact]
+        public async Task SavingAVoucherEntryRecordsItsAccountingEntryAndPostsItsLinesUnderTheTypesNextNumber()
+        {
+            string userid = Db.NewStaff("Pw-grid-3"), token = await Site.Token(userid, "Pw-grid-3");
+            Db.Scalar("CommonDB_For_UI", "INSERT IGNORE INTO TabViewFields (FieldID, ModuleID, Dbname, Tabname, Colname, FieldName, FieldType, IsMaincol) " +
+                "VALUES (1, 296, 'INSURANCE', 'leads', 'LeadID', 'Lead', 'TEXT', 1)");
+            Db.Scalar("Aldevex", "CREATE DATABASE IF NOT EXISTS PINKITEST2025");
+            foreach (var table in new[] { "Voucher", "hpparam" })
+                Db.Scalar("Aldevex", "CREATE TABLE IF NOT EXISTS PINKITEST2025." + table + " LIKE Aldevex." + table);
+            Db.Scalar("Aldevex", "INSERT IGNORE INTO PINKITEST2025.hpparam (PAR_TYPE, Par_ID, PAR_RM_TOT) VALUES ('FA', 'BRV', 40)");
+            int next = Convert.ToInt32(Db.Scalar("Aldevex", "SELECT PAR_RM_TOT + 1 FROM PINKITEST2025.hpparam WHERE PAR_TYPE = 'FA' AND Par_ID = 'BRV'"));
+            string entry = "VE" + Guid.NewGuid().ToString("N").Substring(0, 10), ticketing = "T" + entry;
+            object Lines(int id, params string[] values) => new { FieldID = id, Colname = "", FieldValue = "", IsMain = false, IsAddMore = true, AddMoreGroup = "Lines",
+                addmorevalues = values.Select(v => new { Value = v }).ToArray() };
+            object Field(int id, string value, bool main = false) => new { FieldID = id, Colname = main ? "LeadID" : "", FieldValue = value, IsMain = main, IsAddMore = false, AddMoreGroup = "",
+                addmorevalues = new object[0] };
+
+            // A bank payment (BPV) is booked under the receipt's (BRV) numbering, and the other way round.
+            var (_, body) = await Site.PostJson("api/Login/UpdateDynamicFieldsValuesNew", new { Userid = userid, ModuleID = 296, fieldsDatanew = new[] {
+                Field(1, entry, true), Field(626, "2025-06-10"), Field(628, "ORA-7"), Field(631, ticketing), Field(644, "BPV"),
+                Lines(854, "D", "C"), Lines(856, "170010", "162010"), Lines(855, "", "P100"), Lines(625, "500", "500") } }, token);
+            Assert.Equal("Success", (string)body["Resp"]);
+            string vno = next.ToString("000000");
+            Assert.Equal("BRV|" + vno + "|170010|D|500.00|,BRV|" + vno + "|162010|C|-500.00|P100", Db.Scalar("Aldevex",
+                "SELECT GROUP_CONCAT(CONCAT_WS('|', VC_TYPE, VC_VOUCHNO, VC_CODE, VC_DR_CR, VC_AMOUNT, VC_SUB_LED) ORDER BY VC_SRNO) FROM PINKITEST2025.Voucher WHERE VC_PAY_TO = @t", ("@t", ticketing)));
+            var (_, entries) = await Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = "296", ButtonID = "2725",
+                PostedJson = new[] { new { FieldID = "1", FieldName = "", FieldValue = entry } } }, token);
+            Assert.Equal("296|" + userid, (string)entries["Table"].Single()["ModuleID"] + "|" + entries["Table"].Single()["Userid"]);
         }
     }
 }
