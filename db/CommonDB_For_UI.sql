@@ -2706,3 +2706,17 @@ BEGIN
     VALUES (challanno, bsrcode, chalamt, sno, pannum, name, company, Section, tdson, tds, tdsdate);
 END //
 DELIMITER ;
+
+-- Job: PostDynamic's bill-wise outstanding (345/2268, 309/2738, Getblivwise): a party's bills (debit vouchers of
+-- its sub-ledger) in the year's ledger database DBName, of the booking type PAYID when one is given.
+DELIMITER //
+CREATE PROCEDURE GetBillwiseOutstanding(IN DBName VARCHAR(100), IN Subled VARCHAR(50), IN PAYID VARCHAR(50))
+BEGIN
+    SET @billwise = CONCAT('SELECT v.VC_TYPE, v.VC_VOUCHNO, v.VC_VOUCHDT, v.VC_AMOUNT, v.VC_AMOUNT AS Amount, 0 AS RequestAmount FROM `',
+        DBName, '`.Voucher v WHERE v.VC_SUB_LED = ? AND v.VC_DR_CR = ''D'' AND (? = '''' OR v.VC_TYPE = ?) ORDER BY v.VC_VOUCHDT, v.VC_VOUCHNO');
+    SET @billwiseled = Subled, @billwisetype = IFNULL(PAYID, '');
+    PREPARE stmt FROM @billwise;
+    EXECUTE stmt USING @billwiseled, @billwisetype, @billwisetype;
+    DEALLOCATE PREPARE stmt;
+END //
+DELIMITER ;

@@ -8,7 +8,8 @@ namespace AdminPanelAPI.Tests
 {
     // PostDynamic's views of one record or party: its account statement of approvals with their files, the GST
     // entries of an approval and of a company's GSTIN, the accounting entries of a record, a vendor's mail filter
-    // rules, the team's mails from a domain, and the staff's pending compliance work over a period.
+    // rules, a party's bill-wise outstanding and a vendor's day-wise ageing, the team's mails from a domain, and the
+    // staff's pending compliance work over a period.
     public class PostDynamicRecordViewsTests
     {
         private static async Task<JToken> Post(string userid, string token, string module, string button, params (string Id, string Value)[] fields) =>
@@ -51,6 +52,37 @@ namespace AdminPanelAPI.Tests
             Db.Scalar("EmailHtml", "INSERT INTO FilterPrompts (mappingtype, Type, AIPrompt) VALUES ('VENDOR', 'VENDOR', 'Read the bill')");
             body = await Post(userid, token, "309", "2773", ("1134", code));
             Assert.Equal("invoice|Read the bill", (string)body["Table"].Single()["FilterValue"] + "|" + body["Table"].Single()["Prompt"]);
+
+            // Bill-wise outstanding: the party's bills in the year's ledger (the booking division's prefix and the
+            // financial year of the posted date), of the posted booking type only when one is posted.
+            Db.Scalar("Aldevex", "CREATE DATABASE IF NOT EXISTS BILLWISE2031");
+            Db.Scalar("Aldevex", "CREATE TABLE IF NOT EXISTS BILLWISE2031.Voucher LIKE Aldevex.Voucher");
+            foreach (var (type, no, drcr) in new[] { ("AIR", "B1", "D"), ("HTL", "B2", "D"), ("BRV", "R1", "C") })
+                Db.Scalar("Aldevex", "INSERT INTO BILLWISE2031.Voucher (VC_TYPE, VC_VOUCHNO, VC_VOUCHDT, VC_CODE, VC_SUB_LED, VC_DR_CR, VC_AMOUNT) VALUES (@t, @n, '2032-02-01', '162010', @p, @d, 250)",
+                    ("@t", type), ("@n", no), ("@p", code), ("@d", drcr));
+            body = await Post(userid, token, "345", "2268", ("2228", code), ("2269", "BILLWISE"), ("2217", "2032-02-10"));
+            Assert.Equal(2267, (int)body["FieldID"]);
+            Assert.Equal(new[] { "B1", "B2" }, body["Table"].Select(r => (string)r["VC_VOUCHNO"]).ToArray());
+            body = await Post(userid, token, "309", "2738", ("1134", code), ("2670", "BILLWISE"), ("2217", "2032-02-10"), ("2213", "HTL"));
+            Assert.Equal("2739|B2|250", body["FieldID"] + "|" + body["Table"].Single()["VC_VOUCHNO"] + "|" + (decimal)body["Table"].Single()["Amount"]);
+
+            // Day-wise ageing of a vendor in the ledger of the posted prefix: its vouchers of the last 15 days and of
+            // the 15 before, each in the financial year's database of its date.
+            int year = DateTime.Now.Month < 4 ? DateTime.Now.Year - 1 : DateTime.Now.Year;
+            Db.Scalar("Aldevex", "CREATE DATABASE IF NOT EXISTS DAYWISEV; CREATE TABLE IF NOT EXISTS DAYWISEV.VENDOR LIKE Aldevex.VENDOR; " +
+                $"ALTER TABLE DAYWISEV.VENDOR ADD COLUMN IF NOT EXISTS VN_OB_{year - 1} DECIMAL(18,2) NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS VN_OB_{year} DECIMAL(18,2) NOT NULL DEFAULT 0");
+            foreach (int y in new[] { year - 1, year })
+                Db.Scalar("Aldevex", $"CREATE DATABASE IF NOT EXISTS DAYWISEV{y}; CREATE TABLE IF NOT EXISTS DAYWISEV{y}.Voucher LIKE Aldevex.Voucher");
+            Db.Scalar("Aldevex", $"INSERT INTO DAYWISEV.VENDOR (VN_VEN_COD, VN_COMPANY, VN_OB_{year}) VALUES (@p, 'Day Wise Tours', 100)", ("@p", code));
+            foreach (var (days, amount) in new[] { (3, 50m), (20, 70m) })
+            {
+                DateTime date = DateTime.Today.AddDays(-days);
+                string db = "DAYWISEV" + (date.Month < 4 ? date.Year - 1 : date.Year);
+                Db.Scalar("Aldevex", $"INSERT INTO {db}.Voucher (VC_TYPE, VC_VOUCHNO, VC_VOUCHDT, VC_CODE, VC_SUB_LED, VC_AMOUNT) VALUES ('AIR', 'D1', @d, '250010', @p, @a)", ("@d", date), ("@p", code), ("@a", amount));
+            }
+            body = await Post(userid, token, "309", "2767", ("1134", code), ("2670", "DAYWISEV"));
+            var aged = body["Table"].Single();
+            Assert.Equal("2766|Day Wise Tours|100|50.00|70.00", string.Join("|", body["FieldID"], aged["NAME"], (decimal)aged["Opening"], aged["LAST15DAYS"], aged["LAST30DAYS"]));
 
             // Mails: the exact domain for module 309, a part of the sender's address for the others.
             string domain = code.ToLower() + ".example";
