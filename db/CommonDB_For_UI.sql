@@ -2720,3 +2720,16 @@ BEGIN
     DEALLOCATE PREPARE stmt;
 END //
 DELIMITER ;
+
+-- Job: saving a software purchase (module 369 with its products, grid 3672): each product's purchase request under
+-- one enquiry number, and the payment link mailed from the PAYMENT mail template.
+CREATE TABLE SoftwareSubscription (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    Productcode VARCHAR(50) NOT NULL, ClientID VARCHAR(200) NOT NULL, Price DECIMAL(18,2) NULL, Createdon DATETIME NULL,
+    Status VARCHAR(20) NULL, enquiryno VARCHAR(50) NULL
+);
+
+CREATE TABLE EmailTemplates (
+    templateType VARCHAR(50) NOT NULL PRIMARY KEY,
+    EmailTemplate TEXT NOT NULL
+);

@@ -317,7 +317,7 @@ namespace AdminPanelAPI.Controllers
             // The Table argument is inserted into the template as it is, so it may carry HTML
             // markup.
             mailBody = mailBody.Replace("{{TABLE}}", Table);
-            SendEmail(mailBody, Userid, "billing@northwind.example", "Payment Link For Software Products", "reminder@northwind.example", "YOUR_SMTP_PASSWORD", "smtp.gmail.com", "587", true);
+            SendEmail(mailBody, Userid, "billing@northwind.example", "Payment Link For Software Products", "reminder@northwind.example", "YOUR_SMTP_PASSWORD", ConfigurationManager.AppSettings["GmailSentServer"], ConfigurationManager.AppSettings["GmailSentPort"], true);
         }
         public class Footer : PdfPageEventHelper
         {

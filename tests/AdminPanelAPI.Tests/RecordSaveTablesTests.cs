@@ -9,7 +9,8 @@ namespace AdminPanelAPI.Tests
 {
     // Saving a record with the grid a module's screen posts beside its fields: a vendor's (309) contact persons or
     // products, an approval's (334) GST bill, each read back through the PostDynamic view that lists it; a TDS
-    // return's (80) pending challans, recorded with their deductees; a voucher entry's (296) lines.
+    // return's (80) pending challans, recorded with their deductees; a voucher entry's (296) lines; a software
+    // purchase's (369) products, requested and mailed as a payment link.
     public class RecordSaveTablesTests
     {
         private static object Grid(int field, params (string Col, string Value)[] cols) =>
@@ -104,6 +105,28 @@ namespace AdminPanelAPI.Tests
             var (_, entries) = await Site.PostJson("api/Login/PostDynamic", new { Userid = userid, ModuleID = "296", ButtonID = "2725",
                 PostedJson = new[] { new { FieldID = "1", FieldName = "", FieldValue = entry } } }, token);
             Assert.Equal("296|" + userid, (string)entries["Table"].Single()["ModuleID"] + "|" + entries["Table"].Single()["Userid"]);
+        }
+
+        [Fact]
+        public async Task SavingASoftwarePurchaseRequestsEachProductAndMailsThePaymentLink()
+        {
+            string userid = Db.NewStaff("Pw-grid-4"), token = await Site.Token(userid, "Pw-grid-4");
+            Db.Scalar("CommonDB_For_UI", "INSERT IGNORE INTO TabViewFields (FieldID, ModuleID, Dbname, Tabname, Colname, FieldName, FieldType, IsMaincol) " +
+                "VALUES (1, 369, 'INSURANCE', 'leads', 'LeadID', 'Lead', 'TEXT', 1)");
+            Db.Scalar("CommonDB_For_UI", "INSERT IGNORE INTO EmailTemplates (templateType, EmailTemplate) VALUES ('PAYMENT', 'Invoice {{InvoiceNo}}: Rs. {{TotalAmount}}<table>{{TABLE}}</table><a href=\"{{PaymentLink}}\">Pay</a>')");
+            var products = new { FieldID = 3672, Cols = new[] {
+                new { Colname = "Productcode", Values = new[] { new { Values = "ACC-1" }, new { Values = "HR-2" } } },
+                new { Colname = "Productname", Values = new[] { new { Values = "Ledger pack" }, new { Values = "Payroll" } } },
+                new { Colname = "Price", Values = new[] { new { Values = "1499.50" }, new { Values = "500" } } } } };
+
+            var body = await Save(userid, token, 369, "SW" + Guid.NewGuid().ToString("N").Substring(0, 10), products);
+            Assert.Equal("Success", (string)body["Resp"]);
+            string requests = (string)Db.Scalar("CommonDB_For_UI", "SELECT GROUP_CONCAT(CONCAT_WS('|', Productcode, Price, Status, enquiryno) ORDER BY RecID) FROM SoftwareSubscription WHERE ClientID = @u", ("@u", userid));
+            string enquiry = requests.Split(',')[0].Split('|')[3];
+            Assert.Equal("ACC-1|1499.50|PENDING|" + enquiry + ",HR-2|500.00|PENDING|" + enquiry, requests);
+            string mail = System.IO.File.ReadAllText(System.IO.Directory.GetFiles(System.IO.Path.Combine(Site.Root, ".run", "mail", userid, "new")).Single());
+            Assert.Contains("Payment Link For Software Products", mail);
+            Assert.Contains("Invoice " + enquiry + ": Rs. 1999.50", mail);
         }
     }
 }
