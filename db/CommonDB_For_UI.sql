@@ -1831,7 +1831,9 @@ CREATE TABLE TDSDeduction (
 
 CREATE TABLE temptdsreports (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
-    challanno VARCHAR(20), bsrcode VARCHAR(20), Chlamt DECIMAL(18,2)
+    challanno VARCHAR(20), bsrcode VARCHAR(20), Chlamt DECIMAL(18,2),
+    sno INT, PAN VARCHAR(10), Name VARCHAR(200), Company VARCHAR(100), Section VARCHAR(10), TDSON DECIMAL(18,2),
+    TDS DECIMAL(18,2), TDSDate DATE
 );
 
 CREATE TABLE TDS_TXTReportstatus (
@@ -1846,7 +1848,8 @@ DELIMITER //
 
 CREATE PROCEDURE GetTDSData(IN Company VARCHAR(100), IN FromDate VARCHAR(30), IN ToDate VARCHAR(30), IN DbName VARCHAR(100))
 BEGIN
-    SELECT d.PartyName, d.PAN, d.SectionCode, d.TDSDate, d.TDSON, d.StoredTDS, ROUND(d.TDSON * d.Rate / 100, 2) AS CalcTDS
+    SELECT d.PartyName, d.PAN, d.SectionCode, d.TDSDate, d.TDSON, d.StoredTDS, ROUND(d.TDSON * d.Rate / 100, 2) AS CalcTDS,
+        d.PartyName AS Nameonpan
     FROM TDSDeduction d
     WHERE d.Company = Company AND d.TDSDate BETWEEN FromDate AND ToDate
     ORDER BY d.TDSDate, d.Recnumber;
@@ -2839,3 +2842,48 @@ BEGIN
     WHERE e.MainID = Enquiryno AND e.Type = 'SALE' ORDER BY e.RecID DESC LIMIT 1;
 END //
 DELIMITER ;
+
+-- Job: saving a TDS return's challans (module 80's save, grid 3091): each pending challan's deductees of that date
+-- and section recorded with it (Updatetdsrecordwithchallan) in temptdsreports, where the section-wise summary
+-- (80/3090) then finds the challan added; the company named by the return's reference (CompanyProfile).
+CREATE TABLE CompanyProfile (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    refcompany VARCHAR(100) NOT NULL, company VARCHAR(200) NOT NULL, Tan VARCHAR(10) NULL
+);
+
+DELIMITER //
+CREATE PROCEDURE Updatetdsrecordwithchallan(IN sno INT, IN pannum VARCHAR(10), IN name VARCHAR(200), IN company VARCHAR(100),
+    IN Section VARCHAR(10), IN tdson VARCHAR(30), IN tds VARCHAR(30), IN challanno VARCHAR(20), IN bsrcode VARCHAR(20),
+    IN chalamt VARCHAR(30), IN tdsdate VARCHAR(30))
+BEGIN
+    INSERT INTO temptdsreports (challanno, bsrcode, Chlamt, sno, PAN, Name, Company, Section, TDSON, TDS, TDSDate)
+    VALUES (challanno, bsrcode, chalamt, sno, pannum, name, company, Section, tdson, tds, tdsdate);
+END //
+DELIMITER ;
+
+-- Job: PostDynamic's bill-wise outstanding (345/2268, 309/2738, Getblivwise): a party's bills (debit vouchers of
+-- its sub-ledger) in the year's ledger database DBName, of the booking type PAYID when one is given.
+DELIMITER //
+CREATE PROCEDURE GetBillwiseOutstanding(IN DBName VARCHAR(100), IN Subled VARCHAR(50), IN PAYID VARCHAR(50))
+BEGIN
+    SET @billwise = CONCAT('SELECT v.VC_TYPE, v.VC_VOUCHNO, v.VC_VOUCHDT, v.VC_AMOUNT, v.VC_AMOUNT AS Amount, 0 AS RequestAmount FROM `',
+        DBName, '`.Voucher v WHERE v.VC_SUB_LED = ? AND v.VC_DR_CR = ''D'' AND (? = '''' OR v.VC_TYPE = ?) ORDER BY v.VC_VOUCHDT, v.VC_VOUCHNO');
+    SET @billwiseled = Subled, @billwisetype = IFNULL(PAYID, '');
+    PREPARE stmt FROM @billwise;
+    EXECUTE stmt USING @billwiseled, @billwisetype, @billwisetype;
+    DEALLOCATE PREPARE stmt;
+END //
+DELIMITER ;
+
+-- Job: saving a software purchase (module 369 with its products, grid 3672): each product's purchase request under
+-- one enquiry number, and the payment link mailed from the PAYMENT mail template.
+CREATE TABLE SoftwareSubscription (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    Productcode VARCHAR(50) NOT NULL, ClientID VARCHAR(200) NOT NULL, Price DECIMAL(18,2) NULL, Createdon DATETIME NULL,
+    Status VARCHAR(20) NULL, enquiryno VARCHAR(50) NULL
+);
+
+CREATE TABLE EmailTemplates (
+    templateType VARCHAR(50) NOT NULL PRIMARY KEY,
+    EmailTemplate TEXT NOT NULL
+);

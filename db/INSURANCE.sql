@@ -264,7 +264,11 @@ CREATE TABLE policy_record_manual (
 
 CREATE TABLE insurance_vendor_business (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
-    status VARCHAR(20) NULL
+    status VARCHAR(20) NULL,
+    Business_ID VARCHAR(50) NULL, company_name VARCHAR(200) NULL, branch VARCHAR(50) NULL, st_date DATE NULL,
+    basic DECIMAL(18,2) NULL, tp DECIMAL(18,2) NULL, tax DECIMAL(18,2) NULL, Type VARCHAR(50) NULL, com_amt DECIMAL(18,2) NULL,
+    TDS_per DECIMAL(9,2) NULL, tds_amt DECIMAL(18,2) NULL, net_com_amt DECIMAL(18,2) NULL, gst_per DECIMAL(9,2) NULL,
+    Gst_Amt DECIMAL(18,2) NULL, Total_Com DECIMAL(18,2) NULL
 );
 
 CREATE TABLE bank_info (
@@ -1705,4 +1709,52 @@ BEGIN
     ON DUPLICATE KEY UPDATE vendor = VALUES(vendor), due_day = VALUES(due_day);
     SELECT d.refno, d.vendor, d.due_day FROM vendor_due_date d WHERE d.refno = refno;
 END //
+DELIMITER ;
+
+-- Job: PostDynamic's supplier commission view (309/2790, GetCommissions): an insurance company's commissions.
+CREATE TABLE sup_commission (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    sup_id VARCHAR(50) NULL, company VARCHAR(100) NOT NULL, product VARCHAR(100) NULL, start_date DATE NULL, end_date DATE NULL,
+    basic_per DECIMAL(9,2) NULL, tp_per DECIMAL(9,2) NULL, flat_com DECIMAL(18,2) NULL, com_type VARCHAR(20) NULL,
+    com_rec_type VARCHAR(20) NULL, status VARCHAR(5) NULL
+);
+
+-- Job: PostDynamic's credit card view (309/2824, GetCC): the cards of a party's ledger code.
+CREATE TABLE credit_cards (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    owner VARCHAR(200) NULL, card_no VARCHAR(30) NULL, Bank VARCHAR(100) NULL, Category VARCHAR(50) NULL,
+    `limit` DECIMAL(18,2) NULL, status VARCHAR(20) NULL, ifsc_code VARCHAR(20) NULL, aldevex_code VARCHAR(50) NOT NULL,
+    company_name VARCHAR(200) NULL, Accno VARCHAR(30) NULL, benef VARCHAR(200) NULL
+);
+
+DELIMITER //
+
+-- Job: PostDynamic's entries of a record for its voucher (296/2725, entriesbyidforvoucher): the accounting
+-- entries that the record's saves registered (InsertInAldevex).
+CREATE PROCEDURE entriesbyidforvoucher(IN recordid VARCHAR(100))
+BEGIN
+    SELECT a.RecID, a.ModuleID, a.MainID, a.Type, a.Billno, a.Dbname, a.Userid, a.UpdateDate
+    FROM CommonDB_For_UI.AldevexEntries a WHERE a.MainID = recordid ORDER BY a.RecID;
+END //
+
+DELIMITER ;
+
+DELIMITER //
+
+-- Job: saving an approval (module 334) with its GST bills (table 2776): the approval's GST entry, taken as
+-- one row per approval (ApprovalsGST's key), replaced on each save.
+CREATE PROCEDURE updateapprovalsgst(IN app_id VARCHAR(20), IN billno VARCHAR(100), IN billdate VARCHAR(30),
+    IN billamount VARCHAR(30), IN gston VARCHAR(30), IN rate VARCHAR(30), IN cgst VARCHAR(30), IN sgst VARCHAR(30),
+    IN igst VARCHAR(30), IN vengstnumber VARCHAR(15), IN gst_frm VARCHAR(20), IN gst_to VARCHAR(20), IN gst_input VARCHAR(10),
+    IN report_type VARCHAR(20), IN account_of VARCHAR(200), IN fileperiodfrom VARCHAR(30), IN fileperiodto VARCHAR(30),
+    IN mainbillno VARCHAR(100))
+BEGIN
+    REPLACE INTO ApprovalsGST (app_id, account_of, billno, billdate, mainbillno, vengstnumber, report_type, gst_input, gst_frm,
+        gst_on, gst_rate, CGST, SGST, IGST, bill_amount, FilePeriodFrom, FilePeriodTo)
+    VALUES (app_id, IFNULL(account_of, ''), IFNULL(billno, ''), NULLIF(billdate, ''), IFNULL(mainbillno, ''),
+        IFNULL(vengstnumber, ''), IFNULL(NULLIF(report_type, ''), 'GSTR-2'), IFNULL(NULLIF(gst_input, ''), 'yes'), NULLIF(gst_frm, ''),
+        IFNULL(NULLIF(gston, ''), 0), IFNULL(NULLIF(rate, ''), 0), IFNULL(NULLIF(cgst, ''), 0), IFNULL(NULLIF(sgst, ''), 0),
+        IFNULL(NULLIF(igst, ''), 0), IFNULL(NULLIF(billamount, ''), 0), NULLIF(fileperiodfrom, ''), NULLIF(fileperiodto, ''));
+END //
+
 DELIMITER ;

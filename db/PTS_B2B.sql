@@ -342,3 +342,17 @@ BEGIN
     SELECT c.CODE, c.NAME, c.CS_TERITOR FROM PINKIAIRSERVICES.PARTY c WHERE c.CODE = Userid;
 END //
 DELIMITER ;
+
+-- Job: PostDynamic's supplier views: a supplier's products (309/2775, getvendorproducts) and an airline
+-- vendor's commissions (309/2790, GetCommissions with the type TRAVELS).
+CREATE TABLE supplierproducts (
+    RecNumber INT AUTO_INCREMENT PRIMARY KEY,
+    supid VARCHAR(50) NOT NULL, ProductName VARCHAR(200) NULL, Category VARCHAR(100) NULL
+);
+
+CREATE TABLE Vendor_AirLineCommission (
+    RecID INT AUTO_INCREMENT PRIMARY KEY,
+    VendorCode VARCHAR(50) NOT NULL, AirlineCode VARCHAR(10) NULL, StartDate DATE NULL, EndDate DATE NULL,
+    BasicPer DECIMAL(9,2) NULL, YQPer DECIMAL(9,2) NULL, Flat DECIMAL(18,2) NULL, CommType VARCHAR(20) NULL,
+    Journey VARCHAR(50) NULL, STATUS VARCHAR(5) NULL
+);

@@ -88,6 +88,7 @@ namespace SqlServerStandIn
             (new Regex(@"\bENCRYPTBYPASSPHRASE\s*\(", Options), "sqlserver.encrypt_by_passphrase("),  // stubs/SqlServer/Builtins.cs
             (new Regex(@"\bDECRYPTBYPASSPHRASE\s*\(", Options), "sqlserver.decrypt_by_passphrase("),
             (new Regex(@"\bAS\s+VARBINARY\s*\(\s*MAX\s*\)", Options), "AS BINARY"),             // CAST(x AS VARBINARY(MAX))
+            (new Regex(@"(?<=,\s*)LIMIT(?=\s*(?:,|\bFROM\b))", Options), "`limit`"),   // a column named limit in a select list
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);
