@@ -2839,3 +2839,8 @@ BEGIN
     WHERE e.MainID = Enquiryno AND e.Type = 'SALE' ORDER BY e.RecID DESC LIMIT 1;
 END //
 DELIMITER ;
+
+-- Issue 12, LRS return (PostDynamic 54/2263): the FEMA purpose codes of a bill's purpose of visit.
+CREATE TABLE FLM_FemaCodes (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, Purpose VARCHAR(200) NOT NULL, FemaCode VARCHAR(20) NOT NULL
+);

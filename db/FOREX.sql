@@ -18,7 +18,11 @@ CREATE TABLE ForexEnquiry (
     -- the payment and KYC links (PostDynamic 340/2395 and 2402): the agent, the customer's mail, the amount and
     -- the enquiry as the KYC page's link carries it
     userid VARCHAR(100) NOT NULL DEFAULT '', EmailID VARCHAR(200) NOT NULL DEFAULT '',
-    TotalAmount DECIMAL(18,2) NOT NULL DEFAULT 0, encrenq VARCHAR(200) NOT NULL DEFAULT ''
+    TotalAmount DECIMAL(18,2) NOT NULL DEFAULT 0, encrenq VARCHAR(200) NOT NULL DEFAULT '',
+    -- the LRS return (PostDynamic 54/2263): the sale's bill, the remitter's PAN, the FEMA purpose and country codes,
+    -- and the links of the LRS zip and AD form once made
+    Billno VARCHAR(50) NULL, PanNum VARCHAR(20) NULL, FemaCode VARCHAR(20) NULL, nationcode VARCHAR(10) NULL,
+    lrslink VARCHAR(500) NULL, Adformlink VARCHAR(500) NULL
 );
 
 DELIMITER //
@@ -65,3 +69,9 @@ BEGIN
     WHERE v.Enquiryno = Enquiryno ORDER BY v.RecID;
 END //
 DELIMITER ;
+
+-- Issue 12, LRS return (PostDynamic 54/2263, GetUSDRates): each currency's INR value by day; a currency's USD rate is
+-- its value over USD's on the same day.
+CREATE TABLE ForexCurrencyHistory (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, CurrCode VARCHAR(10) NOT NULL, CurrDate DATE NOT NULL, CurrAmount DECIMAL(18,4) NOT NULL
+);

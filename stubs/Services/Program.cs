@@ -53,6 +53,7 @@ namespace ServicesStandIn
             MotorInsurance.Map(app);
             Fino.Map(app);
             TravelBilling.Map(app);
+            ForexZip.Map(app);
             app.Run();
         }
 

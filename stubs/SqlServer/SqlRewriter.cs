@@ -47,6 +47,8 @@ namespace SqlServerStandIn
                 "DATE_FORMAT($1, '%Y-%m-%d')"),                                                     // CONVERT(varchar, d, 23): yyyy-mm-dd
             (new Regex(@"\bCONVERT\s*\(\s*N?VARCHAR(?:\s*\(\s*\d+\s*\))?\s*,\s*([^,()]+?)\s*,\s*3\s*\)", Options),
                 "DATE_FORMAT($1, '%d/%m/%y')"),                                                     // CONVERT(varchar, d, 3): dd/mm/yy
+            (new Regex(@"\bCONVERT\s*\(\s*N?VARCHAR(?:\s*\(\s*\d+\s*\))?\s*,\s*([^,()]+?)\s*,\s*103\s*\)", Options),
+                "DATE_FORMAT($1, '%d/%m/%Y')"),                                                     // CONVERT(varchar(10), d, 103): dd/mm/yyyy
             (new Regex(@"\bCHARINDEX\s*\(", Options), "LOCATE("),                                   // same argument order
             (new Regex(@"\bCONCAT\s*\(", Options), "CONCAT_WS('', "),   // T-SQL's CONCAT takes NULL as ''
             // sys.databases / tables / columns / key_constraints / indexes of the current database; an object's id is its name
@@ -84,6 +86,10 @@ namespace SqlServerStandIn
             (new Regex(@"(?<!(?:\bAS|\bCONVERT\s*\()\s*)\bVARBINARY\s*\(\s*MAX\s*\)", Options), "LONGBLOB"),
             (new Regex($@"\b(ADD\s+{Name})\s+AS\s*\(", Options), "$1 LONGTEXT AS ("),
             (new Regex(@"\bSTRING_AGG\s*\(\s*([^,()]+?)\s*,\s*(\u0001\d+\u0002)\s*\)", Options), "GROUP_CONCAT($1 SEPARATOR $2)"),   // STRING_AGG(x, ',')
+            // GROUP_CONCAT(v.c ...) FROM (SELECT DISTINCT e AS c FROM ...) v: MariaDB's derived tables can't see the outer
+            // query's columns, so the DISTINCT values are aggregated straight from the inner FROM
+            (new Regex($@"\bGROUP_CONCAT\s*\(\s*(\w+)\.(\w+)\s+(SEPARATOR\s+\u0001\d+\u0002)\s*\)((?:\s+AS\s+{Name})?)\s+FROM\s*\(\s*SELECT\s+DISTINCT\s+(.+?)\s+AS\s+\2\s+FROM\s+((?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!)))\)\s*\1\b", Options),
+                "GROUP_CONCAT(DISTINCT $5 $3)$4 FROM $6"),
             (new Regex(@"\bCONVERT\s*\(\s*DATE\s*,\s*([^,()]+?)\s*(?:,\s*\d+\s*)?\)", Options), "CAST($1 AS DATE)"),   // CONVERT(date, d, 103)
             (new Regex(@"\bENCRYPTBYPASSPHRASE\s*\(", Options), "sqlserver.encrypt_by_passphrase("),  // stubs/SqlServer/Builtins.cs
             (new Regex(@"\bDECRYPTBYPASSPHRASE\s*\(", Options), "sqlserver.decrypt_by_passphrase("),
