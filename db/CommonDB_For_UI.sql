@@ -2887,3 +2887,8 @@ CREATE TABLE EmailTemplates (
     templateType VARCHAR(50) NOT NULL PRIMARY KEY,
     EmailTemplate TEXT NOT NULL
 );
+
+-- Issue 12, LRS return (PostDynamic 54/2263): the FEMA purpose codes of a bill's purpose of visit.
+CREATE TABLE FLM_FemaCodes (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, Purpose VARCHAR(200) NOT NULL, FemaCode VARCHAR(20) NOT NULL
+);
