@@ -2727,7 +2727,8 @@ CREATE TABLE MailCredentials (
 );
 
 -- Issue 16, motor insurance's vehicle fetch (PostDynamic 357/2535): the fields a button fills (ButtonFields),
--- with their names, nested tabs and columns (TabViewFields), then the button's database and table.
+-- with their names, nested tabs and columns (TabViewFields), then the button's database and table with its main field and
+-- column (Ismaincol first: the key that 309/2802 Updateemailtemplates saves by).
 DELIMITER //
 
 CREATE PROCEDURE GetFieldsforButtonPost(IN Moduleid INT, IN buttonID INT)
@@ -2736,8 +2737,8 @@ BEGIN
         b.Ismaincol
     FROM ButtonFields b LEFT JOIN TabViewFields t ON t.FieldID = b.FieldID AND t.ModuleID = b.ModuleID
     WHERE b.ModuleID = Moduleid AND b.buttonID = buttonID AND b.IsActive = 1 ORDER BY b.RecID;
-    SELECT b.DBname AS dbname, b.Tabname AS tabname FROM ButtonFields b
-    WHERE b.ModuleID = Moduleid AND b.buttonID = buttonID AND b.IsActive = 1 ORDER BY b.RecID LIMIT 1;
+    SELECT b.DBname AS dbname, b.Tabname AS tabname, b.FieldID AS Fieldid, b.Colname AS colname FROM ButtonFields b
+    WHERE b.ModuleID = Moduleid AND b.buttonID = buttonID AND b.IsActive = 1 ORDER BY b.Ismaincol DESC, b.RecID LIMIT 1;
 END //
 
 DELIMITER ;
@@ -2887,3 +2888,27 @@ CREATE TABLE EmailTemplates (
     templateType VARCHAR(50) NOT NULL PRIMARY KEY,
     EmailTemplate TEXT NOT NULL
 );
+
+-- Issue 11, saving a forex report request (module 343): the period and report asked for (ForexReportsUpload, saved by
+-- the screen under its refno); each paid enquiry of the period gets that report ticked on its checklist.
+CREATE TABLE ForexReportsUpload (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, refno VARCHAR(50) NOT NULL, Fromdate DATE NULL, todate DATE NULL,
+    ReportType VARCHAR(100) NULL
+);
+
+CREATE TABLE ForexChecklist (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, enquiryno VARCHAR(50) NOT NULL, description VARCHAR(100) NOT NULL,
+    IsSelected BOOLEAN NOT NULL DEFAULT 0
+);
+
+-- Issue 11, saving a forex purchase (module 325): the enquiry's purchase bill (FLM_MAST, side P) with its vendor,
+-- date and currency, then its amount in rupees (its FLM_TRAN lines), which an approval is raised for.
+DELIMITER //
+CREATE PROCEDURE Getpurchasebill(IN Enquiryno VARCHAR(100))
+BEGIN
+    SELECT m.FM_DATE AS fm_date, m.FM_NAME AS Vendorname, m.FM_CUR_COD FROM FLM_MAST m
+    WHERE m.FM_SERIAL = Enquiryno AND m.FM_PUR_SOL = 'P' ORDER BY m.RecID LIMIT 1;
+    SELECT SUM(t.FT_RS_EQUL) AS Amount FROM FLM_TRAN t WHERE t.FT_SERIAL = Enquiryno AND t.FT_PUR_SOL = 'P';
+END //
+DELIMITER ;
+

@@ -18,7 +18,9 @@ CREATE TABLE ForexEnquiry (
     -- the payment and KYC links (PostDynamic 340/2395 and 2402): the agent, the customer's mail, the amount and
     -- the enquiry as the KYC page's link carries it
     userid VARCHAR(100) NOT NULL DEFAULT '', EmailID VARCHAR(200) NOT NULL DEFAULT '',
-    TotalAmount DECIMAL(18,2) NOT NULL DEFAULT 0, encrenq VARCHAR(200) NOT NULL DEFAULT ''
+    TotalAmount DECIMAL(18,2) NOT NULL DEFAULT 0, encrenq VARCHAR(200) NOT NULL DEFAULT '',
+    -- a save of the enquiry (module 340) and the reports of paid enquiries (343)
+    DeliveryCharges DECIMAL(18,2) NULL, Vendororderstatus VARCHAR(20) NULL, PayStatus VARCHAR(20) NULL
 );
 
 DELIMITER //
@@ -79,4 +81,12 @@ CREATE TABLE CurrencyList (
     RecID INT AUTO_INCREMENT PRIMARY KEY,
     VendorCode VARCHAR(50) NOT NULL, Vendor VARCHAR(200) NULL, Currencyname VARCHAR(100) NULL, CurrencyCode VARCHAR(10) NULL,
     Price DECIMAL(18,4) NULL, LastUpdate DATETIME NULL, DisplayOrder INT NULL
+);
+
+-- Issue 11, saving a forex enquiry (module 340): the vendors its currencies are bought from, saved as the screen's
+-- add-more rows; each one logged as assigned once the enquiry's vendor order is in process.
+CREATE TABLE ForexEnquiryVendor (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, Enquiryno VARCHAR(50) NOT NULL, VendorCode VARCHAR(20) NULL,
+    CurrencyRec VARCHAR(10) NULL, VendorForexQty VARCHAR(30) NULL, StaffID VARCHAR(100) NULL, CurrRecvStatus VARCHAR(10) NULL,
+    DelvStaffID VARCHAR(100) NULL, DeliveryStatus VARCHAR(10) NULL, DeliveryOTP VARCHAR(10) NULL
 );
