@@ -2912,3 +2912,18 @@ BEGIN
 END //
 DELIMITER ;
 
+
+-- Issue 11, saving an agent's payment request (module 345, grid 2267): each bill it pays and the amount asked for,
+-- PENDING until a user with voucher rights saves it, DONE once vouchered.
+CREATE TABLE BillwiseEntries (
+    payid VARCHAR(50) NOT NULL, billno VARCHAR(50) NOT NULL, amount VARCHAR(30) NULL, status VARCHAR(20) NULL,
+    PRIMARY KEY (payid, billno)
+);
+
+DELIMITER //
+CREATE PROCEDURE updatebillwiseentry(IN payid VARCHAR(50), IN billno VARCHAR(50), IN amount VARCHAR(30), IN status VARCHAR(20))
+BEGIN
+    INSERT INTO BillwiseEntries (payid, billno, amount, status) VALUES (payid, billno, amount, status)
+    ON DUPLICATE KEY UPDATE amount = VALUES(amount), status = VALUES(status);
+END //
+DELIMITER ;

@@ -356,3 +356,29 @@ CREATE TABLE Vendor_AirLineCommission (
     BasicPer DECIMAL(9,2) NULL, YQPer DECIMAL(9,2) NULL, Flat DECIMAL(18,2) NULL, CommType VARCHAR(20) NULL,
     Journey VARCHAR(50) NULL, STATUS VARCHAR(5) NULL
 );
+
+-- Issue 11, saving an agent's payment request (module 345): the request (saved by the screen under its pay_id), given
+-- by GetPayID with, once its status is APPROVED, the request again as the approved entry to book; the staff's rights
+-- (StaffAccessRights, type VOUCHER over a period) say whether the save books its voucher or leaves its bills pending.
+-- The save's stored condition (Execcond, 345/2229) marks the request's section and colour.
+CREATE TABLE Agent_Payment_Request (
+    pay_id VARCHAR(50) NOT NULL PRIMARY KEY, userid VARCHAR(100) NULL, Deposit_date DATE NULL, dbname VARCHAR(100) NULL,
+    vouchertype VARCHAR(10) NOT NULL DEFAULT '', Payment_mode VARCHAR(20) NULL, TransactionType VARCHAR(20) NULL,
+    Voucherno VARCHAR(50) NOT NULL DEFAULT '', conVoucherno VARCHAR(50) NOT NULL DEFAULT '', diffcode VARCHAR(20) NOT NULL DEFAULT '',
+    Amount DECIMAL(18,2) NULL, Remarks VARCHAR(500) NULL, BankCode VARCHAR(20) NULL, PartyCode VARCHAR(20) NULL,
+    ref_no VARCHAR(100) NULL, Accountno VARCHAR(50) NULL, STATUS VARCHAR(20) NULL,
+    SectionCode VARCHAR(20) NULL, colorcode VARCHAR(20) NULL, Colorname VARCHAR(20) NULL
+);
+
+CREATE TABLE StaffAccessRights (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, userid VARCHAR(100) NOT NULL, type VARCHAR(50) NOT NULL,
+    startdate DATE NOT NULL, enddate DATE NOT NULL, status VARCHAR(5) NOT NULL DEFAULT 'Y'
+);
+
+DELIMITER //
+CREATE PROCEDURE GetPayID(IN PayID VARCHAR(50), IN Userid VARCHAR(100))
+BEGIN
+    SELECT p.* FROM Agent_Payment_Request p WHERE p.pay_id = PayID;
+    SELECT p.pay_id FROM Agent_Payment_Request p WHERE p.pay_id = PayID AND p.STATUS = 'APPROVED';
+END //
+DELIMITER ;

@@ -85,6 +85,43 @@ namespace AdminPanelAPI.Tests
         }
 
         [Fact]
+        public async Task AnApprovedPaymentRequestLeavesItsBillsPendingWithoutVoucherRightsAndIsVoucheredWithThem()
+        {
+            string userid = Db.NewStaff("Pw-fx-6"), token = await Site.Token(userid, "Pw-fx-6"), tag = Tag(), pay = "PR" + tag, ledger = "PAYL" + tag;
+            Screen(345, "PTS_B2B", "Agent_Payment_Request", (3451, "pay_id", true, false), (3452, "STATUS", false, false));
+            Db.Scalar("PTS_B2B", "INSERT INTO Agent_Payment_Request (pay_id, Deposit_date, dbname, Payment_mode, TransactionType, Amount, Remarks, BankCode, PartyCode, ref_no, Accountno) " +
+                "VALUES (@p, '2025-06-10', @l, 'NEFT', 'RECEIVE', 1500, 'Agent deposit', '110020', 'P7001', 'UTR1', '5550001')", ("@p", pay), ("@l", ledger));
+            // The save's condition (345/2229): a request of a positive amount is saved with SUCCESS.
+            if (Convert.ToInt32(Db.Scalar("CommonDB_For_UI", "SELECT COUNT(*) FROM DynamicCondResults r WHERE r.Moduleid = 345 AND r.Button_tabid = 2229")) == 0)
+                Db.Scalar("CommonDB_For_UI", "INSERT INTO DynamicCondTables (Moduleid, Button_tabid, TableSeq, Alias, Colname, FilterField, dbname, tablename) " +
+                    "VALUES (345, 2229, 1, 'pr', 'pay_id', '3451', 'PTS_B2B', 'Agent_Payment_Request');" +
+                    "INSERT INTO DynamicCondColumns VALUES (345, 2229, 1, 1, 'pr', 'pay_id'), (345, 2229, 2, 1, 'pr', 'Amount');" +
+                    "INSERT INTO DynamicCondMapping (Moduleid, Button_tabid, Seqno, tableseq, colname, fieldtype, cond1, cond2, condmatchingseq, IsStaticValue, Defaultvalue) " +
+                    "VALUES (345, 2229, 1, 1, 'Amount', 'NUMERIC', '>', '<', '0', 1, '0');" +
+                    "INSERT INTO DynamicCondResults (Moduleid, Button_tabid, ConditionSymbol, Statuscol, Status, colorcode, colorname, dbname, tablename, maincol, MainColFieldid, sectioncode, Message) " +
+                    "VALUES (345, 2229, '>', 'STATUS', 'APPROVED', '#0ea41c', 'Green', 'PTS_B2B', 'Agent_Payment_Request', 'pay_id', '3451', 'AUTO', 'SUCCESS')");
+            Db.Scalar("Aldevex", $"CREATE DATABASE {ledger}2025");
+            foreach (var table in new[] { "Voucher", "hpparam" })
+                Db.Scalar("Aldevex", $"CREATE TABLE {ledger}2025.{table} LIKE Aldevex.{table}");
+            Db.Scalar("Aldevex", $"INSERT INTO {ledger}2025.hpparam (PAR_TYPE, Par_ID, PAR_RM_TOT) VALUES ('FA', 'BRV', 41)");
+            var bills = new { FieldID = 2267, Cols = new[] { ("VC_TYPE", "SAL", "SAL"), ("VC_VOUCHNO", "B-1", "B-2"), ("VC_VOUCHDT", "2025-05-01", "2025-05-09"), ("RequestAmount", "1000", "500") }
+                .Select(c => new { Colname = c.Item1, Values = new[] { new { Values = c.Item2 }, new { Values = c.Item3 } } }).ToArray() };
+            async Task<JToken> Approve() => await Save(userid, token, 345, new[] { Field(3451, "pay_id", pay, true), Field(3452, "STATUS", "APPROVED") }, bills);
+            string Bills() => (string)Db.Scalar("CommonDB_For_UI", "SELECT GROUP_CONCAT(CONCAT_WS(':', billno, amount, status) ORDER BY billno) FROM BillwiseEntries WHERE payid = @p", ("@p", pay));
+
+            Assert.Equal("SUCCESS", (string)(await Approve())["Resp"]);
+            Assert.Equal("B-1:1000:PENDING,B-2:500:PENDING", Bills());
+
+            Db.Scalar("PTS_B2B", "INSERT INTO StaffAccessRights (userid, type, startdate, enddate) VALUES (@u, 'VOUCHER', '2025-04-01', '2026-03-31')", ("@u", userid));
+            Assert.Equal("SUCCESS", (string)(await Approve())["Resp"]);
+            Assert.Equal("B-1:1000:DONE,B-2:500:DONE", Bills());
+            // A bank receipt: the bank debited the whole deposit, each bill credited to the party under the next BRV number.
+            Assert.Equal("D 110020  1500.00 000042;C 162010 P7001 -1000.00 B-1;C 162010 P7001 -500.00 B-2", Db.Scalar("Aldevex",
+                $"SELECT GROUP_CONCAT(CONCAT_WS(' ', VC_DR_CR, VC_CODE, VC_SUB_LED, VC_AMOUNT, VC_BLIV_NO) ORDER BY VC_SRNO SEPARATOR ';') FROM {ledger}2025.Voucher WHERE VC_TYPE = 'BRV' AND VC_PAY_TO = @p", ("@p", pay)));
+            Assert.Equal("APPROVED|000042|AUTO|Green", Db.Scalar("PTS_B2B", "SELECT CONCAT_WS('|', STATUS, Voucherno, SectionCode, Colorname) FROM Agent_Payment_Request WHERE pay_id = @p", ("@p", pay)));
+        }
+
+        [Fact]
         public async Task AVendorsBillApprovalAndMailFilterRulesAreSavedWithTheRecord()
         {
             string userid = Db.NewStaff("Pw-fx-4"), token = await Site.Token(userid, "Pw-fx-4"), vendor = "VEN" + Tag();
