@@ -22,7 +22,9 @@ CREATE TABLE ForexEnquiry (
     -- the LRS return (PostDynamic 54/2263): the sale's bill, the remitter's PAN, the FEMA purpose and country codes,
     -- and the links of the LRS zip and AD form once made
     Billno VARCHAR(50) NULL, PanNum VARCHAR(20) NULL, FemaCode VARCHAR(20) NULL, nationcode VARCHAR(10) NULL,
-    lrslink VARCHAR(500) NULL, Adformlink VARCHAR(500) NULL
+    lrslink VARCHAR(500) NULL, Adformlink VARCHAR(500) NULL,
+    -- a save of the enquiry (module 340) and the reports of paid enquiries (343)
+    DeliveryCharges DECIMAL(18,2) NULL, Vendororderstatus VARCHAR(20) NULL, PayStatus VARCHAR(20) NULL
 );
 
 DELIMITER //
@@ -89,4 +91,12 @@ CREATE TABLE CurrencyList (
 -- its value over USD's on the same day.
 CREATE TABLE ForexCurrencyHistory (
     RecID INT AUTO_INCREMENT PRIMARY KEY, CurrCode VARCHAR(10) NOT NULL, CurrDate DATE NOT NULL, CurrAmount DECIMAL(18,4) NOT NULL
+);
+
+-- Issue 11, saving a forex enquiry (module 340): the vendors its currencies are bought from, saved as the screen's
+-- add-more rows; each one logged as assigned once the enquiry's vendor order is in process.
+CREATE TABLE ForexEnquiryVendor (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, Enquiryno VARCHAR(50) NOT NULL, VendorCode VARCHAR(20) NULL,
+    CurrencyRec VARCHAR(10) NULL, VendorForexQty VARCHAR(30) NULL, StaffID VARCHAR(100) NULL, CurrRecvStatus VARCHAR(10) NULL,
+    DelvStaffID VARCHAR(100) NULL, DeliveryStatus VARCHAR(10) NULL, DeliveryOTP VARCHAR(10) NULL
 );

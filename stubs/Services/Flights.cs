@@ -29,7 +29,7 @@ namespace ServicesStandIn
                 foreach (var (sector, pax) in sectors)
                 {
                     var seed = SHA256.HashData(Encoding.UTF8.GetBytes(enquiry + "|" + sector + "|" + pax));
-                    decimal booking = 3000 + (seed[0] * 256 + seed[1]) % 9000, cancel = Math.Min(booking, 3500);
+                    decimal booking = 4000 + (seed[0] * 256 + seed[1]) % 9000, cancel = Math.Min(booking, 3500);
                     refund += booking - cancel;
                     details.Add(new JsonObject { ["Sector"] = sector, ["BookingAmount"] = booking.ToString(), ["CancelAmount"] = cancel.ToString(), ["TotalAmount"] = (booking - cancel).ToString() });
                 }
