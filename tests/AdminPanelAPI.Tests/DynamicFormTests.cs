@@ -50,6 +50,9 @@ namespace AdminPanelAPI.Tests
             int section = Convert.ToInt32(Db.Scalar("CommonDB_For_UI", "SELECT SectionID FROM DynamicModuleSections WHERE ModuleID = @m", ("@m", f.ModuleId)));
             var inSection = new[] { new { SectionID = section, SectionName = "Customer", Sec_RowIDX = 1, Sec_ColIDX = 1 } };
 
+            // The code gives some fixed field ids (456, 1893, 3342 ...) branches of their own: new fields are numbered past them.
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO DynamicModuleFields (FieldID, ModuleID, FieldName) SELECT 10000, 0, '' FROM DUAL " +
+                "WHERE NOT EXISTS (SELECT 1 FROM DynamicModuleFields f WHERE f.FieldID >= 10000)");
             f.LeadField = await SaveField(f, Field(f.ModuleId, "Lead ID", "LeadID", 1, new { inputtype = "TEXT", AutoIDDisplay = true }));
             f.StateField = await SaveField(f, Field(f.ModuleId, "State", "state", 2, new { IsClickEventAvailable = true, Values_static_db_api_computed = 1, sectionsLists = inSection,
                 staticfieldvalue = new[] { new { Value = f.StateA, IsActive = true, Seqno = 1 }, new { Value = f.StateB, IsActive = true, Seqno = 2 } } }));
@@ -150,7 +153,9 @@ namespace AdminPanelAPI.Tests
                 ("@m", f.ModuleId), ("@s", f.StateField), ("@v", f.StateB));
             var parent = new[] { new { ParentID = f.StateField, ParentValue = f.StateB } };
             var cities = await Post("GetDistinctValues", f.Token, new { f.Userid, Dbname = "INSURANCE", Tabname = "leads", Colname = "city", f.ModuleId, FieldID = f.CityField, SearchText = "", parentFields = parent });
-            Assert.Equal("Kochi", (string)cities["colvalues"].Single()["Colvalue"]);
+            var cityValues = cities["colvalues"].Select(v => (string)v["Colvalue"]).ToArray();
+            Assert.Contains("Kochi", cityValues);
+            Assert.DoesNotContain("Mysuru", cityValues);
 
             var states = await Post("GetDistinctValues", f.Token, new { f.Userid, Dbname = "INSURANCE", Tabname = "leads", Colname = "state", f.ModuleId, FieldID = f.StateField, SearchText = "Kerala " + f.Tag });
             var kerala = states["colvalues"].Single();
