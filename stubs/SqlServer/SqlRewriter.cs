@@ -115,7 +115,6 @@ namespace SqlServerStandIn
             code = JoinStrings(code, setAside);
             code = IfBlocks(code);
             code = ConcatColumns(code);
-            code = ConcatStrings(code, setAside);
 
             changesDatabase = false;
             string[] statements = code.Split(';');
@@ -153,17 +152,6 @@ namespace SqlServerStandIn
         {
             return IfBlock.Replace(code, m => "BEGIN NOT ATOMIC IF " + m.Groups["cond"].Value + " THEN " +
                 m.Groups["body"].Value.Trim().TrimEnd(';') + "; END IF; END;");
-        }
-
-        // 'text' + name and name + 'text' (string concatenation) → CONCAT('text', name).
-        private static readonly Regex Concat = new Regex($@"(\u0001\d+\u0002)\s*\+\s*({Name}(?:\.{Name})?)|(?<![\w$#@`.])({Name}(?:\.{Name})?)\s*\+\s*(\u0001\d+\u0002)", Options);
-
-        private static string ConcatStrings(string code, List<string> setAside)
-        {
-            bool IsText(string marker) => setAside[int.Parse(marker.Trim('\u0001', '\u0002'))].StartsWith("'");
-            return Concat.Replace(code, m => m.Groups[1].Success
-                ? (IsText(m.Groups[1].Value) ? "CONCAT(" + m.Groups[1].Value + ", " + m.Groups[2].Value + ")" : m.Value)
-                : (IsText(m.Groups[4].Value) ? "CONCAT(" + m.Groups[3].Value + ", " + m.Groups[4].Value + ")" : m.Value));
         }
 
         // SELECT TOP n ... → SELECT ... LIMIT n, when the SELECT is not inside parentheses.
