@@ -317,6 +317,12 @@ namespace AdminPanelAPI
                         Result = "DISQUALIFIED";
                     }
                     updateAwdQry = "update ExamsSharedWithPOS set examstatus='COMPLETED',MarksObtained='" + marks.ToString() + "',Result='" + Result + "' where ExamRefCode='" + ExamRefcode + "' and userid='" + Userid + "'";
+                    using (SqlConnection dbCon = new SqlConnection(connectionStrings))
+                    using (SqlCommand cmd = new SqlCommand(updateAwdQry, dbCon))
+                    {
+                        dbCon.Open();
+                        cmd.ExecuteNonQuery();
+                    }
                 }
                 else
                 {

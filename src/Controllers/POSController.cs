@@ -217,6 +217,7 @@ namespace AdminPanelAPI.Controllers
                 if (myclass.Value.Contains("_"))
                 {
                     string[] arr = myclass.Value.Split('_');
+                    resp = "";
                     for (int i = 0; i < arr.Length; i++)
                     {
                         string item = arr[i].ToString();

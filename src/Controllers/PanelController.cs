@@ -165,7 +165,7 @@ namespace AdminPanelAPI.Controllers
                             for (int i = 0; i < dtsupview.Rows.Count; i++)
                             {
                                 int inscount = 0;
-                                if (dtsupview.Rows[i]["productname"].ToString().ToUpper() == prodType.producttype.ToUpper() && dtsupview.Rows[i]["productname"].ToString().ToUpper() == prodType.producttype.ToUpper())
+                                if (dtsupview.Rows[i]["productname"].ToString().ToUpper() == prodType.producttype.ToUpper())
                                 {
                                     Suppliers sup = new Suppliers();
                                     sup.SupplierName = dtsupview.Rows[i]["supname"].ToString();

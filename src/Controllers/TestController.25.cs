@@ -246,7 +246,7 @@ namespace AdminPanelAPI.Controllers
                         else
                         {
                             uploadfileondropbox(myclass.Base64string, myclass.FileName, filepath);
-                            string FileLink = "https://mailread.files.example/api/proposal/GetFile?FilePath=" + filepath;
+                            string FileLink = System.Configuration.ConfigurationManager.AppSettings["MailReadFilesURL"] + "api/proposal/GetFile?FilePath=" + filepath;
                             if (myclass.RecordID != null)
                             {
                                 if (myclass.RecordID.Length > 0)
@@ -451,7 +451,7 @@ namespace AdminPanelAPI.Controllers
                     return Request.CreateResponse(HttpStatusCode.Created, "Invalid File Name");
                 }
                 uploadfileondropbox(myclass.Base64string, myclass.FileName, downlink);
-                string shpath = "https://mailread.files.example/api/proposal/GetFile?FilePath=" + downlink;
+                string shpath = System.Configuration.ConfigurationManager.AppSettings["MailReadFilesURL"] + "api/proposal/GetFile?FilePath=" + downlink;
                 if (myclass.RecordID != null)
                 {
                     if (myclass.RecordID.Length > 0)

@@ -107,7 +107,7 @@ namespace AdminPanelAPI.Controllers
                 String vicicmpapass = ds.Tables[0].Rows[0]["PhonePass"].ToString();
                 String diallcalla = ds.Tables[1].Rows[0]["phone1"].ToString();
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                String strdialcall = System.Configuration.ConfigurationManager.AppSettings["ViciDialURL"] + "agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=2001&function=external_dial&value=5550100199&phone_code=1&search=YES&preview=NO&focus=YES";
+                String strdialcall = System.Configuration.ConfigurationManager.AppSettings["ViciDialURL"] + "agc/api.php?source=test&user=API_USER&pass=API_PASSWORD&agent_user=" + strdialuser + "&function=external_dial&value=" + Uri.EscapeDataString(diallcalla ?? "") + "&phone_code=1&search=YES&preview=NO&focus=YES";
                 var client = new RestClient(strdialcall);
                 client.Timeout = -1;
                 var request = new RestRequest(Method.POST);
@@ -146,6 +146,7 @@ namespace AdminPanelAPI.Controllers
                 var request = new RestRequest(Method.POST);
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 IRestResponse response = client.Execute(request);
+                strresp = response.Content.ToString();
                 string[] status = response.Content.ToString().Split(':');
                 if (status[0].ToString().ToUpper().Trim() == "SUCCESS")
                 {

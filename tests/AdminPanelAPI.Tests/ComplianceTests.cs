@@ -246,12 +246,13 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(tan, Db.Scalar("CommonDB_For_UI", "SELECT tannum FROM TDS_TXTReportstatus WHERE job_id = @j AND status = 'succeeded' AND txt_url LIKE '%return.txt'", ("@j", job)));
 
             Assert.Equal("Upload CSI File with name jobid", (string)(await Button(userid, token, "3092", ("2886", company), ("3093", job))).Body["Message"]);
-            string csi = System.IO.Path.Combine(Site.Root, ".run", "Hosting", "AdminPanel", "LIVETDS", tag + ".csi");
-            System.IO.File.WriteAllText(csi, "TAN:" + tan + "\r\nCHALLANNO:" + tag + "\r\n");
-            Db.Scalar("CommonDB_For_UI", "UPDATE TDS_TXTReportstatus SET csiurl = @u WHERE job_id = @j", ("@u", new Uri(csi).AbsoluteUri), ("@j", job));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO CompanyProfile (refcompany, company, Tan) VALUES (@c, @c, @t)", ("@c", company), ("@t", tan));
+            string csi = Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(company + "\r\nTAN:" + tan + "\r\nCHALLANNO:" + tag + "\r\n"));
+            Assert.Equal("", (string)(await Site.PostJson("api/Login/UploadFile", new { Userid = userid, Base64string = csi, FileName = job + ".csi", RecordID = job, ModuleID = 80 }, token)).Body["ErrorMsg"]);
             Assert.Equal("Uploaded", (string)(await Button(userid, token, "3092", ("2886", company), ("3093", job))).Body["Message"]);
             string txt = System.IO.File.ReadAllText(System.IO.Path.Combine(Site.Root, ".run", "Hosting", "AdminPanel", "LIVETDS", job + "_txtfile.txt"));
             Assert.Contains("^CD^1^" + tag + "^0510308^", txt);
+            Assert.Contains("CHALLANNO:" + tag, System.IO.File.ReadAllText(System.IO.Path.Combine(Site.Root, ".run", "Hosting", "AdminPanel", "LIVETDS", job + "_csifile.csi")));
             string fvu = (string)Db.Scalar("CommonDB_For_UI", "SELECT fvu_job_id FROM TDS_TXTReportstatus WHERE job_id = @j AND txtuploadurl LIKE '%return.txt'", ("@j", job));
             Assert.NotNull(await Services.LogLine("PUT /tds/files/" + fvu + "/challans.csi"));
         }

@@ -66,7 +66,7 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("NA", (string)invalid);
             string pan = Services.NewPan();
             var (_, several) = await Site.PostJson("api/Login/CheckPanOperativeStatus", new { Userid = userid, Value = pan + "_BAD9" }, token);
-            Assert.Equal("NA" + pan + "_OPERATIVE|BAD9_INVALID|", (string)several);
+            Assert.Equal(pan + "_OPERATIVE|BAD9_INVALID|", (string)several);
             var (_, other) = await Site.PostJson("api/Login/CheckPanOperativeStatus", new { Userid = "someone@else", Value = pan }, token);
             Assert.Equal("Invalid User/Session Expired", (string)other);
         }
@@ -143,18 +143,20 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("SUCCESS: external_pause function set - PAUSE|" + vici, await Post("Setstatus", token, new { Userid = userid, RecordID = lead, Value = "PAUSE" }));
             Assert.Equal("SUCCESS: external_dial function set - " + phone + "|" + vici + "|" + lead, await Post("DialLead", token, new { Userid = userid, RecordID = lead }));
             Assert.StartsWith("ERROR: agent_user is in a call", await Post("DialLead", token, new { Userid = userid, RecordID = lead }));
-            await Post("HangUp", token, new { Userid = userid, RecordID = lead });
+            Assert.Equal("SUCCESS: external_hangup function set - " + phone + "|" + vici, await Post("HangUp", token, new { Userid = userid, RecordID = lead }));
+            Assert.Equal("ERROR: agent_user has no call to hang up - " + vici, await Post("HangUp", token, new { Userid = userid, RecordID = lead }));
             Assert.StartsWith("SUCCESS: external_dial", await Post("DialLead", token, new { Userid = userid, RecordID = lead }));
             Assert.Equal("", await Post("Setstatus", token, new { Userid = "someone@else", RecordID = lead, Value = "RESUME" }));
         }
 
         [Fact]
-        public async Task ManualDialDialsTheFixedNumberForAgent2001()
+        public async Task ManualDialDialsTheLeadsNumberForItsAgent()
         {
-            var (userid, token, lead) = await Agent("2001");
+            string vici = "7" + new Random().Next(100000, 999999);
+            var (userid, token, lead) = await Agent(vici);
+            string phone = (string)Db.Scalar("OUTBOUNDCALLS", "SELECT phone1 FROM call_data WHERE record_id = @id", ("@id", lead));
             await Post("Setstatus", token, new { Userid = userid, RecordID = lead, Value = "PAUSE" });
-            Assert.Equal("SUCCESS: external_dial function set - 5550100199|2001|", await Post("ManualDial", token, new { Userid = userid, RecordID = lead }));
-            await Post("HangUp", token, new { Userid = userid, RecordID = lead });
+            Assert.Equal("SUCCESS: external_dial function set - " + phone + "|" + vici + "|", await Post("ManualDial", token, new { Userid = userid, RecordID = lead }));
         }
     }
 

@@ -122,7 +122,7 @@ namespace AdminPanelAPI.Tests
             Assert.StartsWith("Question ", (string)first["QuestionText"]);
             Assert.Equal(3, Count("INSURANCE", "SELECT COUNT(DISTINCT RecnumQues) FROM ExamQuestionsAssigned WHERE examrefcode = @k", exam));
 
-            Answer(userid, exam, 2, "B", 1);
+            Answer(userid, exam, 2, "B", 25);
             var move = new { Userid = userid, ExamRefCode = exam, ModuleCode = module, QuestionNumber = "1", InputType = "NEXT", ExamToken = (string)first["Examtoken"] };
             JToken second = await Post("BindQuestion", move, token);
             Assert.Equal("2", (string)second["QuestionNumber"]);
@@ -133,6 +133,8 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("20", (string)finished["Marksobtained"]);
             Assert.Equal("Qualified", (string)finished["Result"]);
             Assert.Equal(1, Count("INSURANCE", "SELECT COUNT(*) FROM POS_ActivityLogs WHERE TrainingSession = @k AND ActivityType = 'EXAM FINISHED'", exam));
+            JToken done = (await Post("GetExamList", new { Userid = userid }, token))["Table"].Single();
+            Assert.Equal("COMPLETED|25|QUALIFIED", string.Join("|", done["examstatus"], done["MarksObtained"], done["Result"]));
             Assert.Equal("SUCCESS", (string)await Post("AssignExam", new { Userid = userid }, token));
         }
 
