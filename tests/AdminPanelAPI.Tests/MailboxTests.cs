@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Mail;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -9,7 +8,7 @@ using Xunit;
 namespace AdminPanelAPI.Tests
 {
     // A signed-in user with a mailbox of its own: an EmailList row naming a fresh inbox table (made like
-    // EmailHtml's Inbox) and the mailbox's login on the IMAP server.
+    // EmailHtml's Inbox), which is its sent table too, and the mailbox's login on the IMAP server.
     public class Mailbox
     {
         public string User, Token, Table;
@@ -27,7 +26,7 @@ namespace AdminPanelAPI.Tests
 
         public static void AddMailbox(string emailId, string table, string mailType)
         {
-            Db.Scalar("INSURANCE", "INSERT INTO EmailList (userid, EmailPass, InboxTable, SentTable, MailType) VALUES (@u, 'Mail-pw-1', @t, 'sent', @m)",
+            Db.Scalar("INSURANCE", "INSERT INTO EmailList (userid, EmailPass, InboxTable, SentTable, MailType) VALUES (@u, 'Mail-pw-1', @t, @t, @m)",
                 ("@u", emailId), ("@t", table), ("@m", mailType));
             Db.Scalar("EmailHtml", $"CREATE TABLE IF NOT EXISTS {table} LIKE Inbox");
             Db.Scalar("EmailHtml", $"CREATE TABLE IF NOT EXISTS {table}_files LIKE Inbox_files");
@@ -221,19 +220,26 @@ namespace AdminPanelAPI.Tests
         }
 
         [Fact]
-        public async Task AConversationFetchesItsAttachmentFromTheMailServer()
+        public async Task AMailSentToItselfIsSyncedIntoInboxAndSentAndItsAttachmentFetchedFromTheMailServer()
         {
             var box = await Mailbox.New();
-            string file = box.Table + ".txt";
-            using (var message = new MailMessage("sender@vendor.example", box.User, "Statement", "see attached"))
-            using (var smtp = new SmtpClient("127.0.0.1", 10025))
-            {
-                message.Attachments.Add(new Attachment(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("balance 42")), file));
-                smtp.Send(message);
-            }
-            box.Mail(0, "INBOX", "Statement", "see attached");
-            Db.Scalar("EmailHtml", $"INSERT INTO {box.Table}_files (MSGNUM, FolderPath, filename, FILEPATH) VALUES (0, 'INBOX', @f, @p)", ("@f", file), ("@p", "att/" + file));
-            JToken thread = await box.Post("GetMessageDetailsConversation", new { Userid = box.User, FolderName = "INBOX", Msgnum = "0", Subject = "Statement" });
+            string file = box.Table + ".txt", sent = Path.Combine(Site.Root, ".run", "mail", box.User, ".Sent Items", "cur");
+            await box.Post("SendEmail", new { Userid = box.User, To = box.User, CC = "", BCC = "", Subject = "Statement", BodyText = "<p>see attached</p>",
+                Attachments = new[] { new { Filename = file, base64string = "data:text/plain;base64," + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("balance 42")) } } });
+            for (int i = 0; i < 100 && !(Directory.Exists(sent) && Directory.GetFiles(sent).Any()); i++)
+                await Task.Delay(100);
+            JToken list = null;
+            for (int i = 0; i < 100 && (list == null || !list["emailLists"].Any()); i++)
+                list = await box.Post("GetMailList", new { Userid = box.User, MailboxType = "Inbox", PageNumber = 0 });
+            JToken mail = list["emailLists"].Single();
+            Assert.Equal(box.User + ",", (string)mail["FROMMAIL"]);
+            JToken opened = await box.Post("GetMessageDetails", new { Userid = box.User, FolderName = (string)mail["FolderName"], Msgnum = (string)mail["MSGNUM"] });
+            Assert.Equal("<p>see attached</p>", ((string)opened["HtmlBodyPath"]).TrimEnd());
+            Assert.Equal("balance 42", await new System.Net.Http.HttpClient().GetStringAsync((string)opened["Attachments"].Single()["DownloadURL"]));
+            JToken sentList = await box.Post("GetMailList", new { Userid = box.User, MailboxType = "Sent Items", PageNumber = 0 });
+            Assert.Equal("Statement", (string)sentList["emailLists"].Single()["SUBJECT"]);
+
+            JToken thread = await box.Post("GetMessageDetailsConversation", new { Userid = box.User, FolderName = (string)mail["FolderName"], Msgnum = (string)mail["MSGNUM"], Subject = "Statement" });
             JToken attachment = thread["MessageResponses"].Single()["Attachments"].Single();
             Assert.Equal("https://logpanel.example/FILES/" + file, (string)attachment["DownloadLink2"]);
             Assert.Equal("balance 42", File.ReadAllText(Path.Combine(Site.Root, ".run", "Hosting", "AdminPanelAPI", "FILES", file)));
