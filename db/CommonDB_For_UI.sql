@@ -1157,7 +1157,9 @@ BEGIN
 END //
 
 -- The new menu: the headers, main menus and submenus that hold a submenu the user may open, with their
--- styles, the header bar's items and values, and the menu colours.
+-- styles, the header bar's items and values, and the menu colours. The caller reads the search-box colour
+-- from the first value row and the menu colours from one row, so a panel without values or colours gets a
+-- blank value row and the default colours.
 CREATE PROCEDURE GetMenuItemsNew(IN UserID VARCHAR(100), IN ProjectType INT)
 BEGIN
     SELECT h.HeadingID, h.HeaderName, h.SortOrder AS Seqno, h.FontName, h.FontSize, h.Headerbgcolor, h.HeaderFontColor,
@@ -1188,9 +1190,13 @@ BEGIN
     WHERE u.UserID = UserID AND h.PanelID = ProjectType
     ORDER BY s.SubMenuSequenceNo;
     SELECT i.ItemID, i.ItemType, i.Itemname AS ItemName, i.itemiconpath AS ItemIconPath FROM PanelHeaderItems i WHERE i.PanelID = ProjectType ORDER BY i.ItemID;
-    SELECT v.itemid AS ItemID, v.displayValue AS DisplayValue, v.ValueIconPathUrl AS ValueIconPathURL, v.ValueID, v.Searchboxbgcolor
-    FROM PanelHeaderItemValues v WHERE v.PanelID = ProjectType ORDER BY v.ValueID;
-    SELECT c.MenuColor, c.Hovercolor FROM MenuColors c WHERE c.ProjectType = ProjectType;
+    SELECT v.itemid AS ItemID, v.displayValue AS DisplayValue, v.ValueIconPathUrl AS ValueIconPathURL, v.ValueID,
+           IF(v.Searchboxbgcolor = '', '#111827', v.Searchboxbgcolor) AS Searchboxbgcolor
+    FROM PanelHeaderItemValues v WHERE v.PanelID = ProjectType
+    UNION ALL SELECT NULL, '', '', 0, '#111827' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM PanelHeaderItemValues v WHERE v.PanelID = ProjectType)
+    ORDER BY ValueID;
+    SELECT IFNULL(MAX(c.MenuColor), '#0F172A') AS MenuColor, IFNULL(MAX(c.Hovercolor), '#2563EB') AS Hovercolor
+    FROM MenuColors c WHERE c.ProjectType = ProjectType;
 END //
 
 DELIMITER ;
@@ -2931,4 +2937,47 @@ BEGIN
     INSERT INTO BillwiseEntries (payid, billno, amount, status) VALUES (payid, billno, amount, status)
     ON DUPLICATE KEY UPDATE amount = VALUES(amount), status = VALUES(status);
 END //
+DELIMITER ;
+
+-- Issue 26: the finance drill-down of a calendar event (GetTransactions/GetTransactionsENC, InputType CALENDER) and
+-- the marketing workbook import (UploadTransWithMapping, InputType DIGITALMARKETING).
+-- The table an upload type's rows go to (its database, table and key column, Colname).
+CREATE TABLE UploadExcelTables (
+    InputType VARCHAR(50) NOT NULL PRIMARY KEY,
+    Dbname VARCHAR(100) NOT NULL,
+    tabname VARCHAR(100) NOT NULL,
+    Colname VARCHAR(100) NOT NULL
+);
+
+DELIMITER //
+
+-- The approvals that a compliance event (sno) stands for, as the calendar colours it: due on its date, paid to its
+-- type (TDS, ESIC, EPF) as Govt. Tax, on account of its company.
+CREATE PROCEDURE GetCalenderList(IN sno VARCHAR(20))
+BEGIN
+    SELECT a.due_date AS TransDate, CONCAT_WS(' ', a.app_id, a.payment_type, a.status) AS Description, 'DR' AS DrCr, a.amount AS Amount
+    FROM CalenderEvents e
+    JOIN INSURANCE.approvals a ON a.due_date = e.dateflag AND a.company = e.Type AND a.payment_type = 'Govt. Tax'
+        AND a.account_of = e.Company_name
+    WHERE e.sno = sno
+    ORDER BY a.due_date, a.app_id;
+END //
+
+-- The upload type's table, then its columns.
+CREATE PROCEDURE GetDbtabdetails_UploadExcel(IN InputType VARCHAR(50))
+BEGIN
+    SELECT u.Dbname, u.tabname, u.Colname FROM UploadExcelTables u WHERE u.InputType = InputType;
+    SELECT c.COLUMN_NAME AS colname
+    FROM UploadExcelTables u JOIN information_schema.COLUMNS c ON c.TABLE_SCHEMA = u.Dbname AND c.TABLE_NAME = u.tabname
+    WHERE u.InputType = InputType
+    ORDER BY c.ORDINAL_POSITION;
+END //
+
+-- The next RecordID of the upload type (IDCounters above).
+CREATE PROCEDURE GenerateUniqueID(IN InputType VARCHAR(50))
+BEGIN
+    INSERT INTO IDCounters (IDTypeSearch, IDCounter) VALUES (InputType, 1) ON DUPLICATE KEY UPDATE IDCounter = IDCounter + 1;
+    SELECT c.IDCounter AS RecordID FROM IDCounters c WHERE c.IDTypeSearch = InputType;
+END //
+
 DELIMITER ;

@@ -440,8 +440,9 @@ DELIMITER ;
 -- approvals, their attachments and the group companies (with their ledger, aldevex_name) that they
 -- are paid on account of; the approvals to notify; the calendar's session check.
 -- Status runs Pending -> Verified -> Approved, or Rejected; an open approval is neither of the last two.
+-- app_id is AP + year + month + a running number (AP2026165054), given on insert (see the end of this file).
 CREATE TABLE approvals (
-    app_id INT AUTO_INCREMENT PRIMARY KEY,
+    app_id VARCHAR(30) NOT NULL PRIMARY KEY,
     payment_type VARCHAR(100) NOT NULL DEFAULT '',
     paymentfor VARCHAR(100) NOT NULL DEFAULT '',
     amount DECIMAL(18,2) NOT NULL DEFAULT 0,
@@ -508,7 +509,7 @@ CREATE TABLE approvals (
 
 CREATE TABLE ApprovalFiles (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
-    app_id INT NOT NULL,
+    app_id VARCHAR(30) NOT NULL,
     FileName VARCHAR(300) NOT NULL,
     FileLink VARCHAR(1000) NOT NULL,
     UploadDate DATETIME NOT NULL
@@ -527,11 +528,12 @@ BEGIN
     ORDER BY a.status;
 END //
 
+-- An open status counts the approvals due by EndDate, as the dashboard's STATUS counts do.
 CREATE PROCEDURE GetApprovalsCompany(IN UserID VARCHAR(100), IN EndDate DATE, IN Status VARCHAR(30))
 BEGIN
     SELECT a.company AS COMPANY, COUNT(*) AS cnt
     FROM approvals a
-    WHERE a.status = Status
+    WHERE a.status = Status AND (a.status IN ('Approved', 'Rejected') OR a.due_date <= EndDate)
     GROUP BY a.company
     ORDER BY a.company;
 END //
@@ -1119,7 +1121,7 @@ DELIMITER ;
 -- fname column); an extracted one is marked fname 'Done'.
 CREATE TABLE approval_pdf (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
-    app_id INT NOT NULL,
+    app_id VARCHAR(30) NOT NULL,
     type VARCHAR(50) NOT NULL,
     FileLink VARCHAR(1000) NOT NULL,
     filename VARCHAR(300) NOT NULL DEFAULT '',
@@ -1138,7 +1140,7 @@ CREATE TABLE other_gst_number_data (
 -- through approvals, matched against the GSTR-2A lines by bill number and supplier GSTIN; CreateDatefy
 -- moves a bill's FilePeriodFrom/FilePeriodTo to the month the supplier filed it in.
 CREATE TABLE ApprovalsGST (
-    app_id INT AUTO_INCREMENT PRIMARY KEY,
+    app_id VARCHAR(30) NOT NULL PRIMARY KEY,
     account_of VARCHAR(200) NOT NULL DEFAULT '',
     billno VARCHAR(100) NOT NULL DEFAULT '',
     billdate DATE NULL,
@@ -1248,7 +1250,7 @@ DELIMITER ;
 
 -- Issue 13, bank statement import (api/Login/UploadTransWithMapping): the ledger (Aldevex master name) and
 -- head of a bank account, and the approvals that a statement line may pay (same amount, due within a week
--- either side of the line's date; the approval id named in the narration first when there is one).
+-- either side of the line's date; only the approval whose id the narration names when it names one).
 DELIMITER //
 
 CREATE PROCEDURE GetAldevexCode(IN Type VARCHAR(20), IN Number VARCHAR(50))
@@ -1264,7 +1266,7 @@ BEGIN
     SELECT a.app_id AS App_id, IFNULL(a.AldevexCode, '') AS vccode, IFNULL(a.sub_drpdwn, '') AS Subled
     FROM approvals a
     WHERE a.amount = amount AND a.due_date BETWEEN stdate AND enddate
-      AND (apid = '' OR CAST(a.app_id AS CHAR) = apid)
+      AND (apid = '' OR a.app_id = apid)
     ORDER BY a.app_id;
 END //
 
@@ -1330,7 +1332,8 @@ CREATE TABLE IRDetails (
     ComID VARCHAR(50) NOT NULL PRIMARY KEY,
     party VARCHAR(100) NOT NULL, com_type VARCHAR(20) NOT NULL, basic DECIMAL(18,2) NOT NULL, Total DECIMAL(18,2) NOT NULL,
     st_date DATE NOT NULL, end_date DATE NOT NULL, party_tds DECIMAL(18,2) NOT NULL, final_com_amt DECIMAL(18,2) NOT NULL,
-    TDS_PER VARCHAR(10) NOT NULL, SectionCode VARCHAR(10) NOT NULL
+    TDS_PER VARCHAR(10) NOT NULL, SectionCode VARCHAR(10) NOT NULL,
+    Status VARCHAR(10) NULL, Vouchno VARCHAR(50) NULL, Remarks VARCHAR(1000) NULL
 );
 
 DELIMITER //
@@ -1380,11 +1383,12 @@ CREATE PROCEDURE CreateAPSalary(IN checker VARCHAR(100), IN payment_type VARCHAR
     IN Month_chg_apply VARCHAR(50), IN gst_frm VARCHAR(50), IN gst_to VARCHAR(50), IN gst_verify VARCHAR(50), IN report_type VARCHAR(100),
     IN gst_rate VARCHAR(50), IN AldevexCode VARCHAR(100), IN FilePeriodFrom VARCHAR(50), IN FilePeriodTo VARCHAR(50))
 BEGIN
-    INSERT INTO approvals (checker, payment_type, amount, due_date, company, status, account_of, person_id, period_frm, period_to,
+    DECLARE id VARCHAR(30) DEFAULT NextApprovalID();
+    INSERT INTO approvals (app_id, checker, payment_type, amount, due_date, company, status, account_of, person_id, period_frm, period_to,
         gst_input, Bank_chg_apply, Month_chg_apply, gst_frm, gst_to, gst_verify, report_type, gst_rate, AldevexCode, FilePeriodFrom, FilePeriodTo)
-    VALUES (checker, payment_type, amount, due_date, company, status, account_of, person_id, period_frm, period_to,
+    VALUES (id, checker, payment_type, amount, due_date, company, status, account_of, person_id, period_frm, period_to,
         gst_input, Bank_chg_apply, Month_chg_apply, gst_frm, gst_to, gst_verify, report_type, gst_rate, AldevexCode, FilePeriodFrom, FilePeriodTo);
-    SELECT LAST_INSERT_ID() AS APPID;
+    SELECT id AS APPID;
 END //
 
 DELIMITER ;
@@ -1755,6 +1759,53 @@ BEGIN
         IFNULL(vengstnumber, ''), IFNULL(NULLIF(report_type, ''), 'GSTR-2'), IFNULL(NULLIF(gst_input, ''), 'yes'), NULLIF(gst_frm, ''),
         IFNULL(NULLIF(gston, ''), 0), IFNULL(NULLIF(rate, ''), 0), IFNULL(NULLIF(cgst, ''), 0), IFNULL(NULLIF(sgst, ''), 0),
         IFNULL(NULLIF(igst, ''), 0), IFNULL(NULLIF(billamount, ''), 0), NULLIF(fileperiodfrom, ''), NULLIF(fileperiodto, ''));
+END //
+
+DELIMITER ;
+
+-- Issue 26: the finance drill-down of a notification (GetTransactions/GetTransactionsENC, InputType NOTIFICATION),
+-- approval ids, and what a bank statement's line paid (UploadTransWithMapping's ApproveApproval).
+DELIMITER //
+
+-- The open approvals of the notification's payee (Value, its Category) due by Today, as CalcNotification counts them.
+CREATE PROCEDURE GetNotificationTransactions(IN Value VARCHAR(200), IN InputType VARCHAR(50), IN Userid VARCHAR(100), IN Today DATE)
+BEGIN
+    SELECT a.due_date AS TransDate, CONCAT_WS(' ', a.app_id, a.payment_type, a.status) AS Description, 'DR' AS DrCr, a.amount AS Amount
+    FROM approvals a
+    WHERE a.company = Value AND a.status NOT IN ('Approved', 'Rejected') AND a.due_date <= Today
+    ORDER BY a.due_date, a.app_id;
+END //
+
+-- The next approval id: AP, the year, the month and the next number of the APPROVAL counter (AP2026165054).
+CREATE FUNCTION NextApprovalID() RETURNS VARCHAR(30)
+BEGIN
+    INSERT INTO IDCounters (InputType, cnt) VALUES ('APPROVAL', 1) ON DUPLICATE KEY UPDATE cnt = IDCounters.cnt + 1;
+    RETURN CONCAT('AP', YEAR(NOW()), MONTH(NOW()), (SELECT c.cnt FROM IDCounters c WHERE c.InputType = 'APPROVAL'));
+END //
+
+-- An approval inserted without an id gets the next one.
+CREATE TRIGGER approvals_app_id BEFORE INSERT ON approvals FOR EACH ROW
+BEGIN
+    IF IFNULL(NEW.app_id, '') = '' THEN
+        SET NEW.app_id = NextApprovalID();
+    END IF;
+END //
+
+-- A voucher posted for an approval (APPROVAL), an IR entry (AGTCOM) or an agent's payment request (PAYID): the
+-- id is marked paid with the voucher; an approval adds the amount paid and the remark to its remarks.
+CREATE PROCEDURE CheckIDForApprove(IN vouchno VARCHAR(50), IN type VARCHAR(10), IN amount VARCHAR(30), IN appid VARCHAR(50),
+    IN IDType VARCHAR(20), IN Paymentdate VARCHAR(30), IN Message VARCHAR(1000), IN Userid VARCHAR(100))
+BEGIN
+    IF IDType = 'APPROVAL' THEN
+        UPDATE approvals a SET a.status = 'Approved', a.amount_paid = a.amount_paid + amount, a.yatravouchno = vouchno,
+            a.yatravouchertype = type, a.remarks = CONCAT_WS(' ', NULLIF(a.remarks, ''), Message)
+        WHERE a.app_id = appid;
+    ELSEIF IDType = 'AGTCOM' THEN
+        UPDATE IRDetails i SET i.Status = 'PAID', i.Vouchno = vouchno, i.Remarks = Message WHERE i.ComID = appid;
+    ELSEIF IDType = 'PAYID' THEN
+        UPDATE PTS_B2B.Agent_Payment_Request p SET p.STATUS = 'APPROVED', p.Voucherno = vouchno, p.vouchertype = type
+        WHERE p.pay_id = appid;
+    END IF;
 END //
 
 DELIMITER ;

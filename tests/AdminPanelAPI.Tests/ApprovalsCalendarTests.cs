@@ -18,7 +18,7 @@ namespace AdminPanelAPI.Tests
         {
             return Db.Scalar("INSURANCE", "INSERT INTO approvals (payment_type, paymentfor, amount, amount_paid, due_date, company, account_of, " +
                 "period_frm, period_to, sub_drpdwn, label1, billno, remarks) VALUES ('Govt. Tax', 'TDS Payment', @amount, @paid, @due, @payee, " +
-                "@account, @due, @due, '194C', 'Q3', @billno, 'deposit'); SELECT LAST_INSERT_ID()",
+                "@account, @due, @due, '194C', 'Q3', @billno, 'deposit') RETURNING app_id",
                 ("@amount", amount), ("@paid", paid), ("@due", due), ("@payee", payee), ("@account", accountOf), ("@billno", billno)).ToString();
         }
 
@@ -99,6 +99,19 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("Approved:1 Rejected:1", string.Join(" ", after["AllApprovals"].Select(s => s["Status"] + ":" + s["Count"])));
             Assert.Equal("Approved|194C", Db.Scalar("INSURANCE", "SELECT CONCAT(status, '|', sub_drpdwn) FROM approvals WHERE app_id = @id", ("@id", approvedId)));
             Assert.Equal("Rejected", Db.Scalar("INSURANCE", "SELECT status FROM approvals WHERE app_id = @id", ("@id", rejectedId)));
+        }
+
+        [Fact]
+        public async Task ThePendingCountsOfACompanyLeaveOutApprovalsNotYetDue()
+        {
+            string userid = Db.NewStaff("Pw-appr-5"), token = await Site.Token(userid, "Pw-appr-5");
+            string payee = Approvals.Key("Payee");
+            Approvals.New(payee, "Group A", DateTime.Today.AddDays(-1));
+            Approvals.New(payee, "Group A", DateTime.Today.AddDays(30));
+
+            var (_, board) = await Site.PostJson("api/Login/ApprovalDashBoard", new { Userid = userid, SearchKey = payee }, token);
+            var pending = board["StatusApprovals"].Single();
+            Assert.Equal("1|1", pending["Count"] + "|" + pending["companies"].Single(c => (string)c["CompanyName"] == payee)["Count"]);
         }
 
         [Fact]

@@ -297,7 +297,7 @@ namespace AdminPanelAPI.Tests
                 ("@id", id), ("@c", company), ("@g", gstin));
             Db.Scalar("PTS_B2B", "INSERT INTO agent_gst_entry (invoice_id, companyname, invoice_no, invoice_date, gst_number, gst_on, gst_rate, InvPeriodFrom) VALUES (@id, @c, @n, '2025-07-10', @p, 500, 18, '2025-07-10')",
                 ("@id", id + 1), ("@c", company), ("@n", "GT-" + id), ("@p", party));
-            Db.Scalar("INSURANCE", "INSERT INTO ApprovalsGST (account_of, billno, billdate, vengstnumber, gst_on, gst_rate, FilePeriodFrom, FilePeriodTo) VALUES (@c, @n, '2025-07-05', @p, 700, 18, '2025-07-05', '2025-07-31')",
+            Db.Scalar("INSURANCE", "INSERT INTO ApprovalsGST (app_id, account_of, billno, billdate, vengstnumber, gst_on, gst_rate, FilePeriodFrom, FilePeriodTo) VALUES (@n, @c, @n, '2025-07-05', @p, 700, 18, '2025-07-05', '2025-07-31')",
                 ("@c", company), ("@n", "AP-" + id), ("@p", party));
             var (_, diff) = await Press("1614", "", "DIFF");
             Assert.Equal("Report Generated", (string)diff["Message"]);

@@ -30,8 +30,9 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(2768, (int)body["FieldID"]);
             Assert.Equal("i.pdf|o.pdf||n.pdf", string.Join("|", new[] { "Invoice", "OurLedger", "VendorLedger", "Others" }.Select(c => (string)body["Table"].Single()[c])));
 
-            int gst = Convert.ToInt32(Db.Scalar("INSURANCE", "INSERT INTO ApprovalsGST (billno, gst_rate) VALUES ('B-7', 18); SELECT LAST_INSERT_ID()"));
-            body = await Post(userid, token, "334", "2777", ("1887", gst.ToString()));
+            string gst = "AP" + code;
+            Db.Scalar("INSURANCE", "INSERT INTO ApprovalsGST (app_id, billno, gst_rate) VALUES (@a, 'B-7', 18)", ("@a", gst));
+            body = await Post(userid, token, "334", "2777", ("1887", gst));
             Assert.Equal("B-7", (string)body["Table"].Single()["billno"]);
 
             // The GST entries of a company's GSTIN: its GSTR-2 lines of the period.

@@ -200,6 +200,22 @@ namespace AdminPanelAPI.Tests
         }
 
         [Fact]
+        public async Task GetMenuItems2GivesPanelsMadeThroughTheRoutesTheDefaultColours()
+        {
+            string userid = Db.NewStaff("Pw-menu-4"), token = await Site.Token(userid, "Pw-menu-4"), name = "Panel " + NewId();
+            await Site.PostJson("api/Login/Add_UpdatePanelList", new { Userid = userid, PanelID = 0, PanelName = name, IsActive = true }, token);
+            await Site.PostJson("api/Login/Update_AddPanelDetails", new { Userid = userid, PanelID = 0, PanelName = name + " 2", IsActive = true, panelheaderlist = new[] {
+                new { ItemID = 0, ItemName = "Help", IsItemActive = true, panelheaderitemvalue = new[] { new { ValueID = 0, DisplayValue = "Docs", IsValueActive = true } } } } }, token);
+            foreach (string panel in new[] { name, name + " 2" })
+            {
+                object p = Db.Scalar("CommonDB_For_UI", "SELECT PanelID FROM PanelList WHERE PanelName = @n", ("@n", panel));
+                var (status, styled) = await Site.PostJson("api/Login/GetMenuItems2?ProjectType=" + p + "&Userid=" + Uri.EscapeDataString(userid), new { Userid = userid }, token);
+                Assert.Equal(HttpStatusCode.Created, status);
+                Assert.Equal("#111827|#0F172A|#2563EB", styled["Searchboxbgcolor"] + "|" + styled["Menubgcolor"] + "|" + styled["Hovercolor"]);
+            }
+        }
+
+        [Fact]
         public async Task GetMenuItemsAnswersNothingForAnotherUserAndAnEmptyMenuWithoutRights()
         {
             string owner = Db.NewStaff("Pw-menu-2");

@@ -127,6 +127,24 @@ namespace AdminPanelAPI.Tests
         }
 
         [Fact]
+        public async Task ACalendarEventAndANotificationDrillDownToTheApprovalsTheyStandFor()
+        {
+            var (userid, token) = await Ledgers.SignIn();
+            string group = Approvals.Key("Group"), payee = Approvals.Key("Payee");
+            Ledgers.Sql("INSERT INTO approvals (payment_type, amount, due_date, company, account_of) VALUES ('Govt. Tax', 640, '2031-04-07', 'TDS', @g), " +
+                "('Govt. Tax', 99, '2031-04-08', 'TDS', @g)", ("@g", group));
+            object sno = Db.Scalar("CommonDB_For_UI", "INSERT INTO CalenderEvents (CalenderType, Type, Company_name, EventDate, dateflag) " +
+                "VALUES ('COMPLIANCE', 'TDS', @g, '2031-04-07', '2031-04-07') RETURNING sno", ("@g", group));
+            var day = await Ledgers.Post("GetTransactions", new { Userid = userid, InputType = "CALENDER", Value = sno.ToString() }, token);
+            Assert.Equal(640m, (decimal)day["Transactions"].Single()["Amount"]);
+
+            Approvals.New(payee, group, DateTime.Today.AddDays(-1), 310);
+            Approvals.New(payee, group, DateTime.Today.AddDays(5), 20);
+            var due = await Ledgers.PostSealed("GetTransactionsENC", new { Userid = userid, InputType = "NOTIFICATION", Value = payee }, token);
+            Assert.Equal(310m, (decimal)due["Transactions"].Single()["Amount"]);
+        }
+
+        [Fact]
         public async Task FinancialStatsSumEachHeadFromItsOpeningsAndVouchers()
         {
             var (userid, token) = await Ledgers.SignIn();

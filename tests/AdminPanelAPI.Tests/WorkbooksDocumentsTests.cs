@@ -101,8 +101,8 @@ namespace AdminPanelAPI.Tests
             string account = Unique("AC"), bank = Unique("Bank ");
             Ledgers.Sql("INSERT INTO BankAccounts (AccountNumber, Company, InputType, Bank, AldevexName, AldevexCode) VALUES (@a, @c, 'BANK', @b, @y, '110020')",
                 ("@a", account), ("@c", company), ("@b", bank), ("@y", aldevex + "2024"));
-            long appId = Convert.ToInt64(Db.Scalar("INSURANCE", "INSERT INTO approvals (amount, due_date, company, AldevexCode, sub_drpdwn) " +
-                "VALUES (8123.37, '2024-04-15', @c, 'V2001', '250010') RETURNING app_id", ("@c", company)));
+            string appId = (string)Db.Scalar("INSURANCE", "INSERT INTO approvals (amount, due_date, company, AldevexCode, sub_drpdwn) " +
+                "VALUES (8123.37, '2024-04-15', @c, 'V2001', '250010') RETURNING app_id", ("@c", company));
             string book = Workbook("Statement", new[] { "Account", "Txn Date", "Value", "Dr/Cr", "Narration", "Ref", "Msg" },
                 new object[] { account, "10/04/2024", 91234.57, "DR", "NEFT/VENDOR PAYMENT", "T1", "M1" },
                 new object[] { account, "12/04/2024", 8123.37, "CR", "REFUND FROM VENDOR", "T2", "M2" });
@@ -110,7 +110,7 @@ namespace AdminPanelAPI.Tests
             var (_, rows) = await Site.PostJson("api/Login/UploadTransWithMapping", new { Userid = userid, InputType = "BANKING", Base64string = book, MappedCols = StatementMapping() }, token);
 
             Assert.Equal(new[] { "T1", "T2" }, rows.Select(r => (string)r["Transid"]));
-            Assert.Equal(new[] { "", appId.ToString() }, rows.Select(r => (string)r["AppID"] ?? ""));
+            Assert.Equal(new[] { "", appId }, rows.Select(r => (string)r["AppID"] ?? ""));
             Assert.Equal("2024-04-10 00:00:00|PENDING||110020", Db.Scalar("EmailHtml", "SELECT CONCAT(DATE_FORMAT(TransDate, '%Y-%m-%d %H:%i:%s'), '|', Status, '|', Vouchno, '|', vccodecr) " +
                 "FROM EmailTransaction WHERE AccountCode = @a AND Transid = 'T1' AND MailboxType = 'EXCELUPLOAD'", ("@a", account)));
             Assert.Equal("DONE|000042|" + appId, Db.Scalar("EmailHtml", "SELECT CONCAT(Status, '|', Vouchno, '|', appid) FROM EmailTransaction WHERE AccountCode = @a AND Transid = 'T2'", ("@a", account)));
@@ -119,9 +119,52 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("D 110020  8123.37 001;C 250010 V2001 -8123.37 002", Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(CONCAT_WS(' ', VC_DR_CR, VC_CODE, VC_SUB_LED, VC_AMOUNT, VC_SRNO) ORDER BY VC_SRNO SEPARATOR ';') " +
                 $"FROM {aldevex}2024.Voucher WHERE VC_TYPE = 'BRV' AND VC_VOUCHNO = '000042' AND VC_VOUCHDT = '2024-04-12'"));
             Assert.Equal(42m, Convert.ToDecimal(Db.Scalar("INSURANCE", $"SELECT PAR_RM_TOT FROM {aldevex}2024.hpparam WHERE Par_ID = 'BRV'")));
-            Assert.Equal("8123.37,-8123.37", Db.Scalar("CommonDB_For_UI", "SELECT GROUP_CONCAT(amt ORDER BY Recnumber) FROM B2BVoucher WHERE payid = 'BRV000042' AND transid = 'T2' AND appid = @p", ("@p", appId.ToString())));
+            Assert.Equal("8123.37,-8123.37", Db.Scalar("CommonDB_For_UI", "SELECT GROUP_CONCAT(amt ORDER BY Recnumber) FROM B2BVoucher WHERE payid = 'BRV000042' AND transid = 'T2' AND appid = @p", ("@p", appId)));
             Assert.Equal("DONE|C", Db.Scalar("CommonDB_For_UI", "SELECT CONCAT(status, '|', bank_dr_cr) FROM B2BVoucherReconcile WHERE acc_no = @a", ("@a", account)));
             Assert.Equal(7L, Convert.ToInt64(Db.Scalar("CommonDB_For_UI", "SELECT COUNT(*) FROM EXCELMAPPEDCOLUMNS WHERE Bankname = @b AND MappingType = 'BANKING'", ("@b", bank))));
+        }
+
+        [Fact]
+        public async Task ADebitLineNamingItsApprovalPostsAPaymentVoucherAndApprovesIt()
+        {
+            var (userid, token) = await Admin();
+            var (company, aldevex) = Ledgers.NewCompany(userid, 2024);
+            Ledgers.List(company, aldevex);
+            Ledgers.Sql($"CREATE TABLE {aldevex}2024.hpparam LIKE Aldevex.hpparam");
+            Ledgers.Sql($"INSERT INTO {aldevex}2024.hpparam (PAR_TYPE, Par_ID, PAR_RM_TOT) VALUES ('FA', 'BPV', 6)");
+            string account = Unique("AC");
+            Ledgers.Sql("INSERT INTO BankAccounts (AccountNumber, Company, InputType, Bank, AldevexName, AldevexCode) VALUES (@a, @c, 'BANK', @b, @y, '110020')",
+                ("@a", account), ("@c", company), ("@b", Unique("Bank ")), ("@y", aldevex + "2024"));
+            // Two approvals of the same amount and date: the one the narration names is paid, even though it sorts last.
+            Ledgers.Sql("INSERT INTO approvals (amount, due_date, company, AldevexCode, sub_drpdwn) VALUES (2750, '2024-05-02', @c, 'V2002', '250010'), " +
+                "(2750, '2024-05-02', @c, 'V2002', '250010')", ("@c", company));
+            string named = (string)Db.Scalar("INSURANCE", "SELECT MAX(app_id) FROM approvals WHERE company = @c", ("@c", company));
+            string book = Workbook("Statement", new[] { "Account", "Txn Date", "Value", "Dr/Cr", "Narration", "Ref", "Msg" },
+                new object[] { account, "03/05/2024", 2750, "DR", "NEFT/" + named + "/VENDOR", "T1", "M1" });
+
+            var (_, rows) = await Site.PostJson("api/Login/UploadTransWithMapping", new { Userid = userid, InputType = "BANKING", Base64string = book, MappedCols = StatementMapping() }, token);
+
+            Assert.Equal(named, (string)rows.Single()["AppID"]);
+            Assert.Equal("D 250010 V2002 2750.00;C 110020  -2750.00", Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(CONCAT_WS(' ', VC_DR_CR, VC_CODE, VC_SUB_LED, VC_AMOUNT) " +
+                $"ORDER BY VC_SRNO SEPARATOR ';') FROM {aldevex}2024.Voucher WHERE VC_TYPE = 'BPV' AND VC_VOUCHNO = '000007'"));
+            Assert.Equal("Approved|2750.00|000007|BPV,Pending|0.00||", Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(CONCAT_WS('|', status, amount_paid, IFNULL(yatravouchno, ''), " +
+                "IFNULL(yatravouchertype, '')) ORDER BY app_id = @a DESC) FROM approvals WHERE company = @c", ("@a", named), ("@c", company)));
+        }
+
+        [Fact]
+        public async Task AMarketingWorkbooksRowsLandInTheConfiguredTable()
+        {
+            var (userid, token) = await Admin();
+            string table = Unique("mkt");
+            Db.Scalar("CommonDB_For_UI", $"CREATE TABLE {table} (RecordID VARCHAR(20) PRIMARY KEY, LeadName VARCHAR(100), Mobile VARCHAR(20))");
+            Db.Scalar("CommonDB_For_UI", "REPLACE INTO UploadExcelTables VALUES ('DIGITALMARKETING', 'CommonDB_For_UI', @t, 'RecordID')", ("@t", table));
+            string book = Workbook("Leads", new[] { "Name", "Phone", "Campaign" }, new object[] { "Asha Rao", "9800000001", "Diwali" }, new object[] { "Ravi Jain", "9800000002", "Diwali" });
+            var mapping = new[] { new { OurColumn = "LeadName", excelcolname = "Name" }, new { OurColumn = "Mobile", excelcolname = "Phone" } };
+
+            var (status, _) = await Site.PostJson("api/Login/UploadTransWithMapping", new { Userid = userid, InputType = "DIGITALMARKETING", Base64string = book, MappedCols = mapping }, token);
+
+            Assert.Equal(System.Net.HttpStatusCode.Created, status);
+            Assert.Equal("Asha Rao|9800000001,Ravi Jain|9800000002", Db.Scalar("CommonDB_For_UI", $"SELECT GROUP_CONCAT(CONCAT(LeadName, '|', Mobile) ORDER BY LeadName) FROM {table}"));
         }
 
         [Fact]
