@@ -43,6 +43,8 @@ namespace AdminPanelAPI.Tests
             f.MenuId = new Random().Next(1000000, int.MaxValue);
             (f.StateA, f.StateB) = ("Karnataka " + f.Tag, "Kerala " + f.Tag);
             string name = "Leads " + f.Tag;
+            // The code gives some fixed module and field ids (296, 456, 1893, 3342 ...) branches of their own: new ones are numbered past them.
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO Modules (ModuleID, ModuleName) SELECT 10000, '' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Modules WHERE ModuleID >= 10000)");
             await Post("Add_UpdateModuleDetails", f.Token, new { f.Userid, PanelID = 0, ModuleID = 0, ModuleName = name, IsActive = true, MenuID = f.MenuId,
                 IDPrefix = "LD", IDTypeSearch = "LEAD" + f.Tag, IsIDGenerate = true, SeoPageTitle = "New lead" });
             f.ModuleId = (int)(await Post("GetModuleList", f.Token, new { f.Userid }))["modules"].Single(m => (string)m["ModuleName"] == name)["ModuleID"];
@@ -50,7 +52,6 @@ namespace AdminPanelAPI.Tests
             int section = Convert.ToInt32(Db.Scalar("CommonDB_For_UI", "SELECT SectionID FROM DynamicModuleSections WHERE ModuleID = @m", ("@m", f.ModuleId)));
             var inSection = new[] { new { SectionID = section, SectionName = "Customer", Sec_RowIDX = 1, Sec_ColIDX = 1 } };
 
-            // The code gives some fixed field ids (456, 1893, 3342 ...) branches of their own: new fields are numbered past them.
             Db.Scalar("CommonDB_For_UI", "INSERT INTO DynamicModuleFields (FieldID, ModuleID, FieldName) SELECT 10000, 0, '' FROM DUAL " +
                 "WHERE NOT EXISTS (SELECT 1 FROM DynamicModuleFields f WHERE f.FieldID >= 10000)");
             f.LeadField = await SaveField(f, Field(f.ModuleId, "Lead ID", "LeadID", 1, new { inputtype = "TEXT", AutoIDDisplay = true }));
