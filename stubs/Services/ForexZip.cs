@@ -1,11 +1,13 @@
 // Stand-in for the utility API's LRS zip maker (UtilityURL's api/Forex/Generatezip, /utility): for an enquiry
 // it makes the LRS declaration zip and the AD form, keeps them in the file server's store (Files.cs) under
-// Forex/<enquiry>/, where GET /files/<path> gives them, and answers their links; no enquiry is refused.
+// Forex/<enquiry>/, where GET /files/<path> gives them, stores their links on FOREX's ForexEnquiry (MariaDB,
+// 127.0.0.1:13306, as run.sh starts it) and answers them; no enquiry is refused.
 using System.IO;
 using System.IO.Compression;
 using System.Text;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
+using MySqlConnector;
 
 namespace ServicesStandIn
 {
@@ -26,6 +28,15 @@ namespace ServicesStandIn
                 }
                 Files.Stored[folder + "ADForm.txt"] = Encoding.UTF8.GetBytes(adform);
                 string files = request.Scheme + "://" + request.Host + "/files/" + folder;
+                using (var connection = new MySqlConnection("Server=127.0.0.1;Port=13306;User ID=root;Password=;SslMode=None;Database=FOREX"))
+                using (var command = new MySqlCommand("UPDATE ForexEnquiry SET lrslink = @l, Adformlink = @a WHERE Enquiryno = @e", connection))
+                {
+                    command.Parameters.AddWithValue("@l", files + "LRS.zip");
+                    command.Parameters.AddWithValue("@a", files + "ADForm.txt");
+                    command.Parameters.AddWithValue("@e", Enquiryno);
+                    connection.Open();
+                    command.ExecuteNonQuery();
+                }
                 return Results.Ok(new { Enquiryno, Lrslink = files + "LRS.zip", Adformlink = files + "ADForm.txt" });
             });
         }

@@ -104,9 +104,8 @@ namespace AdminPanelAPI.Tests
             using (var client = new HttpClient())
                 Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"http://127.0.0.1:18090/files/Forex/{enq}/LRS.zip")).StatusCode);
 
-            // Once the links are stored on the enquiry, they are given with each line.
+            // The zip maker stored the links on the enquiry, so the next run gives them with each line.
             string links = $"http://127.0.0.1:18090/files/Forex/{enq}/";
-            Db.Scalar("FOREX", "UPDATE ForexEnquiry SET lrslink = @l, Adformlink = @a WHERE Enquiryno = @e", ("@l", links + "LRS.zip"), ("@a", links + "ADForm.txt"), ("@e", enq));
             var line = (await Post(userid, token, "54", "2263", ("2262", day)))["Table"].First();
             Assert.Equal(links + "LRS.zip|" + links + "ADForm.txt", line["LRSLink"] + "|" + line["Adformlink"]);
         }
