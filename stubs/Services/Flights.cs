@@ -1,7 +1,7 @@
 // Stand-in for the flight booking API (FlightTravelURL, /flight): a refund check answers, per sector,
-// the booking's amount (made from the enquiry, sector and passengers) and the airline's cancellation
-// charge; a cancellation refunds the amount less that charge, once: a cancelled booking is remembered
-// and a second cancellation refused.
+// the booking's amount (each passenger's fare, made from the enquiry, sector and passenger) and the
+// airline's cancellation charge (30% of each passenger's fare); a cancellation refunds the amount less
+// that charge, once: a cancelled booking is remembered and a second cancellation refused.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -23,13 +23,19 @@ namespace ServicesStandIn
             {
                 var input = JsonNode.Parse(await Program.ReadBody(request));
                 string enquiry = (string)input?["EnquiryNo"] ?? "";
-                var sectors = (input?["Sectors"] as JsonArray ?? new JsonArray()).Select(s => ((string)s["Sector"], string.Join(",", (s["PaxIds"] as JsonArray ?? new JsonArray()).Select(p => (string)p)))).ToList();
+                var sectors = (input?["Sectors"] as JsonArray ?? new JsonArray()).Select(s => ((string)s["Sector"], (s["PaxIds"] as JsonArray ?? new JsonArray()).Select(p => (string)p).ToList())).ToList();
                 var details = new JsonArray();
                 decimal refund = 0;
-                foreach (var (sector, pax) in sectors)
+                foreach (var (sector, paxIds) in sectors)
                 {
-                    var seed = SHA256.HashData(Encoding.UTF8.GetBytes(enquiry + "|" + sector + "|" + pax));
-                    decimal booking = 4000 + (seed[0] * 256 + seed[1]) % 9000, cancel = Math.Min(booking, 3500);
+                    decimal booking = 0, cancel = 0;
+                    foreach (string pax in paxIds)
+                    {
+                        var seed = SHA256.HashData(Encoding.UTF8.GetBytes(enquiry + "|" + sector + "|" + pax));
+                        decimal fare = 4000 + (seed[0] * 256 + seed[1]) % 9000;
+                        booking += fare;
+                        cancel += Math.Round(fare * 0.3m);
+                    }
                     refund += booking - cancel;
                     details.Add(new JsonObject { ["Sector"] = sector, ["BookingAmount"] = booking.ToString(), ["CancelAmount"] = cancel.ToString(), ["TotalAmount"] = (booking - cancel).ToString() });
                 }

@@ -47,7 +47,9 @@ namespace AdminPanelAPI.Tests
             var booking = new[] { ("768", enquiry), ("737", "DEL-BOM") };
 
             var check = await press("298", "853", booking);
-            Assert.Equal("Rs.3500 Cancellation To be Charge", (string)check["remarks"]);
+            string charge = Value(check, "852");
+            Assert.True(decimal.Parse(charge) > 0);
+            Assert.Equal("Rs." + charge + " Cancellation To be Charge", (string)check["remarks"]);
             Assert.Contains("\"PaxIds\":[\"PAX-" + enquiry + "\"]", await Services.LogLine("/flight/api/TravelAPI/Refund {\"EnquiryNo\":\"" + enquiry));
             var cancel = await press("298", "881", booking);
             Assert.Equal("Success", (string)cancel["Message"]);
