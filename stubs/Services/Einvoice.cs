@@ -1,5 +1,6 @@
 // Stand-in for the sandbox's GST e-invoice API (GSTEinvoiceURL, /einvoice): the taxpayer's
-// authenticate call (a token for the GSTIN, to a caller holding a sandbox token) and the invoice
+// authenticate call (a token for the GSTIN, to a caller holding a sandbox token and a GST user name and
+// password; otherwise refused with the API's error answer, a code and message with no data) and the invoice
 // call, which registers an invoice: its IRN is hashed from the seller's GSTIN, the document type and
 // number and the financial year, and an invoice registered before is refused as a duplicate.
 using System;
@@ -26,9 +27,9 @@ namespace ServicesStandIn
                 var input = JsonNode.Parse(await Program.ReadBody(request));
                 if (path.EndsWith("tax-payer/authenticate"))
                 {
-                    if (!Sandbox.Holds(request)) return Answer(Failure("1005", "Invalid Token"));
+                    if (!Sandbox.Holds(request)) return Refusal(401, "Invalid Token");
                     if (string.IsNullOrEmpty((string)input?["username"]) || string.IsNullOrEmpty((string)input?["password"]))
-                        return Answer(Failure("3001", "Invalid username or password"));
+                        return Refusal(422, "Invalid username or password");
                     string token = Convert.ToHexString(RandomNumberGenerator.GetBytes(20)).ToLowerInvariant();
                     Taxpayers[token] = (string)input["gstin"];
                     return Answer(new JsonObject { ["Status"] = 1, ["access_token"] = token, ["expiry"] = DateTime.Now.AddHours(6).ToString("yyyy-MM-dd HH:mm:ss") });
@@ -58,6 +59,11 @@ namespace ServicesStandIn
 
         private static JsonObject Failure(string code, string message) =>
             new JsonObject { ["Status"] = 0, ["ErrorDetails"] = new JsonArray(new JsonObject { ["ErrorCode"] = code, ["ErrorMessage"] = message }) };
+
+        private static IResult Refusal(int code, string message) => Results.Json(new JsonObject
+        {
+            ["code"] = code, ["timestamp"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), ["transaction_id"] = Guid.NewGuid().ToString(), ["message"] = message,
+        }, statusCode: code);
 
         private static IResult Answer(JsonObject data) => Results.Json(new JsonObject
         {

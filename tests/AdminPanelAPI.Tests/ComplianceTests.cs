@@ -158,6 +158,23 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(2, Convert.ToInt32(Db.Scalar("PTS_B2B", "SELECT COUNT(*) FROM EinvoiceData WHERE Billno IN (@a, @b)", ("@a", "A" + tag), ("@b", "B" + tag))));
         }
 
+        [Fact]
+        public async Task AnEinvoiceTokenRefusedForAnEmptyPasswordRegistersNoBill()
+        {
+            var (userid, token) = await SignIn();
+            string day, tag = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper(), buyer = NewGstin();
+            lock (Random) day = new DateTime(1990, 1, 1).AddDays(Random.Next(20000)).ToString("yyyy-MM-dd");
+            Db.Scalar("PTS_B2B", "INSERT INTO PartyGST VALUES (@c, @g, 'Known Buyer Pvt Ltd', 'Known Buyer', '4 Park St', 'Central', 'Kolkata', 'WB.19', '700016')", ("@c", "C" + tag), ("@g", buyer));
+            Db.Scalar("PTS_B2B", "INSERT INTO MISInvoice VALUES (@a, @d, @c, @g, 1000, 180)", ("@a", "A" + tag), ("@d", day), ("@c", "C" + tag), ("@g", buyer));
+
+            // The token is "Error", which the e-invoice API refuses for the bill; the batch still answers.
+            var (status, done) = await Site.PostJson("api/Login/Generategsteinvbills", new { Userid = userid, PeriodFrm = day, PeriodTo = day, GstNum = "07ABCDE1234F1Z5", GSTUsername = "einv-user", GSTPassword = "" }, token);
+            Assert.Equal(HttpStatusCode.Created, status);
+            Assert.Equal("A" + tag, (string)done["MISINVOICES"].Single()["INVNO"]);
+            Assert.Contains("Invalid Token", System.IO.File.ReadAllText(System.IO.Path.Combine(Site.Root, ".run", "Hosting", "AdminPanelAPI", "SandBox", "EinvoiceResponse", "A" + tag + ".txt")));
+            Assert.Equal(0, Convert.ToInt32(Db.Scalar("PTS_B2B", "SELECT COUNT(*) FROM EinvoiceData WHERE Billno = @b", ("@b", "A" + tag))));
+        }
+
         // A one-page PDF whose page shows the lines given (none: a scanned page with no text).
         private static string Pdf(params string[] lines)
         {
