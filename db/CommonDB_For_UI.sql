@@ -2932,3 +2932,24 @@ BEGIN
     ON DUPLICATE KEY UPDATE amount = VALUES(amount), status = VALUES(status);
 END //
 DELIMITER ;
+
+-- Issue 27, the IP record of the menu, dashboard and dynamic screen calls (SaveIPInformation): the lookup service's
+-- answer for the caller's address, one row a call.
+CREATE TABLE IPInfo (
+    RecID INT AUTO_INCREMENT PRIMARY KEY, UserID VARCHAR(100) NOT NULL, Status VARCHAR(20) NULL, country VARCHAR(100) NULL,
+    countrycode VARCHAR(10) NULL, region VARCHAR(20) NULL, regionname VARCHAR(100) NULL, city VARCHAR(100) NULL,
+    zip VARCHAR(20) NULL, lat DOUBLE NULL, lng DOUBLE NULL, timezone VARCHAR(100) NULL, isp VARCHAR(200) NULL,
+    org VARCHAR(200) NULL, asip VARCHAR(200) NULL, IPaddress VARCHAR(100) NULL, Createdon DATETIME NULL
+);
+
+DELIMITER //
+CREATE PROCEDURE InsertIPInfo(IN UserID VARCHAR(100), IN Status VARCHAR(20), IN country VARCHAR(100), IN countrycode VARCHAR(10),
+    IN region VARCHAR(20), IN regionname VARCHAR(100), IN city VARCHAR(100), IN zip VARCHAR(20), IN lat DOUBLE, IN lng DOUBLE,
+    IN timezone VARCHAR(100), IN isp VARCHAR(200), IN org VARCHAR(200), IN asip VARCHAR(200), IN IPaddress VARCHAR(100),
+    IN Createdon DATETIME)
+BEGIN
+    INSERT INTO IPInfo (UserID, Status, country, countrycode, region, regionname, city, zip, lat, lng, timezone, isp, org, asip,
+        IPaddress, Createdon)
+    VALUES (UserID, Status, country, countrycode, region, regionname, city, zip, lat, lng, timezone, isp, org, asip, IPaddress, Createdon);
+END //
+DELIMITER ;

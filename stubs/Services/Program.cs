@@ -54,6 +54,7 @@ namespace ServicesStandIn
             Fino.Map(app);
             TravelBilling.Map(app);
             ForexZip.Map(app);
+            IpApi.Map(app);
             app.Run();
         }
 

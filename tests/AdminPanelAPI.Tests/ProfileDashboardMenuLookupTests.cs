@@ -174,8 +174,10 @@ namespace AdminPanelAPI.Tests
             string token = await Site.Token(userid, "Pw-menu-1");
             string query = "?ProjectType=" + p + "&Userid=" + Uri.EscapeDataString(userid) + "&device=0&ipaddress=1.2.3.4";
 
-            var (status, old) = await Site.PostJson("api/Login/GetMenuItems" + query, new { }, token);
+            string ip = "10." + new Random().Next(255) + ".7." + new Random().Next(255);
+            var (status, old) = await Site.PostJson("api/Login/GetMenuItems" + query, new { }, token, ip);
             Assert.Equal(HttpStatusCode.Created, status);
+            Assert.Equal("fail", Db.Scalar("CommonDB_For_UI", "SELECT Status FROM IPInfo WHERE UserID = @u AND IPaddress = @i", ("@u", userid), ("@i", ip)));
             Assert.Equal(new[] { "Sales", "Admin" }, old["MenuHeaders"].Select(h => (string)h["MenuHeaderName"]).ToArray());
             var leads = Assert.Single(old["menuitems"]);
             Assert.Equal("Leads", (string)leads["MainMenuName"]);
