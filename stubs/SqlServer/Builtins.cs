@@ -2,7 +2,8 @@
 // as stored functions in the database `sqlserver`, made once at start. COMPRESS and DECOMPRESS speak
 // gzip as SQL Server's do (a client may gunzip what COMPRESS stored); the deflate data is written in
 // stored (uncompressed) blocks, and DECOMPRESS reads such blocks. fulltext_contains(text, words) answers
-// full-text CONTAINS for words joined by AND ("word", word*), without an index.
+// full-text CONTAINS for words joined by AND ("word", word*), without an index. number_or_null(v) is v
+// when it reads as a number (TRY_CAST's test), else NULL.
 using MySqlConnector;
 
 namespace SqlServerStandIn
@@ -62,6 +63,8 @@ END",
             // UTF-16 bytes (NVARCHAR's), the form in which CONVERT(VARCHAR(MAX), bytes) here reads it back.
             "CREATE OR REPLACE FUNCTION sqlserver.encrypt_by_passphrase(k TEXT, v LONGTEXT) RETURNS LONGBLOB DETERMINISTIC RETURN AES_ENCRYPT(CONVERT(v USING utf16le), k)",
             "CREATE OR REPLACE FUNCTION sqlserver.decrypt_by_passphrase(k TEXT, b LONGBLOB) RETURNS LONGBLOB DETERMINISTIC RETURN AES_DECRYPT(b, k)",
+            @"CREATE OR REPLACE FUNCTION sqlserver.number_or_null(v LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+RETURN IF(TRIM(v) REGEXP '^[-+]?([0-9]+[.]?[0-9]*|[.][0-9]+)$', TRIM(v), NULL)",
         };
 
         public static void Install(string connectionString)

@@ -95,6 +95,8 @@ namespace SqlServerStandIn
             (new Regex(@"\bDECRYPTBYPASSPHRASE\s*\(", Options), "sqlserver.decrypt_by_passphrase("),
             (new Regex(@"\bAS\s+VARBINARY\s*\(\s*MAX\s*\)", Options), "AS BINARY"),             // CAST(x AS VARBINARY(MAX))
             (new Regex(@"(?<=,\s*)LIMIT(?=\s*(?:,|\bFROM\b))", Options), "`limit`"),   // a column named limit in a select list
+            // TRY_CAST(x AS numeric): NULL where x is no number (stubs/SqlServer/Builtins.cs); numeric is SQL Server's numeric(18,0)
+            (new Regex(@"\bTRY_CAST\s*\(\s*([^()]+?)\s+AS\s+NUMERIC\s*\)", Options), "CAST(sqlserver.number_or_null($1) AS DECIMAL(18,0))"),
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);

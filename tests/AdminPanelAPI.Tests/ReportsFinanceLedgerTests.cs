@@ -339,6 +339,23 @@ namespace AdminPanelAPI.Tests
         }
 
         [Fact]
+        public async Task AChartColumnSumsEachEmployeesNumbersAndCountsTheirValues()
+        {
+            var (userid, token) = await Ledgers.SignIn();
+            string tab = "Chart" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Ledgers.Sql($"CREATE TABLE {tab} (Employeename VARCHAR(50), Sales VARCHAR(20), Visits INT)");
+            Ledgers.Sql($"INSERT INTO {tab} VALUES ('Ravi', '1200.4', 3), ('Ravi', '5 min', 4), ('Uma', 'n/a', NULL), ('Uma', ' 300.6', 2)");
+            object Col(string name, bool chart = false) => new { Dbname = "INSURANCE", Tabname = tab, Colname = name, ischartColumn = chart, chartColumnTypes = "bar", ChartjoinCols = "Sales,Visits" };
+            var chart = await Ledgers.Post("GetReportData", new { Userid = userid, ReportID = 0, reportsColumns = new[] { Col("Employeename"), Col("Sales", true) },
+                selected_DB_Tables = new[] { new { SelectedDb = "INSURANCE", SelectedTab = tab } },
+                conditionalColsLists = new[] { new { ConditionDbname = "INSURANCE", ConditionTabname = tab, ConditionColumn = "Employeename", ConditionTypeApply = "NOT_EQUAL", conditionValues = new[] { new { ConditionValue = "-" } } } } }, token);
+            Assert.Equal(4, chart["Report"].Count());
+            // Text that is no number counts but adds nothing; numbers are rounded to whole ones first.
+            Assert.Equal(new[] { "Ravi bar Sales=1200/2 Visits=7/2", "Uma bar Sales=301/2 Visits=2/1" }, chart["Sales"].Select(r => r["Name"] + " " + r["ChartColumnType"] + " " +
+                string.Join(" ", r["Columns"].Select(c => c["Colname"] + "=" + c["Value"] + "/" + c["Count"]))).OrderBy(s => s));
+        }
+
+        [Fact]
         public async Task ReportsResaveTheirColumnsGroupAggregatesAndRefuseBadAggregatesAndOtherUsers()
         {
             var (userid, token) = await Ledgers.SignIn();
