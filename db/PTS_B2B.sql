@@ -280,10 +280,13 @@ END //
 DELIMITER ;
 
 -- Issue 16, the flight bill fetch (PostDynamic 292): a booking's header, flights, passengers and fares, by
--- its header id.
+-- its header id. Issue 25, a flight booking's save (UpdateDynamicFieldsValuesNew): flights, passengers and
+-- fares under the header's key (FLT_HeaderFK), a passenger under its header id (FLT_Header) with its key
+-- FLT_PaxInfoPK, and each fare under its passenger (FLT_PaxInfoFK).
 CREATE TABLE T_FLT_FlightInfo (
     RecID INT AUTO_INCREMENT PRIMARY KEY,
-    FLT_HeaderID VARCHAR(50) NOT NULL,
+    FLT_HeaderID VARCHAR(50) NOT NULL DEFAULT '',
+    FLT_HeaderFK INT NULL,
     AirlineCode VARCHAR(10) NOT NULL DEFAULT '',
     AirlineName VARCHAR(100) NOT NULL DEFAULT '',
     FlightNo VARCHAR(20) NOT NULL DEFAULT '',
@@ -292,14 +295,19 @@ CREATE TABLE T_FLT_FlightInfo (
 
 CREATE TABLE T_FLT_PaxInfo (
     RecID INT AUTO_INCREMENT PRIMARY KEY,
-    FLT_HeaderID VARCHAR(50) NOT NULL,
+    FLT_PaxInfoPK INT AS (RecID) VIRTUAL,
+    FLT_HeaderID VARCHAR(50) NOT NULL DEFAULT '',
+    FLT_HeaderFK INT NULL,
+    FLT_Header VARCHAR(50) NOT NULL DEFAULT '',
     PaxName VARCHAR(200) NOT NULL DEFAULT '',
     TicketNo VARCHAR(50) NOT NULL DEFAULT ''
 );
 
 CREATE TABLE T_FLT_FareInfo (
     RecID INT AUTO_INCREMENT PRIMARY KEY,
-    FLT_HeaderID VARCHAR(50) NOT NULL,
+    FLT_HeaderID VARCHAR(50) NOT NULL DEFAULT '',
+    FLT_HeaderFK INT NULL,
+    FLT_PaxInfoFK INT NULL,
     BaseFare DECIMAL(18, 2) NOT NULL DEFAULT 0,
     Taxes DECIMAL(18, 2) NOT NULL DEFAULT 0,
     TotalFare DECIMAL(18, 2) NOT NULL DEFAULT 0
