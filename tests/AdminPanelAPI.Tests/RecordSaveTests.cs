@@ -83,11 +83,12 @@ namespace AdminPanelAPI.Tests
         }
 
         [Fact]
-        public async Task ModuleWiseSaveChangesTheRecordScreensFieldsOrElseTheModulesFields()
+        public async Task ModuleWiseSaveChangesTheRecordScreensOrItsSideDrawersFieldsOrElseTheModulesFields()
         {
             var (userid, token) = await SignIn();
             int screen = NewModule(), plain = NewModule();
             Db.Scalar("CommonDB_For_UI", "INSERT INTO TabViewFields (FieldID, ModuleID, Tabname, Colname, FieldName) VALUES (7, @m, 'leads', 'city', 'City')", ("@m", screen));
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO TabViewFieldsSideDrawer (FieldID, ModuleID, FieldName) VALUES (8, @m, 'Town')", ("@m", screen));
             Db.Scalar("CommonDB_For_UI", "INSERT INTO ModuleFieldID_New (ModuleID, FieldName, TabName, Colname, Createdon) VALUES (@m, 'City', 'leads', 'city', NOW())", ("@m", plain));
             int plainField = Convert.ToInt32(Db.Scalar("CommonDB_For_UI", "SELECT FieldID FROM ModuleFieldID_New WHERE ModuleID = @m", ("@m", plain)));
             object Layout(int field, int module, object formula) => new { Userid = userid, Fields = new[] { new { FieldID = field, ModuleID = module, FieldName = "Town",
@@ -97,6 +98,10 @@ namespace AdminPanelAPI.Tests
             var (_, body) = await Site.PostJson("api/Login/UpdateDynamicFieldsModuleWise", Layout(7, screen, null), token);
             Assert.Equal("Success", (string)body);
             Assert.Equal("Town|4|150", Db.Scalar("CommonDB_For_UI", "SELECT CONCAT_WS('|', FieldName, Seqno, Width) FROM TabViewFields WHERE ModuleID = @m", ("@m", screen)));
+            // A field of the screen's side drawer (not in TabViewFields) is changed there.
+            (_, body) = await Site.PostJson("api/Login/UpdateDynamicFieldsModuleWise", Layout(8, screen, null), token);
+            Assert.Equal("Success", (string)body);
+            Assert.Equal("leads|city|4|150", Db.Scalar("CommonDB_For_UI", "SELECT CONCAT_WS('|', Tabname, Colname, Seqno, Width) FROM TabViewFieldsSideDrawer WHERE ModuleID = @m", ("@m", screen)));
 
             (_, body) = await Site.PostJson("api/Login/UpdateDynamicFieldsModuleWise", Layout(plainField, plain, new[] { new { label = "a" }, new { label = "b" } }), token);
             Assert.Equal("Success", (string)body);
@@ -122,6 +127,26 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("289|" + userid, Db.Scalar("CommonDB_For_UI", "SELECT CONCAT(ModuleID, '|', Userid) FROM AldevexEntries WHERE MainID = @l", ("@l", leadId)));
             string inbox = Path.Combine(Site.Root, ".run", "mail", mail, "new");
             Assert.Contains("Your record is saved.", File.ReadAllText(Directory.GetFiles(inbox).Single()));
+        }
+
+        [Fact]
+        public async Task AFlightBookingIsSavedWithItsPassengerAndFareUnderTheHeader()
+        {
+            var (userid, token) = await SignIn();
+            int module = NewModule();
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO TabViewFields (FieldID, ModuleID, Dbname, Tabname, Colname, FieldName, IsMaincol) VALUES " +
+                "(1, @m, 'PTS_B2B', 'T_FLT_Header', 'FLT_HeaderID', 'Header', 1), (2, @m, 'PTS_B2B', 'T_FLT_Header', 'BookingRefno', 'PNR', 0), " +
+                "(3, @m, 'PTS_B2B', 'T_FLT_PaxInfo', 'FLT_Header', 'Header', 0), (4, @m, 'PTS_B2B', 'T_FLT_PaxInfo', 'PaxName', 'Passenger', 0), " +
+                "(5, @m, 'PTS_B2B', 'T_FLT_FareInfo', 'TotalFare', 'Fare', 0)", ("@m", module));
+            string pnr = "P" + Guid.NewGuid().ToString("N").Substring(0, 9);
+
+            // A new booking's header id is made by the save; the passenger and the fare are kept under it.
+            var (_, body) = await Site.PostJson("api/Login/UpdateDynamicFieldsValuesNew", new { Userid = userid, ModuleID = module, fieldsDatanew = new[] {
+                Field(1, "FLT_HeaderID", "", true), Field(2, "BookingRefno", pnr), Field(3, "FLT_Header", ""), Field(4, "PaxName", "Meera Iyer"), Field(5, "TotalFare", "5400") } }, token);
+            Assert.Equal("Success", (string)body["Resp"]);
+            Assert.Equal("Meera Iyer|5400.00", Db.Scalar("PTS_B2B", "SELECT CONCAT(p.PaxName, '|', f.TotalFare) FROM T_FLT_Header h " +
+                "JOIN T_FLT_PaxInfo p ON p.FLT_HeaderFK = h.FLT_HeaderPK AND p.FLT_Header = h.FLT_HeaderID JOIN T_FLT_FareInfo f ON f.FLT_HeaderFK = h.FLT_HeaderPK " +
+                "AND f.FLT_PaxInfoFK = p.FLT_PaxInfoPK WHERE h.BookingRefno = @p AND LENGTH(h.FLT_HeaderID) = 11", ("@p", pnr)));
         }
 
         [Fact]
