@@ -2932,3 +2932,19 @@ BEGIN
     ON DUPLICATE KEY UPDATE amount = VALUES(amount), status = VALUES(status);
 END //
 DELIMITER ;
+
+-- Issue 25, a module's field layout (UpdateDynamicFieldsModuleWise): the fields of a record screen's side
+-- drawer, which are not in TabViewFields, with the columns that the layout save sets and the drawer's read
+-- (GetTabsFields: ModuleID, IsActive).
+CREATE TABLE TabViewFieldsSideDrawer (
+    FieldID INT NOT NULL, ModuleID INT NOT NULL, FieldName VARCHAR(200) NULL,
+    FieldType VARCHAR(50) NULL, ServerName VARCHAR(200) NULL, Dbname VARCHAR(200) NULL,
+    Tabname VARCHAR(200) NULL, Colname VARCHAR(200) NULL, IsActive BOOLEAN NOT NULL DEFAULT 1, Seqno INT NOT NULL DEFAULT 0,
+    IsMainCol BOOLEAN NOT NULL DEFAULT 0, Width VARCHAR(20) NULL, IsMandatory BOOLEAN NOT NULL DEFAULT 0, ValueType TEXT NULL,
+    LeftPos VARCHAR(20) NULL, TopPos VARCHAR(20) NULL, Height VARCHAR(20) NULL, IsDependent BOOLEAN NOT NULL DEFAULT 0,
+    ParentID VARCHAR(20) NULL, DefaultVisibility BOOLEAN NOT NULL DEFAULT 1, Formula TEXT NULL,
+    IsFormulaApply BOOLEAN NOT NULL DEFAULT 0, ReadServername TEXT NULL, ReadTabname TEXT NULL, ReadDbname TEXT NULL,
+    ReadColname TEXT NULL, IsFieldNamePrint BOOLEAN NOT NULL DEFAULT 0, IsWatermarkPrint BOOLEAN NOT NULL DEFAULT 0,
+    WatermarkText TEXT NULL,
+    PRIMARY KEY (FieldID, ModuleID)
+);
