@@ -35,6 +35,19 @@ namespace AdminPanelAPI.Tests
         }
 
         [Fact]
+        public async Task OpenVendorAddsTheVendorToTheForexDesksLedgers()
+        {
+            string userid = Db.NewStaff("Pw-writes-25"), token = await Site.Token(userid, "Pw-writes-25");
+            foreach (string ledger in new[] { "PINKIAIRSERVICES", "GARNETO" })
+            {
+                string vendor = "V" + Unique();
+                var body = await Post(userid, token, "341", "0", ("2092", "CD5678"), ("2110", "9123456789"), ("2101", vendor), ("2099", ledger));
+                Assert.Equal(vendor, (string)body["fields"][0]["Value"]);
+                Assert.Equal("9123456789CD5678|A", Db.Scalar(ledger, "SELECT CONCAT(VN_CHQ_NAM, '|', VN_STATUS) FROM VENDOR WHERE VN_VEN_COD = @v AND VN_COMPANY = VN_CHQ_NAM", ("@v", vendor)));
+            }
+        }
+
+        [Fact]
         public async Task LeadDetailsAndCommentsSaveOnTheLead()
         {
             string userid = Db.NewStaff("Pw-writes-2"), token = await Site.Token(userid, "Pw-writes-2");
