@@ -83,10 +83,6 @@ namespace AdminPanelAPI.Tests
             string userid = Db.NewStaff("Pw-grid-3"), token = await Site.Token(userid, "Pw-grid-3");
             Db.Scalar("CommonDB_For_UI", "INSERT IGNORE INTO TabViewFields (FieldID, ModuleID, Dbname, Tabname, Colname, FieldName, FieldType, IsMaincol) " +
                 "VALUES (1, 296, 'INSURANCE', 'leads', 'LeadID', 'Lead', 'TEXT', 1)");
-            Db.Scalar("Aldevex", "CREATE DATABASE IF NOT EXISTS PINKITEST2025");
-            foreach (var table in new[] { "Voucher", "hpparam" })
-                Db.Scalar("Aldevex", "CREATE TABLE IF NOT EXISTS PINKITEST2025." + table + " LIKE Aldevex." + table);
-            Db.Scalar("Aldevex", "INSERT IGNORE INTO PINKITEST2025.hpparam (PAR_TYPE, Par_ID, PAR_RM_TOT) VALUES ('FA', 'BRV', 40)");
             int next = Convert.ToInt32(Db.Scalar("Aldevex", "SELECT PAR_RM_TOT + 1 FROM PINKITEST2025.hpparam WHERE PAR_TYPE = 'FA' AND Par_ID = 'BRV'"));
             string entry = "VE" + Guid.NewGuid().ToString("N").Substring(0, 10), ticketing = "T" + entry;
             object Lines(int id, params string[] values) => new { FieldID = id, Colname = "", FieldValue = "", IsMain = false, IsAddMore = true, AddMoreGroup = "Lines",
