@@ -2980,6 +2980,8 @@ BEGIN
     SELECT c.IDCounter AS RecordID FROM IDCounters c WHERE c.IDTypeSearch = InputType;
 END //
 
+DELIMITER ;
+
 -- Issue 27, the IP record of the menu, dashboard and dynamic screen calls (SaveIPInformation): the lookup service's
 -- answer for the caller's address, one row a call.
 CREATE TABLE IPInfo (
@@ -3000,6 +3002,7 @@ BEGIN
     VALUES (UserID, Status, country, countrycode, region, regionname, city, zip, lat, lng, timezone, isp, org, asip, IPaddress, Createdon);
 END //
 DELIMITER ;
+
 -- Issue 25, a module's field layout (UpdateDynamicFieldsModuleWise): the fields of a record screen's side
 -- drawer, which are not in TabViewFields, with the columns that the layout save sets and the drawer's read
 -- (GetTabsFields: ModuleID, IsActive).
