@@ -1,42 +1,8 @@
 -- PINKITEST2025: the 2025 year's ledger database that a voucher entry's save (UpdateDynamicFieldsValuesNew,
--- module 296) posts its lines into, in db/Aldevex.sql's shape (issue 25): its voucher lines and its voucher
--- counters, one per voucher type that the save numbers its lines under (PAR_TYPE 'FA').
+-- module 296) posts its lines into, made from db/Aldevex.sql's tables (issue 25): its voucher lines and its
+-- voucher counters, one per voucher type that the save numbers its lines under (PAR_TYPE 'FA').
 
-CREATE TABLE Voucher (
-    VC_RECNO INT AUTO_INCREMENT PRIMARY KEY,
-    VC_TYPE VARCHAR(10) NOT NULL,
-    VC_VOUCHNO VARCHAR(50) NOT NULL,
-    VC_VOUCHDT DATE NOT NULL,
-    VC_CODE VARCHAR(6) NOT NULL,
-    VC_SUB_LED VARCHAR(20) NOT NULL DEFAULT '',
-    VC_DESCRIP VARCHAR(500) NOT NULL DEFAULT '',
-    VC_DR_CR VARCHAR(2) NOT NULL DEFAULT '',
-    VC_AMOUNT DECIMAL(18,2) NOT NULL DEFAULT 0,
-    VC_PAY_TO VARCHAR(200) NOT NULL DEFAULT '',
-    del_ind BOOLEAN NULL,
-    VC_BLIV_NO VARCHAR(50) NOT NULL DEFAULT '',
-    VC_BLIV_DT DATE NULL,
-    VC_CHEQ_NO VARCHAR(50) NOT NULL DEFAULT '',
-    VC_CHEQ_DT DATE NULL,
-    VC_SRNO VARCHAR(5) NOT NULL DEFAULT '',
-    VC_USER VARCHAR(20) NOT NULL DEFAULT '',
-    VC_ROE DECIMAL(18,4) NOT NULL DEFAULT 0,
-    VC_SYS_DAT DATETIME NULL,
-    VC_CC VARCHAR(20) NOT NULL DEFAULT '',
-    VC_CUR_COD VARCHAR(10) NOT NULL DEFAULT '',
-    VC_F_AMT DECIMAL(18,2) NOT NULL DEFAULT 0,
-    VC_BRN_ID VARCHAR(10) NOT NULL DEFAULT ''
-);
-
-CREATE TABLE hpparam (
-    PAR_TYPE VARCHAR(5) NOT NULL,
-    Par_ID VARCHAR(10) NOT NULL,
-    PAR_RM_TOT DECIMAL(18,0) NOT NULL DEFAULT 0,
-    par_passwd VARCHAR(10) NULL,
-    par_dr_cr VARCHAR(5) NULL,
-    par_bak_no VARCHAR(5) NULL,
-    PAR_NAME VARCHAR(100) NULL,
-    PRIMARY KEY (PAR_TYPE, Par_ID)
-);
+CREATE TABLE Voucher LIKE Aldevex.Voucher;
+CREATE TABLE hpparam LIKE Aldevex.hpparam;
 
 INSERT INTO hpparam (PAR_TYPE, Par_ID, PAR_RM_TOT) VALUES ('FA', 'BPV', 0), ('FA', 'BRV', 0), ('FA', 'CPV', 0), ('FA', 'CRV', 0);
