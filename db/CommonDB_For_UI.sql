@@ -2952,13 +2952,15 @@ CREATE TABLE UploadExcelTables (
 DELIMITER //
 
 -- The approvals that a compliance event (sno) stands for, as the calendar colours it: due on its date, paid to its
--- type (TDS, ESIC, EPF) as Govt. Tax, on account of its company.
+-- type (TDS, ESIC, EPF) as Govt. Tax, on account of its company, or, for an event without one, of each company
+-- flagged in CalenderCompanies' column that the event's Colname names.
 CREATE PROCEDURE GetCalenderList(IN sno VARCHAR(20))
 BEGIN
     SELECT a.due_date AS TransDate, CONCAT_WS(' ', a.app_id, a.payment_type, a.status) AS Description, 'DR' AS DrCr, a.amount AS Amount
     FROM CalenderEvents e
     JOIN INSURANCE.approvals a ON a.due_date = e.dateflag AND a.company = e.Type AND a.payment_type = 'Govt. Tax'
-        AND a.account_of = e.Company_name
+        AND (a.account_of = e.Company_name OR (e.Company_name = '' AND a.account_of IN (SELECT c.Company_name FROM CalenderCompanies c
+            WHERE CASE e.Colname WHEN 'TDS' THEN c.TDS WHEN 'GST' THEN c.GST WHEN 'ESIC' THEN c.ESIC WHEN 'EPF' THEN c.EPF END)))
     WHERE e.sno = sno
     ORDER BY a.due_date, a.app_id;
 END //

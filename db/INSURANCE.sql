@@ -1250,7 +1250,9 @@ DELIMITER ;
 
 -- Issue 13, bank statement import (api/Login/UploadTransWithMapping): the ledger (Aldevex master name) and
 -- head of a bank account, and the approvals that a statement line may pay (same amount, due within a week
--- either side of the line's date; only the approval whose id the narration names when it names one).
+-- either side of the line's date; only the approval whose id the narration names when it names one), or the
+-- IR entry or agent's payment request of the same amount that the narration names (issue 30), booked to the
+-- party's ledger (162010, the head that a payment request's deposit credits) under the party's code.
 DELIMITER //
 
 CREATE PROCEDURE GetAldevexCode(IN Type VARCHAR(20), IN Number VARCHAR(50))
@@ -1267,7 +1269,11 @@ BEGIN
     FROM approvals a
     WHERE a.amount = amount AND a.due_date BETWEEN stdate AND enddate
       AND (apid = '' OR a.app_id = apid)
-    ORDER BY a.app_id;
+    UNION ALL
+    SELECT i.ComID, i.party, '162010' FROM IRDetails i WHERE i.ComID = apid AND i.final_com_amt = amount
+    UNION ALL
+    SELECT p.pay_id, IFNULL(p.PartyCode, ''), '162010' FROM PTS_B2B.Agent_Payment_Request p WHERE p.pay_id = apid AND p.Amount = amount
+    ORDER BY App_id;
 END //
 
 DELIMITER ;

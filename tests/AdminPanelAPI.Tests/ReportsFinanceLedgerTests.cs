@@ -138,6 +138,16 @@ namespace AdminPanelAPI.Tests
             var day = await Ledgers.Post("GetTransactions", new { Userid = userid, InputType = "CALENDER", Value = sno.ToString() }, token);
             Assert.Equal(640m, (decimal)day["Transactions"].Single()["Amount"]);
 
+            // An event without a company stands for the companies flagged for its column.
+            string flagged = Approvals.Key("Flagged"), unflagged = Approvals.Key("Unflagged");
+            Db.Scalar("CommonDB_For_UI", "INSERT INTO CalenderCompanies (Company_name, TDS, EPF) VALUES (@f, 1, 0), (@u, 0, 1)", ("@f", flagged), ("@u", unflagged));
+            Ledgers.Sql("INSERT INTO approvals (payment_type, amount, due_date, company, account_of) VALUES ('Govt. Tax', 71, '2031-05-07', 'TDS', @f), " +
+                "('Govt. Tax', 72, '2031-05-07', 'TDS', @u), ('Govt. Tax', 73, '2031-05-08', 'TDS', @f)", ("@f", flagged), ("@u", unflagged));
+            object all = Db.Scalar("CommonDB_For_UI", "INSERT INTO CalenderEvents (CalenderType, Type, Colname, EventDate, dateflag) " +
+                "VALUES ('COMPLIANCE', 'TDS', 'TDS', '2031-05-07', '2031-05-07') RETURNING sno");
+            var sealedDay = await Ledgers.PostSealed("GetTransactionsENC", new { Userid = userid, InputType = "CALENDER", Value = all.ToString() }, token);
+            Assert.Equal(new[] { 71m }, sealedDay["Transactions"].Select(t => (decimal)t["Amount"]).Where(a => a > 70 && a < 74));
+
             Approvals.New(payee, group, DateTime.Today.AddDays(-1), 310);
             Approvals.New(payee, group, DateTime.Today.AddDays(5), 20);
             var due = await Ledgers.PostSealed("GetTransactionsENC", new { Userid = userid, InputType = "NOTIFICATION", Value = payee }, token);
