@@ -538,7 +538,8 @@ namespace AdminPanelAPI.Controllers
 
                     }
 
-                    finalstring = finalstring.Substring(0, finalstring.Length - 1);
+                    if (ds.Tables[i].Rows.Count > 0)
+                        finalstring = finalstring.Substring(0, finalstring.Length - 1);
 
                     finalstring += "],";
                 }

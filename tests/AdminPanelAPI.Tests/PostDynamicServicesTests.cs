@@ -44,19 +44,26 @@ namespace AdminPanelAPI.Tests
             var press = await SignIn();
             string enquiry = "EQ" + Tag();
             Db.Scalar("CommonDB_For_UI", "INSERT INTO FlightEnquiryPaxDetail (EnquiryNo, PassengerKey) VALUES (@e, @p)", ("@e", enquiry), ("@p", "PAX-" + enquiry));
+            // Booked for two passengers at 12000 in all: one passenger's fare is 6000, of which 30% is charged.
+            Db.Scalar("TRAVELSAPI", "INSERT INTO BookingDetails (EnquiryNo, BookingDate) VALUES (@e, NOW())", ("@e", enquiry));
+            Db.Scalar("TRAVELSAPI", "INSERT INTO BookingDetailsFare (EnquiryNo, TotalFare) VALUES (@e, 12000)", ("@e", enquiry));
+            Db.Scalar("TRAVELSAPI", "INSERT INTO BookingDetailsPax (EnquiryNo, PaxName) VALUES (@e, 'Ravi'), (@e, 'Uma')", ("@e", enquiry));
             var booking = new[] { ("768", enquiry), ("737", "DEL-BOM") };
 
             var check = await press("298", "853", booking);
-            string charge = Value(check, "852");
-            Assert.True(decimal.Parse(charge) > 0);
-            Assert.Equal("Rs." + charge + " Cancellation To be Charge", (string)check["remarks"]);
+            Assert.Equal("1800", Value(check, "852"));
+            Assert.Equal("Rs.1800 Cancellation To be Charge", (string)check["remarks"]);
             Assert.Contains("\"PaxIds\":[\"PAX-" + enquiry + "\"]", await Services.LogLine("/flight/api/TravelAPI/Refund {\"EnquiryNo\":\"" + enquiry));
             var cancel = await press("298", "881", booking);
             Assert.Equal("Success", (string)cancel["Message"]);
-            Assert.True(decimal.Parse(Value(cancel, "852")) >= 0);
-            Assert.Equal("Ticket Cancelled You Will Get Rs." + Value(cancel, "852") + " Back", (string)cancel["remarks"]);
+            Assert.Equal("Ticket Cancelled You Will Get Rs.4200.00 Back", (string)cancel["remarks"]);
             Assert.Equal("Booking already cancelled", (string)(await press("298", "881", booking))["Message"]);
             Assert.Equal("Invalid Request", (string)(await press("298", "853", new[] { ("768", enquiry) }))["Message"]);
+
+            // An enquiry that was never booked is charged nothing and can't be cancelled.
+            var unbooked = new[] { ("768", "EQ" + Tag()), ("737", "DEL-BOM") };
+            Assert.Equal("Rs.0 Cancellation To be Charge", (string)(await press("298", "853", unbooked))["remarks"]);
+            Assert.Equal("No booking to cancel", (string)(await press("298", "881", unbooked))["Message"]);
         }
 
         [Fact]

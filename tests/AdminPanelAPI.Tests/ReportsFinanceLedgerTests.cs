@@ -381,6 +381,13 @@ namespace AdminPanelAPI.Tests
             // Text that is no number counts but adds nothing; numbers are rounded to whole ones first.
             Assert.Equal(new[] { "Ravi bar Sales=1200/2 Visits=7/2", "Uma bar Sales=301/2 Visits=2/1" }, chart["Sales"].Select(r => r["Name"] + " " + r["ChartColumnType"] + " " +
                 string.Join(" ", r["Columns"].Select(c => c["Colname"] + "=" + c["Value"] + "/" + c["Count"]))).OrderBy(s => s));
+
+            // A filter that matches no rows gives an empty report and empty charts.
+            var none = await Ledgers.Post("GetReportData", new { Userid = userid, ReportID = 0, reportsColumns = new[] { Col("Employeename"), Col("Sales", true) },
+                selected_DB_Tables = new[] { new { SelectedDb = "INSURANCE", SelectedTab = tab } },
+                conditionalColsLists = new[] { new { ConditionDbname = "INSURANCE", ConditionTabname = tab, ConditionColumn = "Employeename", ConditionTypeApply = "EQUAL", conditionValues = new[] { new { ConditionValue = "Nobody" } } } } }, token);
+            Assert.Empty(none["Report"]);
+            Assert.Empty(none["Sales"]);
         }
 
         [Fact]
