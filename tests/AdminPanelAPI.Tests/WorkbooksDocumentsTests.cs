@@ -139,10 +139,10 @@ namespace AdminPanelAPI.Tests
             Ledgers.Sql("INSERT INTO approvals (amount, due_date, company, AldevexCode, sub_drpdwn) VALUES (2750, '2024-05-02', @c, 'V2002', '250010'), " +
                 "(2750, '2024-05-02', @c, 'V2002', '250010')", ("@c", company));
             string named = (string)Db.Scalar("INSURANCE", "SELECT MAX(app_id) FROM approvals WHERE company = @c", ("@c", company));
-            // An agent's commission (IR entry) and an agent's payment request, each named by a line of its amount.
-            string commission = Unique("SALIR2024"), request = Unique("PAY2024"), agent = Unique("AG");
+            // A staff member's salary (IR entry, party = the user id, as the salary run makes it) and an agent's payment request, each named by a line of its amount.
+            string commission = Unique("SALIR2024"), request = Unique("PAY2024"), agent = Unique("AG"), staff = Db.NewStaff("Pw-salary-2", "STAFF");
             Ledgers.Sql("INSERT INTO IRDetails (ComID, party, com_type, basic, Total, st_date, end_date, party_tds, final_com_amt, TDS_PER, SectionCode) " +
-                "VALUES (@i, @p, 'AGENT', 2000, 2000, '2024-04-01', '2024-04-30', 200, 1800, '10', '194H')", ("@i", commission), ("@p", agent));
+                "VALUES (@i, @p, 'SALARY', 2000, 2000, '2024-04-01', '2024-04-30', 200, 1800, '10', '92B')", ("@i", commission), ("@p", staff));
             Db.Scalar("PTS_B2B", "INSERT INTO Agent_Payment_Request (pay_id, PartyCode, Amount, STATUS) VALUES (@i, @p, 950, 'PENDING')", ("@i", request), ("@p", agent));
             string book = Workbook("Statement", new[] { "Account", "Txn Date", "Value", "Dr/Cr", "Narration", "Ref", "Msg" },
                 new object[] { account, "03/05/2024", 2750, "DR", "NEFT/" + named + "/VENDOR", "T1", "M1" },
@@ -152,7 +152,7 @@ namespace AdminPanelAPI.Tests
             var (_, rows) = await Site.PostJson("api/Login/UploadTransWithMapping", new { Userid = userid, InputType = "BANKING", Base64string = book, MappedCols = StatementMapping() }, token);
 
             Assert.Equal(new[] { named, commission, request }, rows.Select(r => (string)r["AppID"]));
-            Assert.Equal("000007 D 250010 V2002 2750.00;000007 C 110020  -2750.00;000008 D 162010 " + agent + " 1800.00;000008 C 110020  -1800.00;" +
+            Assert.Equal("000007 D 250010 V2002 2750.00;000007 C 110020  -2750.00;000008 D 162010 " + staff + " 1800.00;000008 C 110020  -1800.00;" +
                 "000009 D 162010 " + agent + " 950.00;000009 C 110020  -950.00", Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(CONCAT_WS(' ', VC_VOUCHNO, VC_DR_CR, VC_CODE, VC_SUB_LED, VC_AMOUNT) " +
                 $"ORDER BY VC_VOUCHNO, VC_SRNO SEPARATOR ';') FROM {aldevex}2024.Voucher WHERE VC_TYPE = 'BPV'"));
             Assert.Equal("Approved|2750.00|000007|BPV,Pending|0.00||", Db.Scalar("INSURANCE", "SELECT GROUP_CONCAT(CONCAT_WS('|', status, amount_paid, IFNULL(yatravouchno, ''), " +
