@@ -326,13 +326,22 @@ namespace AdminPanelAPI.Controllers
                 {
                     if (SignReg.OTP.Length == 6)
                     {
-                        commonresp.ErrorCode = 0;
-                        commonresp.ErrorMessage = "";
-                        commonresp.Response = "OTP Verified";
                         dtsignupcheck = obj.SignUp(SignReg, SignReg.OTP.ToString(), true);
+                        if (dtsignupcheck.Tables[0].Rows[0]["ErrorCode"].ToString() == "0")
+                        {
+                            commonresp.ErrorCode = 0;
+                            commonresp.ErrorMessage = "";
+                            commonresp.Response = "OTP Verified";
 
-                        ChatDB Adobj = new ChatDB();
-                        Adobj.UpdateDeviceToken(SignReg.EmailID, SignReg.DeviceToken);
+                            ChatDB Adobj = new ChatDB();
+                            Adobj.UpdateDeviceToken(SignReg.EmailID, SignReg.DeviceToken);
+                        }
+                        else
+                        {
+                            commonresp.ErrorCode = 1;
+                            commonresp.ErrorMessage = "Invalid OTP";
+                            commonresp.Response = "Invalid OTP";
+                        }
                     }
                     else
                     {
@@ -1022,7 +1031,7 @@ namespace AdminPanelAPI.Controllers
                     byte[] fileBytesCHK = System.Convert.FromBase64String(Mycls.Base64string);
                     string mimetype = GetMimeType(fileBytesCHK);
                     string chatDataDir = Path.GetFullPath(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\ChatData\\");
-                    string chatFilePath = Path.GetFullPath(Path.Combine(chatDataDir, Mycls.Filename ?? ""));
+                    string chatFilePath = Path.GetFullPath(Path.Combine(chatDataDir, Guid.NewGuid().ToString("N") + "_" + (Mycls.Filename ?? "")));
                     if (mimetype.ToUpper() == "application/octet-stream".ToUpper())
                     {
                         appresp.ErrorMsg = "Invalid File Format";
@@ -1036,7 +1045,7 @@ namespace AdminPanelAPI.Controllers
                         appresp.ErrorMsg = "";
                         string chatID = "";
                         File.WriteAllBytes(chatFilePath, System.Convert.FromBase64String(Mycls.Base64string));
-                        string FileURL = "https://chatfiles.example/ChatData/" + Mycls.Filename;
+                        string FileURL = "https://chatfiles.example/ChatData/" + Path.GetFileName(chatFilePath);
 
                         DataTable dtprofile = new DataTable();
                         dtprofile = chatobj.getmembers(Mycls.Recid, Mycls.Senderid);

@@ -109,9 +109,11 @@ namespace AdminPanelAPI.Tests
 
             var (status, sent) = await Chat("api/Chat/UploadFiles", new { Senderid = sender, Recid = receiver, MessageType = "IMAGE", Filename = file, Caption = "the plan", Base64string = Png }, senderToken);
             Assert.Equal(HttpStatusCode.Created, status);
-            Assert.Equal("https://chatfiles.example/ChatData/" + file, (string)sent["Message"]);
+            // The file is stored under a name of its own, so a file of the same name sent by another user is kept.
+            string stored = ((string)sent["Message"]).Substring("https://chatfiles.example/ChatData/".Length);
+            Assert.EndsWith("_" + file, stored);
             Assert.Equal("Vikram", (string)sent["Receivername"]);
-            Assert.True(File.Exists(Path.Combine(Site.Root, ".run", "Hosting", "AdminPanelAPI", "ChatData", file)));
+            Assert.True(File.Exists(Path.Combine(Site.Root, ".run", "Hosting", "AdminPanelAPI", "ChatData", stored)));
 
             var (_, history) = await Chat("api/Chat/ChatHistory", new { Userid = receiver, RecID = "" }, receiverToken);
             var chat = history["chats"].Single();
