@@ -237,9 +237,13 @@ namespace AdminPanelAPI.Controllers
                         }
                         UserAuthentication us1 = new UserAuthentication();
                         DataTable dt = new DataTable();
+                        if (S_Query.Length == 0)
+                            continue;
                         // The account code is bound to @CODE. Only row 0 is read, since the code
                         // selects one account.
                         dt = us1.GetPARTYVENData(myclass.Code, S_Query);
+                        if (dt.Rows.Count == 0)
+                            continue;
                         yr.Year = year;
                         yr.Closing = dt.Rows[0]["Amount"].ToString();
                         yr.Code = dt.Rows[0]["Code"].ToString();
