@@ -73,6 +73,8 @@ namespace AdminPanelAPI.Controllers
                 DataTable dtYatradetails = new DataTable();
                 UserAuthentication objauth = new UserAuthentication();
                 dtYatradetails = objauth.GetYatraname(myclass.Company, myclass.Userid, "PARTY");
+                if (dtYatradetails.Rows.Count == 0)
+                    return Request.CreateResponse(HttpStatusCode.Created, ds);
                 string Aldevex = dtYatradetails.Rows[0]["Aldevex"].ToString();
 
                 string AldevexDB = "", Year = "";
