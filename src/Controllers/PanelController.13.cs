@@ -32,7 +32,11 @@ namespace AdminPanelAPI.Controllers
                 UserAuthentication repo = new UserAuthentication();
                 DataTable active = new DataTable();
                 active = repo.GetYatraname(myclass.Company, myclass.Userid,"PARTY");
-                // Takes the first row's trip; an empty result would throw here.
+                // Takes the first row's trip; an empty result gets a not-found response.
+                if (active == null || active.Rows.Count == 0)
+                {
+                    return Request.CreateResponse(HttpStatusCode.NotFound, "No trip found");
+                }
                 string Aldevex = active.Rows[0]["Aldevex"].ToString();
                 resultset = repo.GetSearchData(myclass.Userid, Aldevex, myclass.InputType, myclass.Value);
                 // Approval results carry a second table of related files, so both tables are named
