@@ -51,6 +51,7 @@ namespace AdminPanelAPI.Controllers
                     string flt_gdspnr = "";
                     string rownum = "";
                     string addmorecol = "";
+                    bool insertFailed = false;
                     if (IsAllowDuplicates)
                         if (myclass.fieldsDatanew.Count > 0)
                             addmorecol = myclass.fieldsDatanew[0].AddMoreGroup;
@@ -284,7 +285,9 @@ namespace AdminPanelAPI.Controllers
                                             }
                                             Query = Query.Substring(0, Query.Length - 1);
                                             Query = Query + ")";
-                                            resp = UA.DynamicQuery(Query, servername);
+                                            string qresp = UA.DynamicQuery(Query, servername);
+                                            if (!insertFailed) resp = qresp;
+                                            if (qresp == null || qresp.ToUpper() != "SUCCESS") insertFailed = true;
                                         }
                                         else if (myclass.Operation.ToUpper() == "UPDATE")
                                         {
@@ -371,13 +374,14 @@ namespace AdminPanelAPI.Controllers
                                 DataRow dr = dtable.NewRow();
                                 foreach (FieldsDataNew d in myclass.fieldsDatanew)
                                 {
-                                    if (d.FieldID == 854)
+                                    if (d == null) continue;
+                                    if (d.FieldID == 854 && d.addmorevalues.Count > i1)
                                         dr["vcdrcr"] = d.addmorevalues[i1].Value.ToString();
-                                    else if (d.FieldID == 856)
+                                    else if (d.FieldID == 856 && d.addmorevalues.Count > i1)
                                         dr["vccode"] = d.addmorevalues[i1].Value.ToString();
-                                    else if (d.FieldID == 855)
+                                    else if (d.FieldID == 855 && d.addmorevalues.Count > i1)
                                         dr["vcsubled"] = d.addmorevalues[i1].Value.ToString();
-                                    else if (d.FieldID == 625)
+                                    else if (d.FieldID == 625 && d.addmorevalues.Count > i1)
                                         dr["amount"] = d.addmorevalues[i1].Value.ToString();
                                     else if (d.FieldID == 626)
                                     {
@@ -581,7 +585,7 @@ namespace AdminPanelAPI.Controllers
                                         blist.Columns.Add("DATE", typeof(string));
                                         blist.Columns.Add("DIFFAMOUNT", typeof(string));
                                         //  insert voucher
-                                        if (myclass.tabledata[0].FieldID == 2267)
+                                        if (myclass.tabledata != null && myclass.tabledata.Any() && myclass.tabledata[0].FieldID == 2267)
                                         {
                                             foreach (Tables tb in myclass.tabledata)
                                             {
@@ -679,7 +683,7 @@ namespace AdminPanelAPI.Controllers
                                 {
                                     for (int k = 0; k < dft.Rows.Count; k++)
                                     {
-                                        Qu = "Update CommonDB_For_UI.DBO.ForexChecklist set IsSelected=1 where description='" + reporttype + "' and enquiryno='" + dft.Rows[k]["Enquiryno"].ToString() + "'";
+                                        Qu = "Update CommonDB_For_UI.DBO.ForexChecklist set IsSelected=1 where description='" + SqlLiteral(reporttype) + "' and enquiryno='" + dft.Rows[k]["Enquiryno"].ToString() + "'";
                                         UA.UpdateBillseries(Qu);
                                     }
                                 }
