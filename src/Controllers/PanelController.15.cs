@@ -115,6 +115,10 @@ namespace AdminPanelAPI.Controllers
                             }
 
                         }
+                        else
+                        {
+                            break;
+                        }
 
                         DataTable dt3 = new DataTable();
                         dt3.Reset();
