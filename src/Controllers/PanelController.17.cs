@@ -204,9 +204,8 @@ namespace AdminPanelAPI.Controllers
                                     break;
                                 }
                             }
-                            // The vendor credit uses the fare of the first row only, not fare_tot;
-                            // the two differ when the invoice has several rows.
-                            cus_amt = double.Parse(dv.Rows[0]["ot_fare"].ToString());
+                            // The vendor credit uses fare_tot, the fare summed over all rows.
+                            cus_amt = fare_tot;
                             cus_amt *= -1.00;
                             narration = dv.Rows[0]["ot_passger"].ToString() + " " + dv.Rows[0]["ot_narrton"].ToString();
                             if (narration.Length > 24)
@@ -360,7 +359,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
         /// <summary>
@@ -810,7 +809,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception ex)
             {
-
+                throw;
             }
         }
     }
