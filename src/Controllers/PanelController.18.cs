@@ -272,6 +272,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -307,6 +308,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -346,6 +348,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -415,7 +418,7 @@ namespace AdminPanelAPI.Controllers
                                         selqry = "Select max(" + SqlColumn(key.Colname) + ") as colval from " + Dbname + ".dbo." + TableName + "";
                                         DataTable dt_id = new DataTable();
                                         dt_id = objUser.GetLastValue(selqry);
-                                        int modid = int.Parse(dt_id.Rows[0]["colval"].ToString()) + 1;
+                                        int modid = (dt_id.Rows[0]["colval"] == DBNull.Value ? 0 : int.Parse(dt_id.Rows[0]["colval"].ToString())) + 1;
 
                                         qry = qry + "'" + modid + "',";
                                     }
@@ -537,7 +540,8 @@ namespace AdminPanelAPI.Controllers
                     {
                         foreach (Formulas fr in key.Formula)
                             formula = formula + fr.label + "#";
-                        formula = formula.Substring(0, formula.Length - 1);
+                        if (formula.Length > 0)
+                            formula = formula.Substring(0, formula.Length - 1);
                         IsFormulaApply = true;
                     }
 
