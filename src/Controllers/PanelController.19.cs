@@ -248,7 +248,7 @@ namespace AdminPanelAPI.Controllers
                 filepath = filepath.Replace(":", "").Replace("-", "").Replace("/", "").Replace(" ", "") + ".xlsx";
                 File.WriteAllBytes(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\" + filepath, bytes);
 
-                string excelConnectionString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties='Excel 8.0;HDR={1};IMEX=1'";
+                string excelConnectionString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties='Excel 12.0 Xml;HDR={1};IMEX=1'";
                 string filename = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\" + filepath;
 
                 excelConnectionString = string.Format(excelConnectionString, filename, "Yes");
