@@ -19,6 +19,7 @@ using System.Data.SqlClient;
 using System.Diagnostics.Contracts;
 using RestSharp;
 using System.Net.Http.Formatting;
+using System.Globalization;
 
 namespace AdminPanelAPI.Controllers
 {
@@ -95,7 +96,8 @@ namespace AdminPanelAPI.Controllers
                         DataSet dsapchk = new DataSet();
                         decimal amt = 0;
                         decimal.TryParse(dt.Rows[j]["Amount"].ToString(), out amt);
-                        string dtin = dt.Rows[j]["TransDate"].ToString(); //10/04/2024
+                        object tdcell = dt.Rows[j]["TransDate"];
+                        string dtin = tdcell is DateTime ? ((DateTime)tdcell).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture) : tdcell.ToString(); //10/04/2024
                         string[] spdtin = dtin.Split('/');
                         string dtinsp = spdtin[2].ToString() + "-" + spdtin[1].ToString() + "-" + spdtin[0].ToString(); //2024-04-10
                         dtin = dtinsp;
@@ -114,7 +116,6 @@ namespace AdminPanelAPI.Controllers
                             else 
                                 if (dtchk.Rows[0]["Status"].ToString() == "PENDING")
                                     status = "PENDING";
-                            status = "PENDING";
                             if (status == "PENDING")
                             {
                                 if (dt.Rows[j]["DESCRIPTION"].ToString().Contains("/"))
@@ -195,7 +196,7 @@ namespace AdminPanelAPI.Controllers
                                         }
                                     }
 
-                                    if(myclass.InputType=="BANKING")
+                                    if(myclass.InputType.ToUpper()=="BANKING")
                                     {
                                         UA.InsertBankingData(dt.Rows[j]["Msgnum"].ToString(), dt.Rows[j]["Amount"].ToString(), taxfromdate , dt.Rows[j]["Transid"].ToString(), dt.Rows[j]["CRDR"].ToString(), insvoucheno, appid, subled, dtyatra.Rows[0]["AldevexCode"].ToString(), "EXCELUPLOAD",dt.Rows[j]["AccountCode"].ToString());
                                         UA.InsertBankingRecoData(dt.Rows[j]["AccountCode"].ToString(), taxfromdate, dt.Rows[j]["CRDR"].ToString(), dt.Rows[j]["Amount"].ToString(), insvoucheno, vctp, myclass.Userid, dt.Rows[j]["Transid"].ToString(), dt.Rows[j]["description"].ToString(), ledyatra,appid);
@@ -205,7 +206,7 @@ namespace AdminPanelAPI.Controllers
                                 }
                                 else
                                     {
-                                    if(myclass.InputType=="BANKING")
+                                    if(myclass.InputType.ToUpper()=="BANKING")
                                     {
                                         string taxfromdt = taxfromdate;
                                         UA.InsertBankingData(dt.Rows[j]["Msgnum"].ToString(), dt.Rows[j]["Amount"].ToString(), taxfromdt,  dt.Rows[j]["Transid"].ToString(), dt.Rows[j]["CRDR"].ToString(), "", "", "", dtyatra.Rows[0]["AldevexCode"].ToString(), "EXCELUPLOAD", dt.Rows[j]["AccountCode"].ToString());

@@ -122,6 +122,11 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("8123.37,-8123.37", Db.Scalar("CommonDB_For_UI", "SELECT GROUP_CONCAT(amt ORDER BY Recnumber) FROM B2BVoucher WHERE payid = 'BRV000042' AND transid = 'T2' AND appid = @p", ("@p", appId)));
             Assert.Equal("DONE|C", Db.Scalar("CommonDB_For_UI", "SELECT CONCAT(status, '|', bank_dr_cr) FROM B2BVoucherReconcile WHERE acc_no = @a", ("@a", account)));
             Assert.Equal(7L, Convert.ToInt64(Db.Scalar("CommonDB_For_UI", "SELECT COUNT(*) FROM EXCELMAPPEDCOLUMNS WHERE Bankname = @b AND MappingType = 'BANKING'", ("@b", bank))));
+
+            // The same statement uploaded again posts no second voucher for the line already done.
+            await Site.PostJson("api/Login/UploadTransWithMapping", new { Userid = userid, InputType = "BANKING", Base64string = book, MappedCols = StatementMapping() }, token);
+            Assert.Equal(2L, Convert.ToInt64(Db.Scalar("INSURANCE", $"SELECT COUNT(*) FROM {aldevex}2024.Voucher WHERE VC_TYPE = 'BRV'")));
+            Assert.Equal(42m, Convert.ToDecimal(Db.Scalar("INSURANCE", $"SELECT PAR_RM_TOT FROM {aldevex}2024.hpparam WHERE Par_ID = 'BRV'")));
         }
 
         [Fact]
