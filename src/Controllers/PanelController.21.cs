@@ -123,9 +123,8 @@ namespace AdminPanelAPI.Controllers
                             // no '.', LastIndexOf gives -1 and the whole string is kept.
                             stcd = dtd.Rows[0]["cddesc"].ToString().Substring(dtd.Rows[0]["cddesc"].ToString().LastIndexOf('.') + 1);
                             TradeName = dtd.Rows[0]["TradeName"].ToString();
-                            // Int32.Parse throws on an empty or non-numeric pincode, and the
-                            // exception leaves the loop and the request.
-                            pincode = Int32.Parse(dtd.Rows[0]["pincode"].ToString());
+                            // An empty or non-numeric pincode leaves the pincode at 0.
+                            Int32.TryParse(dtd.Rows[0]["pincode"].ToString(), out pincode);
                             
                         }
                         BuyerDtls oBuyerDtls = new BuyerDtls();
