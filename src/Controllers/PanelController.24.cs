@@ -503,6 +503,7 @@ namespace AdminPanelAPI.Controllers
                 {
                     UserAuthentication UA2 = new UserAuthentication();
                     UA2.DisableSalary(stdate);
+                    Random IRRandom = new Random();
 
                     for (int i = 0; i < dt4.Rows.Count; i++)
                     {
@@ -550,7 +551,7 @@ namespace AdminPanelAPI.Controllers
                         string Code = "";
                         if (decimal.Parse(tds) > 0)
                         {
-                            Random RR = new Random();
+                            Random RR = IRRandom;
                             Code = "SALIR" + DateTime.Now.Year + DateTime.Now.Month + RR.Next(11111, 99999);
                             UA2.CreateIR(Code, portalid, "SALARY", basic, (decimal.Parse(actual) - decimal.Parse(tds)).ToString(), stdate, enddate, tds, actual, "10", "92B");
                         }
@@ -600,7 +601,7 @@ namespace AdminPanelAPI.Controllers
                 }
             }
             catch (Exception ex)
-            { }
+            { throw; }
         }
 
         protected void CreateIRTDS()
