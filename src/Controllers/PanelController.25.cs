@@ -125,11 +125,11 @@ namespace AdminPanelAPI.Controllers
             string url = "";
             if (userid.ToUpper() == "ALL")
             {
-                url = weboffUrl + "/vicidial/non_agent_api.php?source=test&function=agent_stats_export&time_format=M&stage=pipe&user=" + viciuser + "&pass=" + vicipass + "&datetime_start=" + stdate + "+00:00:00&datetime_end=" + enddate + "+23:59:59&header=YES";
+                url = weboffUrl + "/vicidial/non_agent_api.php?source=test&function=agent_stats_export&time_format=M&stage=pipe&user=" + viciuser + "&pass=" + vicipass + "&datetime_start=" + HttpUtility.UrlEncode(stdate) + "+00:00:00&datetime_end=" + HttpUtility.UrlEncode(enddate) + "+23:59:59&header=YES";
             }
             else
             {
-                url = weboffUrl + "/vicidial/non_agent_api.php?source=test&function=agent_stats_export&time_format=M&stage=pipe&user=" + viciuser + "&pass=" + vicipass + "&agent_user=" + userid + "&datetime_start=" + stdate + "+00:00:00&datetime_end=" + enddate + "+23:59:59&header=YES";
+                url = weboffUrl + "/vicidial/non_agent_api.php?source=test&function=agent_stats_export&time_format=M&stage=pipe&user=" + viciuser + "&pass=" + vicipass + "&agent_user=" + HttpUtility.UrlEncode(userid) + "&datetime_start=" + HttpUtility.UrlEncode(stdate) + "+00:00:00&datetime_end=" + HttpUtility.UrlEncode(enddate) + "+23:59:59&header=YES";
             }
             var client = new RestClient(url);
             client.Timeout = -1;
@@ -230,7 +230,7 @@ namespace AdminPanelAPI.Controllers
             }
             // Present days count distinct calendar dates with a login entry, so several logins on
             // one day count once.
-            strsql = "select count(distinct(convert(varchar, EntryDate, 23))) as cnt  from ip_Log_Report where Recordno='login' and userid='" + SqlText(Userid) + "' and EntryDate between '" + SqlText(frmdate) + "' and '" + SqlText(enddate) + "'";
+            strsql = "select count(distinct(convert(varchar, EntryDate, 23))) as cnt  from ip_Log_Report where Recordno='login' and userid='" + SqlText(Userid) + "' and EntryDate >= '" + SqlText(frmdate) + "' and EntryDate < dateadd(day, 1, convert(date, '" + SqlText(enddate) + "'))";
             dt.Reset();
             dt = dbobj.GetStaffDataSalary(strsql);
             presentdays = dt.Rows[0]["cnt"].ToString();
@@ -303,8 +303,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception ex)
             {
-                row.LateDays = "0";
-                row.Present = "0";
+                throw;
             }
             return row;
         }
