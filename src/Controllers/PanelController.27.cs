@@ -647,7 +647,7 @@ namespace AdminPanelAPI.Controllers
                     for (int i = 0; i < dtNestedQuery.Rows.Count; i++)
                     {
                         string alias = dtNestedQuery.Rows[i]["Alias"].ToString();
-                        Esql = Esql + " from [" + dtNestedQuery.Rows[i]["dbname"].ToString() + "].dbo.[" + dtNestedQuery.Rows[i]["tablename"].ToString() + "] " + alias + " where " + alias + "." + dtNestedQuery.Rows[i]["colname"].ToString() + "=";
+                        Esql = Esql + (i == 0 ? " from [" + dtNestedQuery.Rows[i]["dbname"].ToString() + "].dbo.[" + dtNestedQuery.Rows[i]["tablename"].ToString() + "] " + alias + " where " : " and ") + alias + "." + dtNestedQuery.Rows[i]["colname"].ToString() + "=";
                         string queryfilterfieldids = dtNestedQuery.Rows[i]["Fieldid"].ToString();
                         string fieldval = "";
                         foreach (PostedJson p in myclass.PostedJson)
@@ -659,8 +659,9 @@ namespace AdminPanelAPI.Controllers
                             }
                         }
                         Esql = Esql + fieldval;
-                        Esql = "select top(1) " + Esql + " order by " + iddd + " Desc";
                     }
+                    if (dtNestedQuery.Rows.Count > 0)
+                        Esql = "select top(1) " + Esql + " order by " + iddd + " Desc";
                 }
                 #endregion
                 if (IsNestedApply)
