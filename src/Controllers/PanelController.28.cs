@@ -137,7 +137,6 @@ namespace AdminPanelAPI.Controllers
                                     dtsum.Rows[i]["Challanno"] = dt2.Rows[j]["challanno"].ToString();
                                     dtsum.Rows[i]["bsrcode"] = dt2.Rows[j]["bsrcode"].ToString();
                                     dtsum.Rows[i]["challanamt"] = dt2.Rows[j]["tax"].ToString();
-                                }
 
 
                                 string query9 = "select * from CommonDB_For_UI.dbo.temptdsreports  where challanno='" + dt2.Rows[j]["challanno"].ToString() + "' and bsrcode='" + dt2.Rows[j]["bsrcode"].ToString() + "' and Chlamt='" + dt2.Rows[j]["tax"].ToString() + "'";
@@ -147,6 +146,7 @@ namespace AdminPanelAPI.Controllers
                                     dtsum.Rows[i]["Status"] = "ADDED";
                                 else
                                     dtsum.Rows[i]["Status"] = "PENDING";
+                                }
                             }
                         }
                     }
@@ -435,8 +435,9 @@ namespace AdminPanelAPI.Controllers
                 response.IscheckBoxReq = false;
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                response.Message = ex.Message;
             }
             return response;
         }
@@ -762,8 +763,10 @@ namespace AdminPanelAPI.Controllers
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                response.Message = ex.Message;
+                response.remarks = ex.Message;
             }
             return response;
         }
