@@ -154,7 +154,7 @@ namespace AdminPanelAPI.Controllers
                         colname = dtcols.Rows[0]["Colname"].ToString();
                         for (int i = 0; i < dtcols.Rows.Count; i++)
                             subcolnameread = subcolnameread + "+'|'+cast(" + dtcols.Rows[i]["PrintColname"].ToString() + " as nvarchar)";
-                        customquery = "Select top(100) (" + subcolnameread + ") as ColValue," + colname + " as ColValue1 from " + myclass.Dbname + ".dbo." + myclass.Tabname + " Where " + colname + " Like '%" + myclass.SearchText + "%'";
+                        customquery = "Select top(100) (" + subcolnameread + ") as ColValue," + colname + " as ColValue1 from " + SqlIdentifier(myclass.Dbname) + ".dbo." + SqlIdentifier(myclass.Tabname) + " Where " + colname + " Like '%" + EscapeSqlLiteral(myclass.SearchText) + "%'";
                         
                         DataSet dsparent = new DataSet();
                         dsparent = temp.GetParentFields(myclass.FieldID);
@@ -178,7 +178,7 @@ namespace AdminPanelAPI.Controllers
                                         else
                                         {
                                             if (dtparentfields.Rows[0]["ParentColname"].ToString().Length > 0)
-                                                customquery = customquery + " and " + dtparentfields.Rows[0]["ParentColname"].ToString() + " ='" + pfields.ParentValue + "'";
+                                                customquery = customquery + " and " + dtparentfields.Rows[0]["ParentColname"].ToString() + " ='" + EscapeSqlLiteral(pfields.ParentValue) + "'";
                                         }
                                     }
                                 }
@@ -196,9 +196,9 @@ namespace AdminPanelAPI.Controllers
                         {
                             if (dsparent.Tables[0].Rows.Count > 0)
                             {
-                                customquery = "Select Distinct(" + myclass.Colname + ") as ColValue," + myclass.Colname + " as ColValue1 from [" + myclass.Dbname + "].dbo.[" + myclass.Tabname + "] where  [" + myclass.Colname + "] is not null";
+                                customquery = "Select Distinct(" + SqlIdentifier(myclass.Colname) + ") as ColValue," + SqlIdentifier(myclass.Colname) + " as ColValue1 from " + SqlIdentifier(myclass.Dbname) + ".dbo." + SqlIdentifier(myclass.Tabname) + " where  " + SqlIdentifier(myclass.Colname) + " is not null";
                                 if(myclass.SearchText.Length>0)
-                                    customquery = customquery+ " and [" + myclass.Colname + "] like '%" + myclass.SearchText + "%'";
+                                    customquery = customquery+ " and " + SqlIdentifier(myclass.Colname) + " like '%" + EscapeSqlLiteral(myclass.SearchText) + "%'";
                                 foreach (ParentFields pfields in myclass.parentFields)
                                 {
                                     dtparentfields = dsparent.Tables[0].Clone();
@@ -344,7 +344,7 @@ namespace AdminPanelAPI.Controllers
                                     _date = DateTime.Parse(readtabname);
                                     _finyear = _date.Year.ToString();
                                 }
-                                customquery = "select ((GL_MAIN+GL_SUBHEAD+GL_MINOR)+'|'+(GL_MAIN+GL_SUBHEAD+GL_MINOR)+'|G|||||'+GL_DESCRIP+'||0|0') AS ColValue,(GL_MAIN+GL_SUBHEAD+GL_MINOR) As ColValue1 from " + yatracoderead + _finyear + ".dbo.GLMST where  (GL_MAIN+GL_SUBHEAD+GL_MINOR) like '" + myclass.SearchText + "%' or gl_descrip like'%" + myclass.SearchText + "%'";
+                                customquery = "select ((GL_MAIN+GL_SUBHEAD+GL_MINOR)+'|'+(GL_MAIN+GL_SUBHEAD+GL_MINOR)+'|G|||||'+GL_DESCRIP+'||0|0') AS ColValue,(GL_MAIN+GL_SUBHEAD+GL_MINOR) As ColValue1 from " + SqlIdentifier(yatracoderead + _finyear) + ".dbo.GLMST where  (GL_MAIN+GL_SUBHEAD+GL_MINOR) like '" + EscapeSqlLiteral(myclass.SearchText) + "%' or gl_descrip like'%" + EscapeSqlLiteral(myclass.SearchText) + "%'";
                             }
                         }
                     }
@@ -383,13 +383,13 @@ namespace AdminPanelAPI.Controllers
                         if (_util.ToUpper() == "CREDIT CARD")
                             customquery = "select owner+'|'+aldevex_code+'|'+card_no+'|'+bank+'|'+Category+'|'+Limit as ColValue,owner as ColValue1 from INSURANCE.dbo.credit_cards where status='Active' and (card_no like '%" + myclass.SearchText + "%' or aldevex_code like '%" + myclass.SearchText + "%' or  owner like '%" + myclass.SearchText + "%') and aldevex_code is not null";
                         else if (_util.ToUpper() == "VENDOR" || _tabtype.ToUpper() == "V")
-                            customquery = "select ( isnull(sup_name,'') + '|' + isnull(vendor_code,'') + '|||||' +  isnull(ReportingPeriod,'') + '|' +  isnull(ReportdateType,'') + '|' +   CONVERT(varchar(10), ISNULL(ReportingDate,GETDATE()), 23)) AS ColValue,sup_name AS ColValue1 FROM PTS_B2B.DBO.suppliers where vendor_code like '%" + myclass.SearchText + "%' AND (COMPANY='" + _category + "' OR DBNAME = '" + _utildbname + "')";
+                            customquery = "select ( isnull(sup_name,'') + '|' + isnull(vendor_code,'') + '|||||' +  isnull(ReportingPeriod,'') + '|' +  isnull(ReportdateType,'') + '|' +   CONVERT(varchar(10), ISNULL(ReportingDate,GETDATE()), 23)) AS ColValue,sup_name AS ColValue1 FROM PTS_B2B.DBO.suppliers where vendor_code like '%" + EscapeSqlLiteral(myclass.SearchText) + "%' AND (COMPANY='" + EscapeSqlLiteral(_category) + "' OR DBNAME = '" + EscapeSqlLiteral(_utildbname) + "')";
                         else if (_util.ToUpper() == "BANK")
-                            customquery = "select (bank_name+'|'+bank_head+'|'+branch+'|'+acc_no) as ColValue,bank_name as ColValue1 from INSURANCE.dbo.bank_info where bank_name like '%" + myclass.SearchText + "%'";
+                            customquery = "select (bank_name+'|'+bank_head+'|'+branch+'|'+acc_no) as ColValue,bank_name as ColValue1 from INSURANCE.dbo.bank_info where bank_name like '%" + EscapeSqlLiteral(myclass.SearchText) + "%'";
                         else if (_util.ToUpper() == "PARTY")
-                            customquery = "select top(100)name+'|'+code+'|'+CS_TERITOR as ColValue,name as ColValue1 from " + _utildbname + ".dbo.party where code like '%" + myclass.SearchText + "%' or name like '%" + myclass.SearchText + "%'";
+                            customquery = "select top(100)name+'|'+code+'|'+CS_TERITOR as ColValue,name as ColValue1 from " + SqlIdentifier(_utildbname) + ".dbo.party where code like '%" + EscapeSqlLiteral(myclass.SearchText) + "%' or name like '%" + EscapeSqlLiteral(myclass.SearchText) + "%'";
                         else if (_util.ToUpper() == "OTHERS")
-                            customquery = "select (GL_DESCRIP+'|'+GL_MAIN+GL_SUBHEAD+gl_minor) as ColValue,GL_DESCRIP as ColValue1 from " + _utildbname + _finyear + ".dbo.GLMST  where len(GL_SUBHEAD)>0 and len(gl_minor)>0 and GL_MAIN='" + _companycode + "' and gl_descrip like '%" + myclass.SearchText + "%' and gl_descrip not like '%not known%'";
+                            customquery = "select (GL_DESCRIP+'|'+GL_MAIN+GL_SUBHEAD+gl_minor) as ColValue,GL_DESCRIP as ColValue1 from " + SqlIdentifier(_utildbname + _finyear) + ".dbo.GLMST  where len(GL_SUBHEAD)>0 and len(gl_minor)>0 and GL_MAIN='" + EscapeSqlLiteral(_companycode) + "' and gl_descrip like '%" + EscapeSqlLiteral(myclass.SearchText) + "%' and gl_descrip not like '%not known%'";
                     }
                     else if (myclass.ModuleID == 334 && myclass.FieldID == 2705)
                     {
@@ -491,7 +491,7 @@ namespace AdminPanelAPI.Controllers
                                 break;
                             }
                         }
-                        customquery = "select (vendor_code+'|'+sup_name+'|'+ISNULL(seccompany,'')+'|'+ISNULL(secdbname,'')+'|'+ISNULL(secyatracode,'')+'|'+ISNULL(secyatraheadcode,'')+'|'+ISNULL(sup_name,'')+'|'+ISNULL(Secyatraheadname,'')+'|'+(case when len(ISNULL(seccompany,''))>0 then 'C' ELSE'' END)) AS ColValue,vendor_code as ColValue1 from PTS_B2B.DBO.suppliers WHERE dbname='" + _dbname + "' AND vendor_code LIKE '%" + myclass.SearchText + "%' order by vendor_code";
+                        customquery = "select (vendor_code+'|'+sup_name+'|'+ISNULL(seccompany,'')+'|'+ISNULL(secdbname,'')+'|'+ISNULL(secyatracode,'')+'|'+ISNULL(secyatraheadcode,'')+'|'+ISNULL(sup_name,'')+'|'+ISNULL(Secyatraheadname,'')+'|'+(case when len(ISNULL(seccompany,''))>0 then 'C' ELSE'' END)) AS ColValue,vendor_code as ColValue1 from PTS_B2B.DBO.suppliers WHERE dbname='" + EscapeSqlLiteral(_dbname) + "' AND vendor_code LIKE '%" + EscapeSqlLiteral(myclass.SearchText) + "%' order by vendor_code";
                     }
                     else if (myclass.FieldID == 3342)
                     {
@@ -717,7 +717,7 @@ namespace AdminPanelAPI.Controllers
                         colname = dtcols.Rows[0]["Colname"].ToString();
                         for (int i = 0; i < dtcols.Rows.Count; i++)
                             subcolnameread = subcolnameread + "+'|'+cast(" + dtcols.Rows[i]["PrintColname"].ToString() + " as nvarchar)";
-                        customquery = "Select top(100) (" + subcolnameread + ") as ColValue," + colname + " as ColValue1 from " + myclass.Dbname + ".dbo." + myclass.Tabname + " Where " + colname + " Like '%" + myclass.SearchText + "%'";
+                        customquery = "Select top(100) (" + subcolnameread + ") as ColValue," + colname + " as ColValue1 from " + SqlIdentifier(myclass.Dbname) + ".dbo." + SqlIdentifier(myclass.Tabname) + " Where " + colname + " Like '%" + EscapeSqlLiteral(myclass.SearchText) + "%'";
                         if (myclass.Tabname.ToUpper() == "STAFF")
                             customquery += " and status='ACTIVE' and  UserType='staff'";
 
@@ -762,9 +762,9 @@ namespace AdminPanelAPI.Controllers
                         {
                             if (dsparent.Tables[0].Rows.Count > 0)
                             {
-                                customquery = "Select Distinct(" + myclass.Colname + ") as ColValue," + myclass.Colname + " as ColValue1 from [" + myclass.Dbname + "].dbo.[" + myclass.Tabname + "] where  [" + myclass.Colname + "] is not null";
+                                customquery = "Select Distinct(" + SqlIdentifier(myclass.Colname) + ") as ColValue," + SqlIdentifier(myclass.Colname) + " as ColValue1 from " + SqlIdentifier(myclass.Dbname) + ".dbo." + SqlIdentifier(myclass.Tabname) + " where  " + SqlIdentifier(myclass.Colname) + " is not null";
                                 if (myclass.SearchText.Length > 0)
-                                    customquery = customquery + " and [" + myclass.Colname + "] like '%" + myclass.SearchText + "%'";
+                                    customquery = customquery + " and " + SqlIdentifier(myclass.Colname) + " like '%" + EscapeSqlLiteral(myclass.SearchText) + "%'";
                                 foreach (ParentFields pfields in myclass.parentFields)
                                 {
                                     dtparentfields = dsparent.Tables[0].Clone();
