@@ -319,7 +319,7 @@ namespace AdminPanelAPI.Controllers
                     while (true)
                     {
                         string HOLDPERIOD = "";
-                        if (DateTime.Parse(CDate).Month == DateTime.Parse(EDate).Month && DateTime.Parse(CDate).Year == DateTime.Parse(EDate).Year)
+                        if (DateTime.Parse(CDate).Year * 12 + DateTime.Parse(CDate).Month >= DateTime.Parse(EDate).Year * 12 + DateTime.Parse(EDate).Month)
                         {
                             int mon1 = 0;
                             mon1 = DateTime.Parse(CDate).Month;
@@ -359,6 +359,15 @@ namespace AdminPanelAPI.Controllers
                             {
                                 HOLDPERIOD = mon1 + DateTime.Parse(CDate).Year.ToString();
                             }
+                            query1 = "select count(*) as Cnt from insurance.dbo.GSTR_2_Report_API where isactive=1 and gstnumber=@Value and fyperiod='" + HOLDPERIOD + "' and reporttype='GSTR-2A'";
+                            DataTable DTgst2 = DL2.getdatafromquery(query1, Gstnumber, "");
+                            int cnt = 0;
+                            int.TryParse(DTgst2.Rows[0]["Cnt"].ToString(), out cnt);
+                            if (cnt == 0)
+                            {
+                                ISAPPLYOTP = true;
+                                break;
+                            }
                             CDate = DateTime.Parse(CDate).AddMonths(1).ToString("yyyy-MM-dd");
                         }
                     }
@@ -368,7 +377,7 @@ namespace AdminPanelAPI.Controllers
                     while (true)
                     {
                         string HOLDPERIOD = "";
-                        if (DateTime.Parse(CDate).Month == DateTime.Parse(EDate).Month && DateTime.Parse(CDate).Year == DateTime.Parse(EDate).Year)
+                        if (DateTime.Parse(CDate).Year * 12 + DateTime.Parse(CDate).Month >= DateTime.Parse(EDate).Year * 12 + DateTime.Parse(EDate).Month)
                         {
                             int mon1 = 0;
                             mon1 = DateTime.Parse(CDate).Month;
@@ -407,6 +416,15 @@ namespace AdminPanelAPI.Controllers
                             else
                             {
                                 HOLDPERIOD = mon1 + DateTime.Parse(CDate).Year.ToString();
+                            }
+                            query1 = "select count(*) as Cnt from insurance.dbo.GSTR_1_Report_API where isactive=1 and gstnumber=@Value and fyperiod='" + HOLDPERIOD + "' and reporttype='GSTR-1'";
+                            DataTable DTgst2 = DL2.getdatafromquery(query1, Gstnumber, "");
+                            int cnt = 0;
+                            int.TryParse(DTgst2.Rows[0]["Cnt"].ToString(), out cnt);
+                            if (cnt == 0)
+                            {
+                                ISAPPLYOTP = true;
+                                break;
                             }
                             CDate = DateTime.Parse(CDate).AddMonths(1).ToString("yyyy-MM-dd");
                         }
