@@ -366,10 +366,10 @@ namespace AdminPanelAPI.Controllers
             {
                 {
                     string value = "";
-                    // The loop ends only once startdate reaches the same month and year as
+                    // The loop ends once startdate reaches or passes the month and year of
                     // enddate. That final month is added before the break, so both end months are
                     // included.
-                    if (DateTime.Parse(startdate).Month == DateTime.Parse(enddate).Month && DateTime.Parse(startdate).Year == DateTime.Parse(enddate).Year)
+                    if (DateTime.Parse(startdate).Year * 12 + DateTime.Parse(startdate).Month >= DateTime.Parse(enddate).Year * 12 + DateTime.Parse(enddate).Month)
                     {
                         int xx = 0;
                         xx = DateTime.Parse(startdate).Month;
