@@ -62,13 +62,13 @@ using ClosedXML.Excel.Drawings;
                 string MonthPeriods = "";
 
                 // Walks month by month from fromdate to todate and adds one fyperiod clause per
-                // month. The loop stops only when the current month and year equal todate's, so
-                // fromdate must not fall in a later month than todate.
+                // month. The loop stops once the current month and year reach or pass todate's,
+                // so a fromdate in a later month than todate yields that single month.
                 while (true)
                 {
                     string fyperiod = "";
                     date = DateTime.Parse(FromDate);
-                    if (date.Month == DateTime.Parse(ToDate).Month && date.Year == DateTime.Parse(ToDate).Year)
+                    if (date.Year * 12 + date.Month >= DateTime.Parse(ToDate).Year * 12 + DateTime.Parse(ToDate).Month)
                     {
                         int monthforsearch = 0;
                         date = DateTime.Parse(FromDate);
@@ -476,7 +476,7 @@ using ClosedXML.Excel.Drawings;
                     // Field names are matched by substring, and the first matching branch wins.
                     // For this reason INCLUDEOPENING must be tested before INCLUDE; swapping them
                     // would send that value to include.
-                    if (json.FieldName.ToUpper().Contains("CODE"))
+                    if (json.FieldName.ToUpper().Contains("CODE") && !json.FieldName.ToUpper().Contains("GROUPCODE"))
                         code = json.FieldValue;
                     else if (json.FieldName.ToUpper().Contains("PERIODFROM"))
                         periodfrom = json.FieldValue;
