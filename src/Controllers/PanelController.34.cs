@@ -154,7 +154,7 @@ namespace AdminPanelAPI.Controllers
                             // entry's company as account_of. Its status then decides the colour:
                             // APPROVED green, VERIFIED yellow, NA orange, anything else purple,
                             // and no record red.
-                            foreach (DataRow dtrow1 in csrdt.Tables[1].Select("due_date='" + dateflags + "' and company='" + Types.ToUpper() + "' and payment_type='Govt. Tax' and account_of='" + companys + "'"))
+                            foreach (DataRow dtrow1 in csrdt.Tables[1].Select("due_date='" + dateflags + "' and company='" + Types.ToUpper().Replace("'", "''") + "' and payment_type='Govt. Tax' and account_of='" + companys.Replace("'", "''") + "'"))
                             {
                                 newdt1.ImportRow(dtrow1);
                             }
