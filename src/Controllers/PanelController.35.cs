@@ -150,16 +150,16 @@ namespace AdminPanelAPI.Controllers
                 todate1 = dt.ToString("yyyy-MM-dd");
 
                 dt = DateTime.Parse(fromdate1);
-                // Same year selection as the first bucket. Here any combination other than "both
-                // before April" or "both from April" falls into the else branch, which also adds a
-                // second database term.
+                // Same year selection as the first bucket. Here a period starting from April uses
+                // its start year, and one starting before April and ending from April falls into
+                // the else branch, which also adds a second database term.
                 if (dt.Month < 4 && DateTime.Parse(todate1).Month < 4)
                 {
                     dt = DateTime.Parse(fromdate1);
                     dt = dt.AddYears(-1);
                     vendfields = fieldAnswer + dt.Year.ToString();
                 }
-                else if (dt.Month > 3 && DateTime.Parse(todate1).Month > 3)
+                else if (dt.Month > 3)
                 {
                     dt = DateTime.Parse(fromdate1);
                     vendfields = fieldAnswer + dt.Year.ToString();
@@ -189,7 +189,7 @@ namespace AdminPanelAPI.Controllers
                     dt = dt.AddYears(-1);
                     casetable = fieldAnswer + dt.Year.ToString();
                 }
-                else if (dt.Month > 3 && DateTime.Parse(todate2).Month > 3)
+                else if (dt.Month > 3)
                 {
                     dt = DateTime.Parse(fromdate2);
                     casetable = fieldAnswer + dt.Year.ToString();
@@ -220,7 +220,7 @@ namespace AdminPanelAPI.Controllers
                     dt = dt.AddYears(-1);
                     ledgerDb = fieldAnswer + dt.Year.ToString();
                 }
-                else if (dt.Month > 3 && DateTime.Parse(todate3).Month > 3)
+                else if (dt.Month > 3)
                 {
                     dt = DateTime.Parse(fromdate3);
                     ledgerDb = fieldAnswer + dt.Year.ToString();
@@ -250,7 +250,7 @@ namespace AdminPanelAPI.Controllers
                     dt = dt.AddYears(-1);
                     aboveDb = fieldAnswer + dt.Year.ToString();
                 }
-                else if (dt.Month > 3 && DateTime.Parse(todate4).Month > 3)
+                else if (dt.Month > 3)
                 {
                     dt = DateTime.Parse(fromdate4);
                     aboveDb = fieldAnswer + dt.Year.ToString();
@@ -282,7 +282,7 @@ namespace AdminPanelAPI.Controllers
                                   "ISNULL((SELECT SUM(VC_AMOUNT) FROM " + casetable + ".DBO.Voucher WHERE VC_CODE = '162010' AND VC_SUB_LED = PR.CODE AND VC_VOUCHDT BETWEEN '" + fromdate2 + "' AND '" + todate2 + "'), '0')" + MISfilter2 + " AS LAST45DAYS," +
                                   "ISNULL((SELECT SUM(VC_AMOUNT) FROM " + ledgerDb + ".DBO.Voucher WHERE VC_CODE = '162010' AND VC_SUB_LED = PR.CODE AND VC_VOUCHDT BETWEEN '" + fromdate3 + "' AND '" + todate3 + "'), '0')" + MISfilter3 + " AS LAST60DAYS," +
                                   "ISNULL((SELECT SUM(VC_AMOUNT) FROM " + aboveDb + ".DBO.Voucher WHERE VC_CODE = '162010' AND VC_SUB_LED = PR.CODE AND VC_VOUCHDT BETWEEN '" + fromdate4 + "' AND '" + todate4 + "'), '0')" + MISfilter4 + " AS Above60Days, " +
-                                  "PR.CS_OB_" + fieldAnswer1 + " + ISNULL((SELECT SUM(VC_AMOUNT) FROM " + yearDb + ".DBO.Voucher WHERE VC_CODE = '162010' AND VC_SUB_LED = PR.CODE), '0') AS Closing " +
+                                  "PR.CS_OB_" + fieldAnswer1 + " + ISNULL((SELECT SUM(VC_AMOUNT) FROM " + fieldAnswer + fieldAnswer1 + ".DBO.Voucher WHERE VC_CODE = '162010' AND VC_SUB_LED = PR.CODE), '0') AS Closing " +
                                   "FROM " + fieldAnswer + ".DBO.PARTY PR WHERE  PR.CODE=@CODE order by Closing desc";
                 else
                     query = "SELECT PR.VN_VEN_COD AS CODE, PR.VN_COMPANY AS NAME, " +
@@ -294,7 +294,7 @@ namespace AdminPanelAPI.Controllers
                                    "ISNULL((SELECT SUM(VC_AMOUNT) FROM " + casetable + ".DBO.Voucher WHERE VC_CODE = '250010' AND VC_SUB_LED = PR.VN_VEN_COD AND VC_VOUCHDT BETWEEN '" + fromdate2 + "' AND '" + todate2 + "'), '0')" + vendfilter2 + " AS LAST45DAYS," +
                                    "ISNULL((SELECT SUM(VC_AMOUNT) FROM " + ledgerDb + ".DBO.Voucher WHERE VC_CODE = '250010' AND VC_SUB_LED = PR.VN_VEN_COD AND VC_VOUCHDT BETWEEN '" + fromdate3 + "' AND '" + todate3 + "'), '0')" + vendfilter3 + " AS LAST60DAYS," +
                                    "ISNULL((SELECT SUM(VC_AMOUNT) FROM " + aboveDb + ".DBO.Voucher WHERE VC_CODE = '250010' AND VC_SUB_LED = PR.VN_VEN_COD AND VC_VOUCHDT BETWEEN '" + fromdate4 + "' AND '" + todate4 + "'), '0')" + vendfilter4 + " AS Above60Days, " +
-                                   "PR.VN_OB_" + fieldAnswer1 + " + ISNULL((SELECT SUM(VC_AMOUNT) FROM " + yearDb + ".DBO.Voucher WHERE VC_CODE = '250010' AND VC_SUB_LED = PR.VN_VEN_COD), '0') AS Closing " +
+                                   "PR.VN_OB_" + fieldAnswer1 + " + ISNULL((SELECT SUM(VC_AMOUNT) FROM " + fieldAnswer + fieldAnswer1 + ".DBO.Voucher WHERE VC_CODE = '250010' AND VC_SUB_LED = PR.VN_VEN_COD), '0') AS Closing " +
                                    "FROM " + fieldAnswer + ".DBO.VENDOR PR WHERE   vn_ven_cod=@CODE order by Closing desc";
 
                 UserAuthentication us = new UserAuthentication();
