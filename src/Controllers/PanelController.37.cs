@@ -246,7 +246,8 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception ex)
             {
-
+                objresp.remarks = ex.Message;
+                objresp.Message = ex.Message;
             }
 
             return objresp;
