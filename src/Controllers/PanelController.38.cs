@@ -602,7 +602,7 @@ namespace AdminPanelAPI.Controllers
                  "'' as Remarks " +
                  " from GARNETO.dbo.FLM_MAST MS,GARNETO.DBO.FLM_TRAN TR where MS.FM_SERIAL=TR.FT_SERIAL AND TR.FT_PUR_SOL=FM_PUR_SOL " +
                  "AND MS.FM_DATE BETWEEN @Periodfrm AND @Periodto " +
-                 "AND MS.FM_PUR_SOL='S' AND (MS.FM_PU_SL_T='D' OR MS.FM_PU_SL_T='S') "+
+                 "AND MS.FM_PUR_SOL='S' AND (MS.FM_PU_SL_T='D' OR MS.FM_PU_SL_T='S') AND TR.FT_TYPE='T' "+
                  "GROUP BY TR.FT_CURENCY,ms.FM_DATE,MS.FM_CB_CODE,TR.FT_RATE,MS.FM_SERIAL ORDER BY Date";
                 dtDBSales = con.GetFLM8Data(ToDate, PostDt, query);
 

@@ -301,9 +301,12 @@ namespace AdminPanelAPI.Tests
                 (string)row["Name And Address of Authorised Dealer or Authorised Money Changer to Whom Purchase"], (string)row["Currency"], (decimal)row["Amount"], (decimal)row["Rupees Equivalent Recieved"]));
             row = (await Post(userid, token, "54", "2172", Period("2170", "2171")))["Table"].Single();
             Assert.Equal($"{sold}|Globe Money Pune FC Road|500", string.Join("|", (string)row["Serial"], (string)row["Name And Address of Authorised Dealer or Authorised Money Changer to Whom Sold"], (decimal)row["Amount"]));
+            // FLM 7: the travellers cheques sold, not the currency notes.
+            Db.Scalar("GARNETO", "INSERT INTO FLM_TRAN (FT_SERIAL, FT_DATE, FT_CURENCY, FT_PUR_SOL, FT_AMOUNT, FT_RATE, FT_RS_EQUL, FT_TYPE) VALUES (@s, @d, 'USD', 'S', 100, 83.5, 8350, 'T')",
+                ("@s", sold), ("@d", $"{year}-07-09"));
             body = await Post(userid, token, "54", "2660", Period("2658", "2659"));
             Assert.Equal(2661, (int)body["FieldID"]);
-            Assert.Equal(41750m, (decimal)body["Table"].Single()["Rupees Equivalent Recieved"]);
+            Assert.Equal(8350m, (decimal)body["Table"].Single()["Rupees Equivalent Recieved"]);
 
             // A period with no sales gives the form's numbered header row.
             body = await Post(userid, token, "54", "2172", ("2170", $"{year + 1}-07-01"), ("2171", $"{year + 1}-07-31"));
