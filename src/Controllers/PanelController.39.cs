@@ -331,7 +331,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception ex)
             {
-
+                processResponse.Message = "Failed: " + ex.Message;
             }
 
             return processResponse;
