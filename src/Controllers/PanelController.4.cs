@@ -456,7 +456,7 @@ namespace AdminPanelAPI.Controllers
                         ds = userAuthentication1.GetMatchedMailForMapping(FinalSubject, emailAddresses, tablename);
                         for (int j = 0; j < ds.Tables[0].Rows.Count; j++)
                         {
-                            userAuthentication1.Insertincommonmappingtable(EmailID, ds.Tables[0].Rows[j]["CC"].ToString(), ds.Tables[0].Rows[j]["TOMAIL"].ToString(), ds.Tables[0].Rows[j]["BCC"].ToString(), ds.Tables[0].Rows[j]["subject"].ToString(), ds.Tables[0].Rows[j]["htmlbody"].ToString(), ds.Tables[0].Rows[j]["frommail"].ToString(), DateTime.Parse(ds.Tables[0].Rows[j]["maildate"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"), ds.Tables[0].Rows[j]["msgnum"].ToString(), ds.Tables[0].Rows[j]["textbody"].ToString(), ds.Tables[0].Rows[j]["folderpath"].ToString(), MappingType, VendorName, VendorTag, RecordID);
+                            userAuthentication1.Insertincommonmappingtable(EmailID, ds.Tables[0].Rows[j]["CC"].ToString(), ds.Tables[0].Rows[j]["TOMAIL"].ToString(), ds.Tables[0].Rows[j]["BCC"].ToString(), ds.Tables[0].Rows[j]["subject"].ToString(), ds.Tables[0].Rows[j]["htmlbody"].ToString(), ds.Tables[0].Rows[j]["frommail"].ToString(), DateTime.Parse(ds.Tables[0].Rows[j]["maildate"].ToString()).ToString("yyyy-MM-dd HH:mm:ss"), ds.Tables[0].Rows[j]["msgnum"].ToString(), ds.Tables[0].Rows[j]["textbody"].ToString(), ds.Tables[0].Rows[j]["folderpath"].ToString(), MappingType, VendorName, VendorTag, ds.Tables[0].Rows[j]["recordid"].ToString());
                         }
                         userAuthentication.UpdateBulkTagging(FinalSubject, emailAddresses, tablename, VendorName, VendorTag, MappingType, RecordID);
                     }
