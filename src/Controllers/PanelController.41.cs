@@ -93,6 +93,11 @@ namespace AdminPanelAPI.Controllers
                     RefundCheckResponse refundCheckResponse = new RefundCheckResponse();
                     string Resp = Hitthirdpartyapi(Json, URL);
                     refundCheckResponse = JsonConvert.DeserializeObject<RefundCheckResponse>(Resp);
+                    if (refundCheckResponse == null || refundCheckResponse.details == null || !refundCheckResponse.details.Any() || refundCheckResponse.details[0] == null)
+                    {
+                        res.Message = "Refund check failed";
+                        return res;
+                    }
                     string cancelamt = refundCheckResponse.details[0].CancelAmount.ToString();
 
                     res.fields = new System.Collections.Generic.List<RespFields>();
