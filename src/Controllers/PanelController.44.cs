@@ -211,7 +211,7 @@ namespace AdminPanelAPI.Controllers
                                 // Bills dated on or before 2019-03-31 are treated as reconciled
                                 // without a lookup. Later bills take their status from the
                                 // reconciliation table.
-                                if (DateTime.Parse(mybilldate) > DateTime.Parse("2019-03-31"))
+                                if (mybilldate.Length == 0 || DateTime.ParseExact(mybilldate, "dd-MM-yyyy", CultureInfo.InvariantCulture) > new DateTime(2019, 3, 31))
                                 { status = GetStatus(dt.Rows[i]["tk_bliv_no"].ToString()); }
                                 else
                                 { status = "DONE"; }
@@ -239,6 +239,7 @@ namespace AdminPanelAPI.Controllers
                                 // A new page is started after each bill so that every bill number
                                 // begins on its own page.
                                 document.NewPage();
+                                writer.PageEvent = null;
                             }
                         }
                         document.Close();
@@ -252,6 +253,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
         /// <summary>
