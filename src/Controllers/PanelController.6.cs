@@ -18,7 +18,7 @@ namespace AdminPanelAPI.Controllers
         /// <summary>
         /// Lists outward supply invoices for the date range in a fixed column layout. Rows come
         /// first from agent_gst_entry, then from approvals bills starting with MC. Any exception
-        /// ends the build and returns the rows added so far.
+        /// ends the build and is passed on to the caller.
         /// </summary>
         protected DataTable get_tkt_data_new(string frmdate, string todate, string company)
         {
@@ -53,7 +53,7 @@ namespace AdminPanelAPI.Controllers
                 // entries with no partials, plus every partial row.
                 strsql = "select *,(select top(1)gst_name from other_gst_number_data where gst_number=ap.gst_number) as otgst " +
                         " from agent_gst_entry ap where gst_frm between '" + EscapeSql(frmdate) + "' and '" + EscapeSql(todate) + "' and " +
-                        " companyname='Veltaza Tours(Regd.)' and report_type='GSTR-1' and ((partial_entry='MAIN' and no_of_partial_entry='0') or" +
+                        " companyname='" + EscapeSql(company) + "' and report_type='GSTR-1' and ((partial_entry='MAIN' and no_of_partial_entry='0') or" +
                         "(partial_entry='partial'))";
                 DataTable dt2 = new DataTable();
                 UserAuthentication User1 = new UserAuthentication();
@@ -178,7 +178,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception ex)
             {
-
+                throw;
             }
             return dt;
         }
@@ -201,14 +201,13 @@ namespace AdminPanelAPI.Controllers
             string todate = Todate;
             string strwhere = "";
             // Emits one fyperiod clause per month as MMYYYY and advances a month each pass. The
-            // loop stops once fromdate reaches todate's month, so that month is not added. For
-            // example, 2023-11-15 to 2024-01-10 yields 112023 and 122023.
-            while (DateTime.Parse(fromdate).Month != DateTime.Parse(todate).Month || DateTime.Parse(fromdate).Year != DateTime.Parse(todate).Year)
+            // loop stops after adding todate's month. For
+            // example, 2023-11-15 to 2024-01-10 yields 112023, 122023 and 012024.
+            while (true)
             {
                 string period = "";
-                // The loop condition has already required the months to differ, so this branch
-                // does not run inside the loop.
-                if (DateTime.Parse(fromdate).Month == DateTime.Parse(todate).Month && DateTime.Parse(fromdate).Year == DateTime.Parse(todate).Year)
+                // Adds todate's month and ends the loop.
+                if (DateTime.Parse(fromdate).Year * 12 + DateTime.Parse(fromdate).Month >= DateTime.Parse(todate).Year * 12 + DateTime.Parse(todate).Month)
                 {
                     int mnt = 0;
                     mnt = DateTime.Parse(fromdate).Month;
@@ -241,9 +240,7 @@ namespace AdminPanelAPI.Controllers
                 // way.
                 fromdate = DateTime.Parse(fromdate).AddMonths(1).ToString("yyyy-MM-dd");
             }
-            // Drops the trailing " or" (3 characters). When both dates fall in the same month,
-            // strwhere is empty and Substring throws ArgumentOutOfRangeException. Nothing catches
-            // it in this method.
+            // Drops the trailing " or" (3 characters). The loop always adds at least one clause.
             strwhere = strwhere.Substring(0, strwhere.Length - 3);
             url = "select gstnumber,Fyperiod,InvoiceType,PartyGSTNumber,InvNumber as InvoiceNumber,Invval as InvoiceValue,Placeofsupply,invoiceType,rate as GstRate,gston as GSTon,CGST,SGST,IGST,csamt as CESS,CRNOTEINVNUM AS CreditnoteNumber,creditnotedate as CreditNoteDate " +
                " FROM GSTR_1_Report_API where gstnumber='" + EscapeSql(gstnumber) + "' and isactive=1 and (" + strwhere + ")";
@@ -257,7 +254,7 @@ namespace AdminPanelAPI.Controllers
         /// <summary>
         /// Builds the comparison report. Each filed row from GSTR_1_Report_API is matched to the
         /// company's own agent_gst_entry row, then own entries with no filed row are appended. Any
-        /// exception ends the build and returns the rows added so far.
+        /// exception ends the build and is passed on to the caller.
         /// </summary>
         protected DataTable GSTR1Diff(string frmdate, string todate, string company)
         {
@@ -276,10 +273,10 @@ namespace AdminPanelAPI.Controllers
 
                 string fromdate = frmdate;
                 string strwhere = "";
-                while (DateTime.Parse(fromdate).Month != DateTime.Parse(todate).Month || DateTime.Parse(fromdate).Year != DateTime.Parse(todate).Year)
+                while (true)
                 {
                     string period = "";
-                    if (DateTime.Parse(fromdate).Month == DateTime.Parse(todate).Month && DateTime.Parse(fromdate).Year == DateTime.Parse(todate).Year)
+                    if (DateTime.Parse(fromdate).Year * 12 + DateTime.Parse(fromdate).Month >= DateTime.Parse(todate).Year * 12 + DateTime.Parse(todate).Month)
                     {
                         int mnt = 0;
                         mnt = DateTime.Parse(fromdate).Month;
@@ -307,8 +304,7 @@ namespace AdminPanelAPI.Controllers
                     strwhere = strwhere + " fyperiod='" + period + "' or";
                     fromdate = DateTime.Parse(fromdate).AddMonths(1).ToString("yyyy-MM-dd");
                 }
-                // Drops the trailing " or". On a same-month range, strwhere is empty, Substring
-                // throws, and the catch returns an outdata with no columns.
+                // Drops the trailing " or". The loop always adds at least one clause.
                 strwhere = strwhere.Substring(0, strwhere.Length - 3);
 
                 outdata.Columns.Add("gstnumber", typeof(string));
@@ -431,8 +427,8 @@ namespace AdminPanelAPI.Controllers
                     dr["InvoiceNumber"] = outdata1.Rows[i]["InvoiceNumber"].ToString();
                     dr["InvoiceValue"] = outdata1.Rows[i]["InvoiceValue"].ToString();
                     dr["Placeofsupply"] = outdata1.Rows[i]["Placeofsupply"].ToString();
-                    // DateTime.Parse throws on an empty InvoiceDate. The catch then returns the
-                    // report cut off at this row.
+                    // DateTime.Parse throws on an empty InvoiceDate. The exception then reaches
+                    // the caller.
                     dr["InvoiceDate"] = DateTime.Parse(outdata1.Rows[i]["InvoiceDate"].ToString()).ToString("dd-MM-yyyy");
                     dr["invoiceType"] = outdata1.Rows[i]["invoiceType"].ToString();
                     dr["GstRate"] = outdata1.Rows[i]["GstRate"].ToString();
@@ -481,14 +477,13 @@ namespace AdminPanelAPI.Controllers
                             dr["PeriodMismatch"] = "Period Mismatch";
                         else
                             dr["PeriodMismatch"] = "";
-                        // A tax difference above 1 always flags a mismatch. Otherwise a
-                        // taxable-value difference within plus or minus 1 is tolerated. For
-                        // example, GSTon 1000.4 against 1000 with equal tax gives no flag, while a
-                        // tax difference of 1.5 does. A negative tax difference is not checked
-                        // here and falls through to the taxable-value test.
+                        // A tax difference beyond plus or minus 1 always flags a mismatch.
+                        // Otherwise a taxable-value difference within plus or minus 1 is
+                        // tolerated. For example, GSTon 1000.4 against 1000 with equal tax gives
+                        // no flag, while a tax difference of 1.5 does.
                         if (AmountResult == 0 && GstResult == 0)
                             dr["AmountMismatch"] = "";
-                        else if (GstResult > 1)
+                        else if (GstResult > 1 || GstResult < -1)
                             dr["AmountMismatch"] = "Amount Mismatch";
                         else if (AmountResult <= 1 && AmountResult >= -1)
                             dr["AmountMismatch"] = "";
@@ -544,8 +539,8 @@ namespace AdminPanelAPI.Controllers
                     dr["GST1P_CGST"] = outdata1.Rows[i]["CGST"].ToString();
                     dr["GST1P_SGST"] = outdata1.Rows[i]["SGST"].ToString();
                     dr["GST1P_IGST"] = outdata1.Rows[i]["IGST"].ToString();
-                    // DateTime.Parse throws on an empty Invoice_Date. That ends the build with
-                    // every row added so far.
+                    // DateTime.Parse throws on an empty Invoice_Date. That ends the build and
+                    // the exception reaches the caller.
                     dr["GST1P_INVDATE"] = DateTime.Parse(outdata1.Rows[i]["Invoice_Date"].ToString()).ToString("dd-MM-yyyy");
                     dr["GST1P_GSTON"] = outdata1.Rows[i]["GST_ON"].ToString();
                     dr["GST1P_GSTRATE"] = outdata1.Rows[i]["GST_RATE"].ToString();
@@ -557,7 +552,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception ex)
             {
-
+                throw;
             }
             return outdata;
         }
