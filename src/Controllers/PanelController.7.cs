@@ -35,9 +35,9 @@ namespace AdminPanelAPI.Controllers
             try
             {
                 if (GSTNUM.Length == 0)
-                    Query = "select *,(select top(1)gst_name from other_gst_number_data where agt.gst_number=gst_number) as otgst  from agent_gst_entry agt where gst_frm between '" + frmdate + "' and '" + todate + "' and companyname='" + company + "' AND REPORT_TYPE='" + Type + "' and ((partial_entry='MAIN' and no_of_partial_entry='0') or (partial_entry='partial'))";
+                    Query = "select *,(select top(1)gst_name from other_gst_number_data where agt.gst_number=gst_number) as otgst  from agent_gst_entry agt where gst_frm between '" + SqlText(frmdate) + "' and '" + SqlText(todate) + "' and companyname='" + SqlText(company) + "' AND REPORT_TYPE='" + SqlText(Type) + "' and ((partial_entry='MAIN' and no_of_partial_entry='0') or (partial_entry='partial'))";
                 else
-                    Query = ("select *,(select top(1)gst_name from other_gst_number_data where agt.gst_number=gst_number) as otgst  from agent_gst_entry agt where gst_frm between '" + frmdate + "' and '" + todate + "' and companyname='" + company + "' AND REPORT_TYPE='" + Type + "' AND gst_number='" + GSTNUM + "' and ((partial_entry='MAIN' and no_of_partial_entry='0') or (partial_entry='partial'))");
+                    Query = ("select *,(select top(1)gst_name from other_gst_number_data where agt.gst_number=gst_number) as otgst  from agent_gst_entry agt where gst_frm between '" + SqlText(frmdate) + "' and '" + SqlText(todate) + "' and companyname='" + SqlText(company) + "' AND REPORT_TYPE='" + SqlText(Type) + "' AND gst_number='" + SqlText(GSTNUM) + "' and ((partial_entry='MAIN' and no_of_partial_entry='0') or (partial_entry='partial'))");
 
                 DataTable dt_sf = new DataTable();
                 dt_sf.Reset();
@@ -76,9 +76,9 @@ namespace AdminPanelAPI.Controllers
                 }
 
                 if (GSTNUM.Length == 0)
-                    Query = "select gst_rate,billno,gst_on,gst_verify,gst_input,billdate,app_id,vengstnumber,account_of as Company_Name,cgst,sgst,igst,(select top(1)gst_name from other_gst_number_data where gst_number=ap.vengstnumber) as otgst  from ApprovalsGST ap where report_type='GSTR-2' AND  gst_frm between '" + frmdate + "' and '" + todate + "' and gst_input='YES' AND gst_verify='YES'  and account_of='" + company + "'  order by account_of";
+                    Query = "select gst_rate,billno,gst_on,gst_verify,gst_input,billdate,app_id,vengstnumber,account_of as Company_Name,cgst,sgst,igst,(select top(1)gst_name from other_gst_number_data where gst_number=ap.vengstnumber) as otgst  from ApprovalsGST ap where report_type='GSTR-2' AND  gst_frm between '" + SqlText(frmdate) + "' and '" + SqlText(todate) + "' and gst_input='YES' AND gst_verify='YES'  and account_of='" + SqlText(company) + "'  order by account_of";
                 else
-                    Query = ("select gst_rate,billno,gst_on,gst_verify,gst_input,billdate,app_id,vengstnumber,account_of as Company_Name,cgst,sgst,igst,(select top(1)gst_name from other_gst_number_data where gst_number=ap.vengstnumber) as otgst  from ApprovalsGST ap where report_type='GSTR-2' AND  gst_frm between '" + frmdate + "' and '" + todate + "' and gst_input='YES' AND gst_verify='YES'  and account_of='" + company + "' AND VENGSTNUMBER='" + GSTNUM + "'  order by account_of");
+                    Query = ("select gst_rate,billno,gst_on,gst_verify,gst_input,billdate,app_id,vengstnumber,account_of as Company_Name,cgst,sgst,igst,(select top(1)gst_name from other_gst_number_data where gst_number=ap.vengstnumber) as otgst  from ApprovalsGST ap where report_type='GSTR-2' AND  gst_frm between '" + SqlText(frmdate) + "' and '" + SqlText(todate) + "' and gst_input='YES' AND gst_verify='YES'  and account_of='" + SqlText(company) + "' AND VENGSTNUMBER='" + SqlText(GSTNUM) + "'  order by account_of");
 
                 gstdt = ua.GetDatainsurance(Query);
                 if (gstdt.Rows.Count > 0)
@@ -115,10 +115,13 @@ namespace AdminPanelAPI.Controllers
                     }
                 }
 
+                if (dbname == null || dbname.Any(c => !char.IsLetterOrDigit(c) && c != '_' && c != '.'))
+                    throw new ArgumentException("Invalid database name", "dbname");
+
                 if (GSTNUM.Length == 0)
-                    Query = "SELECT DISTINCT(GST.INVGSTINVNO) as billno FROM T_FLT_InvGST GST," + dbname + ".DBO.TICKET FLT WHERE FLT.TK_BLIV_NO=GST.FLT_HEADER AND FLT.TK_BLIV_DT BETWEEN '" + frmdate + "' and '" + todate + "' and GST.company='" + company + "'";
+                    Query = "SELECT DISTINCT(GST.INVGSTINVNO) as billno FROM T_FLT_InvGST GST," + dbname + ".DBO.TICKET FLT WHERE FLT.TK_BLIV_NO=GST.FLT_HEADER AND FLT.TK_BLIV_DT BETWEEN '" + SqlText(frmdate) + "' and '" + SqlText(todate) + "' and GST.company='" + SqlText(company) + "'";
                 else
-                    Query = "SELECT DISTINCT(GST.INVGSTINVNO) as billno FROM T_FLT_InvGST GST," + dbname + ".DBO.TICKET FLT WHERE FLT.TK_BLIV_NO=GST.FLT_HEADER AND FLT.TK_BLIV_DT BETWEEN '" + frmdate + "' and '" + todate + "' and GST.company='" + company + "' AND GST.InvGstno='" + GSTNUM + "'";
+                    Query = "SELECT DISTINCT(GST.INVGSTINVNO) as billno FROM T_FLT_InvGST GST," + dbname + ".DBO.TICKET FLT WHERE FLT.TK_BLIV_NO=GST.FLT_HEADER AND FLT.TK_BLIV_DT BETWEEN '" + SqlText(frmdate) + "' and '" + SqlText(todate) + "' and GST.company='" + SqlText(company) + "' AND GST.InvGstno='" + SqlText(GSTNUM) + "'";
 
                 DataTable dt_bill = new DataTable();
                 dt_bill.Reset();
@@ -129,7 +132,7 @@ namespace AdminPanelAPI.Controllers
                 {
                     for (int i = 0; i < dt_bill.Rows.Count; i++)
                     {
-                        Query = "select *,(select top(1)gst_name from pts_b2b.dbo.other_gst_number_data where gst_number=GST.invGSTNO) as gstname,(SELECT TOP(1)TK_BLIV_DT FROM " + dbname + ".DBO.TICKET WHERE TK_BLIV_NO=GST.FLT_HEADER) AS BILLDATE,(SELECT TOP(1)(TK_FARE+TK_PS_FEE+TK_INSURAN+TK_FS+TK_IATT) FROM " + dbname + ".DBO.TICKET WHERE tk_bliv_no=GST.FLT_HEADER) as Total from T_FLT_InvGST GST where INVGSTINVNO='" + dt_bill.Rows[i]["billno"].ToString() + "' and GST.company='" + company + "'";
+                        Query = "select *,(select top(1)gst_name from pts_b2b.dbo.other_gst_number_data where gst_number=GST.invGSTNO) as gstname,(SELECT TOP(1)TK_BLIV_DT FROM " + dbname + ".DBO.TICKET WHERE TK_BLIV_NO=GST.FLT_HEADER) AS BILLDATE,(SELECT TOP(1)(TK_FARE+TK_PS_FEE+TK_INSURAN+TK_FS+TK_IATT) FROM " + dbname + ".DBO.TICKET WHERE tk_bliv_no=GST.FLT_HEADER) as Total from T_FLT_InvGST GST where INVGSTINVNO='" + SqlText(dt_bill.Rows[i]["billno"].ToString()) + "' and GST.company='" + SqlText(company) + "'";
 
                         gstdt.Reset();
                         gstdt = ua.GetDataTravelsb2b(Query);
@@ -251,7 +254,7 @@ namespace AdminPanelAPI.Controllers
                 {
                     string fyp = "";
                     dt1 = DateTime.Parse(fmdate);
-                    if (dt1.Month == DateTime.Parse(tdate).Month && dt1.Year == DateTime.Parse(tdate).Year)
+                    if (dt1.Year * 12 + dt1.Month >= DateTime.Parse(tdate).Year * 12 + DateTime.Parse(tdate).Month)
                     {
                         int date = 0;
                         dt1 = DateTime.Parse(fmdate);
