@@ -89,7 +89,7 @@ namespace AdminPanelAPI.Controllers
             {
                 col = "";
                 dtt = DateTime.Parse(df);
-                if (dtt.Month == DateTime.Parse(todate).Month && dtt.Year == DateTime.Parse(todate).Year)
+                if (dtt.Year * 12 + dtt.Month >= DateTime.Parse(todate).Year * 12 + DateTime.Parse(todate).Month)
                 {
                     int xs = 0;
                     dtt = DateTime.Parse(df);
@@ -302,7 +302,7 @@ namespace AdminPanelAPI.Controllers
                         {
                             gtigst = (api_gston * api_igst_rate) / 100;
                             gttotgstamt = apcgst_per + apsgst_per + apigst_per;
-                            gtgstdiff = inv_gston - inv_gston;
+                            gtgstdiff = inv_gston - api_gston;
                             tr["gtid"] = (afgstdt.Rows[f]["app_id"].ToString());
                             tr["FoundID"] = (afgstdt.Rows[f]["app_id"].ToString());
                             int dbt = DateTime.Parse(afgstdt.Rows[f]["FilePeriodFrom"].ToString()).Month;
@@ -631,7 +631,7 @@ namespace AdminPanelAPI.Controllers
                             {
                                 gtigst = (api_gston * api_igst_rate) / 100;
                                 gttotgstamt = apcgst_per + apsgst_per + apigst_per;
-                                gtgstdiff = inv_gston - inv_gston;
+                                gtgstdiff = inv_gston - api_gston;
                                 tr["gtid"] = (afgstdt.Rows[f]["app_id"].ToString());
                                 tr["FoundID"] = (afgstdt.Rows[f]["app_id"].ToString());
                                 int dbt = DateTime.Parse(afgstdt.Rows[f]["FilePeriodFrom"].ToString()).Month;
