@@ -740,8 +740,9 @@ namespace AdminPanelAPI.Controllers
                     client.UploadFile(curl, "PUT", csipath);
                 }
             }
-            catch (WebException)
+            catch (WebException ex)
             {
+                return "Upload failed: " + ex.Message;
             }
 
             return "Uploaded";
