@@ -488,7 +488,7 @@ namespace AdminPanelAPI.Controllers
                             eml.Bodyhtml = "https://mailread.example/api/proposal/GetFile?FilePath=" + dtTab.Rows[i]["HTMLBODY"].ToString();
                         else
                         {
-                            byte[] compressedBytes = (byte[])dtTab.Rows[i]["HTMLBODY"];
+                            byte[] compressedBytes = dtTab.Rows[i]["HTMLBODY"] as byte[];
                             eml.Bodyhtml = DecompressSqlNVarChar(compressedBytes);
                         }
                         eml.Bcc = dtTab.Rows[i]["BCC"].ToString();
