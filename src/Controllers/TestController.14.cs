@@ -116,7 +116,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception ex)
             {
-
+                mails.ErrorMessage = ex.Message;
             }
             return mails;
         }
