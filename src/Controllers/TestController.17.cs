@@ -390,7 +390,7 @@ namespace AdminPanelAPI.Controllers
 
                 DataTable dpanelitem = new DataTable();
 
-                foreach (PanelHeaderList header in common.panelheaderlist)
+                foreach (PanelHeaderList header in common.panelheaderlist ?? new List<PanelHeaderList>())
                 {
                     if (dt.Rows.Count > 0)
                     {
@@ -400,7 +400,7 @@ namespace AdminPanelAPI.Controllers
                         if (dpanelitem.Rows.Count > 0)
                         {
                             int panelitemid = int.Parse(dpanelitem.Rows[0]["ItemID"].ToString());
-                            foreach (PanelHeaderItemValues itemvalues in header.panelheaderitemvalue)
+                            foreach (PanelHeaderItemValues itemvalues in header.panelheaderitemvalue ?? new List<PanelHeaderItemValues>())
                             {
                                 _myobj.Insert_UpdateHeaderItemValue(common.Userid, panelid, panelitemid, itemvalues.ValueID, itemvalues.DisplayValue, itemvalues.IsValueActive, itemvalues.ValuePathIconUrl);
                             }
