@@ -436,7 +436,7 @@ namespace AdminPanelAPI.Controllers
                     }
                     catch (Exception ex)
                     {
-
+                        throw;
                     }
                 }
 
@@ -480,6 +480,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception ex)
             {
+                throw;
             }
 
         }
