@@ -211,6 +211,7 @@ namespace AdminPanelAPI.Controllers
                                     string basicstring = "";
                                     for (int k = 0; k < dt.Rows.Count; k++)
                                     {
+                                        basicstring = "";
                                         for (int c = 0; c < productwise.Columns.Count; c++)
                                         {
                                             if (productwise.Columns[c].ColumnName.ToUpper().Contains("_BASIC") && productwise.Columns[c].ColumnName.ToUpper() != "SC_BASIC")
@@ -340,6 +341,7 @@ namespace AdminPanelAPI.Controllers
                                     string basicstring = "";
                                     for (int k = 0; k < dt.Rows.Count; k++)
                                     {
+                                        basicstring = "";
                                         for (int c = 0; c < productwise.Columns.Count; c++)
                                         {
                                             if (productwise.Columns[c].ColumnName.ToUpper().Contains("_BASIC") && productwise.Columns[c].ColumnName.ToUpper() != "SC_BASIC")
