@@ -51,11 +51,6 @@ namespace AdminPanelAPI.Controllers
                 }
             }
 
-            if (reffurl.ToUpper().Contains("pinki-dashboard".ToUpper()))
-            {
-
-            }
-            else
             {
                 DataSet Dslogin = new DataSet();
                 Dslogin = Authent.checksession(token, myclass.Userid);
