@@ -126,8 +126,8 @@ namespace AdminPanelAPI.Controllers
                     }
                     else if (DateTime.Parse(DATE1TO15).Month < 4 && DateTime.Parse(DATEEXCEED60).Month > 3)
                     {
-                        year = ALDEVEX + (DateTime.Parse(DATE1TO15).AddYears(-1).Year).ToString();
-                        YEAR1TO15END = ALDEVEX + (DateTime.Parse(DATEEXCEED60).Year).ToString();
+                        year = ALDEVEX + (DateTime.Parse(DATEEXCEED60).Year).ToString();
+                        YEAR1TO15END = ALDEVEX + (DateTime.Parse(DATE1TO15).AddYears(-1).Year).ToString();
                         LAST1TO15 = "+ISNULL((SELECT SUM(VC_AMOUNT) FROM " + YEAR1TO15END + ".DBO.Voucher WHERE VC_CODE = '162010' AND VC_SUB_LED = PR.CODE AND VC_VOUCHDT BETWEEN '" + DATE1TO15 + "' AND '" + DATEEXCEED60 + "'), '0')";
                         LASTVEN1TO15 = "+ISNULL((SELECT SUM(VC_AMOUNT) FROM " + YEAR1TO15END + ".DBO.Voucher WHERE VC_CODE = '250010' AND VC_SUB_LED = PR.VN_VEN_COD AND VC_VOUCHDT BETWEEN '" + DATE1TO15 + "' AND '" + DATEEXCEED60 + "'), '0')";
                     }
@@ -142,7 +142,7 @@ namespace AdminPanelAPI.Controllers
                     {
                         YEARMOINUS31 = ALDEVEX + (DateTime.Parse(DATE16TO30).AddYears(-1).Year).ToString();
                     }
-                    else if (DateTime.Parse(DATE16TO30).Month > 3 && DateTime.Parse(DATE16TO30END).Month > 3)
+                    else if (DateTime.Parse(DATE16TO30).Month > 3 && (DateTime.Parse(DATE16TO30END).Month > 3 || DateTime.Parse(DATE16TO30END).Month == 1))
                     {
                         YEARMOINUS31 = ALDEVEX + (DateTime.Parse(DATE16TO30).Year).ToString();
                     }
@@ -161,7 +161,7 @@ namespace AdminPanelAPI.Controllers
                     {
                         YEARMOINUS46 = ALDEVEX + (DateTime.Parse(DATE31TO45).AddYears(-1).Year).ToString();
                     }
-                    else if (DateTime.Parse(DATE31TO45).Month > 3 && DateTime.Parse(DATE31TO45END).Month > 3)
+                    else if (DateTime.Parse(DATE31TO45).Month > 3 && (DateTime.Parse(DATE31TO45END).Month > 3 || DateTime.Parse(DATE31TO45END).Month == 1))
                     {
                         YEARMOINUS46 = ALDEVEX + (DateTime.Parse(DATE31TO45).Year).ToString();
                     }
@@ -180,7 +180,7 @@ namespace AdminPanelAPI.Controllers
                     {
                         YEARMOINUS61 = ALDEVEX + (DateTime.Parse(DATE46TO60).AddYears(-1).Year).ToString();
                     }
-                    else if (DateTime.Parse(DATE46TO60).Month > 3 && DateTime.Parse(DATE46TO60END).Month > 3)
+                    else if (DateTime.Parse(DATE46TO60).Month > 3 && (DateTime.Parse(DATE46TO60END).Month > 3 || DateTime.Parse(DATE46TO60END).Month == 1))
                     {
                         YEARMOINUS61 = ALDEVEX + (DateTime.Parse(DATE46TO60).Year).ToString();
                     }
@@ -201,7 +201,7 @@ namespace AdminPanelAPI.Controllers
                     {
                         YEARMOINUS76 = ALDEVEX + (DateTime.Parse(DATEABOVE60).AddYears(-1).Year).ToString();
                     }
-                    else if (DateTime.Parse(DATEABOVE60).Month > 3 && DateTime.Parse(DATEABOVE60END).Month > 3)
+                    else if (DateTime.Parse(DATEABOVE60).Month > 3 && (DateTime.Parse(DATEABOVE60END).Month > 3 || DateTime.Parse(DATEABOVE60END).Month == 1))
                     {
                         YEARMOINUS76 = ALDEVEX + (DateTime.Parse(DATEABOVE60).Year).ToString();
                     }
