@@ -106,11 +106,11 @@ namespace AdminPanelAPI.Controllers
                         // to the data call.
                         if (myclass.Type.ToUpper() == "PARTY")
                             sql = "select PR.CODE,PR.NAME,iSNULL(PR.CS_OB_" + newyear + ",0) as Opening, " +
-                               "PR.CS_OB_" + newyear + "+ISNULL((SELECT SUM(VC_AMOUNT) FROM " + oldyear + ".DBO.Voucher WHERE VC_CODE='162010' and vc_type<>'PNT' AND VC_SUB_LED=PR.CODE),'0') AS AMOUNT" +
+                               "ISNULL(PR.CS_OB_" + newyear + ",0)+ISNULL((SELECT SUM(VC_AMOUNT) FROM " + oldyear + ".DBO.Voucher WHERE VC_CODE='162010' and vc_type<>'PNT' AND VC_SUB_LED=PR.CODE),'0') AS AMOUNT" +
                                " from " + yatraname + ".DBO.PARTY PR where code=@CODE";
                         else if (myclass.Type.ToUpper() == "VENDOR")
                             sql = "SELECT PR.VN_VEN_COD as Code, PR.VN_COMPANY as Name,Isnull(PR.VN_OB_" + newyear + ",0) as Opening, " +
-                               "PR.VN_OB_" + newyear + " + ISNULL((SELECT SUM(VC_AMOUNT) FROM " + oldyear + ".DBO.Voucher WHERE VC_CODE = '250010' and vc_type<>'PNT' AND VC_SUB_LED = PR.VN_VEN_COD), '0') AS AMOUNT " +
+                               "ISNULL(PR.VN_OB_" + newyear + ",0) + ISNULL((SELECT SUM(VC_AMOUNT) FROM " + oldyear + ".DBO.Voucher WHERE VC_CODE = '250010' and vc_type<>'PNT' AND VC_SUB_LED = PR.VN_VEN_COD), '0') AS AMOUNT " +
                                "FROM " + yatraname + ".DBO.VENDOR PR WHERE  VN_VEN_COD=@CODE order by AMOUNT desc";
 
                         UserAuthentication auth2 = new UserAuthentication();
@@ -377,7 +377,8 @@ namespace AdminPanelAPI.Controllers
                 }
 
                 // The DataSet is emptied before it is replaced by the ALL result.
-                ds.Reset();
+                if (ds != null)
+                    ds.Reset();
 
                 ds = auth.GetApprovalsDashboardData(myclass.Userid, "ALL", myclass.SearchKey);
                 if (ds != null)
