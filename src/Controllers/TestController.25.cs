@@ -355,7 +355,7 @@ namespace AdminPanelAPI.Controllers
                         {
                             TdsChallanResp aitxtresp = new TdsChallanResp();
                             aitxtresp = JsonConvert.DeserializeObject<TdsChallanResp>(res.choices[0].message.content);
-                            aitxtresp.Enquiryno = new Guid().ToString();
+                            aitxtresp.Enquiryno = Guid.NewGuid().ToString();
                             user.Updatechallandata(aitxtresp, userid);
                         }
                         if (moduleid == 292)
@@ -425,10 +425,16 @@ namespace AdminPanelAPI.Controllers
 
 
         }
+        [Authorize(Roles = "MANAGER, EXECUTIVE, ADMINISTRATOR, MANAGER, SUPERVISIOR, TEAM LEADER, GM")]
         [HttpPost]
         [Route("api/Login/UploadFile1")]
         public HttpResponseMessage UploadFile1(CommonCls myclass)
         {
+            var identity = (ClaimsIdentity)User.Identity;
+            if (myclass.Userid.ToUpper() != identity.Name.ToString().ToUpper())
+            {
+                return Request.CreateResponse(HttpStatusCode.Created, "Invalid User");
+            }
             DataSet ds = new System.Data.DataSet();
             byte[] bytes = Convert.FromBase64String(myclass.Base64string);
             var mimeType = GetMimeType(bytes);

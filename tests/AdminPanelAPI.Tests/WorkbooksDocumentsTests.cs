@@ -306,7 +306,7 @@ namespace AdminPanelAPI.Tests
             var types = await Site.Call(HttpMethod.Get, "api/Login/GetFileType?InputType=" + category);
             Assert.Equal(new[] { "PAN CARD", "AADHAAR" }, JObject.Parse(types.Text)["DocumentType"].Select(r => (string)r["DocumentType"]));
 
-            var (_, simple) = await Site.PostJson("api/Login/UploadFile1", new { Userid = userid, Base64string = pdf, FileName = "pan.pdf", RecordID = record, ModuleID = 12, InputType = "PAN CARD" });
+            var (_, simple) = await Site.PostJson("api/Login/UploadFile1", new { Userid = userid, Base64string = pdf, FileName = "pan.pdf", RecordID = record, ModuleID = 12, InputType = "PAN CARD"  }, token);
             Assert.Equal("Success", (string)simple);
             var listed = await Post("UploadFile", token, new { Userid = userid, Base64string = pdf, FileName = "id.pdf", RecordID = record, ModuleID = 12, FileType = "AADHAAR" });
 
@@ -329,11 +329,12 @@ namespace AdminPanelAPI.Tests
             string unknown = Convert.ToBase64String(new byte[] { 0x4D, 0x5A, 0x90, 0x00, 0x03 });
 
             var listed = await Post("UploadFile", token, new { Userid = userid, Base64string = unknown, FileName = "tool.exe", RecordID = record, ModuleID = 12, FileType = "PAN" });
-            var (_, simple) = await Site.PostJson("api/Login/UploadFile1", new { Userid = userid, Base64string = unknown, FileName = "tool.exe", RecordID = record, ModuleID = 12, InputType = "PAN" });
+            var (_, simple) = await Site.PostJson("api/Login/UploadFile1", new { Userid = userid, Base64string = unknown, FileName = "tool.exe", RecordID = record, ModuleID = 12, InputType = "PAN"  }, token);
 
             Assert.Equal("Invalid File Format", (string)listed["ErrorMsg"]);
             Assert.Empty(listed["files"]);
             Assert.Equal("Invalid File Format", (string)simple);
+            Assert.Equal(System.Net.HttpStatusCode.Unauthorized, (await Site.PostJson("api/Login/UploadFile1", new { Userid = userid, Base64string = unknown, FileName = "tool.exe", RecordID = record, ModuleID = 12, InputType = "PAN" })).Status);
             Assert.Equal(0L, Convert.ToInt64(Db.Scalar("CommonDB_For_UI", "SELECT COUNT(*) FROM UploadFiles WHERE RecordID = @r", ("@r", record))));
         }
     }
