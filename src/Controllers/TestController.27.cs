@@ -207,7 +207,9 @@ namespace AdminPanelAPI.Controllers
                     else
                         aliasName = AddMoreTabs.Rows[i]["ADDMOREGRPNAME"].ToString();
                     Query1 = Query1 + "'" + aliasName + "' as AddmoreGroupname ";
-                    if (FilterColname.Length==0 || myclass.RecordID=="0")
+                    if (FilterColname.Length==0)
+                        Query1 = Query1 + " from [" + AddMoreTabs.Rows[i]["dbname"].ToString() + "].dbo.[" + AddMoreTabs.Rows[i]["tabname"].ToString() + "] where (1=0)";
+                    else if (myclass.RecordID=="0")
                         Query1 = Query1 + " from ["+ AddMoreTabs.Rows[i]["dbname"].ToString() + "].dbo.[" + AddMoreTabs.Rows[i]["tabname"].ToString() + "] where (" + FilterColname + "='' or " + FilterColname + " is null or " + FilterColname + "='0')";
                     else
                         Query1 = Query1 + " from [" + AddMoreTabs.Rows[i]["dbname"].ToString() + "].dbo.[" + AddMoreTabs.Rows[i]["tabname"].ToString() + "] where (" + FilterColname + "='" + myclass.RecordID.Replace("'", "''") + "')";
@@ -1499,7 +1501,7 @@ namespace AdminPanelAPI.Controllers
                                                         {
                                                             DataTable dtyatra = new DataTable();
                                                             UserAuthentication objrp = new UserAuthentication();
-                                                            dtyatra = objrp.GetYatraname("", "user.one@mail.example", "PARTY");
+                                                            dtyatra = objrp.GetYatraname("", myclass.RecordID, "PARTY");
                                                             if (dtyatra.Rows.Count > 0)
                                                             {
                                                                 string aldevex = dtyatra.Rows[0]["Aldevex"].ToString() + i.ToString();
@@ -1845,7 +1847,7 @@ namespace AdminPanelAPI.Controllers
                                                             {
                                                                 AddMoreValues objaddmore = new AddMoreValues();
                                                                 objaddmore.ValIndex = jj + 1;
-                                                                objaddmore.FieldValue = dsaddmore.Tables[index].Rows[jj][profilefielda.Colname].ToString();
+                                                                objaddmore.FieldValue = dsaddmore.Tables[index].Columns.Contains(profilefielda.Colname) ? dsaddmore.Tables[index].Rows[jj][profilefielda.Colname].ToString() : "";
                                                                 objaddmore.FieldID_N = int.Parse(profilefielda.FieldID);
                                                                 objaddmore.FieldName_N = profilefielda.FieldName;
                                                                 profilefielda.addmorevalues.Add(objaddmore);
