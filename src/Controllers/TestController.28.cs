@@ -43,13 +43,15 @@ namespace AdminPanelAPI.Controllers
                     dt12 = ua.getdatafromquery(qry, email, "");
                     string table = dt12.Rows[0]["InboxTable"].ToString();
                     string param = "";
-                    param = "msgnum=" + msgnum + "&filpath&ai=YES" + "&tablename=" + table;
+                    param = "msgnum=" + HttpUtility.UrlEncode(msgnum) + "&filpath&ai=YES" + "&tablename=" + HttpUtility.UrlEncode(table);
                     var testurl = System.Configuration.ConfigurationManager.AppSettings["UtilityExampleURL"] + "api/Test/testdata?" + param;
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                     var client = new RestSharp.RestClient(testurl);
                     client.Timeout = -1;
                     var request = new RestSharp.RestRequest(RestSharp.Method.GET);
                     RestSharp.IRestResponse response = client.Execute(request);
+                    if (!response.IsSuccessful)
+                        return Request.CreateResponse(HttpStatusCode.BadGateway, "Processing failed");
                 }
                 return Request.CreateResponse(HttpStatusCode.Created, "Success");
             }
@@ -115,7 +117,7 @@ namespace AdminPanelAPI.Controllers
         [Authorize(Roles = "MANAGER, EXECUTIVE, ADMINISTRATOR, MANAGER, SUPERVISIOR, TEAM LEADER, GM")]
         [HttpGet]
         [Route("api/Login/testsys")]
-        public HttpResponseMessage testsys(AdminPanelAPI.Models.Mail.ProcessmailRequest myclass)
+        public HttpResponseMessage testsys([FromUri] AdminPanelAPI.Models.Mail.ProcessmailRequest myclass)
         {
             ClaimsIdentity identity = (ClaimsIdentity)User.Identity;
             IEnumerable<string> roles = identity.Claims

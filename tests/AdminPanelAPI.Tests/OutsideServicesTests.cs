@@ -211,12 +211,12 @@ namespace AdminPanelAPI.Tests
         {
             string userid = Db.NewStaff("Pw-sys-1");
             string token = await Site.Token(userid, "Pw-sys-1");
-            var (status, text) = await Site.Call(HttpMethod.Get, "api/Login/testsys", new { Userid = userid }, token);
+            var (status, text) = await Site.Call(HttpMethod.Get, "api/Login/testsys?Userid=" + Uri.EscapeDataString(userid), null, token);
             Assert.Equal(HttpStatusCode.Created, status);
             var answer = JObject.Parse(text);
             Assert.True(double.Parse(((string)answer["RAMStatus"]).Substring("Available RAM".Length), System.Globalization.CultureInfo.InvariantCulture) > 0);
             Assert.StartsWith("CPU:", (string)answer["CPUStatus"]);
-            var (forbidden, _) = await Site.Call(HttpMethod.Get, "api/Login/testsys", new { Userid = "someone@else" }, token);
+            var (forbidden, _) = await Site.Call(HttpMethod.Get, "api/Login/testsys?Userid=someone@else", null, token);
             Assert.Equal(HttpStatusCode.Forbidden, forbidden);
         }
 
