@@ -1844,7 +1844,7 @@ namespace AdminPanelAPI.Controllers
                                                     {
                                                         DataTable dtyatra = new DataTable();
                                                         UserAuthentication ua = new UserAuthentication();
-                                                        dtyatra = ua.GetYatraname("", "balance.user@mail.example", "PARTY");
+                                                        dtyatra = ua.GetYatraname("", myclass.RecordID, "PARTY");
                                                         if (dtyatra.Rows.Count > 0)
                                                         {
                                                             string Tablename = "";
@@ -2258,7 +2258,7 @@ namespace AdminPanelAPI.Controllers
                                                             {
                                                                 AddMoreValues values = new AddMoreValues();
                                                                 values.ValIndex = bu + 1;
-                                                                values.FieldValue = mdswithdiffservers.Tables[indexvalue].Rows[bu][profil1.Colname].ToString();
+                                                                values.FieldValue = mdswithdiffservers.Tables[indexvalue].Columns.Contains(profil1.Colname) ? mdswithdiffservers.Tables[indexvalue].Rows[bu][profil1.Colname].ToString() : "";
                                                                 values.FieldID_N = int.Parse(profil1.FieldID);
                                                                 values.FieldName_N = profil1.FieldName;
                                                                 profil1.addmorevalues.Add(values);
