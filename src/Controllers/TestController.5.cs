@@ -295,7 +295,7 @@ namespace AdminPanelAPI.Controllers
                         // This section is dropped when the counts in its first two rows are both
                         // zero. It therefore reads row index 1 as well as row 0. The same two-row
                         // test guards the dispute, assigned and dialed sections below.
-                        if (int.Parse(dtcrosssell.Rows[0]["cnt"].ToString()) != 0 || int.Parse(dtcrosssell.Rows[1]["cnt"].ToString()) != 0)
+                        if (int.Parse(dtcrosssell.Rows[0]["cnt"].ToString()) != 0 || (dtcrosssell.Rows.Count > 1 && int.Parse(dtcrosssell.Rows[1]["cnt"].ToString()) != 0))
                         {
                             CategoryITEM objitem = new CategoryITEM();
                             objitem.categorybox = new List<CategoryBOX>();
@@ -315,7 +315,7 @@ namespace AdminPanelAPI.Controllers
                     {
                         // This uses the same two-row zero test as the cross-sell section. It is
                         // kept only when either of the first two counts is non-zero.
-                        if (int.Parse(dtdispute.Rows[0]["cnt"].ToString()) != 0 || int.Parse(dtdispute.Rows[1]["cnt"].ToString()) != 0)
+                        if (int.Parse(dtdispute.Rows[0]["cnt"].ToString()) != 0 || (dtdispute.Rows.Count > 1 && int.Parse(dtdispute.Rows[1]["cnt"].ToString()) != 0))
                         {
                             CategoryITEM objitem = new CategoryITEM();
                             objitem.categorybox = new List<CategoryBOX>();
@@ -336,7 +336,7 @@ namespace AdminPanelAPI.Controllers
                     {
                         // This uses the same two-row zero test. An assigned section whose first
                         // two counts are zero adds no item and nothing to the total.
-                        if (int.Parse(dtassigned.Rows[0]["cnt"].ToString()) != 0 || int.Parse(dtassigned.Rows[1]["cnt"].ToString()) != 0)
+                        if (int.Parse(dtassigned.Rows[0]["cnt"].ToString()) != 0 || (dtassigned.Rows.Count > 1 && int.Parse(dtassigned.Rows[1]["cnt"].ToString()) != 0))
                         {
                             CategoryITEM objitem = new CategoryITEM();
                             objitem.categorybox = new List<CategoryBOX>();
@@ -355,7 +355,7 @@ namespace AdminPanelAPI.Controllers
                     if (dtdialed.Rows.Count > 0)
                     {
                         // This uses the same two-row zero test for the dialed counts.
-                        if (int.Parse(dtdialed.Rows[0]["cnt"].ToString()) != 0 || int.Parse(dtdialed.Rows[1]["cnt"].ToString()) != 0)
+                        if (int.Parse(dtdialed.Rows[0]["cnt"].ToString()) != 0 || (dtdialed.Rows.Count > 1 && int.Parse(dtdialed.Rows[1]["cnt"].ToString()) != 0))
                         {
                             CategoryITEM objitem = new CategoryITEM();
                             objitem.categorybox = new List<CategoryBOX>();
