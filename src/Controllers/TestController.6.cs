@@ -100,7 +100,7 @@ namespace AdminPanelAPI.Controllers
 
 
             DataTable dt = new DataTable();
-            callousql = "select count(*) as cnt,'TODAY NOT RENEW' AS DESCRIPTION,'NOTRENEW' as Keyword from call_data where status='NOT RENEW' AND LASTUPDATEDATE='" + (DateTime.Now.ToString("yyyy-MM-dd")) + "'";
+            callousql = "select count(*) as cnt,'TODAY NOT RENEW' AS DESCRIPTION,'NOTRENEW' as Keyword from call_data where status='NOT RENEW' AND LASTUPDATEDATE>='" + (DateTime.Now.ToString("yyyy-MM-dd")) + "'";
             if (role.ToUpper() != "ADMINISTRATOR")
             {
                 callousql = callousql + condition;
