@@ -38,7 +38,10 @@ namespace AdminPanelAPI.Controllers
                 }
 
                 // Save the request for later use
-                AuthRequests[authenticationRequest.AuthorizationKey] = authenticationRequest;
+                lock (AuthRequests)
+                {
+                    AuthRequests[authenticationRequest.AuthorizationKey] = authenticationRequest;
+                }
 
                 // Redirect the user to Twitter's authorization URL
                 return Redirect(authenticationRequest.AuthorizationURL);
@@ -66,7 +69,13 @@ namespace AdminPanelAPI.Controllers
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
                 // Retrieve the authentication request from memory
-                if (!AuthRequests.TryGetValue(oauth_token, out var authenticationRequest))
+                IAuthenticationRequest authenticationRequest;
+                bool found;
+                lock (AuthRequests)
+                {
+                    found = AuthRequests.TryGetValue(oauth_token, out authenticationRequest);
+                }
+                if (!found)
                 {
                     return BadRequest("Invalid authentication request. The request might have expired.");
                 }
@@ -95,7 +104,10 @@ namespace AdminPanelAPI.Controllers
                 };
 
                 // Remove the used request from memory
-                AuthRequests.Remove(oauth_token);
+                lock (AuthRequests)
+                {
+                    AuthRequests.Remove(oauth_token);
+                }
 
                 // Return user information as JSON
                 return Ok(userInfo);
