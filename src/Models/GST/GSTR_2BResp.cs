@@ -20,7 +20,7 @@ namespace AdminPanelAPI.Models.GST
     {
         public double sgst { get; set; }
         public double cgst { get; set; }
-        public int cess { get; set; }
+        public double cess { get; set; }
         public double igst { get; set; }
         public List<Inv2> inv { get; set; }
         public string trdnm { get; set; }
@@ -92,7 +92,7 @@ namespace AdminPanelAPI.Models.GST
         public int num { get; set; }
         public double txval { get; set; }
         public double cgst { get; set; }
-        public int cess { get; set; }
+        public double cess { get; set; }
         /// <summary>
         /// Nullable, unlike the other tax amounts. It is null when the key is absent, where sgst
         /// and cgst fall back to 0.
@@ -104,7 +104,7 @@ namespace AdminPanelAPI.Models.GST
         public double sgst { get; set; }
         public B2b2 b2b { get; set; }
         public double cgst { get; set; }
-        public int cess { get; set; }
+        public double cess { get; set; }
         public double igst { get; set; }
     }
 }
