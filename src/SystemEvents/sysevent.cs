@@ -26,6 +26,8 @@ namespace AdminPanelAPI.SystemEvents
                 PerformanceCounter ramCounter = new PerformanceCounter("Processor", "% Processor Time", "_Total");
                 // The first NextValue on a new "% Processor Time" counter has no earlier sample to
                 // compare with, so it reads 0.
+                ramCounter.NextValue();
+                System.Threading.Thread.Sleep(1000);
                 syseventresp.CPUStatus = "CPU:" + ramCounter.NextValue();
             }
             catch (Exception ex)
