@@ -289,15 +289,15 @@ namespace AdminPanelAPI
                 }
                 catch (Exception ex)
                 {
-
+                    throw;
                 }
                 myCon.Close();
             }
             return Dt;
         }
         /// <summary>
-        /// Runs CheckIDForApprove with ExecuteNonQuery, so any rows the procedure selects are
-        /// discarded. The returned DataTable is always empty, and procedure errors are swallowed.
+        /// Runs CheckIDForApprove and returns the rows the procedure selects. Procedure errors are
+        /// swallowed.
         /// </summary>
         public DataTable CheckIDForApprove(string vouchno, string type, string amount, string appid, string IDType, string Paymentdate, string Message, string Userid)
         {
@@ -321,7 +321,10 @@ namespace AdminPanelAPI
                         myCmd.Parameters.AddWithValue("@Message", Message);
                         myCmd.Parameters.AddWithValue("@Userid", Userid);
                         myCon.Open();
-                        myCmd.ExecuteNonQuery();
+                        using (SqlDataAdapter sda = new SqlDataAdapter(myCmd))
+                        {
+                            sda.Fill(Dt);
+                        }
                         myCon.Close();
                     }
 
@@ -518,6 +521,7 @@ namespace AdminPanelAPI
                 catch (Exception ex)
                 {
                     myCon.Close();
+                    throw;
                 }
             }
         }
