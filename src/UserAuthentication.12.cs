@@ -704,12 +704,13 @@ namespace AdminPanelAPI
                     catch (Exception)
                     {
                         con.Close();
+                        throw;
                     }
                 }
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
     }
