@@ -54,6 +54,7 @@ namespace AdminPanelAPI
                     catch (Exception e)
                     {
                         sqlcon.Close();
+                        throw;
                     }
                     finally
                     {
@@ -63,6 +64,7 @@ namespace AdminPanelAPI
             }
             catch (Exception e)
             {
+                throw;
             }
         }
         public DataSet GetReconcileRecord(string recno)
@@ -112,6 +114,7 @@ namespace AdminPanelAPI
                     catch (Exception e)
                     {
                         sqlcon.Close();
+                        throw;
                     }
                     finally
                     {
@@ -121,6 +124,7 @@ namespace AdminPanelAPI
             }
             catch (Exception e)
             {
+                throw;
             }
         }
         public DataSet AldevexMappingData(string ModuleID)
