@@ -114,7 +114,7 @@ namespace AdminPanelAPI
                 {
                     con.Open();
                     if (!ColumnExists(con, Tabname, Keyname))
-                        return ds.Tables[0];
+                        return new DataTable();
                     cmdText = "select distinct(" + QuoteColumnName(Keyname) + ") as Value from " + Tabname + " where len(@keyname)>0 and  @keyname is not null";
                     using (SqlCommand cmd = new SqlCommand(cmdText))
                     {
@@ -545,6 +545,7 @@ namespace AdminPanelAPI
                 catch (Exception ex)
                 {
                     con.Close();
+                    throw;
                 }
 
 
@@ -690,6 +691,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception ex)
                 {
+                    throw;
                 }
                 con.Close();
             }
