@@ -164,6 +164,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception ex)
                 {
+                    throw;
                 }
                 con.Close();
             }
@@ -377,6 +378,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception ex)
                 {
+                    throw;
                 }
                 con.Close();
             }
@@ -412,6 +414,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception ex)
                 {
+                    throw;
                 }
                 con.Close();
             }
