@@ -21,8 +21,8 @@ namespace AdminPanelAPI
         /// </summary>
         public DataSet Getstaffinfo(string userid)
         {
-            // The pattern below is shared by every read method in this file. The connection opens
-            // implicitly inside Fill, there is no command timeout, and any exception is discarded.
+            // The pattern below is shared by the read methods in this file that return a DataSet. The
+            // connection opens implicitly inside Fill, there is no command timeout, and any exception is discarded.
             // On failure the caller gets whatever had been filled, often an empty DataSet.
             string Procedure = "Getstaffinfo";
             DataSet ds = new DataSet();
@@ -136,8 +136,8 @@ namespace AdminPanelAPI
                 try
                 {
                     // The write methods open the connection explicitly, because ExecuteNonQuery,
-                    // unlike Fill, does not open it. Errors are discarded, so callers get no
-                    // signal that the write failed.
+                    // unlike Fill, does not open it. Errors are rethrown after the connection is
+                    // closed, so callers see that the write failed.
                     using (SqlCommand cmd2 = new SqlCommand(Query))
                     {
                         cmd2.Connection = conn2;
@@ -155,6 +155,7 @@ namespace AdminPanelAPI
                     // This Close may run on a connection that was never opened, which is allowed
                     // on SqlConnection.
                     conn2.Close();
+                    throw;
                 }
             }
               
@@ -256,7 +257,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception e)
                 {
-
+                    throw;
                 }
                 conn2.Close();
             }
@@ -286,7 +287,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception e)
                 {
-
+                    throw;
                 }
                 conn2.Close();
             }
@@ -317,7 +318,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception e)
                 {
-
+                    throw;
                 }
                 conn2.Close();
             }
@@ -353,6 +354,7 @@ namespace AdminPanelAPI
                 catch (Exception e)
                 {
                     conn2.Close();
+                    throw;
                 }
             }
         }
@@ -387,7 +389,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception e)
                 {
-
+                    throw;
                 }
                 conn2.Close();
             }
@@ -420,7 +422,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception e)
                 {
-
+                    throw;
                 }
                 conn2.Close();
             }
@@ -473,6 +475,7 @@ namespace AdminPanelAPI
                 catch (Exception e)
                 {
                     conn2.Close();
+                    throw;
                 }
             }
 
@@ -518,7 +521,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception e)
                 {
-
+                    throw;
                 }
                 conn2.Close();
             }
@@ -552,7 +555,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception e)
                 {
-
+                    throw;
                 }
                 conn2.Close();
             }
@@ -631,8 +634,8 @@ namespace AdminPanelAPI
         }
 
         /// <summary>
-        /// This stores one challan response under the given user. Nothing is returned, so success
-        /// and failure look the same to the caller.
+        /// This stores one challan response under the given user. Nothing is returned, and a
+        /// failure reaches the caller as an exception.
         /// </summary>
         public void Updatechallandata(TdsChallanResp challan,string userid)
         {
@@ -699,6 +702,7 @@ namespace AdminPanelAPI
                 catch (Exception e)
                 {
                     conn2.Close();
+                    throw;
                 }
             }
 
@@ -708,7 +712,7 @@ namespace AdminPanelAPI
         
         /// <summary>
         /// Saves the job identifiers and the file URLs from the text-report response, keyed by
-        /// transaction_id. A null data member makes the call fail silently.
+        /// transaction_id. A null data member makes the call fail with an exception.
         /// </summary>
         public void updatetxtuploadurl(txtreportresp challan, string userid)
         {
@@ -742,6 +746,7 @@ namespace AdminPanelAPI
                 catch (Exception e)
                 {
                     conn2.Close();
+                    throw;
                 }
             }
 
@@ -838,6 +843,7 @@ namespace AdminPanelAPI
                 catch (Exception e)
                 {
                     conn2.Close();
+                    throw;
                 }
             }
 
@@ -912,7 +918,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception e)
                 {
-
+                    throw;
                 }
                 conn2.Close();
             }
