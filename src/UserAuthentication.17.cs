@@ -44,7 +44,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception ex)
                 {
-
+                    throw;
                 }
                 conn.Close();
             }
@@ -117,6 +117,7 @@ namespace AdminPanelAPI
                 catch (Exception ex)
                 {
                     conn.Close();
+                    throw;
                 }
             }
         }
@@ -151,6 +152,7 @@ namespace AdminPanelAPI
                 catch (Exception ex)
                 {
                     conn.Close();
+                    throw;
                 }
             }
         }
@@ -226,6 +228,7 @@ namespace AdminPanelAPI
                 catch (Exception ex)
                 {
                     conn.Close();
+                    throw;
                 }
             }
         }
@@ -257,6 +260,7 @@ namespace AdminPanelAPI
                 catch (Exception ex)
                 {
                     conn.Close();
+                    throw;
                 }
             }
         }
@@ -288,6 +292,7 @@ namespace AdminPanelAPI
                 catch (Exception ex)
                 {
                     conn.Close();
+                    throw;
                 }
             }
         }
@@ -320,7 +325,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception ex)
                 {
-
+                    throw;
                 }
                 conn.Close();
             }
@@ -448,7 +453,7 @@ WHERE NOT EXISTS (
                 }
                 catch (Exception ex)
                 {
-
+                    throw;
                 }
                 conn.Close();
             }
@@ -554,7 +559,7 @@ WHERE NOT EXISTS (
                 }
                 catch (Exception ex)
                 {
-
+                    throw;
                 }
                 conn.Close();
             }
