@@ -112,6 +112,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception e)
                 {
+                    throw;
                 }
                 connection.Close();
             }
@@ -123,7 +124,7 @@ namespace AdminPanelAPI
             if (GroupNum == "")
                 SQry = "select MSGNUM, filename,FILEPATH from " + Tabname + "_files where MSGNUM =@msgnum and FolderPath=@FolderPath";
             else
-                SQry = "select FILES.MSGNUM, FILES.filename,FILES.FILEPATH from " + Tabname + "_files FILES, " + Tabname + " IBOX where FILES.MSGNUM=IBOX.MSGNUM and IBOX.GroupNum =@groupnum";
+                SQry = "select FILES.MSGNUM, FILES.filename,FILES.FILEPATH from " + Tabname + "_files FILES, " + Tabname + " IBOX where FILES.MSGNUM=IBOX.MSGNUM and FILES.FolderPath=IBOX.FolderPath and IBOX.GroupNum =@groupnum";
 
             using (SqlConnection connection = new SqlConnection(myDB))
             {
