@@ -196,9 +196,8 @@ namespace AdminPanelAPI
             int FinaleFieldid = 0;
             using (SqlConnection dbConnection = new SqlConnection(dbConnectionString))
             {
-                // Any exception from opening, executing or filling is caught and discarded here;
-                // the method then returns 0 rather than throwing, unlike the void writers in this
-                // class, which let SqlException propagate to the caller.
+                // Any exception from opening, executing or filling propagates to the caller, as
+                // in the void writers in this class.
                 try
                 {
                     using (SqlCommand sqlCommand = new SqlCommand("Insert_UpdateDynamicFields", dbConnection))
@@ -255,13 +254,12 @@ namespace AdminPanelAPI
                 }
                 catch(Exception ex)
                 {
-
+                    throw;
                 }
                 dbConnection.Close();
             }
-            // An empty result set, a missing "FinalID" column value that does not parse as an
-            // integer, or a swallowed failure above all leave the return value at 0, so callers
-            // cannot tell a failed save from an unparsed ID by this value alone.
+            // An empty result set or a "FinalID" column value that does not parse as an integer
+            // leaves the return value at 0; a failed save throws instead.
             if (dtDoctors.Rows.Count > 0)
                 Int32.TryParse(dtDoctors.Rows[0]["FinalID"].ToString(), out FinaleFieldid);
             return FinaleFieldid;
@@ -480,8 +478,8 @@ namespace AdminPanelAPI
 
             using (SqlConnection dbConnection = new SqlConnection(dbConnectionString))
             {
-                // Failures are caught and discarded, so the caller receives an empty DataTable
-                // both when the procedure returns no rows and when it fails.
+                // Failures close the connection and are rethrown, so an empty DataTable means the
+                // procedure returned no rows.
                 try
                 {
                     using (SqlCommand sqlCommand = new SqlCommand("Update_AddPanelDetails", dbConnection))
@@ -506,6 +504,7 @@ namespace AdminPanelAPI
                 catch (Exception ex)
                 {
                     dbConnection.Close();
+                    throw;
                 }
             }
             return dtDoctors;
@@ -523,8 +522,7 @@ namespace AdminPanelAPI
 
             using (SqlConnection dbConnection = new SqlConnection(dbConnectionString))
             {
-                // Failures are caught and discarded; an empty DataTable is returned both for "no
-                // rows" and for an error.
+                // Failures are rethrown; an empty DataTable is returned only for "no rows".
                 try
                 {
                     using (SqlCommand sqlCommand = new SqlCommand("Update_AddPanelHeaderDetails", dbConnection))
@@ -549,6 +547,7 @@ namespace AdminPanelAPI
                 catch (Exception ex)
                 {
                     dbConnection.Close();
+                    throw;
                 }
             }
             return dtDoctors;
