@@ -150,6 +150,7 @@ namespace AdminPanelAPI
                 catch (Exception ex)
                 {
                     myConnection.Close();
+                    throw;
                 }
 
             }
@@ -183,6 +184,7 @@ namespace AdminPanelAPI
                 catch (Exception ex)
                 {
                     myConnection.Close();
+                    throw;
                 }
             }
         }
