@@ -296,6 +296,7 @@ namespace AdminPanelAPI
                     }
                     catch (Exception)
                     {
+                        throw;
                     }
                     PrirelioConn.Close();
                 }
