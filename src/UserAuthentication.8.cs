@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
@@ -203,10 +204,12 @@ namespace AdminPanelAPI
                     for (int i = 1; i <= noofques; i++)
                     {
                         int a12 = 0;
-                        while (a12 == 0)
+                        HashSet<int> tried = new HashSet<int>();
+                        while (a12 == 0 && tried.Count < 878 - 1)
                         {
                             Random rnd = new Random();
                             int abcd = rnd.Next(1, 878);
+                            tried.Add(abcd);
                             dt.Reset();
                             using (SqlConnection dbCon = new SqlConnection(connectionStrings))
                             {
@@ -270,6 +273,8 @@ namespace AdminPanelAPI
                                 }
                             }
                         }
+                        if (a12 == 0)
+                            break;
 
                     }
                 }
@@ -316,10 +321,14 @@ namespace AdminPanelAPI
                     {
                         Result = "DISQUALIFIED";
                     }
-                    updateAwdQry = "update ExamsSharedWithPOS set examstatus='COMPLETED',MarksObtained='" + marks.ToString() + "',Result='" + Result + "' where ExamRefCode='" + ExamRefcode + "' and userid='" + Userid + "'";
+                    updateAwdQry = "update ExamsSharedWithPOS set examstatus='COMPLETED',MarksObtained=@MarksObtained,Result=@Result where ExamRefCode=@ExamRefCode and userid=@userid";
                     using (SqlConnection dbCon = new SqlConnection(connectionStrings))
                     using (SqlCommand cmd = new SqlCommand(updateAwdQry, dbCon))
                     {
+                        cmd.Parameters.AddWithValue("@MarksObtained", marks.ToString());
+                        cmd.Parameters.AddWithValue("@Result", Result);
+                        cmd.Parameters.AddWithValue("@ExamRefCode", ExamRefcode);
+                        cmd.Parameters.AddWithValue("@userid", Userid);
                         dbCon.Open();
                         cmd.ExecuteNonQuery();
                     }
