@@ -634,6 +634,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception ex)
                 {
+                    throw;
                 }
                 con.Close();
             }
