@@ -341,15 +341,16 @@ namespace AdminPanelAPI
                     con.Open();
                     using (SqlDataReader oReader = cmd.ExecuteReader())
                     {
-                        oReader.Read();
-                        blob = (Byte[])oReader["DataBytes"];
+                        if (oReader.Read() && oReader["DataBytes"] != DBNull.Value)
+                            blob = (Byte[])oReader["DataBytes"];
                     }
                     con.Close();
                 }
             }
             string illa;
             illa = "";
-            illa = Convert.ToBase64String(blob);
+            if (blob != null)
+                illa = Convert.ToBase64String(blob);
             return illa;
         }
 
