@@ -97,7 +97,7 @@ namespace AdminPanelAPI
                         cmd.CommandType = CommandType.Text;
                         cmd.Parameters.Add(new SqlParameter("@userid", userid));
                         cmd.Parameters.Add(new SqlParameter("@FolderName", FolderName));
-                        cmd.Parameters.Add(new SqlParameter("@PageNumber", PageNumber * 10));
+                        cmd.Parameters.Add(new SqlParameter("@PageNumber", PageNumber * 25));
                         SqlDataAdapter ds = new SqlDataAdapter(cmd);
                         ds.Fill(objEmaildata);
                     }
@@ -154,7 +154,7 @@ namespace AdminPanelAPI
                 {
                     cmd.CommandType = CommandType.Text;
                     cmd.Parameters.Add(new SqlParameter("@userid", userid));
-                    cmd.Parameters.Add(new SqlParameter("@PageNumber", PageNumber*10));
+                    cmd.Parameters.Add(new SqlParameter("@PageNumber", PageNumber*25));
                     cmd.Parameters.Add(new SqlParameter("@Priority", Priority));
                     SqlDataAdapter ds = new SqlDataAdapter(cmd);
                     ds.Fill(objEmaildata);
@@ -341,7 +341,7 @@ namespace AdminPanelAPI
                         cmd.CommandType = CommandType.Text;
                         cmd.Parameters.Add(new SqlParameter("@StartDate", StartDate));
                         cmd.Parameters.Add(new SqlParameter("@EndDate", EndDate));
-                        if (filterReq.SearchWords.Contains(' '))
+                        if (filterReq.SearchWords != null && filterReq.SearchWords.Contains(' '))
                         { }
                         else
                             cmd.Parameters.Add(new SqlParameter("@SearchWords", filterReq.SearchWords));
@@ -368,7 +368,8 @@ namespace AdminPanelAPI
             newDs.Tables.Add(objEmaildata);
 
             s = "SELECT COUNT(*) AS CNT,50 as RecordsCount FROM " + Tablename  + " IBOX where IsActive = 1 ";
-            if (filterReq.MailFolderName.Length > 0) s += " AND ibox.FolderPath=@FolderName";
+            if (tabqry.Length == 0) s += " AND ibox.FolderPath=@FolderName";
+            else s = s + " AND (ibox.FolderPath=@FolderName or " + tabqry + ")";
             if (filterReq.IsStarredMail) s += " and ibox.IsStarred=1";
             if (whr.Length > 1) s += whr;      
             using (SqlConnection con = new SqlConnection(strConString))
@@ -389,7 +390,7 @@ namespace AdminPanelAPI
                         for (int t = 0; t < vendorTags.Count; t++)
                             cmd.Parameters.Add(new SqlParameter("@VendorTag" + t, vendorTags[t]));
                         cmd.Parameters.Add(new SqlParameter("@PageNumber", PageNumber * 10));
-                        cmd.Parameters.Add(new SqlParameter("@FolderName", filterReq.MailFolderName));
+                        cmd.Parameters.Add(new SqlParameter("@FolderName", fldtag));
                         SqlDataAdapter ds = new SqlDataAdapter(cmd);
                         ds.Fill(objrecords);
                     }
@@ -478,6 +479,20 @@ namespace AdminPanelAPI
                 if (filterReq.HasAttachment) whr = whr + " AND MSGNUM IN (SELECT MSGNUM FROM " + Tablename + "_Files) ";
                 if (filterReq.IsStarredMail) whr += " AND IsStarred=1 ";
                 if (filterReq.MailFolderName.Length > 0) whr += " AND FolderPath=@FolderName";
+                string SPVAR = "";
+                List<string> vendorTags = new List<string>();
+                if (filterReq.vendorTag != null)
+                {
+                    foreach (VendorTag avt in filterReq.vendorTag)
+                    {
+                        if (avt.Tagname != null && avt.Tagname.ToUpper() != "PRIMARY" && avt.Tagname.Length > 0)
+                        {
+                            SPVAR += " VendorTag =@VendorTag" + vendorTags.Count + " OR ";
+                            vendorTags.Add(avt.Tagname);
+                        }
+                    }
+                    if (SPVAR.Length > 0) whr += " AND (" + SPVAR.Substring(0, SPVAR.Length - 3) + ") ";
+                }
                 s = "UPDATE " + Tablename + " SET iSACTIVE=0 WHERE ISACTIVE=1 ";
                 if (whr.Length > 1) s += whr;
                 using (SqlConnection con = new SqlConnection(strConString))
@@ -492,6 +507,8 @@ namespace AdminPanelAPI
                             cmd.Parameters.Add(new SqlParameter("@SearchByTo_CC", filterReq.SearchByTo_CC));
                             cmd.Parameters.Add(new SqlParameter("@SearchSubject", filterReq.SearchSubject));
                             cmd.Parameters.Add(new SqlParameter("@FolderName", filterReq.MailFolderName));
+                            for (int t = 0; t < vendorTags.Count; t++)
+                                cmd.Parameters.Add(new SqlParameter("@VendorTag" + t, vendorTags[t]));
 
                             con.Open();
                             cmd.ExecuteNonQuery();

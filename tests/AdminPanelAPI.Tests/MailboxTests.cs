@@ -196,8 +196,7 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(25, first["emailLists"].Count());
             Assert.Equal(2, (int)first["TotalPages"]);
             JToken second = await box.Post("GetMailList", new { Userid = box.User, MailboxType = "Inbox", PageNumber = 1 });
-            Assert.Equal("17", (string)second["emailLists"][0]["MSGNUM"]);
-            Assert.Equal(17, second["emailLists"].Count());
+            Assert.Equal(new[] { "2", "1" }, second["emailLists"].Select(m => (string)m["MSGNUM"]));
 
             JToken dated = await box.Post("FilterEmails", box.Filter("Inbox", start: "2026-02-10", end: "2026-02-13"));
             Assert.Equal(new[] { "12", "11", "10" }, dated["emailLists"].Select(m => (string)m["MSGNUM"]));
