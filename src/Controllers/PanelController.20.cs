@@ -43,7 +43,7 @@ namespace AdminPanelAPI.Controllers
                 filename = filename.Replace(":", "").Replace("-", "").Replace("/", "").Replace(" ", "") + ".xlsx";
                 File.WriteAllBytes(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\FILES\" + filename, bytes);
 
-                string conStr = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties='Excel 8.0;HDR={1};IMEX=1'";
+                string conStr = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties='Excel 12.0 Xml;HDR={1};IMEX=1'";
                 
                 string upload_path = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\FILES\" + filename;
                 conStr = String.Format(conStr, upload_path, "Yes");

@@ -243,7 +243,7 @@ namespace AdminPanelAPI.Controllers
 
                 // HDR=Yes treats the first sheet row as column names, which the row["..."] lookups
                 // rely on. IMEX=1 makes mixed-type columns come back as text.
-                string path = @"Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties='Excel 8.0;HDR={1};IMEX=1'";
+                string path = @"Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties='Excel 12.0 Xml;HDR={1};IMEX=1'";
                 var physicalPath = System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\" + a;
                 path = String.Format(path, physicalPath, "Yes");
 
