@@ -60,7 +60,7 @@ CREATE TABLE VENDOR (
     VN_CHQ_NAM VARCHAR(200) NULL
 );
 
--- Issue 13, bank statement import (api/Login/UploadTransWithMapping): a year's voucher counters, the last
+-- Bank statement import (api/Login/UploadTransWithMapping): a year's voucher counters, the last
 -- number given per voucher type (PAR_TYPE 'FA', Par_ID the type: BPV, BRV ...).
 CREATE TABLE hpparam (
     PAR_TYPE VARCHAR(5) NOT NULL,

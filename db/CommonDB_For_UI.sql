@@ -788,7 +788,7 @@ BEGIN
 END //
 
 DELIMITER ;
--- Financial stats (issue 17): the balance-sheet heads (SearchType 'BL': Col1 the head's name,
+-- Financial stats: the balance-sheet heads (SearchType 'BL': Col1 the head's name,
 -- Col2 its GL_MAIN digit) that GetStats sums from the ledgers, and the record screen (module) that
 -- opens each voucher type (dbo.GetModuleID).
 CREATE TABLE DropdownItemsValue (
@@ -813,7 +813,7 @@ END //
 
 DELIMITER ;
 
--- Dynamic reports (issue 17): the reports of each menu (DynamicReportList), one row per column of
+-- Dynamic reports: the reports of each menu (DynamicReportList), one row per column of
 -- a report (DynamicReports: where it is read from, how it is shown, charted and filtered), the
 -- databases and tables a report reads (DynamicReportSelectedDB) and the file types a report that
 -- takes Excel uploads accepts. Saving a report disables its columns and tables, then saves the
@@ -1884,7 +1884,7 @@ END //
 
 DELIMITER ;
 
--- Mailbox (issue 14): the mail-open log that GetMailReadLog reads and
+-- Mailbox: the mail-open log that GetMailReadLog reads and
 -- the last mail sync of each mailbox (Getmailsync answers 1 when a sync is due, at most every 5 minutes).
 CREATE TABLE ip_Log_ReportMail (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
@@ -2220,7 +2220,7 @@ END //
 
 DELIMITER ;
 
--- Issue 13, document upload (api/Login/UploadFile, UploadFile1): the files uploaded to a record of a module.
+-- Document upload (api/Login/UploadFile, UploadFile1): the files uploaded to a record of a module.
 CREATE TABLE UploadFiles (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
     Userid VARCHAR(100) NOT NULL,
@@ -2233,7 +2233,7 @@ CREATE TABLE UploadFiles (
     EntryTime DATETIME NOT NULL
 );
 
--- Issue 13, bank statement import (api/Login/UploadTransactions): the columns the system expects of an
+-- Bank statement import (api/Login/UploadTransactions): the columns the system expects of an
 -- upload type (for BANKING, of the account number's bank when it has its own list).
 CREATE TABLE ExcelUploadColumns (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
@@ -2268,7 +2268,7 @@ END //
 
 DELIMITER ;
 
--- Issue 13, bank statement import (api/Login/UploadTransWithMapping): the column mapping saved per bank.
+-- Bank statement import (api/Login/UploadTransWithMapping): the column mapping saved per bank.
 CREATE TABLE EXCELMAPPEDCOLUMNS (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
     ourcolname VARCHAR(100) NOT NULL,
@@ -2289,7 +2289,7 @@ END //
 
 DELIMITER ;
 
--- Issue 13, bank statement import (api/Login/UploadTransWithMapping): the vouchers a statement line posted
+-- Bank statement import (api/Login/UploadTransWithMapping): the vouchers a statement line posted
 -- (one row per side) and their bank reconciliation.
 CREATE TABLE B2BVoucher (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
@@ -2343,7 +2343,7 @@ END //
 
 DELIMITER ;
 
--- Issue 13, a module from the structure workbook (api/Login/CreateStructure): the dropdown values that its
+-- A module from the structure workbook (api/Login/CreateStructure): the dropdown values that its
 -- Dropdownvalue sheet gives the module's fields.
 CREATE TABLE DropdownMaster (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
@@ -2353,7 +2353,7 @@ CREATE TABLE DropdownMaster (
     FieldValue2 VARCHAR(200) NOT NULL DEFAULT ''
 );
 
--- Transfer workflow (issue 15): the priorities a mail can be transferred under.
+-- Transfer workflow: the priorities a mail can be transferred under.
 CREATE TABLE MailPriorities (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
     PriorityName VARCHAR(50) NOT NULL,
@@ -2370,7 +2370,7 @@ END //
 
 DELIMITER ;
 
--- Corporate booking (issue 21): each user's booking limit per product, the requests to book beyond it,
+-- Corporate booking: each user's booking limit per product, the requests to book beyond it,
 -- and the OTPs that let a user act for (emulate) another, good for a minute and used once.
 CREATE TABLE BookingLimits (
     Userid VARCHAR(100) NOT NULL,
@@ -2435,7 +2435,7 @@ END //
 
 DELIMITER ;
 
--- Issue 13, a module from the structure workbook (api/Login/CreateStructure): its other sheets under the names
+-- A module from the structure workbook (api/Login/CreateStructure): its other sheets under the names
 -- the controller writes. Field dependencies (DEPENDENT) are the designer's, bar buttons (BarbuttonMaster) the
 -- record screen's and table formatting (TableFormatting, by the TABLE field's id) PostDynamic's table style;
 -- TABVISIBILITY, DROPDOWNSPLIT and ButtonFields write TabVisibility, FieldsSplitPrint and ButtonFields above.
@@ -2686,14 +2686,14 @@ BEGIN
 END //
 DELIMITER ;
 
--- Issue 16, travel refunds (PostDynamic 298/853 and 881): the passengers of a flight enquiry.
+-- Travel refunds (PostDynamic 298/853 and 881): the passengers of a flight enquiry.
 CREATE TABLE FlightEnquiryPaxDetail (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
     EnquiryNo VARCHAR(50) NOT NULL,
     PassengerKey VARCHAR(100) NOT NULL DEFAULT ''
 );
 
--- Issue 16, utility bill fetch (PostDynamic 326): a vendor's biller and the parameters it is asked by.
+-- Utility bill fetch (PostDynamic 326): a vendor's biller and the parameters it is asked by.
 CREATE TABLE UtilityBillers (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
     Vendor VARCHAR(100) NOT NULL,
@@ -2710,7 +2710,7 @@ END //
 
 DELIMITER ;
 
--- Issue 16, newsletters (PostDynamic 355/2410 and 2411): who subscribed to a product's letters, and each
+-- Newsletters (PostDynamic 355/2410 and 2411): who subscribed to a product's letters, and each
 -- product's letter with the mail account it goes out from.
 CREATE TABLE SubscribeList (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
@@ -2732,7 +2732,7 @@ CREATE TABLE MailCredentials (
     isssl BOOLEAN NOT NULL DEFAULT 0
 );
 
--- Issue 16, motor insurance's vehicle fetch (PostDynamic 357/2535): the fields a button fills (ButtonFields),
+-- Motor insurance's vehicle fetch (PostDynamic 357/2535): the fields a button fills (ButtonFields),
 -- with their names, nested tabs and columns (TabViewFields), then the button's database and table with its main field and
 -- column (Ismaincol first: the key that 309/2802 Updateemailtemplates saves by).
 DELIMITER //
@@ -2749,7 +2749,7 @@ END //
 
 DELIMITER ;
 
--- Issue 16, the flight bill fetch (PostDynamic 292): charges billed per airline (group) and product.
+-- The flight bill fetch (PostDynamic 292): charges billed per airline (group) and product.
 CREATE TABLE FetchBillingCharges (
     RecID INT AUTO_INCREMENT PRIMARY KEY,
     airlinecode VARCHAR(20) NOT NULL,
@@ -2757,12 +2757,12 @@ CREATE TABLE FetchBillingCharges (
     Charges DECIMAL(18, 2) NOT NULL DEFAULT 0
 );
 
--- Issue 12, PostDynamic's saves by button (SavePostDynamicData, SaveMotorQuotes, SaveMotorDetails): the
+-- PostDynamic's saves by button (SavePostDynamicData, SaveMotorQuotes, SaveMotorDetails): the
 -- button's fields with their columns (Ismaincol marks the key), then the database and table it saves to.
 DELIMITER //
 DELIMITER ;
 
--- Issue 12, forex prepaid cards (PostDynamic 340/2111 AssignPrepaidCard): what each card is loaded with, per
+-- Forex prepaid cards (PostDynamic 340/2111 AssignPrepaidCard): what each card is loaded with, per
 -- currency; each enquiry row assigned to a card adds its amount.
 CREATE TABLE PrepaidCardLoads (
     cardno VARCHAR(50) NOT NULL, currencytype VARCHAR(10) NOT NULL, Amount DECIMAL(18,2) NOT NULL DEFAULT 0,
@@ -2779,7 +2779,7 @@ BEGIN
 END //
 DELIMITER ;
 
--- Issue 12, forex bills (PostDynamic 340/2083 CreateForexSaleEntry, 340/2232 CreateForexPurchaseEntry): the
+-- Forex bills (PostDynamic 340/2083 CreateForexSaleEntry, 340/2232 CreateForexPurchaseEntry): the
 -- portal's bills made from an enquiry (FM_SERIAL the enquiry number; BILLNO the ledger's bill once given) and
 -- their currency lines (FT_SERIAL), each side (FM_PUR_SOL, FT_PUR_SOL) S for a sale, P for a purchase.
 CREATE TABLE FLM_MAST (
@@ -2830,7 +2830,7 @@ BEGIN
 END //
 DELIMITER ;
 
--- Issue 12, brokerage on a forex sale (PostDynamic 340/2390 Updatebrokerforex): the brokerage given on an enquiry's
+-- Brokerage on a forex sale (PostDynamic 340/2390 Updatebrokerforex): the brokerage given on an enquiry's
 -- sale, then the sale's bill (its number from AldevexEntries, its date from FLM_MAST) that the vouchers book it under.
 CREATE TABLE ForexBrokerage (
     RecID INT AUTO_INCREMENT PRIMARY KEY, Enquiryno VARCHAR(50) NOT NULL, Comamt VARCHAR(30) NULL, Comon VARCHAR(20) NULL,
@@ -2895,12 +2895,12 @@ CREATE TABLE EmailTemplates (
     EmailTemplate TEXT NOT NULL
 );
 
--- Issue 12, LRS return (PostDynamic 54/2263): the FEMA purpose codes of a bill's purpose of visit.
+-- LRS return (PostDynamic 54/2263): the FEMA purpose codes of a bill's purpose of visit.
 CREATE TABLE FLM_FemaCodes (
     RecID INT AUTO_INCREMENT PRIMARY KEY, Purpose VARCHAR(200) NOT NULL, FemaCode VARCHAR(20) NOT NULL
 );
 
--- Issue 11, saving a forex report request (module 343): the period and report asked for (ForexReportsUpload, saved by
+-- Saving a forex report request (module 343): the period and report asked for (ForexReportsUpload, saved by
 -- the screen under its refno); each paid enquiry of the period gets that report ticked on its checklist.
 CREATE TABLE ForexReportsUpload (
     RecID INT AUTO_INCREMENT PRIMARY KEY, refno VARCHAR(50) NOT NULL, Fromdate DATE NULL, todate DATE NULL,
@@ -2912,7 +2912,7 @@ CREATE TABLE ForexChecklist (
     IsSelected BOOLEAN NOT NULL DEFAULT 0
 );
 
--- Issue 11, saving a forex purchase (module 325): the enquiry's purchase bill (FLM_MAST, side P) with its vendor,
+-- Saving a forex purchase (module 325): the enquiry's purchase bill (FLM_MAST, side P) with its vendor,
 -- date and currency, then its amount in rupees (its FLM_TRAN lines), which an approval is raised for.
 DELIMITER //
 CREATE PROCEDURE Getpurchasebill(IN Enquiryno VARCHAR(100))
@@ -2924,7 +2924,7 @@ END //
 DELIMITER ;
 
 
--- Issue 11, saving an agent's payment request (module 345, grid 2267): each bill it pays and the amount asked for,
+-- Saving an agent's payment request (module 345, grid 2267): each bill it pays and the amount asked for,
 -- PENDING until a user with voucher rights saves it, DONE once vouchered.
 CREATE TABLE BillwiseEntries (
     payid VARCHAR(50) NOT NULL, billno VARCHAR(50) NOT NULL, amount VARCHAR(30) NULL, status VARCHAR(20) NULL,
@@ -2939,7 +2939,7 @@ BEGIN
 END //
 DELIMITER ;
 
--- Issue 26: the finance drill-down of a calendar event (GetTransactions/GetTransactionsENC, InputType CALENDER) and
+-- The finance drill-down of a calendar event (GetTransactions/GetTransactionsENC, InputType CALENDER) and
 -- the marketing workbook import (UploadTransWithMapping, InputType DIGITALMARKETING).
 -- The table an upload type's rows go to (its database, table and key column, Colname).
 CREATE TABLE UploadExcelTables (
@@ -2984,7 +2984,7 @@ END //
 
 DELIMITER ;
 
--- Issue 27, the IP record of the menu, dashboard and dynamic screen calls (SaveIPInformation): the lookup service's
+-- The IP record of the menu, dashboard and dynamic screen calls (SaveIPInformation): the lookup service's
 -- answer for the caller's address, one row a call.
 CREATE TABLE IPInfo (
     RecID INT AUTO_INCREMENT PRIMARY KEY, UserID VARCHAR(100) NOT NULL, Status VARCHAR(20) NULL, country VARCHAR(100) NULL,
@@ -3005,7 +3005,7 @@ BEGIN
 END //
 DELIMITER ;
 
--- Issue 25, a module's field layout (UpdateDynamicFieldsModuleWise): the fields of a record screen's side
+-- A module's field layout (UpdateDynamicFieldsModuleWise): the fields of a record screen's side
 -- drawer, which are not in TabViewFields, with the columns that the layout save sets and the drawer's read
 -- (GetTabsFields: ModuleID, IsActive).
 CREATE TABLE TabViewFieldsSideDrawer (

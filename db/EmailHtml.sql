@@ -1,7 +1,7 @@
 -- EmailHtml (connection strings CLOUD2, MappedEmails, EmailCon): the mail lists and the cards' available limits.
 -- Procedure parameters carry the names the C# passes; columns are always qualified by a table alias.
 
--- Mailbox (issue 14). Each mailbox has its own inbox table, named by INSURANCE's EmailList, and a
+-- Mailbox. Each mailbox has its own inbox table, named by INSURANCE's EmailList, and a
 -- <table>_files table of its attachments; Inbox and Inbox_files are their shape (CREATE TABLE ... LIKE).
 -- HTMLBODY_BIN holds the HTML body through COMPRESS; HTMLBODY a body kept as text (drafts) or the path
 -- of a stored body file (MAILHTMLBODY...).
@@ -160,7 +160,7 @@ END //
 
 DELIMITER ;
 
--- Company balances and financial stats (issue 17): a card's available limit (GetAvailLimit), and
+-- Company balances and financial stats: a card's available limit (GetAvailLimit), and
 -- the statement lines of the accounts that are not cards (GetTransactionsList), kept with the
 -- companies' accounts in INSURANCE.BankTransactions.
 CREATE TABLE AvailLimits (
@@ -220,7 +220,7 @@ END //
 
 DELIMITER ;
 
--- Issue 13, bank statement import (api/Login/UploadTransWithMapping): statement lines taken in, with the
+-- Bank statement import (api/Login/UploadTransWithMapping): statement lines taken in, with the
 -- voucher that booked them (PENDING until one did).
 CREATE TABLE EmailTransaction (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
@@ -256,7 +256,7 @@ END //
 
 DELIMITER ;
 
--- Compose and the transfer workflow (issue 15): To/CC suggestions from the addresses of a mailbox's
+-- Compose and the transfer workflow: To/CC suggestions from the addresses of a mailbox's
 -- mails (its inbox table named by INSURANCE's EmailList); a transferred mail's comments, its status and
 -- priority, the staff each user has transferred mails to (unread ones counted), and its removal by the sender.
 CREATE TABLE TransferCommentsLogs (

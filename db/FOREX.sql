@@ -48,7 +48,7 @@ BEGIN
 END //
 DELIMITER ;
 
--- Issue 12, forex bills (PostDynamic 340/2083 CreateForexSaleEntry, 340/2232 CreateForexPurchaseEntry): an
+-- Forex bills (PostDynamic 340/2083 CreateForexSaleEntry, 340/2232 CreateForexPurchaseEntry): an
 -- enquiry's documents, and the vendors its currency is bought from.
 CREATE TABLE ForexEnquiryDocs (
     RecID INT AUTO_INCREMENT PRIMARY KEY, Enquiryno VARCHAR(50) NOT NULL, DOCUMENTNAME VARCHAR(200) NOT NULL
@@ -87,13 +87,13 @@ CREATE TABLE CurrencyList (
     Price DECIMAL(18,4) NULL, LastUpdate DATETIME NULL, DisplayOrder INT NULL
 );
 
--- Issue 12, LRS return (PostDynamic 54/2263, GetUSDRates): each currency's INR value by day; a currency's USD rate is
+-- LRS return (PostDynamic 54/2263, GetUSDRates): each currency's INR value by day; a currency's USD rate is
 -- its value over USD's on the same day.
 CREATE TABLE ForexCurrencyHistory (
     RecID INT AUTO_INCREMENT PRIMARY KEY, CurrCode VARCHAR(10) NOT NULL, CurrDate DATE NOT NULL, CurrAmount DECIMAL(18,4) NOT NULL
 );
 
--- Issue 11, saving a forex enquiry (module 340): the vendors its currencies are bought from, saved as the screen's
+-- Saving a forex enquiry (module 340): the vendors its currencies are bought from, saved as the screen's
 -- add-more rows; each one logged as assigned once the enquiry's vendor order is in process.
 CREATE TABLE ForexEnquiryVendor (
     RecID INT AUTO_INCREMENT PRIMARY KEY, Enquiryno VARCHAR(50) NOT NULL, VendorCode VARCHAR(20) NULL,

@@ -1,4 +1,4 @@
--- Fino Payments Bank's payouts (connection string Fino). Issue 16, Fino balance and payments (PostDynamic 338
+-- Fino Payments Bank's payouts (connection string Fino). Fino balance and payments (PostDynamic 338
 -- and 339): the client's API credentials and URLs (secrets kept with ENCRYPTBYPASSPHRASE), and each payout
 -- with its OTP and the bank's answer (customer and beneficiary details kept the same way).
 CREATE TABLE Credentials (

@@ -1,7 +1,7 @@
 -- GARNETO: a forex desk's ledger company (master database; its years are GARNETO + the year).
 -- Procedure parameters carry the names the C# passes; columns are always qualified by a table alias.
 
--- Issue 12, FLM returns (PostDynamic 54/2164 FLM4, 54/2172 FLM6, 54/2660 FLM7): the desk's bills (FM_SERIAL,
+-- FLM returns (PostDynamic 54/2164 FLM4, 54/2172 FLM6, 54/2660 FLM7): the desk's bills (FM_SERIAL,
 -- FM_PUR_SOL P or S, FM_PU_SL_T D dealer, S FFMC, P public; FM_CB_CODE the party or vendor), their currency lines
 -- (FT_SERIAL), and the parties and vendors with their addresses.
 CREATE TABLE FLM_MAST (
@@ -23,5 +23,5 @@ CREATE TABLE PARTY (
 CREATE TABLE VENDOR (
     VN_VEN_COD VARCHAR(20) NOT NULL PRIMARY KEY, VN_COMPANY VARCHAR(200) NOT NULL DEFAULT '',
     VN_LOCATION VARCHAR(200) NOT NULL DEFAULT '', VN_STREET VARCHAR(200) NOT NULL DEFAULT '',
-    VN_STATUS VARCHAR(2) NULL, VN_CHQ_NAM VARCHAR(200) NULL  -- issue 25: a vendor opened by OpenVendor (PostDynamic 341)
+    VN_STATUS VARCHAR(2) NULL, VN_CHQ_NAM VARCHAR(200) NULL  -- a vendor opened by OpenVendor (PostDynamic 341)
 );

@@ -320,7 +320,7 @@ END //
 
 DELIMITER ;
 
--- Company balances, financial stats, party and vendor ledgers (issue 17): the companies, whose
+-- Company balances, financial stats, party and vendor ledgers: the companies, whose
 -- ledgers are the Aldevex databases named by AldevexName (see db/Aldevex.sql), the staff who see
 -- each one, and the companies' bank accounts and credit cards with their approval and statement
 -- figures and the ledger head (AldevexCode) that books them.
@@ -1159,7 +1159,7 @@ CREATE TABLE ApprovalsGST (
     FilePeriodTo DATE NULL
 );
 
--- Mailbox (issue 14): each user's mailbox: its inbox and sent tables in EmailHtml, its password on the
+-- Mailbox: each user's mailbox: its inbox and sent tables in EmailHtml, its password on the
 -- mail server and the server kind (MailType 0 Smarter, 1 Gmail); permission names the users whose mails
 -- are marked read when opened.
 CREATE TABLE EmailList (
@@ -1232,7 +1232,7 @@ END //
 
 DELIMITER ;
 
--- Issue 13, document upload (api/Login/GetFileType): the document types allowed for an upload category.
+-- Document upload (api/Login/GetFileType): the document types allowed for an upload category.
 CREATE TABLE DocumentTypes (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
     InputType VARCHAR(50) NOT NULL,
@@ -1248,10 +1248,10 @@ END //
 
 DELIMITER ;
 
--- Issue 13, bank statement import (api/Login/UploadTransWithMapping): the ledger (Aldevex master name) and
+-- Bank statement import (api/Login/UploadTransWithMapping): the ledger (Aldevex master name) and
 -- head of a bank account, and the approvals that a statement line may pay (same amount, due within a week
 -- either side of the line's date; only the approval whose id the narration names when it names one), or the
--- IR entry or agent's payment request of the same amount that the narration names (issue 30), booked to the
+-- IR entry or agent's payment request of the same amount that the narration names, booked to the
 -- party's ledger (162010, the head that a payment request's deposit credits) under the party's code.
 DELIMITER //
 
@@ -1278,7 +1278,7 @@ END //
 
 DELIMITER ;
 
--- Issue 13, the monthly salary run (salaryreport): holidays, TDS deducted, working days and bonus set for a
+-- The monthly salary run (salaryreport): holidays, TDS deducted, working days and bonus set for a
 -- period, approved misc timings, the attendance (login time per day) and each company's office start time;
 -- the salary sheet it saves, the IR entries and the approvals (with their sheets) it creates.
 CREATE TABLE holidays (
@@ -1399,7 +1399,7 @@ END //
 
 DELIMITER ;
 
--- Reminders, quotes and composition aids (issue 15): the counters behind RM/QT numbers (GenerateID),
+-- Reminders, quotes and composition aids: the counters behind RM/QT numbers (GenerateID),
 -- a reminder's contact persons, mail signatures and the insurance suppliers with their branches,
 -- contact persons and products (GetSuppliers).
 CREATE TABLE IDCounters (
@@ -1468,7 +1468,7 @@ END //
 
 DELIMITER ;
 
--- POS training and exams (issue 21): the training modules, their slides (one topic each) and who they
+-- POS training and exams: the training modules, their slides (one topic each) and who they
 -- are shared with; the time spent on each slide; the exams shared with a POS and their question bank,
 -- the questions drawn for each exam, the answers kept and their marks (result); the activity logs.
 CREATE TABLE POS_TrainingModules (
@@ -1654,7 +1654,7 @@ CREATE TABLE correspondance (
     first_party VARCHAR(200) NULL, second_party VARCHAR(200) NULL
 );
 
--- Issue 12, raising a vendor's payment (PostDynamic 309/1128 RaisePayment): the portal vendors' due dates by
+-- Raising a vendor's payment (PostDynamic 309/1128 RaisePayment): the portal vendors' due dates by
 -- reference; a payment raised for one becomes a pending approval for this month, in the vendor's account.
 CREATE TABLE vendor_due_date (
     refno VARCHAR(50) NOT NULL PRIMARY KEY,
@@ -1671,7 +1671,7 @@ BEGIN
 END //
 DELIMITER ;
 
--- Issue 12, a voucher from an approved payment (PostDynamic 334/2707 CreateVoucherbyap): the approval with its
+-- A voucher from an approved payment (PostDynamic 334/2707 CreateVoucherbyap): the approval with its
 -- company's ledger (Companies.AldevexName) and the two heads it books (subtype V or P puts the first head under
 -- vendors or parties, SecondHeadType names the second's kind); then the company's voucher settings (a voucher in
 -- each of two companies when Multivoucher is YES); then the approval's GST input, when it has one. An approval
@@ -1703,7 +1703,7 @@ BEGIN
 END //
 DELIMITER ;
 
--- Issue 12, portal vendors (PostDynamic 309/1135 SavePostDynamicData, saved to the table the button's fields
+-- Portal vendors (PostDynamic 309/1135 SavePostDynamicData, saved to the table the button's fields
 -- name): a vendor saved on the portal is added to, or updated in, the vendors whose payments are raised
 -- (vendor_due_date).
 CREATE TABLE PortalVendors (
@@ -1769,7 +1769,7 @@ END //
 
 DELIMITER ;
 
--- Issue 26: the finance drill-down of a notification (GetTransactions/GetTransactionsENC, InputType NOTIFICATION),
+-- The finance drill-down of a notification (GetTransactions/GetTransactionsENC, InputType NOTIFICATION),
 -- approval ids, and what a bank statement's line paid (UploadTransWithMapping's ApproveApproval).
 DELIMITER //
 

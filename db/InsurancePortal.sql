@@ -1,7 +1,7 @@
 -- InsurancePortal (connection string Quote): the motor insurance quote portal: vehicles and quotes.
 -- Procedure parameters carry the names the C# passes; columns are always qualified by a table alias.
 
--- Issue 16, motor insurance (PostDynamic 357/2535): the vehicle details that the insurer's portal gave an
+-- Motor insurance (PostDynamic 357/2535): the vehicle details that the insurer's portal gave an
 -- enquiry's vehicle.
 CREATE TABLE VehicleInfo (
     Enquiryno VARCHAR(50) NOT NULL PRIMARY KEY,
@@ -21,7 +21,7 @@ END //
 
 DELIMITER ;
 
--- Issue 12, motor quotes (PostDynamic 356/2511 SaveMotorQuotes): a quote's premium breakup, one row per
+-- Motor quotes (PostDynamic 356/2511 SaveMotorQuotes): a quote's premium breakup, one row per
 -- save, its columns named by the button's fields (ButtonFields.Colname).
 CREATE TABLE QuoteBreakupDetails (
     RecID INT AUTO_INCREMENT PRIMARY KEY,

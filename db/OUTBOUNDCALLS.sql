@@ -88,7 +88,7 @@ END //
 
 DELIMITER ;
 
--- Reminders, quotes and the lead template (issue 15): a reminder or quote number (INSURANCE's
+-- Reminders, quotes and the lead template: a reminder or quote number (INSURANCE's
 -- reminder_details) with the status of its lead, and a lead's data for a mail.
 DELIMITER //
 
@@ -107,7 +107,7 @@ END //
 
 DELIMITER ;
 
--- Issue 12, leads (PostDynamic 67/2413 SaveLeadCustomerDetails, 67/2418 UpdateLeadComments): a lead's
+-- Leads (PostDynamic 67/2413 SaveLeadCustomerDetails, 67/2418 UpdateLeadComments): a lead's
 -- customer details, kept by mobile; a mobile that no lead has yet becomes a new lead.
 CREATE TABLE LeadCustomerDetails (
     Mobile VARCHAR(20) NOT NULL PRIMARY KEY, Record_ID INT NOT NULL, Title VARCHAR(20) NULL, Name VARCHAR(200) NULL,

@@ -14,7 +14,7 @@ CREATE TABLE FLM_TRAN (
     FT_RS_EQUL DECIMAL(18,2) NULL, FT_COM_AMT DECIMAL(18,2) NULL, FT_CUR_NO VARCHAR(20) NULL
 );
 
--- Issue 12, forex bills (PostDynamic 340/2083, 340/2232): the desk's parties (territory FX for dealers) and
+-- Forex bills (PostDynamic 340/2083, 340/2232): the desk's parties (territory FX for dealers) and
 -- vendors (group FX for dealers), and its bills (FM_SERIAL), whose lines are FLM_TRAN's (FT_SERIAL).
 CREATE TABLE PARTY (
     CODE VARCHAR(20) NOT NULL PRIMARY KEY, NAME VARCHAR(200) NOT NULL DEFAULT '', CS_TERITOR VARCHAR(50) NULL,
@@ -23,7 +23,7 @@ CREATE TABLE PARTY (
 
 CREATE TABLE VENDOR (
     VN_VEN_COD VARCHAR(20) NOT NULL PRIMARY KEY, VN_COMPANY VARCHAR(200) NOT NULL DEFAULT '', VN_GRP_CD VARCHAR(50) NULL,
-    VN_STATUS VARCHAR(2) NULL, VN_CHQ_NAM VARCHAR(200) NULL  -- issue 25: a vendor opened by OpenVendor (PostDynamic 341)
+    VN_STATUS VARCHAR(2) NULL, VN_CHQ_NAM VARCHAR(200) NULL  -- a vendor opened by OpenVendor (PostDynamic 341)
 );
 
 CREATE TABLE FLM_MAST (

@@ -1,5 +1,5 @@
 -- PINKITEST2025: the 2025 year's ledger database that a voucher entry's save (UpdateDynamicFieldsValuesNew,
--- module 296) posts its lines into, made from db/Aldevex.sql's tables (issue 25): its voucher lines and its
+-- module 296) posts its lines into, made from db/Aldevex.sql's tables: its voucher lines and its
 -- voucher counters, one per voucher type that the save numbers its lines under (PAR_TYPE 'FA').
 
 CREATE TABLE Voucher LIKE Aldevex.Voucher;

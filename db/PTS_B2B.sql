@@ -71,7 +71,7 @@ END //
 
 DELIMITER ;
 
--- Company balances and financial stats (issue 17): a bank account's statement lines
+-- Company balances and financial stats: a bank account's statement lines
 -- (GetTransactionsList), kept with the companies' accounts in INSURANCE.BankTransactions.
 DELIMITER //
 
@@ -190,7 +190,7 @@ CREATE TABLE T_FLT_InvGST (
 
 CREATE VIEW other_gst_number_data AS SELECT o.gst_number, o.gst_name FROM INSURANCE.other_gst_number_data o;
 
--- Issue 13, bank statement import (api/Login/UploadTransWithMapping): the bank reconciliation lines.
+-- Bank statement import (api/Login/UploadTransWithMapping): the bank reconciliation lines.
 CREATE TABLE BankingRecoData (
     Recnumber INT AUTO_INCREMENT PRIMARY KEY,
     Accno VARCHAR(50) NOT NULL,
@@ -222,7 +222,7 @@ END //
 
 DELIMITER ;
 
--- Corporate booking (issue 21): a corporate user's staff who travel on its account.
+-- Corporate booking: a corporate user's staff who travel on its account.
 CREATE TABLE CorporateStaff (
     RecordID INT AUTO_INCREMENT PRIMARY KEY,
     Userid VARCHAR(100) NOT NULL,
@@ -279,8 +279,8 @@ END //
 
 DELIMITER ;
 
--- Issue 16, the flight bill fetch (PostDynamic 292): a booking's header, flights, passengers and fares, by
--- its header id. Issue 25, a flight booking's save (UpdateDynamicFieldsValuesNew): flights, passengers and
+-- The flight bill fetch (PostDynamic 292): a booking's header, flights, passengers and fares, by
+-- its header id. A flight booking's save (UpdateDynamicFieldsValuesNew): flights, passengers and
 -- fares under the header's key (FLT_HeaderFK), a passenger under its header id (FLT_Header) with its key
 -- FLT_PaxInfoPK, and each fare under its passenger (FLT_PaxInfoFK).
 CREATE TABLE T_FLT_FlightInfo (
@@ -325,7 +325,7 @@ END //
 
 DELIMITER ;
 
--- Issue 12, forex GST (PostDynamic 352/2377 Calforexgst): per band of the forex amount (mintrans to maxtrans),
+-- Forex GST (PostDynamic 352/2377 Calforexgst): per band of the forex amount (mintrans to maxtrans),
 -- the GST rate on the amount above the band's start, the fixed part and the least GST.
 CREATE TABLE ForexGSTPer (
     RecID INT AUTO_INCREMENT PRIMARY KEY,
@@ -333,7 +333,7 @@ CREATE TABLE ForexGSTPer (
     Fixed DECIMAL(18,2) NOT NULL DEFAULT 0, Mingst DECIMAL(18,2) NOT NULL DEFAULT 0
 );
 
--- Issue 12, portal parties (PostDynamic 354/2074 SavePostDynamicData, saved to the table the button's fields name):
+-- Portal parties (PostDynamic 354/2074 SavePostDynamicData, saved to the table the button's fields name):
 -- a party saved on the portal, by its user id, is added to, or updated in, the forex desk's parties
 -- (PINKIAIRSERVICES.PARTY).
 CREATE TABLE PortalParties (
@@ -365,7 +365,7 @@ CREATE TABLE Vendor_AirLineCommission (
     Journey VARCHAR(50) NULL, STATUS VARCHAR(5) NULL
 );
 
--- Issue 11, saving an agent's payment request (module 345): the request (saved by the screen under its pay_id), given
+-- Saving an agent's payment request (module 345): the request (saved by the screen under its pay_id), given
 -- by GetPayID with, once its status is APPROVED, the request again as the approved entry to book; the staff's rights
 -- (StaffAccessRights, type VOUCHER over a period) say whether the save books its voucher or leaves its bills pending.
 -- The save's stored condition (Execcond, 345/2229) marks the request's section and colour.

@@ -1,5 +1,5 @@
 -- TRAVELSAPI (connection string TravelsAPI): the travel API's enquiries and the fare mark-ups set on them
--- (issue 21, corporate booking). Procedure parameters carry the names the C# passes; columns are always
+-- (corporate booking). Procedure parameters carry the names the C# passes; columns are always
 -- qualified by a table alias.
 
 CREATE TABLE Enquiries (

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace AdminPanelAPI.Tests
 {
-    // PostDynamic's buttons that call outside services (issue 16): travel refunds, utility bills, PAN, GST, bank
+    // PostDynamic's buttons that call outside services: travel refunds, utility bills, PAN, GST, bank
     // and Aadhaar checks, motor insurance, Fino payments, WhatsApp and mail links, newsletters.
     public class PostDynamicServicesTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace AdminPanelAPI.Tests
 {
-    // The structure workbook's column types and its metadata sheets (issue 13): each sheet's rows read back
+    // The structure workbook's column types and its metadata sheets: each sheet's rows read back
     // where CreateStructure writes them, with field names in place of the field ids they were given.
     public class StructureSheetsTests
     {
