@@ -709,7 +709,7 @@ namespace AdminPanelAPI.Controllers
             return s;
         }
 
-        // Dashboard counts for one status code, from the per-status methods in TestController.6-.8.
+        // Dashboard counts for one status code, from the per-status methods in TestController.FollowUpPaymentCounts, .CallOutcomeCounts and .ApprovalCountsMainMenu.
         protected DataTable APIDashBoardMismatch(string code, string userlist, string role, string label)
         {
             switch (code)

@@ -1,8 +1,0 @@
-using System.Web.Http;
-
-namespace AdminPanelAPI.Controllers
-{
-    public partial class TestController : ApiController
-    {
-    }
-}
