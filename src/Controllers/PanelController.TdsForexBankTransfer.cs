@@ -336,58 +336,58 @@ namespace AdminPanelAPI.Controllers
             DynamicPostResp response = new DynamicPostResp();
             try
             {
-                string Company = "";
-                string companyid = "";
-                string forexno = "";
-                string itname = "";
-                string billvalue = "";
-                string traderule = "";
-                string userid = ""; string login = "";
+                string enquiryno = "";
+                string comapplyon = "";
+                string comamt = "";
+                string comon = "";
+                string comper = "";
+                string pvg = "";
+                string partycode = ""; string partyname = "";
                 foreach (var item in myclass.PostedJson)
                 {
                     if (item.FieldID == "2028")
                     {
-                        Company = item.FieldValue;
+                        enquiryno = item.FieldValue;
                     }
                     if (item.FieldID == "2389")
                     {
-                        companyid = item.FieldValue;
+                        comapplyon = item.FieldValue;
                     }
                     if (item.FieldID == "1651")
                     {
-                        forexno = item.FieldValue;
+                        comamt = item.FieldValue;
                     }
                     if (item.FieldID == "1653")
                     {
-                        itname = item.FieldValue;
+                        comon = item.FieldValue;
                     }
                     if (item.FieldID == "1654")
                     {
-                        billvalue = item.FieldValue;
+                        comper = item.FieldValue;
                     }
                     if (item.FieldID == "1663")
                     {
-                        traderule = item.FieldValue;
+                        pvg = item.FieldValue;
                     }
                     if (item.FieldID == "1652")
                     {
-                        userid = item.FieldValue;
+                        partycode = item.FieldValue;
                     }
                     if (item.FieldID == "2388")
                     {
-                        login = item.FieldValue;
+                        partyname = item.FieldValue;
                     }
                 }
                 decimal brokerage = 0;
-                brokerage = decimal.Parse(billvalue) * 100;
+                brokerage = decimal.Parse(comper) * 100;
                 DataTable dtt = new DataTable();
                 UserAuthentication ua = new UserAuthentication();
-                dtt = ua.AddBrokerage(Company, forexno, itname, brokerage.ToString(), traderule, userid, login, companyid);
-                ua.UpdateBrokerageinforex(Company, forexno, itname, billvalue, userid, login, companyid, traderule);
+                dtt = ua.AddBrokerage(enquiryno, comamt, comon, brokerage.ToString(), pvg, partycode, partyname, comapplyon);
+                ua.UpdateBrokerageinforex(enquiryno, comamt, comon, comper, partycode, partyname, comapplyon, pvg);
                 if (dtt.Rows.Count > 0)
                 {
                     decimal b = 0;
-                    decimal.TryParse(forexno, out b);
+                    decimal.TryParse(comamt, out b);
                     string bno = dtt.Rows[0]["Blivno"].ToString();
                     DateTime d = DateTime.Parse(dtt.Rows[0]["Billdate"].ToString());
                     string entrydate = d.ToString("yyyy-MM-dd");
@@ -414,8 +414,8 @@ namespace AdminPanelAPI.Controllers
                         q0 = "delete from GARNETO" + entrydate1 + ".dbo.Voucher where VC_TYPE='sol' and VC_VOUCHNO='" + bno + "' AND VC_DR_CR='D' AND VC_CODE='320080'";
                         ua.UpdateBillseries(q0);
 
-                        ua.InsertVoucher("GARNETO" + entrydate1, "SOL", "162010", bno, entrydate, "Brokerage Given on Forex", bno, entrydate, "C", b * -1, userid, "001", Company);
-                        ua.InsertVoucher("GARNETO" + entrydate1, "SOL", "320080", bno, entrydate, "Brokerage Given on Forex", bno, entrydate, "D", b, "", "002", Company);
+                        ua.InsertVoucher("GARNETO" + entrydate1, "SOL", "162010", bno, entrydate, "Brokerage Given on Forex", bno, entrydate, "C", b * -1, partycode, "001", enquiryno);
+                        ua.InsertVoucher("GARNETO" + entrydate1, "SOL", "320080", bno, entrydate, "Brokerage Given on Forex", bno, entrydate, "D", b, "", "002", enquiryno);
                     }
                     else
                     {
