@@ -551,15 +551,13 @@ namespace AdminPanelAPI.Controllers
                         string Code = "";
                         if (decimal.Parse(tds) > 0)
                         {
-                            Random RR = IRRandom;
-                            Code = "SALIR" + DateTime.Now.Year + DateTime.Now.Month + RR.Next(11111, 99999);
+                            Code = "SALIR" + DateTime.Now.Year + DateTime.Now.Month + IRRandom.Next(11111, 99999);
                             UA2.CreateIR(Code, portalid, "SALARY", basic, (decimal.Parse(actual) - decimal.Parse(tds)).ToString(), stdate, enddate, tds, actual, "10", "92B");
                         }
                         if (decimal.Parse(esi) > 0)
                         {
                             string esiemppes = dt4.Rows[i]["ESIShare"].ToString();
-                            Random RR = new Random();
-                            Code = "ESIR" + DateTime.Now.Year + DateTime.Now.Month + RR.Next(11111, 99999);
+                            Code = "ESIR" + DateTime.Now.Year + DateTime.Now.Month + IRRandom.Next(11111, 99999);
                             UA2.CreateIR(Code, portalid, "ESI", basic, (decimal.Parse(actual) - decimal.Parse(esi)).ToString(), stdate, enddate, esi.ToString(), actual, esiemppes, "92B");
                             DataTable tt2 = dt4.Clone();
                             DataRow[] rows2 = dt4.Select("portalid='" + portalid + "'");
@@ -570,8 +568,7 @@ namespace AdminPanelAPI.Controllers
                         if (decimal.Parse(pf) > 0)
                         {
                             decimal emppf = decimal.Parse(dt4.Rows[i]["StaffPfShare"].ToString()) + decimal.Parse(dt4.Rows[i]["EmpPFShare"].ToString());
-                            Random RR = new Random();
-                            Code = "PFIR" + DateTime.Now.Year + DateTime.Now.Month + RR.Next(11111, 99999);
+                            Code = "PFIR" + DateTime.Now.Year + DateTime.Now.Month + IRRandom.Next(11111, 99999);
                             DataTable tt2 = dt4.Clone();
                             DataRow[] rows2 = dt4.Select("portalid='" + portalid + "'");
                             foreach (DataRow row in rows2)
