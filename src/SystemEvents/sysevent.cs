@@ -20,15 +20,15 @@ namespace AdminPanelAPI.SystemEvents
                 // Integer division truncates, so 5.9 GB free is reported as 5 GB.
                 str = "Free Disk: " + ((driveInfo.AvailableFreeSpace) / (1024L * 1024L * 1024L)) + " GB";
 
-                PerformanceCounter cpuCounter = new PerformanceCounter("Mono Memory", "Available Physical Memory");
-                syseventresp.RAMStatus = "Available RAM" + cpuCounter.NextValue();
+                PerformanceCounter ramCounter = new PerformanceCounter("Mono Memory", "Available Physical Memory");
+                syseventresp.RAMStatus = "Available RAM" + ramCounter.NextValue();
 
-                PerformanceCounter ramCounter = new PerformanceCounter("Processor", "% Processor Time", "_Total");
+                PerformanceCounter cpuCounter = new PerformanceCounter("Processor", "% Processor Time", "_Total");
                 // The first NextValue on a new "% Processor Time" counter has no earlier sample to
-                // compare with, so it reads 0.
-                ramCounter.NextValue();
+                // compare with and reads 0, so the counter is read again a second later.
+                cpuCounter.NextValue();
                 System.Threading.Thread.Sleep(1000);
-                syseventresp.CPUStatus = "CPU:" + ramCounter.NextValue();
+                syseventresp.CPUStatus = "CPU:" + cpuCounter.NextValue();
             }
             catch (Exception ex)
             {
