@@ -21,7 +21,7 @@ namespace AdminPanelAPI.Controllers
                 TestController objtest = new TestController();
                 string ip = objtest.getIpAddress();
                 string vouchno = "";
-                string phoneno = "";
+                string amount = "";
 
                 foreach (PostedJson postjson in myclass.PostedJson)
                 {
@@ -31,7 +31,7 @@ namespace AdminPanelAPI.Controllers
                     }
                     if (postjson.FieldID == "2668")
                     {
-                        phoneno = postjson.FieldValue;
+                        amount = postjson.FieldValue;
                     }
                 }
                 string flquery = "";
@@ -41,7 +41,7 @@ namespace AdminPanelAPI.Controllers
 
                 if (flproductvalue.Rows.Count > 0)
                 {
-                    objauth.AddApproval(myclass.Userid, phoneno, flproductvalue.Rows[0]["vendor"].ToString());
+                    objauth.AddApproval(myclass.Userid, amount, flproductvalue.Rows[0]["vendor"].ToString());
 
                     objresp.remarks = "Success";
                     objresp.Message = "Success";
@@ -540,27 +540,27 @@ namespace AdminPanelAPI.Controllers
             try
             {
 
-                string lview = "";
-                string whmobileno = "";
-                string whmessage = "";
+                string recordid = "";
+                string message = "";
+                string emailtype = "";
                 foreach (PostedJson postjson in myclass.PostedJson)
                 {
                     if (postjson.FieldID == "112")
                     {
-                        lview = postjson.FieldValue;
+                        recordid = postjson.FieldValue;
                     }
                     if (postjson.FieldID == "2420")
                     {
 
-                        whmobileno = postjson.FieldValue;
+                        message = postjson.FieldValue;
                     }
                     if (postjson.FieldID == "2421")
                     {
-                        whmessage = postjson.FieldValue;
+                        emailtype = postjson.FieldValue;
                     }
                 }
 
-                SendFormatWhatsapp(lview, whmessage, whmobileno, myclass.Userid);
+                SendFormatWhatsapp(recordid, emailtype, message, myclass.Userid);
 
                 objresp.remarks = "Success";
                 objresp.Message = "Success";
