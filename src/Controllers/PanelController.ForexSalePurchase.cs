@@ -547,7 +547,7 @@ namespace AdminPanelAPI.Controllers
             try
             {
 
-                string userid = "";
+                string query = "";
                 string EnqNo = "";
                 string _dbname = "PINKIAIRSERVICES";
                 foreach (PostedJson item in myclass.PostedJson)
@@ -564,11 +564,11 @@ namespace AdminPanelAPI.Controllers
                 DataTable dt = new DataTable();
                 // Rows whose FT_PUR_SOL equals the passed value are subtracted, all others added,
                 // giving a net balance per currency.
-                userid = "SELECT DISTINCT(FT_CURENCY) as Currency, SUM(CASE WHEN FT_PUR_SOL=@value THEN FT_AMOUNT*-1 ELSE FT_AMOUNT END) AS Opening FROM PINKIAIRSERVICES.DBO.FLM_TRAN GROUP BY FT_CURENCY";
+                query = "SELECT DISTINCT(FT_CURENCY) as Currency, SUM(CASE WHEN FT_PUR_SOL=@value THEN FT_AMOUNT*-1 ELSE FT_AMOUNT END) AS Opening FROM PINKIAIRSERVICES.DBO.FLM_TRAN GROUP BY FT_CURENCY";
 
                 // The "S" argument fills the query parameter, so sold amounts count negative and
                 // purchases positive.
-                dt = user_auth.getdatafromquery(userid, "S", "");
+                dt = user_auth.getdatafromquery(query, "S", "");
                 getstock.Table = dt;
                 getstock.fields = new List<RespFields>();
 
@@ -595,7 +595,7 @@ namespace AdminPanelAPI.Controllers
             try
             {
 
-                string userid = "";
+                string query = "";
                 string EnqNo = "";
                 string cardNo = "";
                 foreach (PostedJson item in myclass.PostedJson)
@@ -613,8 +613,8 @@ namespace AdminPanelAPI.Controllers
                     DataTable dt = new DataTable();
                     // The enquiry number is passed as a parameter value, not joined into the SQL
                     // text.
-                    userid = "select * from forex.dbo.ForexEnquiry where enquiryno=@value";
-                    dt = user_auth.getdatafromquery(userid, EnqNo, "DLF");
+                    query = "select * from forex.dbo.ForexEnquiry where enquiryno=@value";
+                    dt = user_auth.getdatafromquery(query, EnqNo, "DLF");
                     // Every enquiry row is applied to the same card number, one currency and
                     // amount per row; an unknown enquiry number updates nothing yet still reports
                     // success.
@@ -644,7 +644,7 @@ namespace AdminPanelAPI.Controllers
 
             BillFetchRequest billfetch = new BillFetchRequest { }; 
 
-            string userid = "";
+            string pnr = "";
             string Bgroup = "098";
             string lastname = "";
             foreach (PostedJson item in myclass.PostedJson)
@@ -654,7 +654,7 @@ namespace AdminPanelAPI.Controllers
                 string forvalue = item.FieldValue;
                 if (checkfortrim == "441")
                 {
-                    userid = item.FieldValue;
+                    pnr = item.FieldValue;
                 }
                 if (checkfortrim == "480")
                 {
@@ -662,7 +662,7 @@ namespace AdminPanelAPI.Controllers
                 }
             }
 
-            billfetch.PNR = userid;
+            billfetch.PNR = pnr;
             billfetch.LastName = lastname;
 
             // The PNR and last name are sent as JSON; an empty reply is treated as a failed fetch.
