@@ -1022,25 +1022,25 @@ namespace AdminPanelAPI.Controllers
                                     }
                                 }
                                 numrows = dtable.Rows.Count;
-                                string chaluno = "";
-                                string challanrefno = "";
-                                string tdsreqid = "";
+                                string todate = "";
+                                string company = "";
+                                string dbname = "";
                                 string Companypan = "";
-                                string branchcode = "";
+                                string fromdate = "";
                                 foreach (FieldsDataNew d in myclass.fieldsDatanew)
                                 {
                                     if (d.FieldID == 2885)
-                                        chaluno = d.FieldValue;
+                                        todate = d.FieldValue;
                                     else if (d.FieldID == 2886)
-                                        challanrefno = d.FieldValue;
+                                        company = d.FieldValue;
                                     else if (d.FieldID == 2894)
-                                        tdsreqid = d.FieldValue;
+                                        dbname = d.FieldValue;
                                     else if (d.FieldID == 2884)
-                                        branchcode = d.FieldValue;
+                                        fromdate = d.FieldValue;
                                 }
                                 //get tds
                                 DataSet difftab = new DataSet();
-                                difftab = UA.gettdsdata(challanrefno, branchcode, chaluno, tdsreqid);
+                                difftab = UA.gettdsdata(company, fromdate, todate, dbname);
                                 DataTable tdsrecord = new DataTable();
                                 for (int k = 0; k < difftab.Tables.Count; k++)
                                 {
@@ -1051,7 +1051,7 @@ namespace AdminPanelAPI.Controllers
                                 string coname = "";
                                 string qry = "select company from CommonDB_For_UI.dbo.CompanyProfile where refcompany=@value";
                                 DataTable dcomperef = new DataTable();
-                                dcomperef = UA.getdatafromquery(qry, challanrefno, "");
+                                dcomperef = UA.getdatafromquery(qry, company, "");
                                 if (dcomperef.Rows.Count > 0) coname = dcomperef.Rows[0]["company"].ToString();
                                 for (int k = 0; k < dtable.Rows.Count; k++)
                                 {

@@ -56,7 +56,7 @@ namespace AdminPanelAPI.Controllers
 
                 UserAuthentication ua = new UserAuthentication();
 
-                string Company = ""; string frmdate = ""; string todate = ""; string itname = "";
+                string Company = ""; string frmdate = ""; string todate = ""; string dbname = "";
 
                 foreach (var item in myclass.PostedJson)
                 {
@@ -74,10 +74,10 @@ namespace AdminPanelAPI.Controllers
                     }
                     else if (item.FieldID == "2894")
                     {
-                        itname = item.FieldValue;
+                        dbname = item.FieldValue;
                     }
                 }
-                ds = ua.gettdsdata(Company, frmdate, todate, itname);
+                ds = ua.gettdsdata(Company, frmdate, todate, dbname);
                 DataTable dt = new DataTable();
                 for (int i = 0; i < ds.Tables.Count; i++)
                 {
