@@ -137,15 +137,15 @@ namespace AdminPanelAPI.Controllers
             {
                 //declare variables
                 string qry = "";
-                string flbranchcode = "";
-                string financialyear = "";
+                string remitdate = "";
+                string periodto = "";
                 UserAuthentication Obj = new UserAuthentication();
 
 
                 foreach (PostedJson item in myclass.PostedJson)
                 {
 
-                    if (item.FieldID == "2262") flbranchcode = item.FieldValue;
+                    if (item.FieldID == "2262") remitdate = item.FieldValue;
 
                 }
                 DataTable tbl = new DataTable();
@@ -169,10 +169,9 @@ namespace AdminPanelAPI.Controllers
 
                 DataTable dt = new DataTable();
                 // Only sale-side ('S') bills on the single date @Periodfrm are selected. The
-                // branch code is passed where GetFLM8Data takes its from-date, and financialyear
-                // stays empty.
+                // remit date is passed as GetFLM8Data's from-date, and periodto stays empty.
                 qry = "select isnull((SELECT TOP(1) CS_PAN_NO FROM PINKIAIRSERVICES.DBO.PARTY WHERE CODE=FM.FM_CB_CODE),'') AS Pan,CONCAT(FM_NAME,' ',FM_SUR_NME) AS Name,'' as Aadhar,'' as CountryCode,convert(varchar, FM.FM_DATE, 3) as RemitDate,(select top(1)femacode from CommonDB_For_UI.dbo.FLM_FemaCodes where Purpose=fm.FM_PUR_VIS) as PurposeCode,FT.FT_CURENCY AS CURRENCY,FT.FT_AMOUNT AS FCAMOUNT,'' AS USDAMT,'FOREX PURCHASE' AS REMARKS,(SELECT TOP(1)FM_SERIAL FROM CommonDB_For_UI.DBO.FLM_MAST WHERE BILLNO=FM.FM_SERIAL and FM_PUR_SOL=fm.FM_PUR_SOL) AS Tracknumber,(case when FT.FT_TYPE='C' THEN 'CURRENCY' ELSE 'FOREX CARD' END) AS Product FROM PINKIAIRSERVICES.DBO.FLM_MAST FM,PINKIAIRSERVICES.DBO.FLM_TRAN FT WHERE FM_DATE=@Periodfrm AND FM.FM_SERIAL=FT.FT_SERIAL AND FM.FM_PUR_SOL=FT.FT_PUR_SOL  and FM.FM_PUR_SOL='S'";
-                dt = Obj.GetFLM8Data(flbranchcode, financialyear, qry);
+                dt = Obj.GetFLM8Data(remitdate, periodto, qry);
 
                 for (int j = 0; j < dt.Rows.Count; j++)
                 {
@@ -197,7 +196,7 @@ namespace AdminPanelAPI.Controllers
 
                     }
                     DataTable getusdrates = new DataTable();
-                    getusdrates = Obj.GetUSDRates(flbranchcode, dt.Rows[j]["Currency"].ToString());
+                    getusdrates = Obj.GetUSDRates(remitdate, dt.Rows[j]["Currency"].ToString());
                     decimal ExchRate = 0;
                     decimal ftamount = 0;
                     decimal usdconvamount = 0;
