@@ -288,8 +288,8 @@ namespace AdminPanelAPI.Controllers
                 string gstvalue = "";
                 string gstfrom = "";
                 string gstto = "";
-                string vendortype = "";
-                string vendorcode = "";
+                string company = "";
+                string dbname = "";
                 string branch = "";
                 string gstnumber = "";
                 string panelvalue = "";
@@ -304,20 +304,20 @@ namespace AdminPanelAPI.Controllers
                     else if (pj.FieldID == "2674" || pj.FieldID == "1684") // aldevex code
                         branch = pj.FieldValue;
                     else if (pj.FieldID == "2669")
-                        vendortype = pj.FieldValue;
+                        company = pj.FieldValue;
                     else if (pj.FieldID == "2670")
-                        vendorcode = pj.FieldValue;
+                        dbname = pj.FieldValue;
                 }
                 if (myclass.ModuleID == "354")
                 {
-                    vendortype = "Veltaza Tours(Regd.)";
-                    vendorcode = "VELTAZA";
+                    company = "Veltaza Tours(Regd.)";
+                    dbname = "VELTAZA";
                 }
                 //GST Number
-                string gstnum = "select Gstnumber,GstPanelID from INSURANCE.dbo.Products where company_name=@Value and Gstnumber is not null";
+                string gstquery = "select Gstnumber,GstPanelID from INSURANCE.dbo.Products where company_name=@Value and Gstnumber is not null";
                 DataTable gstdt = new DataTable();
                 UserAuthentication ua1 = new UserAuthentication();
-                gstdt = ua1.getdatafromquery(gstnum, vendortype, "");
+                gstdt = ua1.getdatafromquery(gstquery, company, "");
                 if (gstdt.Rows.Count > 0)
                 {
                     gstnumber = gstdt.Rows[0]["Gstnumber"].ToString();
@@ -328,28 +328,28 @@ namespace AdminPanelAPI.Controllers
                 UserAuthentication ua = new UserAuthentication();
                 if (gstvalue == "GSTR-2P")//GSTR-2P
                 {
-                    dt = gstr_2P_V2(gstfrom, gstto, vendortype, gstvalue, myclass.Userid, vendorcode, branch);
+                    dt = gstr_2P_V2(gstfrom, gstto, company, gstvalue, myclass.Userid, dbname, branch);
                 }
                 else if (gstvalue.ToUpper() == "GSTR1P")
                 {
-                    dt = GSTR1P_V2(gstfrom, gstto, vendortype, branch);
+                    dt = GSTR1P_V2(gstfrom, gstto, company, branch);
                 }
                 else if (gstvalue.ToUpper() == "GSTR1")
                 {
-                    dt = GSTR1_V2(gstfrom, gstto, vendortype, branch);
+                    dt = GSTR1_V2(gstfrom, gstto, company, branch);
                 }
                 else if (gstvalue == "GSTR2")//GSTR-2
                 {
-                    dt = gstr_2_API(gstfrom, gstto, vendortype, gstnumber, branch);
+                    dt = gstr_2_API(gstfrom, gstto, company, gstnumber, branch);
 
                 }
                 else if (gstvalue == "DIFF")
                 {
-                    dt = GSTR2_diff_v2(gstfrom, gstto, vendortype, branch);
+                    dt = GSTR2_diff_v2(gstfrom, gstto, company, branch);
                 }
                 else if (gstvalue.ToUpper() == "GSTR1DIFF")
                 {
-                    dt = GSTR1Diff_V2(gstfrom, gstto, vendortype, branch);
+                    dt = GSTR1Diff_V2(gstfrom, gstto, company, branch);
                 }
                 int fieldid = 0;
                 if (myclass.ModuleID == "354")
