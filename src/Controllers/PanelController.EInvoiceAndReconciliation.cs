@@ -270,7 +270,7 @@ namespace AdminPanelAPI.Controllers
                 string Description = "";
                 string Amount = "";
                 string recno = "";
-                string transtype = "";
+                string financialyear = "";
                 TransactionOn = ds.Tables[0].Rows[i]["Transactionon"].ToString();
                 AccountCode = ds.Tables[0].Rows[i]["AccountCode"].ToString();
                 Description = ds.Tables[0].Rows[i]["Description"].ToString();
@@ -288,15 +288,15 @@ namespace AdminPanelAPI.Controllers
                 {
                     dr = DateTime.Parse(ForMonthDate);
                     dr = dr.AddYears(-1);
-                    transtype = dr.Year.ToString();
+                    financialyear = dr.Year.ToString();
                 }
                 else
                 {
                     dr = DateTime.Parse(ForMonthDate);
-                    transtype = dr.Year.ToString();
+                    financialyear = dr.Year.ToString();
                 }
                 DataSet dk = new DataSet();
-                dk = ua.GetAldevexCode_SpendCode_RECO(TransactionOn, AccountCode, Description, Amount, ForMonthDate,transtype);
+                dk = ua.GetAldevexCode_SpendCode_RECO(TransactionOn, AccountCode, Description, Amount, ForMonthDate,financialyear);
                 if (dk != null)
                 {
                     // A match counts only when exactly two tables come back and the second holds a
@@ -350,16 +350,16 @@ namespace AdminPanelAPI.Controllers
                         string yatraoc;
                         string portaliss;
                         string yatraccset;
-                        string yatratype;
+                        string yatracardno;
                         string yatracus;
                         string yatrissuedt;
                         string yatravendor;
                         string portalissuedt;
                         string recodate;
-                        string yatrituin;
-                        string yatrilocation;
+                        string amountdiff;
+                        string gstdiff;
                         string carddiff;
-                        string yatrictrate;
+                        string datediff;
                         string commdiff;
                         string ccname;
                         double portalcomm;
@@ -380,16 +380,16 @@ namespace AdminPanelAPI.Controllers
                         yatraoc = "";
                         portaliss = "";
                         yatraccset = "";
-                        yatratype = "NA";
+                        yatracardno = "NA";
                         yatracus = "NA";
                         yatrissuedt = "NA";
                         yatravendor = "NA";
                         portalissuedt = "NA";
                         recodate = "";
-                        yatrituin = "";
-                        yatrilocation = "";
+                        amountdiff = "";
+                        gstdiff = "";
                         carddiff = "";
-                        yatrictrate = "";
+                        datediff = "";
                         commdiff = "";
                         ccname = "";
                         portalcomm = 0;
@@ -427,7 +427,7 @@ namespace AdminPanelAPI.Controllers
                             yatracomm = double.Parse(dt1.Rows[0]["rec_com"].ToString());
                             yatraoctax = double.Parse(dt1.Rows[0]["tk_oc_tax"].ToString());
                             yatraccset = dt1.Rows[0]["TK_CC_SET"].ToString();
-                            yatratype = dt1.Rows[0]["tk_creditcc_no"].ToString();
+                            yatracardno = dt1.Rows[0]["tk_creditcc_no"].ToString();
                         }
                         double vencomm = 0.0;
                         if (dt.Rows.Count > 0)
@@ -519,11 +519,11 @@ namespace AdminPanelAPI.Controllers
                         // comparing again.
                         if (airlinetotal == cashfare && airlinetotal == yatrafare && yatrafare == cashfare)
                         {
-                            yatrituin = "";
+                            amountdiff = "";
                         }
                         else if (portaliss == "Y" && yatraccset == "Y" && airlinetotal == 0)
                         {
-                            yatrituin = "";
+                            amountdiff = "";
                             cashfare = 0;
                             yatrafare = 0;
                         }
@@ -533,46 +533,46 @@ namespace AdminPanelAPI.Controllers
                             cashfare = cashfare + vencomm;
                             if (yatrafare == cashfare && yatrafare == yatratotal && yatratotal == cashfare)
                             {
-                                yatrituin = "";
+                                amountdiff = "";
                             }
                             else
                             {
-                                yatrituin = "Amount Mismatch";
+                                amountdiff = "Amount Mismatch";
                             }
                         }
                         else
                         {
-                            yatrituin = "Amount Mismatch";
+                            amountdiff = "Amount Mismatch";
                         }
                         // The transaction, billing and portal issue dates must all be the same
                         // day, so a "NA" date always gives Date Mismatch.
                         if (recodate == yatrissuedt && recodate == portalissuedt && portalissuedt == yatrissuedt)
                         {
-                            yatrictrate = "";
+                            datediff = "";
                         }
                         else
                         {
-                            yatrictrate = "Date Mismatch";
+                            datediff = "Date Mismatch";
                         }
                         // The three GST values must be exactly equal as doubles; AIRASIA records
                         // are never flagged for GST.
                         if (airlinegstvalue == portalgst && airlinegstvalue == yatragst && yatragst == portalgst)
                         {
-                            yatrilocation = "";
+                            gstdiff = "";
                         }
                         else
                         {
                             if (airoc.ToUpper() == "AIRASIA")
                             {
-                                yatrilocation = "";
+                                gstdiff = "";
                             }
                             else
                             {
-                                yatrilocation = "GST Difference";
+                                gstdiff = "GST Difference";
                             }
                         }
 
-                        if (ccname == yatratype || ccname.ToUpper() == "BSPDOM")
+                        if (ccname == yatracardno || ccname.ToUpper() == "BSPDOM")
                         {
                             carddiff = "";
                         }
@@ -603,7 +603,7 @@ namespace AdminPanelAPI.Controllers
                                         dt3.ImportRow(dr2);
                                     if (dt3.Rows.Count > 0)
                                         ccname = dt3.Rows[0]["AldevexCode"].ToString();
-                                    if (ccname == yatratype)
+                                    if (ccname == yatracardno)
                                         carddiff = "";
                                     else
                                         carddiff = "Credit Card Mismatch";
@@ -655,14 +655,14 @@ namespace AdminPanelAPI.Controllers
                         string updatequery = "";
                         // DONE only when all five difference texts are empty; any flag leaves the
                         // record PENDING.
-                        if (commdiff.Length < 1 && yatrituin.Length < 1 && carddiff.Length < 1 && yatrilocation.Length < 1 && yatrictrate.Length < 1)
+                        if (commdiff.Length < 1 && amountdiff.Length < 1 && carddiff.Length < 1 && gstdiff.Length < 1 && datediff.Length < 1)
                             recostatus = "DONE";
                         else
                             recostatus = "PENDING";
 
                         updatequery = "update Reconcile_Data set airline_oc=@airline_oc,airline_gst=@airline_gst,Amount_diff=@Amount_diff,Date_diff=@Date_diff,GST_diff=@GST_diff,Comm_diff=@Comm_diff,card_diff=@card_diff,Aldevex_Vendor_code=@Aldevex_Vendor_code,Portal_Booking_date=@Portal_Booking_date,Aldevex_Billing_date=@Aldevex_Billing_date,Portal_Total=@Portal_Total,Aldevex_Total=@Aldevex_Total,Portal_GST=@Portal_GST,Aldevex_GST=@Aldevex_GST,aldevex_cardno=@aldevex_cardno,portal_oc=@portal_oc,aldevex_oc=@aldevex_oc,modify_status='',modify_date=NULL,status=@status where record_no=@record_no";
 
-                        ua.updatereco(updatequery, yatraoc, airlinegstvalue.ToString(), yatrituin, yatrictrate, yatrilocation, commdiff, carddiff, yatravendor, portalissuedt, yatrissuedt, cashfare.ToString(), yatrafare.ToString(), portalgst.ToString(), yatragst.ToString(), yatratype, portaltotal.ToString(), portalcommission, recno, recostatus);
+                        ua.updatereco(updatequery, yatraoc, airlinegstvalue.ToString(), amountdiff, datediff, gstdiff, commdiff, carddiff, yatravendor, portalissuedt, yatrissuedt, cashfare.ToString(), yatrafare.ToString(), portalgst.ToString(), yatragst.ToString(), yatracardno, portaltotal.ToString(), portalcommission, recno, recostatus);
                     }
                     // This runs for every type except SPDR. recostatus stays empty for types not
                     // compared above.
