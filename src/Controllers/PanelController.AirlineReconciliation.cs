@@ -53,15 +53,15 @@ namespace AdminPanelAPI.Controllers
                 String tempTicketNo = "";
                 String tempTicketType = "";
                 String tempVendorGst = "";
-                String nomCorpCode = "";
+                String airline = "";
 
                 // Fields that keep "NA" stand for "no accounting row found". The card-number
                 // defaults compare against that marker, so a ticket with no accounting row matches
                 // only a card value that is also "NA".
-                String ipay = "", OysterCode = "", ccSet = "", yRemarks = "", aldevexCardNo = "NA", yInvCustCode = "NA", efDate = "NA", Vendor = "NA", tDate = "NA", portalDate = "", amountDiff = "", gstDiff = "", ccDiff = "", dateDiff = "", commAmountdiff = "", cardno = "";
+                String ipay = "", airlineOc = "", ccSet = "", aldevexCcSet = "", aldevexCardNo = "NA", yInvCustCode = "NA", efDate = "NA", Vendor = "NA", tDate = "NA", portalDate = "", amountDiff = "", gstDiff = "", ccDiff = "", dateDiff = "", commAmountdiff = "", cardno = "";
 
-                double totalfare = 0.00, gstAmount = 0.00, yGstAmount = 0.00, bspamount = 0.00, bspRecComm = 0.00,
-                     yyaira = 0.00, yacomm = 0.00, ybsp = 0.00, portalFare = 0.00, ocAmount = 0.00, accms = 0.00, portalOc = 0.00;
+                double totalfare = 0.00, gstAmount = 0.00, portalGst = 0.00, bspamount = 0.00, bspRecComm = 0.00,
+                     aldevexFare = 0.00, aldevexGst = 0.00, aldevexRecComm = 0.00, portalFare = 0.00, ocAmount = 0.00, aldevexOcTax = 0.00, portalOc = 0.00;
                 tempRecID = tempTable.Rows[i]["Record_no"].ToString();
                 // DateTime.Parse follows the current culture. A Transaction_date it cannot read
                 // throws, and the catch below skips the row, leaving its stored status unchanged.
@@ -77,9 +77,9 @@ namespace AdminPanelAPI.Controllers
                     if (tempTicketType.Trim().ToUpper() == "TKT" || tempTicketType.Trim().ToUpper() == "TKTT" || tempTicketType.Trim().ToUpper() == "EMDA")
                     {
                         totalfare = Double.Parse(tempTable.Rows[i]["airline_total"].ToString());
-                        nomCorpCode = tempTable.Rows[i]["airline"].ToString();
+                        airline = tempTable.Rows[i]["airline"].ToString();
                         cardno = tempTable.Rows[i]["airline_cardno"].ToString();
-                        OysterCode = tempTable.Rows[i]["airline_oc"].ToString();
+                        airlineOc = tempTable.Rows[i]["airline_oc"].ToString();
 
                         DataSet dt1 = new DataSet();
                         // Tables[0] is taken as the accounting-side ticket and Tables[1] as the
@@ -90,19 +90,19 @@ namespace AdminPanelAPI.Controllers
                         DataTable t_dt_201 = new DataTable();
                         t_dt_201 = dt1.Tables[1];
 
-                        // With no accounting row, yyaira, yacomm and the others stay 0 and efDate
+                        // With no accounting row, aldevexFare, aldevexGst and the others stay 0 and efDate
                         // stays "NA". The amount and date checks then mismatch unless the portal
                         // side is also empty.
                         if (t_dt_aldevex.Rows.Count > 0)
                         {
-                            yyaira = Double.Parse(t_dt_aldevex.Rows[0]["FARE"].ToString());
-                            yacomm = Double.Parse(t_dt_aldevex.Rows[0]["gst"].ToString());
+                            aldevexFare = Double.Parse(t_dt_aldevex.Rows[0]["FARE"].ToString());
+                            aldevexGst = Double.Parse(t_dt_aldevex.Rows[0]["gst"].ToString());
                             efDate = DateTime.Parse(t_dt_aldevex.Rows[0]["tk_bliv_dt"].ToString()).ToString("yyyy-MM-dd");
                             Vendor = t_dt_aldevex.Rows[0]["tk_vendor"].ToString();
                             yInvCustCode = t_dt_aldevex.Rows[0]["tk_cus_cod"].ToString();
-                            ybsp = Double.Parse(t_dt_aldevex.Rows[0]["rec_com"].ToString());
-                            accms = Double.Parse(t_dt_aldevex.Rows[0]["tk_oc_tax"].ToString());
-                            yRemarks = t_dt_aldevex.Rows[0]["TK_CC_SET"].ToString();
+                            aldevexRecComm = Double.Parse(t_dt_aldevex.Rows[0]["rec_com"].ToString());
+                            aldevexOcTax = Double.Parse(t_dt_aldevex.Rows[0]["tk_oc_tax"].ToString());
+                            aldevexCcSet = t_dt_aldevex.Rows[0]["TK_CC_SET"].ToString();
                         }
 
                         double venComm = 0.00;
@@ -139,7 +139,7 @@ namespace AdminPanelAPI.Controllers
                                         // net of vendor commission. Example: fare 5000 and
                                         // ven_comm 150 add 4850 to portalFare. GALILEO and short
                                         // ticket numbers add the gross fare.
-                                        if (tempTicketNo.Length > 7 && nomCorpCode.ToUpper() == "GALILEO")
+                                        if (tempTicketNo.Length > 7 && airline.ToUpper() == "GALILEO")
                                         {
                                             portalFare += Double.Parse(t_dt_201.Rows[x]["fare"].ToString());
                                         }
@@ -156,11 +156,11 @@ namespace AdminPanelAPI.Controllers
                                         // column, so a genuinely zero GST row still adds ebt.
                                         if (gtemp > 0)
                                         {
-                                            yGstAmount += gtemp;
+                                            portalGst += gtemp;
                                         }
                                         else
                                         {
-                                            yGstAmount += Double.Parse(t_dt_201.Rows[x]["ebt"].ToString());
+                                            portalGst += Double.Parse(t_dt_201.Rows[x]["ebt"].ToString());
                                         }
                                         portalOc += Double.Parse(t_dt_201.Rows[x]["portaloc"].ToString());
                                         bspRecComm += Double.Parse(t_dt_201.Rows[x]["bsp_rec_com"].ToString());
@@ -171,7 +171,7 @@ namespace AdminPanelAPI.Controllers
                         }
                         double portalTotal = portalFare;
                         portalDate = tempIssueDate;
-                        if (nomCorpCode.ToUpper() == "BSPDOM")
+                        if (airline.ToUpper() == "BSPDOM")
                         {
                             if (tempTable.Rows[i]["BSPAMOUNT"].ToString().Length > 0)
                             {
@@ -195,21 +195,21 @@ namespace AdminPanelAPI.Controllers
                         // All three totals must be exactly equal as doubles. There is no
                         // tolerance, so a difference of 0.01 left over from parsing or rounding
                         // already marks a mismatch.
-                        if (totalfare == portalTotal && totalfare == yyaira && yyaira == portalTotal)
+                        if (totalfare == portalTotal && totalfare == aldevexFare && aldevexFare == portalTotal)
                         {
                             amountDiff = "";
                         }
-                        else if (ccSet == "Y" && yRemarks == "Y" && totalfare == 0)
+                        else if (ccSet == "Y" && aldevexCcSet == "Y" && totalfare == 0)
                         {
                             amountDiff = "";
                             portalTotal = 0;
-                            yyaira = 0;
+                            aldevexFare = 0;
                         }
-                        else if (yyaira == portalTotal && nomCorpCode.ToUpper() == "BSPDOM")
+                        else if (aldevexFare == portalTotal && airline.ToUpper() == "BSPDOM")
                         {
-                            yyaira += ybsp;
+                            aldevexFare += aldevexRecComm;
                             portalTotal += venComm;
-                            if (yyaira == portalTotal && yyaira == bspamount && bspamount == portalTotal)
+                            if (aldevexFare == portalTotal && aldevexFare == bspamount && bspamount == portalTotal)
                             {
                                 amountDiff = "";
                             }
@@ -234,11 +234,11 @@ namespace AdminPanelAPI.Controllers
                             dateDiff = "Date Mismatch";
                         }
 
-                        if (gstAmount == yGstAmount && gstAmount == yacomm && yacomm == yGstAmount)
+                        if (gstAmount == portalGst && gstAmount == aldevexGst && aldevexGst == portalGst)
                         {
                             gstDiff = "";
                         }
-                        else if (nomCorpCode.ToUpper() == "AIRASIA")
+                        else if (airline.ToUpper() == "AIRASIA")
                         {
                             gstDiff = "";
                         }
@@ -286,14 +286,14 @@ namespace AdminPanelAPI.Controllers
 
                         // A non-numeric airline_oc makes Double.Parse throw. The catch below then
                         // skips the whole row, including the party check.
-                        if (OysterCode.Length > 0)
-                            ocAmount = Double.Parse(OysterCode);
-                        if (nomCorpCode.ToUpper() == "BSPDOM")
+                        if (airlineOc.Length > 0)
+                            ocAmount = Double.Parse(airlineOc);
+                        if (airline.ToUpper() == "BSPDOM")
                         {
                             // BSPDOM commission allows a ±4 band around accounting rec_com.
-                            // Example: with ybsp 200, any ocAmount from 196 to 204 passes, as long
+                            // Example: with aldevexRecComm 200, any ocAmount from 196 to 204 passes, as long
                             // as the portal vendor commission is exactly 200.
-                            if (ocAmount >= ybsp - 4 && ocAmount <= ybsp + 4 && ybsp == venComm)
+                            if (ocAmount >= aldevexRecComm - 4 && ocAmount <= aldevexRecComm + 4 && aldevexRecComm == venComm)
                             {
                                 commAmountdiff = "";
                             }
@@ -302,16 +302,16 @@ namespace AdminPanelAPI.Controllers
                                 commAmountdiff = "Commission Mismatch";
                             }
                         }
-                        else if (nomCorpCode.ToUpper().Trim() == "AIRASIA" || nomCorpCode.ToUpper().Trim() == "SABRE" || nomCorpCode.ToUpper().Trim() == "AMADEUS" || nomCorpCode.ToUpper().Trim() == "GALILEO")
+                        else if (airline.ToUpper().Trim() == "AIRASIA" || airline.ToUpper().Trim() == "SABRE" || airline.ToUpper().Trim() == "AMADEUS" || airline.ToUpper().Trim() == "GALILEO")
                         {
                             commAmountdiff = "";
                             // For these GDS and AIRASIA sources the commission is not compared.
-                            // accms is zeroed so that the stored accounting OC shows 0.
-                            accms = 0.00;
+                            // aldevexOcTax is zeroed so that the stored accounting OC shows 0.
+                            aldevexOcTax = 0.00;
                         }
                         else
                         {
-                            if (ocAmount == portalOc && ocAmount == accms && accms == portalOc)
+                            if (ocAmount == portalOc && ocAmount == aldevexOcTax && aldevexOcTax == portalOc)
                             {
                                 commAmountdiff = "";
                             }
@@ -322,10 +322,10 @@ namespace AdminPanelAPI.Controllers
                         }
 
                         String commAmount = "";
-                        if (nomCorpCode.ToUpper() == "BSPDOM" || nomCorpCode.ToUpper().Trim() == "SABRE" || nomCorpCode.ToUpper().Trim() == "AMADEUS" || nomCorpCode.ToUpper().Trim() == "GALILEO")
-                            commAmount = ybsp.ToString();
+                        if (airline.ToUpper() == "BSPDOM" || airline.ToUpper().Trim() == "SABRE" || airline.ToUpper().Trim() == "AMADEUS" || airline.ToUpper().Trim() == "GALILEO")
+                            commAmount = aldevexRecComm.ToString();
                         else
-                            commAmount = accms.ToString();
+                            commAmount = aldevexOcTax.ToString();
 
                         String sq_update_t = "";
                         // An empty string means "no difference". DONE needs all five checks to be
@@ -338,7 +338,7 @@ namespace AdminPanelAPI.Controllers
                         // The values are passed in the order of the @-parameters in the SQL above.
                         // Changing the order of either one alone would write values into the wrong
                         // columns.
-                        obj.updatereco(sq_update_t, OysterCode, gstAmount.ToString(), amountDiff, dateDiff, gstDiff, commAmountdiff, ccDiff, Vendor, tDate, efDate, portalTotal.ToString(), yyaira.ToString(), yGstAmount.ToString(), yacomm.ToString(), aldevexCardNo, portalOc.ToString(), commAmount, tempRecID, tempStatus);
+                        obj.updatereco(sq_update_t, airlineOc, gstAmount.ToString(), amountDiff, dateDiff, gstDiff, commAmountdiff, ccDiff, Vendor, tDate, efDate, portalTotal.ToString(), aldevexFare.ToString(), portalGst.ToString(), aldevexGst.ToString(), aldevexCardNo, portalOc.ToString(), commAmount, tempRecID, tempStatus);
                     }
                     // SPDR rows never get a party check. Every other type does, even if the ticket
                     // branch above did not run.
@@ -347,7 +347,7 @@ namespace AdminPanelAPI.Controllers
                         // The status passed in is the one just computed. The party step can only
                         // keep DONE or lower it to PENDING, so the status it writes replaces the
                         // one stored above.
-                        updatepartyreconciledata(tempRecID, tempTicketNo, tempTicketType, nomCorpCode, tempIssueDate, tempStatus);
+                        updatepartyreconciledata(tempRecID, tempTicketNo, tempTicketType, airline, tempIssueDate, tempStatus);
                     }
                 }
                 catch (Exception ex)
