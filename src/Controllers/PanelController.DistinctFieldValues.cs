@@ -89,7 +89,7 @@ namespace AdminPanelAPI.Controllers
                 if (myclass.SearchText == null)
                     myclass.SearchText = "";
                 string dbname = "";
-                string userid = "", tabname = "", colname = "", readdbname = "", readtabname = "", customquery = "";
+                string traveldate = "", tabname = "", colname = "", readdbname = "", readtabname = "", customquery = "";
                 if (myclass.Colname.ToUpper() == "DEFAULTDBNAME" || myclass.Colname.ToUpper() == "DBNAME" || myclass.Colname.ToUpper() == "READDBNAME")
                 {
                     if (myclass.parentFields != null)
@@ -297,11 +297,11 @@ namespace AdminPanelAPI.Controllers
                                 else if (pfields.ParentID == 491)
                                 {
                                     if (pfields.ParentValue.Length == 0)
-                                        userid = "1900-01-01";
+                                        traveldate = "1900-01-01";
                                     else
                                     {
                                         DateTime _date = DateTime.Parse(pfields.ParentValue);
-                                        userid = _date.ToString("yyyy-MM-dd");
+                                        traveldate = _date.ToString("yyyy-MM-dd");
                                     }
                                 }
                                 else if (pfields.ParentID == 446)
@@ -785,7 +785,7 @@ namespace AdminPanelAPI.Controllers
                     }
                     if (dbname.Length == 0)
                         dbname = myclass.Dbname;
-                    dtdatasouce = temp.distinctvalue(dbname, myclass.Colname, myclass.Tabname, "", servername, myclass.SearchText, myclass.ModuleID, userid, tabname, readdbname, readtabname, customquery);
+                    dtdatasouce = temp.distinctvalue(dbname, myclass.Colname, myclass.Tabname, "", servername, myclass.SearchText, myclass.ModuleID, traveldate, tabname, readdbname, readtabname, customquery);
                 }
 
                 res.colvalues = new List<Colvalues>();

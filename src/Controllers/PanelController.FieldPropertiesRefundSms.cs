@@ -401,13 +401,13 @@ namespace AdminPanelAPI.Controllers
                         fp.KeyType = dtfilterTab.Rows[j]["ValueType"].ToString();
                         fp.KeyValue = "";
 
-                        string counter = dtfilterTab.Rows[j]["ReadServername"].ToString();
+                        string readservername = dtfilterTab.Rows[j]["ReadServername"].ToString();
                         string DBname = dtfilterTab.Rows[j]["ReadDbname"].ToString();
                         string Tablename = dtfilterTab.Rows[j]["ReadTabname"].ToString();
                         string Columnname = dtfilterTab.Rows[j]["Readcolname"].ToString();
                         fp.values = new System.Collections.Generic.List<ValuesArray>();
 
-                        if (counter.Length > 0 && DBname.Length > 0 && Tablename.Length > 0 && Columnname.Length > 0)
+                        if (readservername.Length > 0 && DBname.Length > 0 && Tablename.Length > 0 && Columnname.Length > 0)
                         {
                             string safeColumn = Columnname.Replace("]", "]]");
                             string safeDB = DBname.Replace("]", "]]");
@@ -415,7 +415,7 @@ namespace AdminPanelAPI.Controllers
                             string qry = "select Distinct([" + safeColumn + "]) as Value from [" + safeDB + "].dbo.[" + safeTable + "] where [" + safeColumn + "] is not null order by [" + safeColumn + "]";
 
                             DataTable dtvalues = new DataTable();
-                            dtvalues = auth.GetDataDynamic(qry, counter);
+                            dtvalues = auth.GetDataDynamic(qry, readservername);
 
                             for (int l = 0; l < dtvalues.Rows.Count; l++)
                             {

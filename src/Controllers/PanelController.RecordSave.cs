@@ -753,7 +753,7 @@ namespace AdminPanelAPI.Controllers
                                         string voucherno = "";
                                         string dbname = "";
                                         string cdate = DateTime.Now.ToString("yyyy-MM-dd");
-                                        string guidd = "";
+                                        string drcr = "";
                                         if (DateTime.Now.Month < 4)
                                             dbname = vouchtype + DateTime.Now.AddYears(-1).Year.ToString();
                                         else
@@ -761,9 +761,9 @@ namespace AdminPanelAPI.Controllers
                                         int vacstatus = 0;
                                         if (paybledrcr == "C")
                                         {
-                                            guidd = "D"; amt = amt * -1;
+                                            drcr = "D"; amt = amt * -1;
                                         }
-                                        else guidd = "C";
+                                        else drcr = "C";
                                         do
                                         {
                                             voucherno = UA.Getvoucherno(dbname, "JUR");
@@ -772,7 +772,7 @@ namespace AdminPanelAPI.Controllers
                                             { break; }
                                         } while (1 == 1);
                                         UA.InsertVoucher(dbname, "JUR", paybleshead, voucherno, cdate, "Payment For " + drpdwn, voucherno, cdate, paybledrcr, amt, "", "001", reffappid);
-                                        UA.InsertVoucher(dbname, "JUR", "250010", voucherno, cdate, "Payment For " + drpdwn, voucherno, cdate, guidd, amt * -1, vouchageind, "002", reffappid);
+                                        UA.InsertVoucher(dbname, "JUR", "250010", voucherno, cdate, "Payment For " + drpdwn, voucherno, cdate, drcr, amt * -1, vouchageind, "002", reffappid);
                                     }
                                 }
                             }

@@ -209,7 +209,7 @@ namespace AdminPanelAPI.Controllers
 
 
                 GSTController gcc = new GSTController();
-                string tkrez = gcc.GenerateToken();
+                string token = gcc.GenerateToken();
 
                 string Pan1 = Panno;
 
@@ -223,7 +223,7 @@ namespace AdminPanelAPI.Controllers
                 File.WriteAllText(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\PANVERIFYReq_" + Pan1 + ".txt", json1);
 
                 POSController boc = new POSController();
-                jsonret = boc.HItPanAPI(tkrez, CONFIGKEY, ConfigURL, json1);
+                jsonret = boc.HItPanAPI(token, CONFIGKEY, ConfigURL, json1);
 
                 PanStatusResp psdr = new PanStatusResp();
                 psdr= JsonConvert.DeserializeObject<PanStatusResp>(jsonret);

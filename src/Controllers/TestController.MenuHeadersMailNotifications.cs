@@ -233,14 +233,14 @@ namespace AdminPanelAPI.Controllers
                 UserAuthentication objMessage = new UserAuthentication();
 
                 DataSet dtMessage = new DataSet();
-                var dateString = "";
-                dateString = getMessage.Subject.ToString();
-                dateString = (dateString.ToUpper()).Replace("FW:", "").Trim();
-                dateString = (dateString.ToUpper()).Replace("RE:", "").Trim();
-                dateString = (dateString.ToUpper()).Replace("FWD:", "").Trim();
+                var subject = "";
+                subject = getMessage.Subject.ToString();
+                subject = (subject.ToUpper()).Replace("FW:", "").Trim();
+                subject = (subject.ToUpper()).Replace("RE:", "").Trim();
+                subject = (subject.ToUpper()).Replace("FWD:", "").Trim();
 
-                dateString = dateString.Trim();
-                dtMessage = objMessage.GetMessageDetailsConversation(EmailId.ToUpper(), getMessage.FolderName, getMessage.Msgnum, dateString, groupnum, table);
+                subject = subject.Trim();
+                dtMessage = objMessage.GetMessageDetailsConversation(EmailId.ToUpper(), getMessage.FolderName, getMessage.Msgnum, subject, groupnum, table);
 
 
 
