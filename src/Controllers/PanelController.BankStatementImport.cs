@@ -365,16 +365,16 @@ namespace AdminPanelAPI.Controllers
                 int ressub1 = con.InsertVoucher(ledgeryatra,vc_type, vccode, strvoucher, VoucherDate, Descrip, strvoucher, VoucherDate, "D", Amount, vc_subled, "001", vcinvno);
                 if (dtvouch == null)
 
-                    ressub2 = con.InsertVoucher(ledgeryatra,vc_type, vccodeCR, strvoucher, VoucherDate, Descrip, strvoucher, VoucherDate, "C", amtinput * Convert.ToDecimal(-1), vc_subledCR, "002", vcinvno);
+                    ressub2 = con.InsertVoucher(ledgeryatra,vc_type, vccodeCR, strvoucher, VoucherDate, Descrip, strvoucher, VoucherDate, "C", -amtinput, vc_subledCR, "002", vcinvno);
                 else if (dtvouch.Rows.Count == 0)
-                    ressub2 = con.InsertVoucher(ledgeryatra,vc_type, vccodeCR, strvoucher, VoucherDate, Descrip, strvoucher, VoucherDate, "C", amtinput * Convert.ToDecimal(-1), vc_subledCR, "002", vcinvno);
+                    ressub2 = con.InsertVoucher(ledgeryatra,vc_type, vccodeCR, strvoucher, VoucherDate, Descrip, strvoucher, VoucherDate, "C", -amtinput, vc_subledCR, "002", vcinvno);
                 else
                 {
                     for (int i=0;i<dtvouch.Rows.Count;i++)
                     {
                         decimal dfamt = 0;
                         decimal.TryParse(dtvouch.Rows[i]["DIFFAMOUNT"].ToString(), out dfamt);
-                        ressub2 = con.InsertVoucher(ledgeryatra, vc_type, "162010", strvoucher, VoucherDate, Descrip, dtvouch.Rows[i]["VCBLIVNO"].ToString(), VoucherDate, "C", dfamt * Convert.ToDecimal(-1), vc_subledCR, "00"+(2 + i).ToString(), vcinvno);
+                        ressub2 = con.InsertVoucher(ledgeryatra, vc_type, "162010", strvoucher, VoucherDate, Descrip, dtvouch.Rows[i]["VCBLIVNO"].ToString(), VoucherDate, "C", -dfamt, vc_subledCR, "00"+(2 + i).ToString(), vcinvno);
                     }
                 }
                 if (diff != decimal.Zero)
@@ -384,7 +384,7 @@ namespace AdminPanelAPI.Controllers
                     {
                         drcreh = "C";
                     }
-                    diff = diff * Convert.ToDecimal(-1);
+                    diff = -diff;
                     int difsub3 = con.InsertVoucher(ledgeryatra, vc_type, ShortCode, strvoucher, VoucherDate, Descrip, strvoucher, VoucherDate, drcreh, diff, "", "003", vcinvno);
                 }
                 if (ressub1 == 0 && ressub2 == 0)
@@ -398,7 +398,7 @@ namespace AdminPanelAPI.Controllers
                     else
                         compony = "Veltaza Tours(Regd.)";
                     insertinb2bvoucher(payid, userid, vc_type, Amount.ToString(), VoucherDate, strvoucher, Descrip, appid, vc_subled, vccode, "D", compony, transid, "", "");
-                    insertinb2bvoucher(payid, userid, vc_type, (Amount * Convert.ToDecimal(-1)).ToString(), VoucherDate, strvoucher, Descrip, appid, vc_subledCR, vccodeCR, "C", compony, transid, "", "");
+                    insertinb2bvoucher(payid, userid, vc_type, (-Amount).ToString(), VoucherDate, strvoucher, Descrip, appid, vc_subledCR, vccodeCR, "C", compony, transid, "", "");
                     if (diff != decimal.Zero)
 
                         insertinb2bvoucher(payid, userid, vc_type, (diff).ToString(), VoucherDate, strvoucher, Descrip, appid, vc_subledCR, ShortCode, vcdrcr, compony, transid, "", "");

@@ -667,18 +667,16 @@ namespace AdminPanelAPI.Controllers
 
             // The PNR and last name are sent as JSON; an empty reply is treated as a failed fetch.
             string result = Hitthirdpartyapi(JsonConvert.SerializeObject(billfetch), System.Configuration.ConfigurationManager.AppSettings["TravelAgencyUtilityURL"] + "api/CommonFunctions/FetchBilling");
-            var cn = result;
-
-            if (cn.Length > 0)
+            if (result.Length > 0)
             {
                 DataSet DS_Is_EmptyTemplate = new DataSet();
                 #region NEW code for dynamic
                 UserAuthentication user_auth = new UserAuthentication();
                 // The reply from the service is passed straight on as the lookup key for both the
                 // bill data and the field layout.
-                DS_Is_EmptyTemplate = user_auth.GetBilldatafromenq(cn);
+                DS_Is_EmptyTemplate = user_auth.GetBilldatafromenq(result);
                 DataSet dsaddmore = new DataSet();
-                dsaddmore = user_auth.GetAutoCalls(myclass.Userid, Int32.Parse(myclass.ModuleID), cn, 0);
+                dsaddmore = user_auth.GetAutoCalls(myclass.Userid, Int32.Parse(myclass.ModuleID), result, 0);
                 getphhn.fields = new List<RespFields>();
                 for (int i = 0; i < dsaddmore.Tables[2].Rows.Count; i++)
                 {

@@ -563,10 +563,7 @@ namespace AdminPanelAPI.Controllers
         {
             string data = File.ReadAllText(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + "AdminPanelAPI\\FILES\\testenc.txt");
             string PrivateKey = System.Configuration.ConfigurationManager.AppSettings["PrivateKey"].ToString();
-            string data1 = data;
-            
-            string input = data1;
-            byte[] encryptedData = Convert.FromBase64String(input);
+            byte[] encryptedData = Convert.FromBase64String(data);
             // Decrypt data
             byte[] decryptedData = DecryptData(encryptedData,PrivateKey);
             string decompressedData = Decompress(decryptedData);

@@ -52,7 +52,7 @@ namespace AdminPanelAPI.Controllers
             {
                 UserAuthentication userAuthentication = new UserAuthentication();
                 string Seniors = "";
-                Seniors = userAuthentication.GetStaffListUsingProceduer(Convert.ToString(commoncls.Userid.ToUpper()));
+                Seniors = userAuthentication.GetStaffListUsingProceduer(commoncls.Userid.ToUpper());
 
 
                 UserAuthentication userAuthentication1 = new UserAuthentication();
@@ -100,7 +100,7 @@ namespace AdminPanelAPI.Controllers
             {
                 UserAuthentication userAuthentication = new UserAuthentication();
                 string Seniors = "";
-                Seniors = userAuthentication.GetStaffListUsingProceduer(Convert.ToString(commoncls.Userid.ToUpper()));
+                Seniors = userAuthentication.GetStaffListUsingProceduer(commoncls.Userid.ToUpper());
 
 
                 UserAuthentication userAuthentication1 = new UserAuthentication();

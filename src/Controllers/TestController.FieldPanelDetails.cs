@@ -429,7 +429,7 @@ namespace AdminPanelAPI.Controllers
                 ipAddress = context.Request.ServerVariables["REMOTE_ADDR"];
             }
 
-            return Convert.ToString(ipAddress);
+            return ipAddress;
         }
 
 

@@ -442,7 +442,7 @@ namespace AdminPanelAPI.Controllers
                     }
                     eml1.displayEmails.MailCount = mailcounts;
                     int Pages = 0;
-                    Pages = Convert.ToInt32(mailcounts / 50);
+                    Pages = mailcounts / 50;
                     if (mailcounts % 50 > 0)
                         Pages++;
                     eml1.displayEmails.TotalPages = Pages;
