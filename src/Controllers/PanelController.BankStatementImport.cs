@@ -105,7 +105,7 @@ namespace AdminPanelAPI.Controllers
 
                         if (amt != 0)
                         {
-                            string taxfromdate = dtin;
+                            string transdate = dtin;
                             string status = "";
                             string appnarr = "";
                             DataTable dtchk = new DataTable();
@@ -132,7 +132,7 @@ namespace AdminPanelAPI.Controllers
                                         }
                                     }
                                 }
-                                dsapchk = UA.CheckAPRecord(amount, taxfromdate, dt.Rows[j]["DESCRIPTION"].ToString(), dtin, appnarr);
+                                dsapchk = UA.CheckAPRecord(amount, transdate, dt.Rows[j]["DESCRIPTION"].ToString(), dtin, appnarr);
                                 int apdspct = 0;
                                 if (dsapchk.Tables.Count > 1)
                                 {
@@ -157,7 +157,7 @@ namespace AdminPanelAPI.Controllers
                                     int striterate = 0;
                                     if (dsapchk.Tables.Count > 1)
                                         striterate = dsapchk.Tables.Count-1;
-                                    taxdate = taxfromdate;
+                                    taxdate = transdate;
                                     appid = dsapchk.Tables[striterate].Rows[0]["App_id"].ToString();
 
                                     if ((appnarr.Length == 0) && (dt.Rows[j]["CRDR"].ToString().ToUpper() == "CR" || dt.Rows[j]["CRDR"].ToString().ToUpper() == "C"))                                    
@@ -198,8 +198,8 @@ namespace AdminPanelAPI.Controllers
 
                                     if(myclass.InputType.ToUpper()=="BANKING")
                                     {
-                                        UA.InsertBankingData(dt.Rows[j]["Msgnum"].ToString(), dt.Rows[j]["Amount"].ToString(), taxfromdate , dt.Rows[j]["Transid"].ToString(), dt.Rows[j]["CRDR"].ToString(), insvoucheno, appid, subled, dtyatra.Rows[0]["AldevexCode"].ToString(), "EXCELUPLOAD",dt.Rows[j]["AccountCode"].ToString());
-                                        UA.InsertBankingRecoData(dt.Rows[j]["AccountCode"].ToString(), taxfromdate, dt.Rows[j]["CRDR"].ToString(), dt.Rows[j]["Amount"].ToString(), insvoucheno, vctp, myclass.Userid, dt.Rows[j]["Transid"].ToString(), dt.Rows[j]["description"].ToString(), ledyatra,appid);
+                                        UA.InsertBankingData(dt.Rows[j]["Msgnum"].ToString(), dt.Rows[j]["Amount"].ToString(), transdate , dt.Rows[j]["Transid"].ToString(), dt.Rows[j]["CRDR"].ToString(), insvoucheno, appid, subled, dtyatra.Rows[0]["AldevexCode"].ToString(), "EXCELUPLOAD",dt.Rows[j]["AccountCode"].ToString());
+                                        UA.InsertBankingRecoData(dt.Rows[j]["AccountCode"].ToString(), transdate, dt.Rows[j]["CRDR"].ToString(), dt.Rows[j]["Amount"].ToString(), insvoucheno, vctp, myclass.Userid, dt.Rows[j]["Transid"].ToString(), dt.Rows[j]["description"].ToString(), ledyatra,appid);
 
                                     }
 
@@ -208,9 +208,8 @@ namespace AdminPanelAPI.Controllers
                                     {
                                     if(myclass.InputType.ToUpper()=="BANKING")
                                     {
-                                        string taxfromdt = taxfromdate;
-                                        UA.InsertBankingData(dt.Rows[j]["Msgnum"].ToString(), dt.Rows[j]["Amount"].ToString(), taxfromdt,  dt.Rows[j]["Transid"].ToString(), dt.Rows[j]["CRDR"].ToString(), "", "", "", dtyatra.Rows[0]["AldevexCode"].ToString(), "EXCELUPLOAD", dt.Rows[j]["AccountCode"].ToString());
-                                        UA.InsertBankingRecoData(dt.Rows[j]["AccountCode"].ToString(), taxfromdt, dt.Rows[j]["CRDR"].ToString(), dt.Rows[j]["Amount"].ToString(), "", "", myclass.Userid, dt.Rows[j]["Transid"].ToString(), dt.Rows[j]["description"].ToString(),"","");
+                                        UA.InsertBankingData(dt.Rows[j]["Msgnum"].ToString(), dt.Rows[j]["Amount"].ToString(), transdate,  dt.Rows[j]["Transid"].ToString(), dt.Rows[j]["CRDR"].ToString(), "", "", "", dtyatra.Rows[0]["AldevexCode"].ToString(), "EXCELUPLOAD", dt.Rows[j]["AccountCode"].ToString());
+                                        UA.InsertBankingRecoData(dt.Rows[j]["AccountCode"].ToString(), transdate, dt.Rows[j]["CRDR"].ToString(), dt.Rows[j]["Amount"].ToString(), "", "", myclass.Userid, dt.Rows[j]["Transid"].ToString(), dt.Rows[j]["description"].ToString(),"","");
                                     }
                                 }
                             }
