@@ -439,7 +439,7 @@ namespace AdminPanelAPI
                 {
                     // Only the part before the first '|' is kept. For example, "ACC01|Some label"
                     // is sent as "ACC01". A value without '|' is sent unchanged. A null account_of
-                    // throws here, is caught below and nothing is written.
+                    // throws here, nothing is written and the exception reaches the caller.
                     if (account_of.Contains('|'))
                     {
                         string[] s = account_of.Split('|');
@@ -650,8 +650,8 @@ namespace AdminPanelAPI
                         cmd2.Connection = conn2;
                         cmd2.CommandType = CommandType.StoredProcedure;
                         // Every nested member of challan.challan_details and tax_breakup is
-                        // dereferenced here. If any of them is null, the exception is caught below
-                        // and no row is written.
+                        // dereferenced here. If any of them is null, no row is written and the
+                        // exception reaches the caller.
                         cmd2.Parameters.AddWithValue("@Enquiryno",challan.Enquiryno);
                         cmd2.Parameters.AddWithValue("@Sectioncode", challan.challan_details.nature_of_payment);
                         cmd2.Parameters.AddWithValue("@tax", challan.challan_details.tax_breakup.tax);
