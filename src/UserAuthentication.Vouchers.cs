@@ -7,13 +7,6 @@ namespace AdminPanelAPI
 {
     public partial class UserAuthentication:IDisposable
     {
-        private static string QuoteSqlName(string name)
-        {
-            string[] parts = name.Split('.');
-            for (int i = 0; i < parts.Length; i++)
-                parts[i] = "[" + parts[i].Replace("]", "]]") + "]";
-            return string.Join(".", parts);
-        }
         public DataSet CheckMailReadPerm(string Userid)
         {
             string conName = ConfigurationManager.ConnectionStrings["InsuranceCon"].ConnectionString;
@@ -50,7 +43,7 @@ namespace AdminPanelAPI
         {
             string conName = ConfigurationManager.ConnectionStrings["CLOUD2"].ConnectionString;
             string Cmdd = "";
-            Cmdd = "update "+QuoteSqlName(Tablename)+" set mailread=1 where msgnum=@msgnum and FolderPath=@folderpath";
+            Cmdd = "update "+QuoteName(Tablename)+" set mailread=1 where msgnum=@msgnum and FolderPath=@folderpath";
             using (SqlConnection con = new SqlConnection(conName))
             {
                 using(SqlCommand dd = new SqlCommand(Cmdd))
@@ -148,7 +141,7 @@ namespace AdminPanelAPI
 
             string conName = ConfigurationManager.ConnectionStrings["InsuranceCon"].ConnectionString;
             string Cmdd = "";
-            Cmdd = "SELECT TABLE_NAME as ColValue,TABLE_NAME as ColValue1 FROM " + QuoteSqlName(Dbname) + ".INFORMATION_SCHEMA.TABLES WHERE TABLE_TYPE = 'BASE TABLE'";
+            Cmdd = "SELECT TABLE_NAME as ColValue,TABLE_NAME as ColValue1 FROM " + QuoteName(Dbname) + ".INFORMATION_SCHEMA.TABLES WHERE TABLE_TYPE = 'BASE TABLE'";
 
             if (Servername.ToUpper() == "CLOUD2")
                 conName = ConfigurationManager.ConnectionStrings["CLOUD2"].ConnectionString;
@@ -187,7 +180,7 @@ namespace AdminPanelAPI
 
             string conName = ConfigurationManager.ConnectionStrings["InsuranceCon"].ConnectionString;
             string Cmdd = "";
-            Cmdd = "SELECT table_catalog as Dbname, TABLE_NAME as TableName,Column_Name as ColumnName FROM " + QuoteSqlName(Dbname) + ".INFORMATION_SCHEMA.COLUMNS WHERE "+COND;
+            Cmdd = "SELECT table_catalog as Dbname, TABLE_NAME as TableName,Column_Name as ColumnName FROM " + QuoteName(Dbname) + ".INFORMATION_SCHEMA.COLUMNS WHERE "+COND;
 
             if (Servername.ToUpper() == "CLOUD2")
                 conName = ConfigurationManager.ConnectionStrings["CLOUD2"].ConnectionString;
@@ -226,7 +219,7 @@ namespace AdminPanelAPI
 
             string conName = ConfigurationManager.ConnectionStrings["InsuranceCon"].ConnectionString;
             string Cmdd = "";
-            Cmdd = "SELECT Column_Name as ColValue,Column_Name as ColValue1 FROM " + QuoteSqlName(Dbname) + ".INFORMATION_SCHEMA.COLUMNS where TABLE_NAME=@TableName";
+            Cmdd = "SELECT Column_Name as ColValue,Column_Name as ColValue1 FROM " + QuoteName(Dbname) + ".INFORMATION_SCHEMA.COLUMNS where TABLE_NAME=@TableName";
 
             if (Servername.ToUpper() == "CLOUD2")
                 conName = ConfigurationManager.ConnectionStrings["CLOUD2"].ConnectionString;
@@ -469,7 +462,7 @@ namespace AdminPanelAPI
             try
             {
                 string conName = ConfigurationManager.ConnectionStrings["CommonDB_For_UI"].ConnectionString;
-                string command = "update " + QuoteSqlName(dbname) + ".dbo.hpparam set PAR_RM_TOT = PAR_RM_TOT + 1 output deleted.PAR_RM_TOT where PAR_TYPE = 'FA' and Par_ID = @Type";
+                string command = "update " + QuoteName(dbname) + ".dbo.hpparam set PAR_RM_TOT = PAR_RM_TOT + 1 output deleted.PAR_RM_TOT where PAR_TYPE = 'FA' and Par_ID = @Type";
                 SqlConnection con = new SqlConnection(conName);
                 using (con)
                 {
@@ -501,7 +494,7 @@ namespace AdminPanelAPI
                         double value = 0;
                         value = double.Parse(toret.Tables[0].Rows[0]["PAR_RM_TOT"].ToString());
                         value++;
-                        string command1 = "update " + QuoteSqlName(dbname) + ".dbo.hpparam set PAR_RM_TOT=@temp where PAR_TYPE='FA' and Par_ID=@Type and PAR_RM_TOT<@temp";
+                        string command1 = "update " + QuoteName(dbname) + ".dbo.hpparam set PAR_RM_TOT=@temp where PAR_TYPE='FA' and Par_ID=@Type and PAR_RM_TOT<@temp";
                         using (SqlConnection conn = new SqlConnection(conName))
                         {
                             using (SqlCommand cmd = new SqlCommand(command1))
@@ -557,7 +550,7 @@ namespace AdminPanelAPI
                 string conName = ConfigurationManager.ConnectionStrings["CommonDB_For_UI"].ConnectionString;
 
                 string command = "";
-                command = "select * from " + QuoteSqlName(dbname) + ".dbo.voucher where vc_type=@Type and vc_vouchno=@Vouchno";
+                command = "select * from " + QuoteName(dbname) + ".dbo.voucher where vc_type=@Type and vc_vouchno=@Vouchno";
 
                 SqlConnection con = new SqlConnection(conName);
                 using (con)
@@ -604,7 +597,7 @@ namespace AdminPanelAPI
         {
             string conName = ConfigurationManager.ConnectionStrings["CommonDB_For_UI"].ConnectionString;
             string CmD = "";
-            CmD = "insert into " + QuoteSqlName(Dbname) + ".dbo.voucher(vc_type,vc_code,vc_vouchno,vc_vouchdt,vc_descrip,vc_bliv_no,vc_bliv_dt,vc_cheq_no,vc_cheq_dt,vc_dr_cr,vc_amount,vc_sub_led,vc_srno,vc_user,vc_roe,VC_SYS_DAT,vc_cc,vc_cur_cod,vc_f_amt,VC_BRN_ID,vc_pay_to) values(@vc_type,@vc_code,@vc_vouchno,@vc_vouchdt,@vc_descrip,@vc_bliv_no,@vc_bliv_dt,@vc_cheq_no,@vc_cheq_dt,@vc_dr_cr,@vc_amount,@vc_sub_led,@vc_srno,@vc_user,@vc_roe,@VC_SYS_DAT,@vc_cc,@vc_cur_cod,@vc_f_amt,@VC_BRN_ID,@vc_pay_to)";
+            CmD = "insert into " + QuoteName(Dbname) + ".dbo.voucher(vc_type,vc_code,vc_vouchno,vc_vouchdt,vc_descrip,vc_bliv_no,vc_bliv_dt,vc_cheq_no,vc_cheq_dt,vc_dr_cr,vc_amount,vc_sub_led,vc_srno,vc_user,vc_roe,VC_SYS_DAT,vc_cc,vc_cur_cod,vc_f_amt,VC_BRN_ID,vc_pay_to) values(@vc_type,@vc_code,@vc_vouchno,@vc_vouchdt,@vc_descrip,@vc_bliv_no,@vc_bliv_dt,@vc_cheq_no,@vc_cheq_dt,@vc_dr_cr,@vc_amount,@vc_sub_led,@vc_srno,@vc_user,@vc_roe,@VC_SYS_DAT,@vc_cc,@vc_cur_cod,@vc_f_amt,@VC_BRN_ID,@vc_pay_to)";
             using (SqlConnection con = new SqlConnection(conName))
             {
                 try
