@@ -1946,14 +1946,14 @@ BEGIN
     FROM TabViewFields t WHERE t.ModuleID = ModuleID AND t.IsCardApply = 1 AND t.IsActive = 1 ORDER BY t.FieldID;
 END //
 
--- The module's columns (CNT 0 for one hidden from its table), then its main column.
+-- The module's columns (CNT 0 for one hidden from its table), then its main column with the server, database and table searched.
 CREATE PROCEDURE GetReportcolsforsearch(IN ModuleID INT, IN Userid VARCHAR(100), IN UpdateDate VARCHAR(30))
 BEGIN
     SELECT f.FieldID, f.FieldName, f.Colname, f.Width, IF(IFNULL(w.IsDisplay, 1), 1, 0) AS CNT
     FROM ModuleFieldID_New f
     LEFT JOIN TableWidths w ON w.ModuleID = f.ModuleID AND w.ButtonID = 0 AND w.Colname = f.Colname
     WHERE f.ModuleID = ModuleID AND f.IsActive = 1 ORDER BY f.Seqno, f.FieldID;
-    SELECT f.Colname FROM ModuleFieldID_New f WHERE f.ModuleID = ModuleID AND f.IsMainCol = 1 AND f.IsActive = 1 ORDER BY f.FieldID;
+    SELECT f.Colname, f.ServerName, f.Dbname, f.TabName FROM ModuleFieldID_New f WHERE f.ModuleID = ModuleID AND f.IsMainCol = 1 AND f.IsActive = 1 ORDER BY f.FieldID;
 END //
 
 DELIMITER ;

@@ -117,9 +117,9 @@ namespace AdminPanelAPI.Controllers
                 strst = strst + "'" + DS.Tables[1].Rows[0]["Colname"].ToString() + "' as MainCol,'" + myclass.ModuleID + "' as Moduleid, ";
                 if (myclass.SearchData.Count > 0)
                 {
-                    dbname = myclass.SearchData[0].Dbname;
-                    tabname = myclass.SearchData[0].Tabname;
-                    servername = myclass.SearchData[0].Servername;
+                    dbname = DS.Tables[1].Rows[0]["Dbname"].ToString();
+                    tabname = DS.Tables[1].Rows[0]["TabName"].ToString();
+                    servername = DS.Tables[1].Rows[0]["ServerName"].ToString();
                 }
                 for (var i = 0; i < DS.Tables[0].Rows.Count;i++)
                 {

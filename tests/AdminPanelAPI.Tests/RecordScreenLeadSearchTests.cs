@@ -205,10 +205,11 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(new[] { "record_id", "cust_name" }, card["cardFields"].Select(c => (string)c["Colname"]));
             Assert.True((bool)card["cardFields"][0]["IsMain"]);
 
-            foreach (var (column, value) in new[] { ("phone1", mobile), ("Email", tag + "@mail.example") })
+            // The module's own table is searched, also where the search data names none.
+            foreach (var (column, value, table) in new[] { ("phone1", mobile, "call_data"), ("Email", tag + "@mail.example", "") })
             {
                 var v3 = await Post("SearchLeadV3", token, new { Userid = userid, ModuleID = module, SearchData = new[] {
-                    new { Servername = "", Dbname = "OUTBOUNDCALLS", Tabname = "call_data", Colname = column, FieldType = "TEXT", FieldID = "1", Values = new[] { new { Value = value } } } } });
+                    new { Servername = "", Dbname = "OUTBOUNDCALLS", Tabname = table, Colname = column, FieldType = "TEXT", FieldID = "1", Values = new[] { new { Value = value } } } } });
                 var found = v3["Tables"]["Table1"].Single();
                 Assert.Equal(id, (int)found["record_id"]);
                 Assert.Equal("Ravi " + tag, (string)found["cust_name"]);
