@@ -1023,13 +1023,16 @@ namespace AdminPanelAPI.Controllers
                 status = "Invalid User";
             return Request.CreateResponse(HttpStatusCode.Created, status);
         }
+        [Authorize(Roles = "MANAGER, EXECUTIVE, ADMINISTRATOR, MANAGER, SUPERVISIOR, TEAM LEADER, GM")]
         [HttpGet]
         [Route("api/CheckDigilockerDocs")]
         public HttpResponseMessage CheckDigilockerDocs(string Userid)
         {
+            var identity = (ClaimsIdentity)User.Identity;
             DataTable dt = new DataTable();
             UserAuthentication dbhandler = new UserAuthentication();
-            dt = dbhandler.GetDigilockerDocstatus(Userid);
+            if (Userid.ToUpper() == identity.Name.ToString().ToUpper())
+                dt = dbhandler.GetDigilockerDocstatus(Userid);
             return Request.CreateResponse(HttpStatusCode.Created, dt);
 
         }

@@ -91,9 +91,12 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("Invalid User", (string)(await Site.PostJson("api/Login/GetAuthenticateParty", new { Userid = "other@example.com" }, token)).Body);
 
             Db.Scalar("INSURANCE", "INSERT INTO Digilockerdocs (Userid, Docname, Finalstatus) VALUES (@u, 'PAN', 1), (@u, 'AADHAAR', 0)", ("@u", userid));
-            var (status, text) = await Site.Call(System.Net.Http.HttpMethod.Get, "api/CheckDigilockerDocs?Userid=" + Uri.EscapeDataString(userid));
+            var (status, text) = await Site.Call(System.Net.Http.HttpMethod.Get, "api/CheckDigilockerDocs?Userid=" + Uri.EscapeDataString(userid), null, token);
             Assert.Equal(HttpStatusCode.Created, status);
             Assert.Equal("[{\"Docname\":\"PAN\"}]", text);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await Site.Call(System.Net.Http.HttpMethod.Get, "api/CheckDigilockerDocs?Userid=" + Uri.EscapeDataString(userid))).Status);
+            var (_, otherToken) = await SignIn();
+            Assert.Equal("[]", (await Site.Call(System.Net.Http.HttpMethod.Get, "api/CheckDigilockerDocs?Userid=" + Uri.EscapeDataString(userid), null, otherToken)).Text);
         }
 
         [Fact]
