@@ -188,7 +188,7 @@ namespace AdminPanelAPI.Controllers
                 client.UseDefaultCredentials = false;
                 client.DeliveryMethod = SmtpDeliveryMethod.Network;
                 client.Credentials = new NetworkCredential(senderemail, emailpassword);
-                client.EnableSsl = false;
+                client.EnableSsl = ConfigurationManager.AppSettings["SmarterSSL"].ToString() == "1";
                 client.Send(message);
             }
             catch (Exception)

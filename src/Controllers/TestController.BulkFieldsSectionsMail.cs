@@ -387,7 +387,7 @@ namespace AdminPanelAPI.Controllers
                 {
                     Host = ConfigurationManager.AppSettings["SmarterReadServer"].ToString();
                     port = int.Parse(ConfigurationManager.AppSettings["SmarterSentPort"].ToString());
-                    EnableSsl = false;
+                    EnableSsl = ConfigurationManager.AppSettings["SmarterSSL"].ToString() == "1";
 
                 }
                 else
