@@ -76,7 +76,7 @@ namespace AdminPanelAPI.Controllers
                     while (true)
                     {
 
-                        query = "select * from " + QuoteIdentifier(Dbname + blivDate) + ".dbo.hpparam where par_type='RT' and par_id='" + EscapeSqlValue(valCode) + "'";
+                        query = "update " + QuoteIdentifier(Dbname + blivDate) + ".dbo.hpparam set par_passwd = par_passwd + 1 output deleted.par_passwd, deleted.par_dr_cr, deleted.par_bak_no where par_type='RT' and par_id='" + EscapeSqlValue(valCode) + "'";
                         DataTable dt = new DataTable();
                         dt.Reset();
                         UserAuthentication Obj = new UserAuthentication();
@@ -87,7 +87,7 @@ namespace AdminPanelAPI.Controllers
                             blivno = double.Parse(dt.Rows[0]["par_passwd"].ToString());
                             blivno++;
 
-                            query = "update " + QuoteIdentifier(Dbname + blivDate) + ".dbo.hpparam set par_passwd='" + blivno.ToString() + "' where par_type='RT' and par_id='" + EscapeSqlValue(valCode) + "'";
+                            query = "update " + QuoteIdentifier(Dbname + blivDate) + ".dbo.hpparam set par_passwd='" + blivno.ToString() + "' where par_type='RT' and par_id='" + EscapeSqlValue(valCode) + "' and par_passwd < " + blivno.ToString();
                             Obj.UpdateBillseries(query);
                             blivnumber = dt.Rows[0]["par_dr_cr"].ToString() + dt.Rows[0]["par_bak_no"].ToString();
 
@@ -189,7 +189,7 @@ namespace AdminPanelAPI.Controllers
                 while (true)
                 {
 
-                    query = "select * from " + QuoteIdentifier(Dbname + blivDate) + ".dbo.hpparam where par_type='FA' and par_id='" + EscapeSqlValue(valCode) + "'";
+                    query = "update " + QuoteIdentifier(Dbname + blivDate) + ".dbo.hpparam set PAR_RM_TOT = PAR_RM_TOT + 1 output deleted.PAR_RM_TOT where par_type='FA' and par_id='" + EscapeSqlValue(valCode) + "'";
                     DataTable dt = new DataTable();
                     dt.Reset();
                     UserAuthentication Obj = new UserAuthentication();
@@ -200,7 +200,7 @@ namespace AdminPanelAPI.Controllers
                         blivno = double.Parse(dt.Rows[0]["PAR_RM_TOT"].ToString());
                         blivno++;
 
-                        query = "update " + QuoteIdentifier(Dbname + blivDate) + ".dbo.hpparam set PAR_RM_TOT='" + blivno.ToString() + "' where par_type='FA' and par_id='" + EscapeSqlValue(valCode) + "'";
+                        query = "update " + QuoteIdentifier(Dbname + blivDate) + ".dbo.hpparam set PAR_RM_TOT='" + blivno.ToString() + "' where par_type='FA' and par_id='" + EscapeSqlValue(valCode) + "' and PAR_RM_TOT < " + blivno.ToString();
                         Obj.UpdateBillseries(query);
                         blivnumber = blivno.ToString();
 

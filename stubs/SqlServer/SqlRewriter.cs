@@ -97,9 +97,9 @@ namespace SqlServerStandIn
             (new Regex(@"(?<=,\s*)LIMIT(?=\s*(?:,|\bFROM\b))", Options), "`limit`"),   // a column named limit in a select list
             // TRY_CAST(x AS numeric): NULL where x is no number (stubs/SqlServer/Builtins.cs); numeric is SQL Server's numeric(18,0)
             (new Regex(@"\bTRY_CAST\s*\(\s*([^()]+?)\s+AS\s+NUMERIC\s*\)", Options), "CAST(sqlserver.number_or_null($1) AS DECIMAL(18,0))"),
-            // UPDATE t SET ... OUTPUT deleted.c WHERE w: the rows' old values read under lock, then the update, in one transaction
-            (new Regex(@"^\s*UPDATE\s+([^;]+?)\s+SET\s+([^;]+?)\s+OUTPUT\s+deleted\.(\w+)\s+WHERE\s+([^;]+)$", Options),
-                "START TRANSACTION; SELECT $3 FROM $1 WHERE $4 FOR UPDATE; UPDATE $1 SET $2 WHERE $4; COMMIT"),
+            // UPDATE t SET ... OUTPUT deleted.c, ... WHERE w: the rows' old values read under lock, then the update, in one transaction
+            (new Regex(@"^\s*UPDATE\s+([^;]+?)\s+SET\s+([^;]+?)\s+OUTPUT\s+(deleted\.\w+(?:\s*,\s*deleted\.\w+)*)\s+WHERE\s+([^;]+)$", Options),
+                "START TRANSACTION; SELECT $3 FROM $1 deleted WHERE $4 FOR UPDATE; UPDATE $1 SET $2 WHERE $4; COMMIT"),
         };
 
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", Options);
