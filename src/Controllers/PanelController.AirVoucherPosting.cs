@@ -139,14 +139,6 @@ namespace AdminPanelAPI.Controllers
                             {
                                 tkt_or_amt = tkt_or_amt + double.Parse(dt.Rows[i]["TK_OR_AMT"].ToString());
                             }
-                            else
-                            {
-                                // Unlike the other fields, a zero TK_OR_AMT resets the running
-                                // total, not just a per-row value. Only the amounts from the last
-                                // zero row onward survive. Example: rows with 5, 0 and 3 give a
-                                // total of 3.
-                                tkt_or_amt = 0.0;
-                            }
 
                             if (double.Parse(dt.Rows[i]["tk_com_amt"].ToString()) != 0)
                             {
@@ -348,12 +340,12 @@ namespace AdminPanelAPI.Controllers
                         }
 
                         // Both totals are built from the same ingredients so that a consistent
-                        // bill compares equal. With flag P, the vendor discount is added twice on
-                        // the payable side (rec_comm_amt and iata_comm_amt) to match its treatment
-                        // on the receivable side.
+                        // bill compares equal. With flag P, the vendor discount (rec_comm_amt) is
+                        // added on the payable side, as its debit line is posted, to match the
+                        // IATA commission (iata_comm_amt) on the receivable side.
                         if (dt.Rows[0]["TK_PAD_REC"].ToString().ToUpper() == "P")
                         {
-                            amtpayableaccounts = ap_total + tk_comm_amt + rec_comm_amt + tdsonvendorcommission_amt + test + vendorservicecharge_amt + iata_comm_amt + roundoff;
+                            amtpayableaccounts = ap_total + tk_comm_amt + rec_comm_amt + tdsonvendorcommission_amt + test + vendorservicecharge_amt + roundoff;
                             amtreceivableaccounts = ar_total - tk_hcp_amt + tk_service_charge_amt + tk_mfe_st_amt + TK_TDP_AMT_VALUE + TK_MNG_FEE_VALUE + BONUS_VALUE + TK_RS_PSF_VALUE + iata_comm_amt + test;
                         }
                         else
