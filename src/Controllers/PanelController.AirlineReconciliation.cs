@@ -63,14 +63,14 @@ namespace AdminPanelAPI.Controllers
                 double totalfare = 0.00, gstAmount = 0.00, portalGst = 0.00, bspamount = 0.00, bspRecComm = 0.00,
                      aldevexFare = 0.00, aldevexGst = 0.00, aldevexRecComm = 0.00, portalFare = 0.00, ocAmount = 0.00, aldevexOcTax = 0.00, portalOc = 0.00;
                 tempRecID = tempTable.Rows[i]["Record_no"].ToString();
-                // DateTime.Parse follows the current culture. A Transaction_date it cannot read
-                // throws, and the catch below skips the row, leaving its stored status unchanged.
-                tempIssueDate = DateTime.Parse(tempTable.Rows[i]["Transaction_date"].ToString()).ToString("yyyy-MM-dd");
-                tempTicketNo = tempTable.Rows[i]["ticket_no"].ToString();
-                tempTicketType = tempTable.Rows[i]["Ticket_Type"].ToString();
-                tempVendorGst = tempTable.Rows[i]["Airline_GST"].ToString();
                 try
                 {
+                    // DateTime.Parse follows the current culture. A Transaction_date it cannot read
+                    // throws, and the catch below skips the row, leaving its stored status unchanged.
+                    tempIssueDate = DateTime.Parse(tempTable.Rows[i]["Transaction_date"].ToString()).ToString("yyyy-MM-dd");
+                    tempTicketNo = tempTable.Rows[i]["ticket_no"].ToString();
+                    tempTicketType = tempTable.Rows[i]["Ticket_Type"].ToString();
+                    tempVendorGst = tempTable.Rows[i]["Airline_GST"].ToString();
                     // Only these ticket types are compared field by field and written back. Any
                     // other type goes straight to the party check with tempStatus still empty, and
                     // that check then stores PENDING.
