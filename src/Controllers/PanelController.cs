@@ -249,7 +249,7 @@ namespace AdminPanelAPI.Controllers
                 string resultsave = "";
                 string resultsave1 = "0";
 
-                if (reminderReq.EntryType.ToUpper() == ""|| reminderReq.EntryType.ToUpper() == "VENDOR" || reminderReq.EntryType.ToUpper() == "PARTY")
+                if ((reminderReq.EntryType.ToUpper() == ""|| reminderReq.EntryType.ToUpper() == "VENDOR" || reminderReq.EntryType.ToUpper() == "PARTY") && (reminderReq.InputType.ToUpper() == "REMINDER" || reminderReq.InputType.ToUpper() == "QUOTE"))
                 {
                     foreach (ReminderFor rf1 in reminderReq.reminderfor)
                     {

@@ -170,6 +170,10 @@ namespace AdminPanelAPI.Tests
             other["Subject"] = subject + " staff";
             Assert.Equal("Success", (string)(await Site.PostJson("api/Login/GenerateReminders", other, token)).Body["Resp"]);
             Assert.Equal(0L, Db.Scalar("INSURANCE", "SELECT COUNT(*) FROM reminder_details WHERE Subject = @s", ("@s", subject + " staff")));
+            other["EntryType"] = "PARTY";
+            other["InputType"] = "TASK";
+            Assert.Equal("Success", (string)(await Site.PostJson("api/Login/GenerateReminders", other, token)).Body["Resp"]);
+            Assert.Equal(0L, Db.Scalar("INSURANCE", "SELECT COUNT(*) FROM reminder_details WHERE Subject = @s", ("@s", subject + " staff")));
         }
 
         [Fact]
