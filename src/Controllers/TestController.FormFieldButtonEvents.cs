@@ -67,7 +67,7 @@ namespace AdminPanelAPI.Controllers
                     {
                         for (int j = 0; j < dtin.Rows.Count; j++)
                         {
-                            if (dtin.Rows[j]["subcolid"].ToString() == dt.Rows[i]["Fieldid"].ToString() && dtin.Rows[j]["maincolvalue"].ToString().ToUpper() == Value.ToUpper())
+                            if (dtin.Rows[j]["subcolid"].ToString() == dt.Rows[i]["Fieldid"].ToString() && dtin.Rows[j]["maincolvalue"].ToString().ToUpper() == searchValue.ToUpper())
                             {
                                 bool btestvis = false;
                                 btestvis = bool.TryParse(dtin.Rows[j]["FieldVisible"].ToString(), out btestvis) ? btestvis : false;
@@ -211,7 +211,7 @@ namespace AdminPanelAPI.Controllers
                         Dictionary<string, string> queryParams = new Dictionary<string, string>();
                         if (searchcolumn.Length > 0)
                         {
-                            if (Value.Length > 0)
+                            if (searchValue.Length > 0)
                             {
                                 ss = "select distinct(" + valuecolumnname + ") from " + dbname + ".dbo." + tblname + " where " + searchcolumn + "=@value and " + valuecolumnname + " is not null";
                                 queryParams["@value"] = searchValue;

@@ -169,6 +169,9 @@ namespace AdminPanelAPI.Tests
                 var clicked = await Site.PostJson("api/Login/GetClickEventFieldData?FieldID=" + f.StateField + "&Userid=" + f.Userid + "&Value=" + Uri.EscapeDataString(state), new { requiredFields = new object[0] }, f.Token);
                 Assert.Equal(expected, Values(clicked.Body["clickeventitems"].Single(), "clickeventitemvalues", "UIValue"));
             }
+            // A cleared state lists the cities of every state.
+            var cleared = await Site.PostJson("api/Login/GetClickEventFieldData?FieldID=" + f.StateField + "&Userid=" + f.Userid + "&Value=", new { requiredFields = new object[0] }, f.Token);
+            Assert.Contains("Kochi", Values(cleared.Body["clickeventitems"].Single(), "clickeventitemvalues", "UIValue"));
         }
 
         [Fact]
