@@ -19,6 +19,7 @@ namespace AdminPanelAPI.SystemEvents
                 DriveInfo driveInfo = new DriveInfo(System.Configuration.ConfigurationManager.AppSettings["SystemDrive"]);
                 // Integer division truncates, so 5.9 GB free is reported as 5 GB.
                 str = "Free Disk: " + ((driveInfo.AvailableFreeSpace) / (1024L * 1024L * 1024L)) + " GB";
+                syseventresp.DiskStatus = str;
 
                 PerformanceCounter ramCounter = new PerformanceCounter("Mono Memory", "Available Physical Memory");
                 syseventresp.RAMStatus = "Available RAM" + ramCounter.NextValue();

@@ -216,6 +216,7 @@ namespace AdminPanelAPI.Tests
             var answer = JObject.Parse(text);
             Assert.True(double.Parse(((string)answer["RAMStatus"]).Substring("Available RAM".Length), System.Globalization.CultureInfo.InvariantCulture) > 0);
             Assert.StartsWith("CPU:", (string)answer["CPUStatus"]);
+            Assert.Matches("^Free Disk: [0-9]+ GB$", (string)answer["DiskStatus"]);
             var (forbidden, _) = await Site.Call(HttpMethod.Get, "api/Login/testsys?Userid=someone@else", null, token);
             Assert.Equal(HttpStatusCode.Forbidden, forbidden);
         }
