@@ -84,8 +84,7 @@ namespace AdminPanelAPI
 
         /// <summary>
         /// All amounts, percentages and dates arrive as strings and are converted by the procedure,
-        /// so their format must be one SQL Server accepts. Errors are discarded and the caller sees
-        /// no result.
+        /// so their format must be one SQL Server accepts. An error reaches the caller.
         /// </summary>
         public void CreateIR(string Comid, string party, string com_type, string basic, string Total, string st_date, string end_date, string party_tds, string final_com_amt, string TDS_PER, string SectionCode)
         {
@@ -123,6 +122,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception e)
                 {
+                    throw;
                 }
                 conn.Close();
             }
