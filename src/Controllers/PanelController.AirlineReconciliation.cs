@@ -55,8 +55,8 @@ namespace AdminPanelAPI.Controllers
                 String tempVendorGst = "";
                 String airline = "";
 
-                // Fields that keep "NA" stand for "no accounting row found". The card-number
-                // defaults compare against that marker, so a ticket with no accounting row matches
+                // Fields that keep "NA" stand for "no accounting row found". The card number is
+                // then compared against that marker, so a ticket with no accounting row matches
                 // only a card value that is also "NA".
                 String ipay = "", airlineOc = "", ccSet = "", aldevexCcSet = "", aldevexCardNo = "NA", yInvCustCode = "NA", efDate = "NA", Vendor = "NA", tDate = "NA", portalDate = "", amountDiff = "", gstDiff = "", ccDiff = "", dateDiff = "", commAmountdiff = "", cardno = "";
 
@@ -103,6 +103,7 @@ namespace AdminPanelAPI.Controllers
                             aldevexRecComm = Double.Parse(t_dt_aldevex.Rows[0]["rec_com"].ToString());
                             aldevexOcTax = Double.Parse(t_dt_aldevex.Rows[0]["tk_oc_tax"].ToString());
                             aldevexCcSet = t_dt_aldevex.Rows[0]["TK_CC_SET"].ToString();
+                            aldevexCardNo = t_dt_aldevex.Rows[0]["tk_creditcc_no"].ToString();
                         }
 
                         double venComm = 0.00;
@@ -247,9 +248,8 @@ namespace AdminPanelAPI.Controllers
                             gstDiff = "GST Difference";
                         }
 
-                        // aldevexCardNo is never reassigned from "NA" in this method. The match
-                        // here therefore succeeds only for a card value of "NA" or the text
-                        // BSPDOM.
+                        // aldevexCardNo is the accounting row's card, or "NA" when there is no
+                        // accounting row.
                         if (cardno == aldevexCardNo || cardno.ToUpper() == "BSPDOM")
                         {
                             ccDiff = "";
