@@ -28,9 +28,10 @@ namespace AdminPanelAPI.Controllers
     {
         /// <summary>
         /// This builds one PDF page per distinct bill number issued to the customer within the date
-        /// range. Bills under reconciliation are given a watermark and a footer notice.
+        /// range. Bills under reconciliation are given a watermark and a footer notice. It returns
+        /// the PDF's bytes, or null when the customer has no bill in the range.
         /// </summary>
-        protected void air_bill_download(string pcode, string frmtxt, string totxt, string Dbname, string blivno, string gstno)
+        protected byte[] air_bill_download(string pcode, string frmtxt, string totxt, string Dbname, string blivno, string gstno)
         {
             try
             {
@@ -245,6 +246,7 @@ namespace AdminPanelAPI.Controllers
                         document.Close();
                         byte[] bytes = memoryStream.ToArray();
                         memoryStream.Close();
+                        return bytes;
                     }
                 }
                 else
@@ -255,6 +257,7 @@ namespace AdminPanelAPI.Controllers
             {
                 throw;
             }
+            return null;
         }
         /// <summary>
         /// The method returns "DONE" or "PENDING" for one bill number, based on
