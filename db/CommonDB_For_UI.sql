@@ -587,6 +587,7 @@ BEGIN
         b.colspan = IFNULL(colspan, ''), b.Align = IFNULL(Align, ''), b.IsHeaderField = IFNULL(IsHeaderField, 0),
         b.IsForMail = IFNULL(IsForMail, 0)
     WHERE b.buttonid = id;
+    SELECT id AS FinalID;
 END //
 
 CREATE PROCEDURE Insert_UpdateButtonDependFields(IN Userid VARCHAR(100), IN ModuleID INT, IN buttonid INT, IN fieldid INT,

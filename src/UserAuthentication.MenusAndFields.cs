@@ -299,9 +299,10 @@ namespace AdminPanelAPI
 
 
         /// <summary>
-        /// Saves one button definition through Insert_UpdateButtonFields; errors propagate.
+        /// Saves one button definition through Insert_UpdateButtonFields and returns its id;
+        /// errors propagate.
         /// </summary>
-        public void Insert_UpdateButtonFields(string Userid, int ModuleID, Int32 buttonid, string buttonname,  string buttonoperation
+        public int Insert_UpdateButtonFields(string Userid, int ModuleID, Int32 buttonid, string buttonname,  string buttonoperation
             , Boolean isactive, string buttonheight, string buttonwidth, string buttoncolorcode, Int32 rowidx
             , Int32 colidx, Boolean isbuttonforfileupload, string uploadpathforfile,
             string colspan, string Align,Boolean IsHeaderfield,Boolean IsForMail)
@@ -342,8 +343,9 @@ namespace AdminPanelAPI
                     sqlCommand.Parameters.AddWithValue("@IsForMail", IsForMail);
 
                     dbConnection.Open();
-                    sqlCommand.ExecuteNonQuery();
+                    int FinalID = Convert.ToInt32(sqlCommand.ExecuteScalar());
                     dbConnection.Close();
+                    return FinalID;
                 }
             }
         }

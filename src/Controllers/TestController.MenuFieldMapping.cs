@@ -292,9 +292,10 @@ namespace AdminPanelAPI.Controllers
                 if (common.dynamicuifields.inputtype.ToUpper() == "BUTTON")
                 {
 
-                    login.Insert_UpdateButtonFields(common.Userid, common.dynamicuifields.ModuleID, common.dynamicuifields.FieldID, common.dynamicuifields.FieldName, common.buttondetail.ButtonOperation,
+                    int newly_created_buttonid = login.Insert_UpdateButtonFields(common.Userid, common.dynamicuifields.ModuleID, common.dynamicuifields.FieldID, common.dynamicuifields.FieldName, common.buttondetail.ButtonOperation,
                         common.dynamicuifields.IsActive, common.dynamicuifields.FieldHeight, common.dynamicuifields.FieldWidth, common.buttondetail.Buttoncolorcode, common.dynamicuifields.Row_IDX, common.dynamicuifields.Col_IDX,
                         common.buttondetail.IsButtonforFileUpload, common.buttondetail.UploadPathforfile, colspan, common.dynamicuifields.Align, common.dynamicuifields.IsHeaderField, IsForMail);
+                    if (FieldID == 0) FieldID = newly_created_buttonid;
 
                     // Each dependent field of the button is written with its own buttonID from the
                     // list, not an id produced by the button insert.
@@ -322,9 +323,8 @@ namespace AdminPanelAPI.Controllers
                     foreach(SectionsList sec in common.dynamicuifields.sectionsLists)
                     {
                         // When the request carried FieldID 0, the section rows are linked to the
-                        // id returned by Insert_UpdateDynamicFields, since the request value is
-                        // still 0. For a button with FieldID 0 no id is returned, so FieldID stays
-                        // 0 here.
+                        // id returned by the field or button insert, since the request value is
+                        // still 0.
                         if (common.dynamicuifields.FieldID == 0)
                             login.InsertSectionList(common.Userid, sec.SectionID, sec.SectionName, ModuleID, FieldID, sec.Sec_RowIDX.ToString(), sec.Sec_ColIDX.ToString());
                         else
@@ -456,10 +456,11 @@ namespace AdminPanelAPI.Controllers
                     if (common.dynamicuifields.inputtype.ToUpper() == "BUTTON")
                     {
 
-                        login.Insert_UpdateButtonFields(bulkRequest.Userid, common.dynamicuifields.ModuleID, common.dynamicuifields.FieldID, common.dynamicuifields.FieldName, 
+                        int newly_created_buttonid = login.Insert_UpdateButtonFields(bulkRequest.Userid, common.dynamicuifields.ModuleID, common.dynamicuifields.FieldID, common.dynamicuifields.FieldName, 
                             common.buttondetail.ButtonOperation,common.dynamicuifields.IsActive, common.dynamicuifields.FieldHeight, common.dynamicuifields.FieldWidth, common.buttondetail.Buttoncolorcode, 
                             common.dynamicuifields.Row_IDX, common.dynamicuifields.Col_IDX,common.buttondetail.IsButtonforFileUpload, common.buttondetail.UploadPathforfile, colspan,
                             common.dynamicuifields.Align, common.dynamicuifields.IsHeaderField, IsForMail);
+                        if (FieldID == 0) FieldID = newly_created_buttonid;
 
                         foreach (ButtonFields btnfleds in common.buttondetail.buttonFields)
                         {

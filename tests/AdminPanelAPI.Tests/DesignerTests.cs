@@ -158,7 +158,7 @@ namespace AdminPanelAPI.Tests
             var button = new
             {
                 dynamicuifields = new { ModuleID = moduleId, FieldID = 0, FieldName = "Save", inputtype = "BUTTON", IsActive = true, Row_IDX = 5, Col_IDX = 1, FieldHeight = "30", FieldWidth = "80",
-                    sectionsLists = new object[0], dependentFields = new object[0], dependentSectiononFieldValues = new object[0] },
+                    sectionsLists = sections, dependentFields = new object[0], dependentSectiononFieldValues = new object[0] },
                 buttondetail = new { ButtonOperation = "SAVE", Buttoncolorcode = "#00f", UploadPathforfile = "", buttonFields = new object[0] }
             };
             var bulkField = new { dynamicuifields = Field(moduleId, fieldId, "Town", sections, new object[0]) };
@@ -167,6 +167,9 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(new[] { "Town", "Save" }, bulk.Select(b => (string)b["dynamicuifields"]["FieldName"]).ToArray());
             Assert.Equal("SAVE", (string)bulk[1]["buttondetail"]["ButtonOperation"]);
             Assert.Single(bulk[0]["dynamicuifields"]["sectionsLists"]);
+            // The new button's section row is kept under the id the button was given.
+            int buttonId = (int)(await Post("GetFieldID", token, new { Userid = userid, ModuleID = moduleId }))["fields"].Single(f => (string)f["FieldName"] == "Save")["FieldID"];
+            Assert.Equal(sectionId + "|" + buttonId, Db.Scalar("CommonDB_For_UI", "SELECT GROUP_CONCAT(CONCAT(SectionID, '|', FieldID)) FROM DynamicModuleSectionFields WHERE ModuleID = @m AND FieldID <> @f AND IsActive = 1", ("@m", moduleId), ("@f", fieldId)));
         }
 
         [Fact]
