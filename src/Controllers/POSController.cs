@@ -234,12 +234,12 @@ namespace AdminPanelAPI.Controllers
                         string responseapi = HItPanAPI(TokenSandbox, Apikey, url, jsoninput);
                         PanStatusResp myresp = new PanStatusResp();
                         myresp = JsonConvert.DeserializeObject<PanStatusResp>(responseapi);
-                        if (myresp.code == 200)
+                        if (myresp?.code == 200)
                         {
                             resp = (resp + item + "_" + myresp.data.pan_status.ToUpper() + "|");
                         }
                         else
-                            resp = (resp + item + "_" + myresp.data.pan_status.ToUpper() + "|");
+                            resp = (resp + item + "_" + (myresp?.data?.pan_status ?? "NA").ToUpper() + "|");
 
 
                     }
@@ -258,7 +258,7 @@ namespace AdminPanelAPI.Controllers
                     File.WriteAllText(System.Configuration.ConfigurationManager.AppSettings["HostingPath"] + @"AdminPanelAPI\SandBox\PANVERIFYRESP_" + myclass.Value + ".txt", responseapi);
                     PanStatusResp myresp = new PanStatusResp();
                     myresp = JsonConvert.DeserializeObject<PanStatusResp>(responseapi);
-                    if (myresp.code == 200)
+                    if (myresp?.code == 200)
                     {
                         resp = myresp.data.pan_status.ToUpper();
                     }
