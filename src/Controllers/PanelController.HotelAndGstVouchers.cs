@@ -474,8 +474,8 @@ namespace AdminPanelAPI.Controllers
 
                             string finyr2 = "";
                             // Maps Type to the VC_TYPE stored on the lines, case-insensitively.
-                            // Any other Type leaves finyr2 empty, so the delete then matches only
-                            // lines whose VC_TYPE is ''.
+                            // Any other Type leaves finyr2 empty, so the lines are then written and
+                            // deleted with VC_TYPE ''.
                             if (Type.ToUpper() == "HOTEL")
                                 finyr2 = "HTL";
                             else if (Type.ToUpper() == "MIS")
@@ -511,9 +511,9 @@ namespace AdminPanelAPI.Controllers
                             date = DateTime.Parse(dv.Rows[0]["ot_bliv_dt"].ToString());
                             string trdate1 = date.ToString("yyyy-MM-dd");
                             string refid = userid.Substring(0, 3);
-                            // Every line here is inserted with type "MIS", whatever Type was
-                            // passed in.
-                            insert_into_voucher("MIS", partycode, trdate1, blivno, dv.Rows[0]["ot_cus_cod"].ToString(), cus_amt.ToString(), "D", h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
+                            // Every line here is inserted with the VC_TYPE of Type, the one the
+                            // delete above clears.
+                            insert_into_voucher(finyr2, partycode, trdate1, blivno, dv.Rows[0]["ot_cus_cod"].ToString(), cus_amt.ToString(), "D", h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
                             h = h + 1;
                             partycode = "";
                             for (int u = 0; u < dq.Rows.Count; u++)
@@ -531,7 +531,7 @@ namespace AdminPanelAPI.Controllers
                             {
                                 narration = narration.Substring(0, 24);
                             }
-                            insert_into_voucher("MIS", partycode, trdate1, blivno, dv.Rows[0]["ot_code"].ToString(), gros_amt.ToString(), "C", h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
+                            insert_into_voucher(finyr2, partycode, trdate1, blivno, dv.Rows[0]["ot_code"].ToString(), gros_amt.ToString(), "C", h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
                             h = h + 1;
 
                             #region Misc account
@@ -556,7 +556,7 @@ namespace AdminPanelAPI.Controllers
                                 }
 
                                 narration = "COMMISSION ON HOTEL";
-                                insert_into_voucher("MIS", partycode, trdate1, blivno, "", commission.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "",dbname);
+                                insert_into_voucher(finyr2, partycode, trdate1, blivno, "", commission.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "",dbname);
                                 h = h + 1;
                             }
 
@@ -594,7 +594,7 @@ namespace AdminPanelAPI.Controllers
                                         }
                                         venlevycode = ot_vendortax / 2.00;
 
-                                        insert_into_voucher("MIS", partycode, trdate1, blivno, "", venlevycode.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "",dbname);
+                                        insert_into_voucher(finyr2, partycode, trdate1, blivno, "", venlevycode.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "",dbname);
                                         h = h + 1;
 
                                         for (int u = 0; u < dq.Rows.Count; u++)
@@ -615,7 +615,7 @@ namespace AdminPanelAPI.Controllers
 
                                         // Both halves post the same unrounded venlevycode, so the
                                         // two lines always match each other.
-                                        insert_into_voucher("MIS", partycode, trdate1, blivno, "", venlevycode.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
+                                        insert_into_voucher(finyr2, partycode, trdate1, blivno, "", venlevycode.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
                                         h = h + 1;
                                     }
                                     else
@@ -634,7 +634,7 @@ namespace AdminPanelAPI.Controllers
                                         {
                                             ot_vendortax *= -1.00;
                                         }
-                                        insert_into_voucher("MIS", partycode, trdate1, blivno, "", ot_vendortax.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
+                                        insert_into_voucher(finyr2, partycode, trdate1, blivno, "", ot_vendortax.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
                                         h = h + 1;
                                     }
                                 }
@@ -656,7 +656,7 @@ namespace AdminPanelAPI.Controllers
                                     {
                                         ot_vendortax *= -1.00;
                                     }
-                                    insert_into_voucher("MIS", partycode, trdate1, blivno, "", ot_vendortax.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
+                                    insert_into_voucher(finyr2, partycode, trdate1, blivno, "", ot_vendortax.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
                                     h = h + 1;
                                 }
 
@@ -689,7 +689,7 @@ namespace AdminPanelAPI.Controllers
                                     Incidental_charges *= -1.00;
                                 }
 
-                                insert_into_voucher("MIS", partycode, trdate1, blivno, "", Incidental_charges.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "",dbname);
+                                insert_into_voucher(finyr2, partycode, trdate1, blivno, "", Incidental_charges.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "",dbname);
                                 h = h + 1;
                             }
 
@@ -715,7 +715,7 @@ namespace AdminPanelAPI.Controllers
                                     misc_tot *= -1.00;
                                 }
 
-                                insert_into_voucher("MIS", partycode, trdate1, blivno, "", misc_tot.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
+                                insert_into_voucher(finyr2, partycode, trdate1, blivno, "", misc_tot.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
                                 h = h + 1;
                             }
 
@@ -742,7 +742,7 @@ namespace AdminPanelAPI.Controllers
                                     Incidental_charges *= -1.00;
                                 }
 
-                                insert_into_voucher("MIS", partycode, trdate1, blivno, "", Incidental_charges.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
+                                insert_into_voucher(finyr2, partycode, trdate1, blivno, "", Incidental_charges.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
                                 h = h + 1;
                             }
                             partycode = "";
@@ -766,7 +766,7 @@ namespace AdminPanelAPI.Controllers
                                     Levy *= -1.00;
                                 }
 
-                                insert_into_voucher("MIS", partycode, trdate1, blivno, "", Levy.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
+                                insert_into_voucher(finyr2, partycode, trdate1, blivno, "", Levy.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
                                 h = h + 1;
                             }
                             partycode = "";
@@ -793,7 +793,7 @@ namespace AdminPanelAPI.Controllers
                                     ot_vendortax *= -1.00;
                                 }
 
-                                insert_into_voucher("MIS", partycode, trdate1, blivno, "", ot_vendortax.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
+                                insert_into_voucher(finyr2, partycode, trdate1, blivno, "", ot_vendortax.ToString(), faretype, h.ToString(), refid, narration, dv.Rows[0]["ot_r_des"].ToString(), "", dbname);
                                 h = h + 1;
                             }
                             #endregion
