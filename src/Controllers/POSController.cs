@@ -330,10 +330,12 @@ namespace AdminPanelAPI.Controllers
                         DataSet ds = new DataSet();
                         ds = dbhandler.GetTrainingData(myclass.Userid, myclass.ModuleID, 0);
                         if (ds.Tables[0].Rows.Count > 0)
+                        {
                             myresp.TotalSlides = int.Parse(ds.Tables[0].Rows[0]["slideno"].ToString());
+                            myresp.ModuleCode = ds.Tables[0].Rows[0]["ModuleCode"].ToString();
+                        }
                         else
                             myresp.TotalSlides = 0;
-                        myresp.ModuleCode = ds.Tables[0].Rows[0]["ModuleCode"].ToString();
                         myresp.TopicsDone = new List<Topics>();
                         for (int i = 0; i < ds.Tables[1].Rows.Count; i++)
                         {
@@ -574,11 +576,13 @@ namespace AdminPanelAPI.Controllers
                         DataSet ds = new DataSet();
                         ds = dbhandler.GetTrainingData(myclass.Userid, myclass.ModuleID, slideno);
                         if (ds.Tables[0].Rows.Count > 0)
+                        {
                             myresp.TotalSlides = int.Parse(ds.Tables[0].Rows[0]["slideno"].ToString());
+                            myresp.ModuleCode = ds.Tables[0].Rows[0]["ModuleCode"].ToString();
+                        }
                         else
                             myresp.TotalSlides = 0;
                         myresp.SlideNumber = slideno;
-                        myresp.ModuleCode = ds.Tables[0].Rows[0]["ModuleCode"].ToString();
                         myresp.TopicsDone = new List<Topics>();
                         for (int i = 0; i < ds.Tables[1].Rows.Count; i++)
                         {

@@ -206,6 +206,8 @@ namespace AdminPanelAPI.Tests
             string session = await Session(userid, token);
             Assert.Equal("Duplicate Session Detected", (string)(await Post("Starttraining", new { Userid = userid, ModuleID = module, TrainingToken = old }, token))["ErrorMessage"]);
             Assert.Equal("No Training Selected", (string)(await Post("BindSlides", new { Userid = userid, ModuleID = 0, TrainingToken = session }, token))["ErrorMessage"]);
+            int bare = Convert.ToInt32(Db.Scalar("INSURANCE", "INSERT INTO POS_TrainingModules (ModuleCode, ModuleName, Duration) VALUES (@c, 'No slides yet', 1); SELECT LAST_INSERT_ID()", ("@c", Unique("M"))));
+            Assert.Equal(0, (int)(await Post("Starttraining", new { Userid = userid, ModuleID = bare, TrainingToken = session }, token))["TotalSlides"]);
             Assert.Equal("Invalid User/Session Expired", (string)await Post("GenerateTrainingOTP", new { Userid = "someone@else.example" }, token));
 
             Db.Scalar("INSURANCE", "UPDATE staff SET Mobile = '98765' WHERE userid = @u", ("@u", userid));
