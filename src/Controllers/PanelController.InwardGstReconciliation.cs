@@ -181,7 +181,8 @@ namespace AdminPanelAPI.Controllers
                     da.Fill(afgstdt);
                 }
             }
-            if (afgstdt.Rows.Count > 0)
+            // This block also runs when the API table has no rows, so the own entries missing
+            // from it are still listed below.
             {
                 DataTable amt;
                 for (f = 0; f < afgstdt.Rows.Count; f++)

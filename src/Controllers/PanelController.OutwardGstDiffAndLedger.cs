@@ -292,14 +292,14 @@ using ClosedXML.Excel.Drawings;
                             dtrow["PeriodMismatch"] = "";
 
                         // Amount rule: exact equality of taxable value and total tax clears the
-                        // flag. A total-tax excess on the return side above 1 flags it. Otherwise
+                        // flag. A total-tax difference of more than 1 either way flags it. Otherwise
                         // a taxable-value difference within ±1 is tolerated; for example, 1000.00
                         // vs 999.40 gives diff 0.60 and no flag.
                         if (diff == 0 && diffTotTax == 0)
                         {
                             dtrow["AmountMismatch"] = "";
                         }
-                        else if (diffTotTax > 1)
+                        else if (diffTotTax > 1 || diffTotTax < -1)
                         {
 
                             dtrow["AmountMismatch"] = "Amount Mismatch";

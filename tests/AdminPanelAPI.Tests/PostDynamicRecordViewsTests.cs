@@ -43,6 +43,18 @@ namespace AdminPanelAPI.Tests
             body = await Post(userid, token, "309", "2797", ("2799", "GSTR2"), ("2800", "2025-07-01"), ("2801", "2025-07-31"), ("2669", code));
             Assert.Equal(2798, (int)body["FieldID"]);
             Assert.Equal("INV-9|072025", (string)body["Table"].Single()["Invoice Number"] + "|" + body["Table"].Single()["ReturnPeriod"]);
+            // The difference for a party with no GSTR-2 lines still lists the company's own entries for it.
+            Db.Scalar("PTS_B2B", "INSERT INTO agent_gst_entry (invoice_id, companyname, invoice_no, invoice_date, gst_number, gst_on, gst_rate, InvPeriodFrom) VALUES (@id, @c, 'GT-5', '2025-07-10', '29CCCCC2222C1Z5', 500, 18, '2025-07-10')",
+                ("@id", app), ("@c", code));
+            body = await Post(userid, token, "309", "2797", ("2799", "DIFF"), ("2800", "2025-07-01"), ("2801", "2025-07-31"), ("2669", code), ("2674", "29CCCCC2222C1Z5"));
+            Assert.Equal("'GT-5|Not found In GSTR-2 API", (string)body["Table"].Single()["Invoice Number"] + "|" + body["Table"].Single()["Message"]);
+            // The GSTR-1 difference flags a sale whose own tax exceeds the filed tax on the same taxable value.
+            Db.Scalar("INSURANCE", "INSERT INTO GSTR_1_Report_API (GstNumber, FyPeriod, InvoiceType, IsActive, InvNumber, InvDate, PartyGSTNumber, rate, gston, igst) " +
+                "VALUES (@g, '072025', 'B2B', 1, 'S-1', '2025-07-05', '29CCCCC2222C1Z5', 18, 1000, 180)", ("@g", gstin));
+            Db.Scalar("PTS_B2B", "INSERT INTO agent_gst_entry (companyname, invoice_no, invoice_date, gst_number, gst_on, gst_rate, IGST, report_type) " +
+                "VALUES (@c, 'S-1', '2025-07-05', '29CCCCC2222C1Z5', 1000, 18, 200, 'GSTR-1')", ("@c", code));
+            body = await Post(userid, token, "309", "2797", ("2799", "GSTR1DIFF"), ("2800", "2025-07-01"), ("2801", "2025-07-31"), ("2669", code), ("2674", "29CCCCC2222C1Z5"));
+            Assert.Equal("Amount Mismatch", (string)body["Table"].Single(r => (string)r["InvoiceNumber"] == "S-1")["AmountMismatch"]);
 
             Db.Scalar("CommonDB_For_UI", "INSERT INTO AldevexEntries (ModuleID, MainID, Billno) VALUES ('296', @c, 'J1'), ('296', @d, 'J2')", ("@c", code), ("@d", "d" + code));
             body = await Post(userid, token, "296", "2725", ("1", code + ",d" + code));
