@@ -253,6 +253,7 @@ namespace AdminPanelAPI.Controllers
                                     string ClsCategory = "";
                                     for (int k = 0; k < dt_basic_distinct.Rows.Count; k++)
                                     {
+                                        ClsCategory = "";
                                         for (int l = 0; l < dt_product.Columns.Count; l++)
                                         {
                                             if (dt_product.Columns[l].ColumnName.ToUpper().Contains("_BASIC") && dt_product.Columns[l].ColumnName.ToUpper() != "SC_BASIC")
@@ -368,6 +369,7 @@ namespace AdminPanelAPI.Controllers
                                     string ClsCategory = "";
                                     for (int k = 0; k < dt_basic_distinct.Rows.Count; k++)
                                     {
+                                        ClsCategory = "";
                                         for (int l = 0; l < dt_product.Columns.Count; l++)
                                         {
                                             if (dt_product.Columns[l].ColumnName.ToUpper().Contains("_BASIC") && dt_product.Columns[l].ColumnName.ToUpper() != "SC_BASIC")

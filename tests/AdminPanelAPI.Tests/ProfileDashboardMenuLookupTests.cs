@@ -28,7 +28,7 @@ namespace AdminPanelAPI.Tests
             Profile(userid, boss, "Sales", "Acme");
             Db.Scalar("INSURANCE", "INSERT INTO StaffFiles (userid, FileType, FileName, FileLink, CreationDate) VALUES (@u, 'PAN', 'pan.pdf', '/f/pan.pdf', NOW())", ("@u", userid));
             Db.Scalar("PTS_B2B", "INSERT INTO commission (UserID, Product, airlinecode, trip, commissionType, basic, ECONOMY_BASIC, BUSINESS_BASIC) " +
-                "VALUES (@u, 'AIRLINE', 'AI', 'DOM', 'NET', 0, 2, 2), (@u, 'HOTEL', '', '', 'NET', 5, 0, 0)", ("@u", userid));
+                "VALUES (@u, 'AIRLINE', 'AI', 'DOM', 'NET', 0, 2, 2), (@u, 'AIRLINE', '6E', 'DOM', 'NET', 0, 2, 3), (@u, 'HOTEL', '', '', 'NET', 5, 0, 0)", ("@u", userid));
             string token = await Site.Token(userid, "Pw-prof-1");
 
             var (status, body) = await Site.PostJson("api/Login/GetUserProfile", new { Userid = userid }, token);
@@ -45,8 +45,12 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("pan.pdf", (string)body["UserUploadedFiles"][0]["Filename"]);
             Assert.Equal("PAN", (string)body["UserUploadedFiles"][0]["Type"]);
             var airline = body["commissions"].First(c => (string)c["Productname"] == "AIRLINE")["commissionValues"];
-            Assert.Equal(",ECONOMY,BUSINESS", (string)Assert.Single(airline)["ClsCategory"]);
+            Assert.Equal(",ECONOMY,BUSINESS", (string)Assert.Single(airline, v => (string)v["ProductCode"] == "AI")["ClsCategory"]);
             Assert.Equal("2.00", (string)airline[0]["BasicPer"]);
+            // Each distinct class percentage names only its own classes, in both lists.
+            foreach (string list in new[] { "commissions", "Products" })
+                Assert.Equal("2.00:,ECONOMY|3.00:,BUSINESS", string.Join("|", body[list].First(c => (string)c["Productname"] == "AIRLINE")["commissionValues"]
+                    .Where(v => (string)v["ProductCode"] == "6E").Select(v => v["BasicPer"] + ":" + v["ClsCategory"])));
             var hotel = body["Products"].First(c => (string)c["Productname"] == "HOTEL")["commissionValues"][0];
             Assert.Equal("ALL", (string)hotel["ClsCategory"]);
             Assert.Equal("5.00", (string)hotel["BasicPer"]);
