@@ -36,6 +36,7 @@ namespace AdminPanelAPI.Controllers
                 myclass.Mobile = "";
                 myclass.EmailID = "";
                 myclass.ErrorCode = 1;//Invalid Userid
+                return Request.CreateResponse(HttpStatusCode.OK, myclass);
             }
 
             json = JsonConvert.SerializeObject(ds, Formatting.Indented);

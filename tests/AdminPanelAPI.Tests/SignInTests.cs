@@ -200,6 +200,8 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("Asha", (string)body["UserDetails"][0]["Firstname"]);
             Assert.Equal("pan.pdf", (string)body["UserFiles"][0]["FileName"]);
             Assert.Null(body["UserDetails"][0]["password"]);
+            var (_, other) = await Site.PostJson("api/Login/GetUserDetails", new { Userid = "someone@else.example" }, token);
+            Assert.Equal("Invalid Userid Please Check the Userid", (string)other["ErrorMsg"]);
         }
     }
 }
