@@ -102,7 +102,7 @@ namespace ServicesStandIn
                 var note = Invoice(period, seed, 6, "CN");
                 party["nt"] = new JsonArray(new JsonObject
                 {
-                    ["nt_num"] = note["inum"].ToString(), ["nt_dt"] = note["idt"].ToString(), ["ntty"] = "C", ["val"] = (int)(double)note["val"], ["pos"] = "27",
+                    ["nt_num"] = note["inum"].ToString(), ["nt_dt"] = note["idt"].ToString(), ["ntty"] = "C", ["val"] = (double)note["val"], ["pos"] = "27",
                     ["rchrg"] = "N", ["inv_typ"] = "R", ["chksum"] = note["chksum"].ToString(), ["itms"] = note["itms"].DeepClone(),
                 });
             }

@@ -349,6 +349,8 @@ namespace AdminPanelAPI.Tests
             var (_, fetched) = await Report("YES", line.Substring(line.Length - 6));
             Assert.Equal("3 Record(s) Found..", (string)fetched["Message"]);
             Assert.Equal("B2B,B2BA,CDNR", string.Join(",", fetched["Table"].Select(r => (string)r["InvoiceType"]).OrderBy(t => t)));
+            var note = fetched["Table"].Single(r => (string)r["InvoiceType"] == "CDNR");
+            Assert.Equal((decimal)note["GSTon"] + (decimal)note["IGST"], (decimal)note["InvoiceValue"]);
             var (_, stored) = await Report("NO", "");
             Assert.Equal(fetched["Table"].ToString(), stored["Table"].ToString());
         }

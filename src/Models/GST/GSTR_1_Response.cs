@@ -54,10 +54,7 @@ namespace AdminPanelAPI.Models.GST
     public class Nt1
     {
         public List<Itm5> itms { get; set; }
-        /// <summary>
-        /// An int, unlike Nt.val, which is a double.
-        /// </summary>
-        public int val { get; set; }
+        public double val { get; set; }
         public string flag { get; set; }
         public string updby { get; set; }
         public string d_flag { get; set; }
