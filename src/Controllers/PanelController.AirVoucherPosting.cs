@@ -45,10 +45,10 @@ namespace AdminPanelAPI.Controllers
 
         /// <summary>
         /// Rebuilds the vouchers for one air bill. It sums the ticket rows of the bill, compares
-        /// the payable and receivable totals, and only when they are exactly equal deletes the
+        /// the payable and receivable totals, and only when they are equal to the paisa deletes the
         /// existing vouchers for the bill number and writes new ones. Then it marks the flight
-        /// header as billed. Every exception is swallowed, so a failure part-way leaves whatever
-        /// was already deleted or inserted, and the caller is never told.
+        /// header as billed. Every exception is passed on to the caller, so a failure part-way,
+        /// which leaves whatever was already deleted or inserted, is reported.
         /// </summary>
         protected void insert_voucher_air(string blivno, string billdate, string dbname, string userid, string Orderid)
         {
@@ -134,7 +134,7 @@ namespace AdminPanelAPI.Controllers
                         for (int i = 0; i < dt.Rows.Count; i++)
                         {
                             // Any field that is null or not numeric makes double.Parse throw, and
-                            // the catch then abandons the whole posting silently.
+                            // the catch then passes the failure on to the caller.
                             if (double.Parse(dt.Rows[i]["TK_OR_AMT"].ToString()) != 0)
                             {
                                 tkt_or_amt = tkt_or_amt + double.Parse(dt.Rows[i]["TK_OR_AMT"].ToString());
@@ -354,10 +354,10 @@ namespace AdminPanelAPI.Controllers
                             amtreceivableaccounts = ar_total - tk_hcp_amt + tk_service_charge_amt + tk_mfe_st_amt + TK_TDP_AMT_VALUE + TK_MNG_FEE_VALUE + BONUS_VALUE + TK_RS_PSF_VALUE + iata_comm_amt + test;
                         }
 
-                        // This is an exact double comparison. A floating-point rounding difference
-                        // of any size fails the check, and the method then exits without posting
-                        // or marking anything.
-                        if (amtpayableaccounts == amtreceivableaccounts)
+                        // The totals are compared rounded to two decimals, so a floating-point
+                        // rounding difference does not fail the check; a real difference makes the
+                        // method exit without posting or marking anything.
+                        if (Math.Round(amtpayableaccounts, 2) == Math.Round(amtreceivableaccounts, 2))
                         {
                             string yearr = "";
                             // Vouchers live in a per-year database that follows an April-to-March
@@ -902,7 +902,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
 
