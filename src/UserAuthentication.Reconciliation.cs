@@ -443,8 +443,8 @@ namespace AdminPanelAPI
         }
         /// <summary>
         /// Query is caller-supplied SQL text. It may use any of the parameters bound below;
-        /// parameters it leaves out are ignored. Errors close the connection and are swallowed, so
-        /// a failed update looks the same to the caller as a successful one.
+        /// parameters it leaves out are ignored. Errors close the connection and are passed on to
+        /// the caller.
         /// </summary>
         public void updatereco(string Query, string vendoroc, string vendorgst, string amtdiff, string datediff, string gstdiff, string commdiff, string ccdiff, string vendor, string portaldate, string bliv_dt, string newportal, string yatraamt, string portalgst, string yatragst, string cc, string portaloc, string yatraoclbl, string Recno, string status)
         {
@@ -485,6 +485,7 @@ namespace AdminPanelAPI
                 catch (Exception ex)
                 {
                     myCon.Close();
+                    throw;
                 }
             }
         }
