@@ -135,6 +135,7 @@ namespace AdminPanelAPI
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 PrirelioConn.Close();
             }
