@@ -605,6 +605,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
