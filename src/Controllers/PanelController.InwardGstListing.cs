@@ -200,6 +200,7 @@ namespace AdminPanelAPI.Controllers
             }
             catch (Exception)
             {
+                throw;
             }
             return dt_filtered;
         }
