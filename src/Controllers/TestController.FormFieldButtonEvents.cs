@@ -640,10 +640,12 @@ namespace AdminPanelAPI.Controllers
                 request.AddHeader("Content-Type", "application/json");
                 request.AddParameter("application/json", jsonstring, ParameterType.RequestBody);
                 IRestResponse response = client.Execute(request);
+                if (!response.IsSuccessful)
+                    throw new Exception("File upload failed: " + (response.ErrorMessage ?? response.StatusCode.ToString()));
             }
             catch (Exception ex)
             {
-                string wx = ex.Message;
+                throw;
             }
         }
         public void SaveIPInformation(string IPAddress, string Userid)
