@@ -377,7 +377,7 @@ namespace AdminPanelAPI.Controllers
             if (Userid.ToUpper() == identity.Name.ToString().ToUpper())
             {
                 string WriteTextFile = JsonConvert.SerializeObject(buttoneventreq).ToString();
-                string JsonString = buttoneventreq.ButtonJsonstring.Replace("\\", "");
+                string JsonString = buttoneventreq.ButtonJsonstring;
 
                 ButtonEventResponse ss = JsonConvert.DeserializeObject<ButtonEventResponse>(JsonString);
                 butoneventresp = PerformOperation(ss, ButtonOperation, ButtonID, buttoneventreq.Filename);

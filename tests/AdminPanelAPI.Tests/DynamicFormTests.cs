@@ -99,11 +99,11 @@ namespace AdminPanelAPI.Tests
             Assert.Equal(f.CityField, (int)city["FieldID"]);
             Assert.Equal(new[] { "Hubli", "Mysuru", "Select" }, Values(city, "clickeventitemvalues", "UIValue").OrderBy(v => v));
 
-            var answers = new { uiresponse = new[] { new { FieldID = f.LeadField.ToString(), FieldValue = leadId + f.Tag }, new { FieldID = f.StateField.ToString(), FieldValue = f.StateA }, new { FieldID = f.CityField.ToString(), FieldValue = "Udupi" } } };
+            var answers = new { uiresponse = new[] { new { FieldID = f.LeadField.ToString(), FieldValue = leadId + f.Tag }, new { FieldID = f.StateField.ToString(), FieldValue = f.StateA }, new { FieldID = f.CityField.ToString(), FieldValue = "Udupi \"Temple Town\"" } } };
             string submit = ((string)items["Save"]["ButtonEventURL"]).Substring(Site.Url.Length + 1);
             var saved = (await Site.PostJson(submit, new { ButtonJsonstring = JsonConvert.SerializeObject(answers), Filename = "" }, f.Token)).Body;
             Assert.Equal("Success", (string)saved["Message"]);
-            Assert.Equal("Udupi", Db.Scalar("INSURANCE", "SELECT city FROM leads WHERE LeadID = @id AND state = @s", ("@id", leadId + f.Tag), ("@s", f.StateA)));
+            Assert.Equal("Udupi \"Temple Town\"", Db.Scalar("INSURANCE", "SELECT city FROM leads WHERE LeadID = @id AND state = @s", ("@id", leadId + f.Tag), ("@s", f.StateA)));
 
             var autofill = await Post("GetAutoFillValues", f.Token, new { userid = f.Userid, Dbname = "INSURANCE", Tabname = "leads", Colname = "LeadID" });
             Assert.Contains(leadId + f.Tag, autofill["values"].Select(v => (string)v["Value"]));
