@@ -176,22 +176,22 @@ namespace AdminPanelAPI.Controllers
                         string tags = "";
                         string related_docs = "";
                         string section_headers_sample = "";
-                        if(res.key_entities.Count>0)
+                        if(res.key_entities?.Count>0)
                         {
                             foreach (string key in res.key_entities)
                                 key_entities += key.ToString()+",";
                         }
-                        if (res.tags.Count > 0)
+                        if (res.tags?.Count > 0)
                         {
                             foreach (string key in res.tags)
                                 tags += key.ToString() + ",";
                         }
-                        if (res.related_docs.Count > 0)
+                        if (res.related_docs?.Count > 0)
                         {
                             foreach (string key in res.related_docs)
                                 related_docs += key.ToString() + ",";
                         }
-                        if (res.section_headers_sample.Count > 0)
+                        if (res.section_headers_sample?.Count > 0)
                         {
                             foreach (string key in res.section_headers_sample)
                                 section_headers_sample += key.ToString() + ",";

@@ -218,7 +218,7 @@ namespace AdminPanelAPI.Tests
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
             string Doc(string n) => "{\"url\":\"https://docs.example/" + tag + "/" + n + ".pdf\",\"company_name\":\"Insurer " + tag + "\",\"product_name\":\"Plan " + n + "\",\"file_type\":\"pdf\"," +
                 "\"page_count\":" + n + ",\"key_entities\":[\"premium\",\"cover\"],\"tags\":[\"brochure\"],\"related_docs\":[],\"section_headers_sample\":[\"Benefits\"],\"status\":\"ok\",\"error\":\"\"}";
-            var answer = new JObject { ["id"] = "resp-" + tag, ["choices"] = new JArray(new JObject { ["index"] = 0, ["message"] = new JObject { ["role"] = "assistant", ["content"] = "```json[" + Doc("1") + "," + Doc("2") + ",{\"url\":\"https://docs.ex" } }) };
+            var answer = new JObject { ["id"] = "resp-" + tag, ["choices"] = new JArray(new JObject { ["index"] = 0, ["message"] = new JObject { ["role"] = "assistant", ["content"] = "```json[" + Doc("1") + "," + Doc("3").Replace(",\"tags\":[\"brochure\"]", "") + "," + Doc("2") + ",{\"url\":\"https://docs.ex" } }) };
             string folder = System.IO.Path.Combine(Site.Root, ".run", "Fenravel", "Deepseek", "Response");
             System.IO.File.WriteAllText(System.IO.Path.Combine(folder, tag + ".txt"), answer.ToString());
 
@@ -228,7 +228,7 @@ namespace AdminPanelAPI.Tests
                 Assert.Equal(HttpStatusCode.Accepted, status);
                 Assert.Equal("\"ok\"", text);
             }
-            Assert.Equal("resp-" + tag + "|Plan 1|1|premium,cover,|brochure,|Benefits,;resp-" + tag + "|Plan 2|2|premium,cover,|brochure,|Benefits,", Db.Scalar("CommonDB_For_UI",
+            Assert.Equal("resp-" + tag + "|Plan 1|1|premium,cover,|brochure,|Benefits,;resp-" + tag + "|Plan 2|2|premium,cover,|brochure,|Benefits,;resp-" + tag + "|Plan 3|3|premium,cover,||Benefits,", Db.Scalar("CommonDB_For_UI",
                 "SELECT GROUP_CONCAT(CONCAT_WS('|', EnquiryNo, product_name, page_count, key_entities, tags, section_headers_sample) ORDER BY url SEPARATOR ';') FROM URLDATA WHERE company_name = @c", ("@c", "Insurer " + tag)));
         }
 
