@@ -284,13 +284,13 @@ namespace AdminPanelAPI.Controllers
                 {
                     List<DataRow> rows = null;
 
-                    string extno = "2001";
+                    string extno = new UserAuthentication().getleaddata(myclass.Userid, "").Tables[0].Rows[0]["ViciUser"].ToString();
                     string user = myclass.Userid;
 
                     string sql = null;
                     string query = "";
                     query = "SELECT AC.phone_number,AC.status,VL.User,VL.vendor_lead_code,VL.source_id FROM vicidial_auto_calls AC,vicidial_list VL where " +
-                    "(AC.status='xfer' or AC.status='CLOSER') and AC.lead_id=VL.LEAD_ID and VL.User='" + extno + "'";
+                    "(AC.status='xfer' or AC.status='CLOSER') and AC.lead_id=VL.LEAD_ID and VL.User='" + SqlText(extno) + "'";
 
 
                     DataSet ds1 = new DataSet();

@@ -223,12 +223,13 @@ namespace AdminPanelAPI.Tests
         }
 
         [Fact]
-        public async Task GetNumberOpensTheLeadOfTheCallTransferredToAgent2001()
+        public async Task GetNumberOpensTheLeadOfTheCallTransferredToTheAgent()
         {
             var (userid, token) = await Agent();
             string tag = Tag(), mobile = Mobile();
             int id = NewLead(tag, mobile);
-            Db.Scalar("asterisk", "INSERT INTO vicidial_list (user, vendor_lead_code, source_id) VALUES ('2001', @code, '')", ("@code", "000" + id));
+            Db.Scalar("INSURANCE", "UPDATE staff SET viciuser = @t WHERE userid = @u", ("@t", tag), ("@u", userid));
+            Db.Scalar("asterisk", "INSERT INTO vicidial_list (user, vendor_lead_code, source_id) VALUES (@t, @code, '')", ("@t", tag), ("@code", "000" + id));
             Db.Scalar("asterisk", "INSERT INTO vicidial_auto_calls (lead_id, status, phone_number) SELECT MAX(l.lead_id), 'INCALL', @p FROM vicidial_list l WHERE l.vendor_lead_code = @code",
                 ("@p", mobile), ("@code", "000" + id));
             Assert.Empty((string)(await Post("getNumber", token, new { Userid = userid }))["RecordNo"]);
