@@ -833,6 +833,8 @@ namespace AdminPanelAPI.Controllers
                 string[] starttime = EndTime.Split(':');
                 int endhr = int.Parse(starttime[0].ToString());
                 int endmin = int.Parse(starttime[1].ToString());
+                if (success == 0 && DateTime.Now.TimeOfDay >= new TimeSpan(endhr, endmin, 0))
+                    success = 4;
 
             }
             catch (Exception ex)

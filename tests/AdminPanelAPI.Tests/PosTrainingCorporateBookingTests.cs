@@ -91,13 +91,13 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("Renewals", (string)resumed["TopicsPending"].Single()["Topicname"]);
         }
 
-        // An exam of the module's three questions, drawn from a bank of five.
-        private static string Exam(string userid, string module)
+        // An exam today of the module's three questions, drawn from a bank of five, that ends at end.
+        private static string Exam(string userid, string module, string end = "23:59")
         {
             string exam = Unique("EX");
             Db.Scalar("INSURANCE", "INSERT INTO ExamsSharedWithPOS (userid, ExamRefCode, ModuleCode, ExamDate, ExamTime, EndTime, Duration, TotalQuestions) " +
-                "VALUES (@u, @e, @m, CURDATE(), '10:00', '11:00', 60, 3); INSERT INTO ExamQuestions (sno, ModuleCode, Question, optionA, optionB, optionC, optionD, CorrectAns) " +
-                "SELECT s.seq, @m, CONCAT('Question ', s.seq), 'Third party', 'Own damage', 'Both', 'None', 'C' FROM seq_1_to_5 s", ("@u", userid), ("@e", exam), ("@m", module));
+                "VALUES (@u, @e, @m, CURDATE(), '10:00', @end, 60, 3); INSERT INTO ExamQuestions (sno, ModuleCode, Question, optionA, optionB, optionC, optionD, CorrectAns) " +
+                "SELECT s.seq, @m, CONCAT('Question ', s.seq), 'Third party', 'Own damage', 'Both', 'None', 'C' FROM seq_1_to_5 s", ("@u", userid), ("@e", exam), ("@m", module), ("@end", end));
             return exam;
         }
 
@@ -226,6 +226,9 @@ namespace AdminPanelAPI.Tests
             Assert.Equal("20", (string)finished["Marksobtained"]);
             Assert.Equal("Qualified", (string)finished["Result"]);
             Assert.Equal("Invalid User", (string)(await Post("FinishExam", new { Userid = "someone@else.example", ExamRefCode = exam }, token))["ErrorMessage"]);
+
+            string ended = Unique("MC");
+            Assert.Equal("Exam Completed", (string)(await Post("StartExam", new { Userid = userid, ExamRefCode = Exam(userid, ended, "00:00"), ModuleCode = ended }, token))["ErrorMessage"]);
         }
 
         [Fact]
