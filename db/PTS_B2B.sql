@@ -204,7 +204,7 @@ CREATE TABLE BankingRecoData (
     Vouchno VARCHAR(20) NOT NULL DEFAULT '',
     vctype VARCHAR(10) NOT NULL DEFAULT '',
     Descrip VARCHAR(500) NOT NULL DEFAULT '',
-    yatraname VARCHAR(20) NOT NULL DEFAULT '',
+    yatraname VARCHAR(100) NOT NULL DEFAULT '',
     RefId VARCHAR(50) NOT NULL DEFAULT ''
 );
 
@@ -212,7 +212,7 @@ DELIMITER //
 
 CREATE PROCEDURE InsertBankingRecoData(IN Accno VARCHAR(50), IN Bankdate VARCHAR(30), IN EntryDate VARCHAR(30),
     IN drcr VARCHAR(5), IN status VARCHAR(20), IN Entryby VARCHAR(100), IN bank_amt VARCHAR(30), IN Transid VARCHAR(100),
-    IN Vouchno VARCHAR(20), IN vctype VARCHAR(10), IN Descrip VARCHAR(500), IN yatraname VARCHAR(20), IN RefId VARCHAR(50))
+    IN Vouchno VARCHAR(20), IN vctype VARCHAR(10), IN Descrip VARCHAR(500), IN yatraname VARCHAR(100), IN RefId VARCHAR(50))
 BEGIN
     INSERT INTO BankingRecoData (Accno, Bankdate, EntryDate, drcr, status, Entryby, bank_amt, Transid, Vouchno, vctype,
         Descrip, yatraname, RefId)

@@ -694,7 +694,7 @@ namespace AdminPanelAPI
             }
             catch(Exception)
             {
-
+                throw;
             }
         }
         public void InsertBankingRecoData(string Accno, string Bankdate, string drcr, 
@@ -737,6 +737,7 @@ namespace AdminPanelAPI
             }
             catch(Exception)
             {
+                throw;
             }
         }
         public DataTable GetAldevexCode(string number,string Type)

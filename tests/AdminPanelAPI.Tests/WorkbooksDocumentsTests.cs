@@ -164,6 +164,8 @@ namespace AdminPanelAPI.Tests
                 "IFNULL(yatravouchertype, '')) ORDER BY app_id = @a DESC) FROM approvals WHERE company = @c", ("@a", named), ("@c", company)));
             Assert.Equal("PAID|000008", Db.Scalar("INSURANCE", "SELECT CONCAT(Status, '|', Vouchno) FROM IRDetails WHERE ComID = @i", ("@i", commission)));
             Assert.Equal("APPROVED|000009|BPV", Db.Scalar("PTS_B2B", "SELECT CONCAT(STATUS, '|', Voucherno, '|', vouchertype) FROM Agent_Payment_Request WHERE pay_id = @i", ("@i", request)));
+            Assert.Equal("T1 000007 V2002,T2 000008 " + staff + ",T3 000009 " + agent, Db.Scalar("PTS_B2B",
+                "SELECT GROUP_CONCAT(CONCAT_WS(' ', Transid, Vouchno, yatraname) ORDER BY Transid) FROM BankingRecoData WHERE Accno = @a", ("@a", account)));
         }
 
         [Fact]
